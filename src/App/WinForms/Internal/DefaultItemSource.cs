@@ -1,0 +1,43 @@
+using System.Drawing;
+using System.Windows.Forms;
+using System.IO;
+
+namespace App.WinForms.Internal
+{
+	/// <summary>
+	/// Base row source whose members all return neutral defaults (0, Indeterminate, null, nothing
+	/// written), so subclasses override only what they supply.
+	/// </summary>
+	internal abstract class DefaultItemSource : IDumpWriter
+	{
+		internal DefaultItemSource()
+		{
+		}
+		internal virtual void Reset()
+		{
+		}
+		internal virtual int GetSortOrder(int row, TextMetrics metrics)
+		{
+			return 0;
+		}
+		internal virtual int CompareRows(int row, TextMetrics metrics)
+		{
+			return 0;
+		}
+		internal virtual CheckState GetCheckState(int row)
+		{
+			return CheckState.Indeterminate;
+		}
+		internal virtual Image LoadImage(int row)
+		{
+			return null;
+		}
+		public virtual string a(int row)
+		{
+			return null;
+		}
+		public virtual void WriteDump(int row, TextWriter writer)
+		{
+		}
+	}
+}

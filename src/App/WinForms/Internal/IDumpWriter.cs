@@ -1,0 +1,13 @@
+using System;
+using System.Windows.Forms;
+
+namespace App.WinForms.Internal
+{
+	internal interface IDumpWriter
+	{
+		/// <summary>
+		/// The indent is a parameter.
+		/// </summary>
+		void WriteDump(Int32 indent, System.IO.TextWriter writer);
+	}
+}
