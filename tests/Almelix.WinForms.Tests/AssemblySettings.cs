@@ -1,0 +1,2 @@
+// Parallel WinForms tests crash Mono's graphics.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
