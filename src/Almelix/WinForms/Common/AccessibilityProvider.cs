@@ -121,35 +121,35 @@ namespace Almelix.WinForms.Common
                     // The group header settings are found through the group id of the column. The
                     // same lookup is repeated in each group header case.
                     ListRowManager cols = control.GetRowManager();
-                    ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+                    ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
                     Result = s.Button1.AccessibleDescription;
                     break;
                 }
                 case AccessibleElement.GroupHeaderButton2:
                 {
                     ListRowManager cols = control.GetRowManager();
-                    ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+                    ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
                     Result = s.Button2.AccessibleDescription;
                     break;
                 }
                 case AccessibleElement.GroupHeaderButton3:
                 {
                     ListRowManager cols = control.GetRowManager();
-                    ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+                    ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
                     Result = s.Button3.AccessibleDescription;
                     break;
                 }
                 case AccessibleElement.GroupHeaderButton4:
                 {
                     ListRowManager cols = control.GetRowManager();
-                    ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+                    ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
                     Result = s.Button4.AccessibleDescription;
                     break;
                 }
                 case AccessibleElement.GroupHeaderShowHideButton:
                 {
                     ListRowManager cols = control.GetRowManager();
-                    ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+                    ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
                     Result = s.ShowHideButton.AccessibleDescription;
                     if(!ArgumentGuard.IsEffective(Result))
                         Result = ImageResources.GetString(ResourceKeys.accDescription_GroupHeaderShowHideButton);
@@ -305,7 +305,7 @@ namespace Almelix.WinForms.Common
 	            case AccessibleElement.GroupHeaderContent:
 	            {
 	                ListRowManager cols = control.GetRowManager();
-	                ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+	                ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
 	                // Group header text is read only when settings exist. The button cases below
 	                // do not make this check.
 	                if(s != null)
@@ -315,7 +315,7 @@ namespace Almelix.WinForms.Common
 	            case AccessibleElement.GroupHeaderButton1:
 	            {
 	                ListRowManager cols = control.GetRowManager();
-	                ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+	                ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
 	                Result = s.Button1.AccessibleName;
 	                if(!ArgumentGuard.IsEffective(Result))
 	                    Result = string.Format(CultureInfo.CurrentCulture, ImageResources.GetString(ResourceKeys.accName_GroupHeaderButton), 1);
@@ -324,7 +324,7 @@ namespace Almelix.WinForms.Common
 	            case AccessibleElement.GroupHeaderButton2:
 	            {
 	                ListRowManager cols = control.GetRowManager();
-	                ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+	                ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
 	                Result = s.Button2.AccessibleName;
 	                if(!ArgumentGuard.IsEffective(Result))
 	                    Result = string.Format(CultureInfo.CurrentCulture, ImageResources.GetString(ResourceKeys.accName_GroupHeaderButton), 2);
@@ -333,7 +333,7 @@ namespace Almelix.WinForms.Common
 	            case AccessibleElement.GroupHeaderButton3:
 	            {
 	                ListRowManager cols = control.GetRowManager();
-	                ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+	                ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
 	                Result = s.Button3.AccessibleName;
 	                if(!ArgumentGuard.IsEffective(Result))
 	                    Result = string.Format(CultureInfo.CurrentCulture, ImageResources.GetString(ResourceKeys.accName_GroupHeaderButton), 3);
@@ -342,7 +342,7 @@ namespace Almelix.WinForms.Common
 	            case AccessibleElement.GroupHeaderButton4:
 	            {
 	                ListRowManager cols = control.GetRowManager();
-	                ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+	                ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
 	                Result = s.Button4.AccessibleName;
 	                if(!ArgumentGuard.IsEffective(Result))
 	                    Result = string.Format(CultureInfo.CurrentCulture, ImageResources.GetString(ResourceKeys.accName_GroupHeaderButton), 4);
@@ -351,7 +351,7 @@ namespace Almelix.WinForms.Common
 	            case AccessibleElement.GroupHeaderShowHideButton:
 	            {
 	                ListRowManager cols = control.GetRowManager();
-	                ListGroupHeaderSettings s = cols.OnColumnChanged(cols.GetGroupId(col)).GroupHeaderSettings;
+	                ListGroupHeaderSettings s = cols.GetColumn(cols.GetGroupId(col)).GroupHeaderSettings;
 	                Result = s.ShowHideButton.AccessibleName;
 	                if(!ArgumentGuard.IsEffective(Result))
 	                    Result = ImageResources.GetString(ResourceKeys.accName_GroupHeaderShowHideButton);

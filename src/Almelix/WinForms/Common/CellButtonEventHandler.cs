@@ -94,13 +94,13 @@ namespace Almelix.WinForms.Common
 
 
 		/// <summary>
-		/// The selection text is shown only for BySelection, for example "Col=1, Id=BySelection,
-		/// SelectionText=abc".
+		/// The selection text is shown only for FilterBySelectionButton, for example "Col=1,
+		/// Id=FilterBySelectionButton, SelectionText=abc".
 		/// </summary>
 		public override string ToString()
 		{
 			return 
-				Identifier != FilterButtonId.BySelection? 
+				Identifier != FilterButtonId.FilterBySelectionButton? 
 				String.Format(
 					ArgumentGuard.CultureInvariant, 
 					"Col={0}, Id={1}", 

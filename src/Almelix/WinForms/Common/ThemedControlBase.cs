@@ -622,6 +622,14 @@ namespace Almelix.WinForms.Common
             if ((stateFlags & 0x1000) == 0 && IsReadyToPaint()) Invalidate(false);
         }
 
+        /// <summary>
+        /// Invalidates the whole control, as Repaint does.
+        /// </summary>
+        internal void InvalidateInternal()
+        {
+            Repaint();
+        }
+
         internal virtual void InvalidateRegion(Rectangle bounds)
         {
             if (IsReadyToPaint())

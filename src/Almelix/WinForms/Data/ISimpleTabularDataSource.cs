@@ -1,5 +1,6 @@
 #pragma warning disable 1591
 
+using System;
 
 namespace Almelix.WinForms.Data
 {
@@ -10,7 +11,14 @@ namespace Almelix.WinForms.Data
 	{
 		event SimpleTabularDataSourceChangedEventHandler DataSourceChanged;
 		bool AllowDBNull(int col);
+		void Clear(int col, int dataRow, int count);
+		/// <summary>
+		/// Compares two rows of a column: -1, 0 or 1, or -2 when they cannot be compared.
+		/// </summary>
+		int CompareItems(int col, int dataRow1, int dataRow2);
 		int Cols { get; set; }
+		Type GetDataType(int col);
+		string GetHeaderText(int col);
 		object GetItem(int col, int dataRow);
 		string GetString(int col, int dataRow, string nullText);
 		bool IsReadOnly(int col);
@@ -20,5 +28,6 @@ namespace Almelix.WinForms.Data
 		/// </summary>
 		int Rows { get; set; }
 		void SetItem(int col, int dataRow, object value);
+		bool SupportsCompareItems(int col);
 	}
 }

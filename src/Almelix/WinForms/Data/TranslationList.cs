@@ -364,7 +364,7 @@ namespace Almelix.WinForms.Data
             }
         }
 
-        protected Object GetItem(int index)
+        protected internal Object GetItem(int index)
         {
             if (index < 0 || index >= this.itemCount)
             {

@@ -200,7 +200,7 @@ namespace Almelix.WinForms.Drawing
 			// inside the bounds; with Height 30, the bevel is 10 pixels.
 			int bevelLength = 0;
 
-			if ( style != Drawing3DStyle.None )
+			if ( style != Drawing3DStyle.Flat )
 			{
 				bevelLength = rect.Height / 3;
 
@@ -250,7 +250,7 @@ namespace Almelix.WinForms.Drawing
 			if ( curValue >= this.MedianValue )
 			{
 				// draw a line that represents the median
-				if ( style == Drawing3DStyle.None )
+				if ( style == Drawing3DStyle.Flat )
 				{
 					color = this.MedianColorValue;
 					// No marker is drawn when it has the same colour as the first segment, because

@@ -421,7 +421,7 @@ namespace Almelix.WinForms.Drawing
 					this.resourceCache.AddItem(cacheKey, cachedFont);
 				}
 				else
-					cachedFont = this.resourceCache.GetItem(index) as Font;
+					cachedFont = this.resourceCache.GetDisposable(index) as Font;
 			}
 
 			// Shifts the recent slot down before recording the new font, so the last two distinct
@@ -457,7 +457,7 @@ namespace Almelix.WinForms.Drawing
 				index = this.resourceCache.IndexOf(cacheKey);
 
 				if (index != -1)
-					return this.resourceCache.GetItem(index) as Font;
+					return this.resourceCache.GetDisposable(index) as Font;
 			}
 
 			// ConvertFromInvariantString parses the text with invariant culture, so the same text
@@ -558,7 +558,7 @@ namespace Almelix.WinForms.Drawing
 						this.resourceCache.AddItem(cacheKey, pen);
 					}
 					else
-						pen = this.resourceCache.GetItem(index) as Pen;
+						pen = this.resourceCache.GetDisposable(index) as Pen;
 				}
 			}
 
@@ -643,7 +643,7 @@ namespace Almelix.WinForms.Drawing
 						this.resourceCache.AddItem(cacheKey, brush);
 					}
 					else
-						brush = this.resourceCache.GetItem(index) as Brush;
+						brush = this.resourceCache.GetDisposable(index) as Brush;
 				}
 			}
 
@@ -1255,11 +1255,11 @@ namespace Almelix.WinForms.Drawing
 			string ellipsis = ImageResources.GetString(ResourceKeys.Ellipsis);
 			if (this.useCompatibleTextRenderingValue)
 			{
-				this.DrawStringWithFormat(graphics, ref rect, ellipsis, glyphColor, this.defaultFont, TextFormatSpec.GetGenericFormat());
+				this.DrawStringWithFormat(graphics, ref rect, ellipsis, glyphColor, this.defaultFont, TextFormatSpec.CenteredTextFormat);
 			}
 			else
 			{
-				TextFormatFlags flags = TextFormatSpec.GetGenericFormat().ToTextFormatFlags(this.rightToLeftValue);
+				TextFormatFlags flags = TextFormatSpec.CenteredTextFormat.ToTextFormatFlags(this.rightToLeftValue);
 				TextRenderer.DrawText(graphics, ellipsis, this.defaultFont, rect, glyphColor, flags);
 			}
 		}
@@ -1409,7 +1409,7 @@ namespace Almelix.WinForms.Drawing
 		}
 		/// <summary>
 		/// Formats with a general format index are kept in an 11-slot array indexed by that value.
-		/// Other formats are keyed by GetFormatKey in resourceCache, behind two recent slots. Every
+		/// Other formats are keyed by their Key in resourceCache, behind two recent slots. Every
 		/// format is built with this control's right-to-left setting, which is fixed for the
 		/// manager's lifetime.
 		/// </summary>
@@ -1417,7 +1417,7 @@ namespace Almelix.WinForms.Drawing
 		{
 			StringFormat stringFormat = null;
 
-			int generalFormatIndex = (int)textHelper.GetGeneralFormat();
+			int generalFormatIndex = (int)textHelper.Kind;
 			if (generalFormatIndex != -1)
 			{
 				// A freshly created array is empty, so the slot lookup is skipped and the format
@@ -1436,7 +1436,7 @@ namespace Almelix.WinForms.Drawing
 			}
 
 			// These keys share resourceCache with the tagged font, pen and brush keys.
-			string stringKey = textHelper.GetFormatKey();
+			string stringKey = textHelper.Key;
 
 			if (this.lastStringFormat != null)
 			{
@@ -1454,7 +1454,7 @@ namespace Almelix.WinForms.Drawing
 				int cacheIndex = this.resourceCache.IndexOf(stringKey);
 
 				if (cacheIndex != -1)
-					stringFormat = this.resourceCache.GetItem(cacheIndex) as StringFormat;
+					stringFormat = this.resourceCache.GetDisposable(cacheIndex) as StringFormat;
 			}
 
 			if (stringFormat == null)
@@ -1540,10 +1540,10 @@ namespace Almelix.WinForms.Drawing
 			// draws nothing.
 			if (textRenderMethod == TextRenderMethod.FormattedText && text.IndexOf('<') != -1)
 			{
-				if (FormattedTextHelper.Paint(this, graphics, ref rect, text, foreColor, font, textHelper))
+				if (FormattedTextHelper.DrawText(this, graphics, ref rect, text, foreColor, font, textHelper))
 					return;
 
-				text = FormattedTextHelper.EatFormattedTags(text);
+				text = FormattedTextHelper.ToPlainText(text);
 
 				if (text == null)
 					return;
@@ -1635,10 +1635,10 @@ namespace Almelix.WinForms.Drawing
 		{
 			if (textStyle.RenderMethod == TextRenderMethod.FormattedText && text.IndexOf('<') != -1)
 			{
-				if (FormattedTextHelper.Paint(this, graphics, ref rect, text, textStyle.TextColor, textStyle.Font, textStyle.Format))
+				if (FormattedTextHelper.DrawText(this, graphics, ref rect, text, textStyle.TextColor, textStyle.Font, textStyle.Format))
 					return;
 
-				text = FormattedTextHelper.EatFormattedTags(text);
+				text = FormattedTextHelper.ToPlainText(text);
 
 				if (text == null)
 					return;

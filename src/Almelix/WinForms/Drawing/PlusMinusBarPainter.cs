@@ -206,7 +206,7 @@ namespace Almelix.WinForms.Drawing
 			Drawing3DStyle style = this.Style;
 			int bevelLength = 0;
 
-			if ( style != Drawing3DStyle.None )
+			if ( style != Drawing3DStyle.Flat )
 			{
 				bevelLength = rect.Height / 3;
 

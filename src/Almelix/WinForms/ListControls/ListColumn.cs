@@ -84,8 +84,8 @@ namespace Almelix.WinForms.ListControls
 		int width;
 
 		ListColumn() {
-			headerFormatSettings = TextFormatSpec.CreateHeader();
-			itemFormatSettings = TextFormatSpec.CreateItem();
+			headerFormatSettings = TextFormatSpec.WordBreakTextFormat;
+			itemFormatSettings = TextFormatSpec.WordBreakFromEndTextFormat;
 			properties = new PropertyStore();
 
 			// -1 means no explicit width; ActualWidth then falls back to PreferredWidth and then
@@ -151,7 +151,7 @@ namespace Almelix.WinForms.ListControls
 		/// Creates the accessible object on first request and caches it in the property store;
 		/// later calls return the cached instance even if a different parent is passed.
 		/// </summary>
-		internal ListGroupHeaderAccessible CreateGroupHeaderAccessible(GroupRowAccessible parent) {
+		internal ListGroupHeaderAccessible GetAccessibleObject(GroupRowAccessible parent) {
 			ListGroupHeaderAccessible accessible = properties.GetObject(PropertyKey.ListColumnGroupHeaderAccessible) as ListGroupHeaderAccessible;
 			if (accessible == null) {
 				accessible = new ListGroupHeaderAccessible(parent, this);
@@ -160,7 +160,7 @@ namespace Almelix.WinForms.ListControls
 			return accessible;
 		}
 
-		internal ListColumnAccessible GetColumnAccessible(ListHeaderAccessible parent) {
+		internal ListColumnAccessible GetAccessibleObject(ListHeaderAccessible parent) {
 			ListColumnAccessible accessible = properties.GetObject(PropertyKey.ListColumnHeaderAccessible) as ListColumnAccessible;
 			if (accessible == null) {
 				accessible = new ListColumnAccessible(parent, this);
@@ -171,10 +171,10 @@ namespace Almelix.WinForms.ListControls
 
 		/// <summary>
 		/// Accessible objects per cell are created lazily and cached by row index. The cache is
-		/// sized to the row count at first use and is kept in step by InsertRow, RemoveRow,
-		/// InsertRows and SetRowCount.
+		/// sized to the row count at first use and is kept in step by InsertRows, MoveRow,
+		/// RemoveRows and SetRowCount.
 		/// </summary>
-		internal ColumnCellAccessible GetCellAccessible(ListRowAccessible row, int rowIndex) {
+		internal ColumnCellAccessible GetAccessibleObject(ListRowAccessible row, int rowIndex) {
 			if (cellAccessibles == null) {
 				cellAccessibles = new ColumnViewCache(typeof(ColumnCellAccessible), dataSource.GetRowCount(), null);
 			}
@@ -190,25 +190,25 @@ namespace Almelix.WinForms.ListControls
 
 		void HandleListenedToObjectChanged(object sender, ListChangedEventArgs e) {
 			if (list != null)
-				((ThemedControlBase)list).CanRepaint();
+				((ThemedControlBase)list).Repaint();
 		}
 
 		/// <summary>
 		/// Translates the kind of change a button or group-header setting reports into the list
-		/// update it needs: Leading repaints, Trailing runs IsLayoutReadyCore, Both does a full
+		/// update it needs: Leading repaints, Trailing runs UpdateLayout, Both does a full
 		/// layout.
 		/// </summary>
 		void HandleListenedToObjectChanged(ResizeEdge changedComponent) {
 			if (list != null) {
 				switch (changedComponent) {
 				case ResizeEdge.Leading: {
-					((ThemedControlBase)list).CanRepaint();
+					((ThemedControlBase)list).Repaint();
 					break;}
 				case ResizeEdge.Trailing: {
-					((ThemedControlBase)list).IsLayoutReadyCore();
+					((ThemedControlBase)list).UpdateLayout();
 					break;}
 				case ResizeEdge.Both: {
-					((ThemedControlBase)list).CanLayout();
+					((ThemedControlBase)list).UpdateMetrics();
 					break;}
 				}
 			}
@@ -220,7 +220,7 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		void InternalInvalidate() {
 			if (list != null && (flags & InternalFlags.Pending) == 0) {
-				((ThemedControlBase)list).IsLayoutReadyCore();
+				((ThemedControlBase)list).UpdateLayout();
 			}
 		}
 
@@ -229,7 +229,7 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		void HandleLayoutChanged() {
 			if (list != null && (flags & InternalFlags.Pending) == 0) {
-				((ThemedControlBase)list).CanLayout();
+				((ThemedControlBase)list).UpdateMetrics();
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		void HandleListenedToObjectChanged() {
 			if (list != null && (flags & InternalFlags.Pending) == 0) {
-				((ThemedControlBase)list).CanRepaint();
+				((ThemedControlBase)list).Repaint();
 			}
 		}
 
@@ -837,7 +837,7 @@ namespace Almelix.WinForms.ListControls
 			if (max < -1 || max == 0)
 				throw new ArgumentOutOfRangeException("max", max, ImageResources.GetString(ResourceKeys.ArgMinus1orGreaterThan0Msg));
 
-			if (dataSource.GetRowCount() == 0)	//there are no rows
+			if (this.dataSource.GetRowCount() == 0)	//there are no rows
 				return new string[0];
 
 			// When no formatting applies, the returned source is the raw column, so uiText is
@@ -873,8 +873,8 @@ namespace Almelix.WinForms.ListControls
 					properties.SetObject(PropertyKey.ListColumnGroupHeaderSettings, value);
 					if (list != null && (flags & InternalFlags.Pending) == 0)
 					{
-						list.Columns.InvalidateUI();
-						((ThemedControlBase)list).CanLayout();
+						list.Columns.InvalidateLayout();
+						((ThemedControlBase)list).UpdateMetrics();
 					}
 				}
 			}
@@ -884,7 +884,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue(StringAlignment.Near)]
 		public StringAlignment HeaderAlignment {
-			get {return headerFormatSettings.GetAlignment();}
+			get {return headerFormatSettings.Alignment;}
 			set {
 				if (TextFormatSpec.TrySetAlignment(ref headerFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1004,7 +1004,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue((StringFormatFlags)0)]
 		public StringFormatFlags HeaderFormatFlags {
-			get {return headerFormatSettings.GetFormatFlags();}
+			get {return headerFormatSettings.FormatFlags;}
 			set {
 				if (TextFormatSpec.TrySetFormatFlags(ref headerFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1043,7 +1043,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue(StringAlignment.Center)]
 		public StringAlignment HeaderLineAlignment {
-			get {return headerFormatSettings.GetLineAlignment();}
+			get {return headerFormatSettings.LineAlignment;}
 			set {
 				if (TextFormatSpec.TrySetLineAlignment(ref headerFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1067,7 +1067,7 @@ namespace Almelix.WinForms.ListControls
 		[DefaultValue(null)]
 		[AppearanceCategory]
 		public string HeaderTabStops {
-			get {return headerFormatSettings.GetTabStops();}
+			get {return headerFormatSettings.TabStops;}
 			set {
 				if (TextFormatSpec.TrySetTabStops(ref headerFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1121,7 +1121,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue(StringTrimming.Character)]
 		public StringTrimming HeaderTrimming {
-			get {return headerFormatSettings.GetTrimming();}
+			get {return headerFormatSettings.Trimming;}
 			set {
 				if (TextFormatSpec.TrySetTrimming(ref headerFormatSettings, value)) HandleListenedToObjectChanged();
 			}
@@ -1301,7 +1301,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue(StringAlignment.Near)]
 		public StringAlignment ItemAlignment {
-			get {return itemFormatSettings.GetAlignment();}
+			get {return itemFormatSettings.Alignment;}
 			set {
 				if (TextFormatSpec.TrySetAlignment(ref itemFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1328,7 +1328,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue((StringFormatFlags)0)]
 		public StringFormatFlags ItemFormatFlags {
-			get {return itemFormatSettings.GetFormatFlags();}
+			get {return itemFormatSettings.FormatFlags;}
 			set {
 				if (TextFormatSpec.TrySetFormatFlags(ref itemFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1358,7 +1358,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue(StringAlignment.Near)]
 		public StringAlignment ItemLineAlignment {
-			get {return itemFormatSettings.GetLineAlignment();}
+			get {return itemFormatSettings.LineAlignment;}
 			set {
 				if (TextFormatSpec.TrySetLineAlignment(ref itemFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1385,7 +1385,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue(null)]
 		public string ItemTabStops {
-			get {return itemFormatSettings.GetTabStops();}
+			get {return itemFormatSettings.TabStops;}
 			set {
 				if (TextFormatSpec.TrySetTabStops(ref itemFormatSettings, value))
 					HandleListenedToObjectChanged();
@@ -1415,7 +1415,7 @@ namespace Almelix.WinForms.ListControls
 		[AppearanceCategory]
 		[DefaultValue(StringTrimming.Character)]
 		public StringTrimming ItemTrimming {
-			get {return itemFormatSettings.GetTrimming();}
+			get {return itemFormatSettings.Trimming;}
 			set {
 				if (TextFormatSpec.TrySetTrimming(ref itemFormatSettings, value)) HandleListenedToObjectChanged();
 			}
@@ -1536,8 +1536,8 @@ namespace Almelix.WinForms.ListControls
 				ArgumentGuard.CheckNotBelowMinusOne(value, "value");
 				properties.SetInt(PropertyKey.ListColumnPreferredWidth, value, -1);
 				if (list != null && (flags & InternalFlags.Pending) == 0 && oldWidth != ActualWidth) {
-					list.Columns.InvalidateUI();
-					((ThemedControlBase)list).CanLayout();
+					list.Columns.InvalidateLayout();
+					((ThemedControlBase)list).UpdateMetrics();
 				}
 			}
 		}
@@ -1549,8 +1549,8 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		public void ResetProperties() {
 			dataSource.Reset();
-			headerFormatSettings = TextFormatSpec.CreateHeader();
-			itemFormatSettings = TextFormatSpec.CreateItem();
+			headerFormatSettings = TextFormatSpec.WordBreakTextFormat;
+			itemFormatSettings = TextFormatSpec.WordBreakFromEndTextFormat;
 			nullText = null;
 			properties = new PropertyStore();
 
@@ -1863,8 +1863,8 @@ namespace Almelix.WinForms.ListControls
 					ArgumentGuard.CheckNotBelowMinusOne(value, "value");
 					this.width = value;
 					if (list != null && (flags & InternalFlags.Pending) == 0 && oldWidth != ActualWidth) {
-						list.Columns.InvalidateUI();
-						((ThemedControlBase)list).CanLayout();
+						list.Columns.InvalidateLayout();
+						((ThemedControlBase)list).UpdateMetrics();
 					}
 				}
 			}
@@ -1931,7 +1931,7 @@ namespace Almelix.WinForms.ListControls
 				for (int i = 1; i <= specificViewDisplayIndex; ++i) {
 					// Reads the columns that follow this one by index; the collection must hold
 					// index + specificViewDisplayIndex columns.
-					dataSources[i] = columns.List[index + i].GetStringSource(true);
+					dataSources[i] = columns[index + i].GetStringSource(true);
 				}
 				return new CompositeTextSource(dataSources, specificViewDisplayIndex + 1, evaluatorMergeFormat, ItemTextRenderMethod);
 				}
@@ -2151,6 +2151,56 @@ namespace Almelix.WinForms.ListControls
 			get {return (flags & InternalFlags.HasButtons) != 0;}
 		}
 
+		// The members above under the names the row manager, the combo and the accessibles use.
+		internal IDumpWriter a(bool uiText) {return GetStringSource(uiText);}
+		internal IRowBuffer a(bool uiText, HitTestFlags options) {return CreateRowBuffer(uiText, options);}
+		internal IVisibilityTest a(object value, CompareMethod compareMethod) {return InternalCreateComparer(value, compareMethod);}
+		internal IVisibilityTest a(string value, CompareMethod compareMethod, bool uiText) {return InternalCreateComparer(value, compareMethod, uiText);}
+		internal IVisibilityTest a(string value, bool uiText) {return InternalCreateComparer(value, uiText);}
+		internal IVisibilityTest a(Regex value, bool uiText) {return InternalCreateComparer(value, uiText);}
+		internal IVisibilityTest a(MatchItemCallback value) {return InternalCreateComparer(value);}
+		internal void a(Drawing.SortIndicator sortIndicator) {InternalSetSortIndicator(sortIndicator);}
+		internal ColumnFilterCollection ava() {return InternalColumnFilters;}
+		internal ColumnBase avb() {return dataSource;}
+		internal string avi() {return InternalGetText();}
+		internal ColumnBase GetColumnData() {return dataSource;}
+		internal ColumnBase GetData() {return dataSource;}
+		internal ColumnFilterCollection Filters {get {return ColumnFilters;}}
+		internal IDumpWriter CreateDumpWriter(bool uiText, string nullText) {return GetStringSource(uiText, nullText);}
+		internal IDumpWriter ResolveItemContent(bool uiText) {return GetStringSource(uiText);}
+		internal DefaultItemSource FindStringCachedItem(int specificViewDisplayIndex, ListColumnCollection columns) {return InternalCreateDisplayElementTextEvaluator(specificViewDisplayIndex, columns);}
+		internal DefaultItemSource GetItemSource(int specificViewDisplayIndex, ListColumnCollection columns) {return InternalCreateDisplayElementTextEvaluator(specificViewDisplayIndex, columns);}
+		internal CheckState GetHeaderCheckState() {return InternalGetCheckState();}
+		internal Image GetHeaderImageFromList() {return InternalGetImage();}
+		internal Image GetHeaderTranslatedImage() {return InternalGetImage();}
+		internal TextFormatSpec GetHeaderFormat() {return headerFormatSettings;}
+		internal TextFormatSpec GetHeaderTextFormat() {return headerFormatSettings;}
+		internal TextFormatSpec GetItemTextFormat() {return itemFormatSettings;}
+		internal UserResizing GetUserResizing() {return InternalUserResizing;}
+		internal bool HasHeaderShortcuts() {return InternalHasButtons;}
+		internal bool HeaderVisibility() {return InternalHasButtons;}
+		internal void SetAutoSizedWidth(int width) {InternalSetWidth(width);}
+
+		/// <summary>
+		/// The width of the vertical line of the items: the thickness of the line style, or 0 when
+		/// the line color is fully transparent.
+		/// </summary>
+		internal int avd() {
+			return LineColor.A > 0 ? PaintHelpers.GetLineThickness(LineStyle) : 0;
+		}
+
+		internal int GetItemLayoutOptions() {
+			return avd();
+		}
+
+		/// <summary>
+		/// Replaces the rows with count imported values.
+		/// </summary>
+		internal void SetData(int count, Array values, Type type) {
+			SetRowCount(count);
+			SetRows(0, values, type);
+		}
+
 		/// <summary>
 		/// Keeps HasButtons in step with the six button properties; every button setter calls this.
 		/// </summary>
@@ -2198,24 +2248,28 @@ namespace Almelix.WinForms.ListControls
 			return HeaderText;
 		}
 
-		internal void InsertRow(int row, int specificViewDisplayIndex) {
-			dataSource.SetPair(row, specificViewDisplayIndex);
-			if (cellAccessibles != null) cellAccessibles.SetPair(row, specificViewDisplayIndex);
+		internal void InsertRows(int row, int count) {
+			dataSource.SetPair(row, count);
+			if (cellAccessibles != null) cellAccessibles.SetPair(row, count);
 		}
 
-		internal void RemoveRow(int row, int specificViewDisplayIndex) {
-			dataSource.OnRangeChanged(row, specificViewDisplayIndex);
-			if (cellAccessibles != null) cellAccessibles.OnRangeChanged(row, specificViewDisplayIndex);
+		internal void MoveRow(int target, int source) {
+			dataSource.OnRangeChanged(target, source);
+			if (cellAccessibles != null) cellAccessibles.OnRangeChanged(target, source);
 		}
 
-		internal void InsertRows(int row, int count, int specificViewDisplayIndex) {
-			dataSource.SetRange(row, count, specificViewDisplayIndex);
-			if (cellAccessibles != null) cellAccessibles.SetRange(row, count, specificViewDisplayIndex);
+		internal void RemoveRows(int rowCount, int start, int count) {
+			dataSource.SetRange(rowCount, start, count);
+			if (cellAccessibles != null) cellAccessibles.SetRange(rowCount, start, count);
 		}
 
-		internal void InsertRows(int startIndex, int[] destinations, int specificViewDisplayIndex) {
-			dataSource.SetIndices(startIndex, destinations, specificViewDisplayIndex);
-			if (cellAccessibles != null) cellAccessibles.SetIndices(startIndex, destinations, specificViewDisplayIndex);
+		internal void RemoveRows(int rowCount, int[] offsets, int count) {
+			dataSource.SetIndices(rowCount, offsets, count);
+			if (cellAccessibles != null) cellAccessibles.SetIndices(rowCount, offsets, count);
+		}
+
+		internal void ReleaseCellAccessibles() {
+			cellAccessibles = null;
 		}
 
 		internal void InternalSetDisplayIndex(ISpanLayout displayIndex) {

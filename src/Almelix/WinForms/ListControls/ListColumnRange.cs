@@ -42,7 +42,7 @@ namespace Almelix.WinForms.ListControls
 
         public void AutoAlign()
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             // Painting is suspended so the list is not redrawn once per column. The finally block
             // resumes it even when a column throws partway through the range.
             try
@@ -74,7 +74,7 @@ namespace Almelix.WinForms.ListControls
             // state untouched.
             ArgumentGuard.CheckEnumArg(method, "method");
 
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             ListRowManager itsa = list.GetRowManager();
             list.SuspendLayout();
             try
@@ -93,7 +93,7 @@ namespace Almelix.WinForms.ListControls
                 // Widths are refreshed inside the finally block, so they are recomputed even when
                 // sizing stops partway through the range. This happens before layout resumes so
                 // the resumed layout sees the final widths.
-                _columns.RefreshWidths();
+                _columns.InvalidateLayout();
                 list.ResumeLayout();
             }
         }
@@ -108,7 +108,7 @@ namespace Almelix.WinForms.ListControls
         {
             ArgumentGuard.CheckEnumArg(method, "method");
 
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             ListRowManager itsa = list.GetRowManager();
             list.SuspendLayout();
             try
@@ -122,14 +122,14 @@ namespace Almelix.WinForms.ListControls
             }
             finally
             {
-                _columns.RefreshWidths();
+                _columns.InvalidateLayout();
                 list.ResumeLayout();
             }
         }
 
         public void Clear()
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -146,7 +146,7 @@ namespace Almelix.WinForms.ListControls
 
         public void Clear(int startIndex, int count)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -163,7 +163,7 @@ namespace Almelix.WinForms.ListControls
 
         public void ClearColumnFilters()
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -180,7 +180,7 @@ namespace Almelix.WinForms.ListControls
 
         public void ResetPreferredWidth()
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             list.SuspendLayout();
             try
             {
@@ -198,7 +198,7 @@ namespace Almelix.WinForms.ListControls
 
         public void ResetProperties()
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             list.SuspendLayout();
             try
             {
@@ -215,7 +215,7 @@ namespace Almelix.WinForms.ListControls
 
         public void ResetWidth()
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             list.SuspendLayout();
             try
             {
@@ -233,7 +233,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetAlternateRowStyle(DisplayStyle value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -250,7 +250,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetAnalysisPainter(AnalysisPainter painter)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -267,7 +267,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetCustomLayoutProvider(IListColumnLayoutProvider value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -284,7 +284,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetCustomPaintProvider(IListColumnPaintProvider value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -301,7 +301,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetPreferredWidth(int value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             list.SuspendLayout();
             try
             {
@@ -318,7 +318,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetHeaderAlignment(StringAlignment value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -335,7 +335,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetHeaderBehavior(ListHeaderBehavior value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -352,7 +352,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetHeaderContentType(ContentType value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -369,7 +369,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetHeaderFormatFlags(StringFormatFlags value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -386,7 +386,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetHeaderLineAlignment(StringAlignment value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -408,7 +408,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetHeaderText(string value, char delimiter)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -446,7 +446,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetHeaderTrimming(StringTrimming value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -463,7 +463,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemAlignment(StringAlignment value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -480,7 +480,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemContentType(ContentType value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -497,7 +497,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemFormatFlags(StringFormatFlags value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -514,7 +514,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemLineAlignment(StringAlignment value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -531,7 +531,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemTrimming(StringTrimming value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -548,7 +548,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetLineColor(Color value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -565,7 +565,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetLineStyle(LineStyle value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -582,7 +582,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetNullText(string value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -599,7 +599,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemHotStyle(DisplayStyle value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -616,7 +616,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemNormalStyle(DisplayStyle value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -633,7 +633,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetItemPressedStyle(DisplayStyle value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -650,7 +650,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetSelectedRowStyle(DisplayStyle value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -685,7 +685,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetTextFormat(string value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -702,7 +702,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetTextFormatProvider(IFormatProvider value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -719,7 +719,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetUserResizing(UserResizing value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             try
             {
                 list.SuspendPaint();
@@ -736,7 +736,7 @@ namespace Almelix.WinForms.ListControls
 
         public void SetWidth(int value)
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             // Width changes go through SuspendLayout instead of SuspendPaint because they change
             // layout, which is then recalculated once when layout resumes.
             list.SuspendLayout();
@@ -755,7 +755,7 @@ namespace Almelix.WinForms.ListControls
 
         public void UpdatePreferredWidthResetWidth()
         {
-            ListControlBase list = _columns[_colA].List;
+            ListControlBase list = _columns[_colA].list;
             list.SuspendLayout();
             try
             {

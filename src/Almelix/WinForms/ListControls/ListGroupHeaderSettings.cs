@@ -136,7 +136,7 @@ namespace Almelix.WinForms.ListControls
     /// </summary>
     public ListGroupHeaderSettings()
     {
-      m_sf = TextFormatSpec.CreateDefault();
+      m_sf = TextFormatSpec.WordBreakTextFormat;
     }
 
     /// <summary>

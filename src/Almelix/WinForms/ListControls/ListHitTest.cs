@@ -17,7 +17,7 @@ namespace Almelix.WinForms.ListControls
 		
 		internal ListHitTest (ListRegion region)
 		{
-			// A column or row of -1 means none was hit. ToString and SetElementStates rely on
+			// A column or row of -1 means none was hit. ToString and GetElementStates rely on
 			// this.
 			this.MouseColumn = -1;
 			this.MouseRowIndex = -1;
@@ -52,6 +52,31 @@ namespace Almelix.WinForms.ListControls
 				return this.ElementKind;
 			}
 		}
+
+		// The same fields under the names the row manager, the combo and the accessibles use.
+		internal ListElement pq { get { return this.ElementKind; } }
+		internal ListElement element { get { return this.ElementKind; } }
+		internal ListElement ElementIndex { get { return this.ElementKind; } }
+		internal ListRegion pt { get { return this.HitRegion; } }
+		internal ListRegion region { get { return this.HitRegion; } }
+		internal int pp { get { return this.MouseColumn; } }
+		internal int col { get { return this.MouseColumn; } }
+		internal int column { get { return this.MouseColumn; } }
+		internal int Column { get { return this.MouseColumn; } }
+		internal int ColumnIndex { get { return this.MouseColumn; } }
+		internal int b { get { return this.MouseRowIndex; } }
+		internal int row { get { return this.MouseRowIndex; } }
+		internal int index { get { return this.MouseRowIndex; } }
+		internal int Row { get { return this.MouseRowIndex; } }
+		internal int RowIndex { get { return this.MouseRowIndex; } }
+		internal Rectangle pr { get { return this.ElementBounds; } }
+		internal Rectangle Bounds { get { return this.ElementBounds; } }
+		internal Rectangle ps { get { return this.ElementRectangle; } }
+
+		/// <summary>
+		/// No extra hit information is recorded, so a hit never carries extra flags.
+		/// </summary>
+		internal ListHitTestExFlags extraFlags { get { return ListHitTestExFlags.None; } }
 
 		/// <summary>
 		/// The two rectangles are left out, so hits that differ only in bounds are equal.
@@ -108,6 +133,16 @@ namespace Almelix.WinForms.ListControls
 			}
 		}
 
+		internal bool a ()
+		{
+			return this.IsRowOrScrollbarRegion ();
+		}
+
+		internal bool IsValid ()
+		{
+			return this.IsRowOrScrollbarRegion ();
+		}
+
 		internal bool IsRowOrScrollbarRegion ()
 		{
 			switch (this.HitRegion) {
@@ -126,7 +161,7 @@ namespace Almelix.WinForms.ListControls
 		/// Disabled overrides everything. Otherwise this is the hit under the mouse, and pressed is
 		/// the hit where the button went down; pressed.HitRegion None means no button is held.
 		/// </summary>
-		internal void SetElementStates (ListRegion region, bool disabled, int column, int row, ListHitTest pressed, ref ElementState columnState, ref ElementState rowState, ref ElementState cellState, ref ElementState elementState)
+		internal void GetElementStates (ListRegion region, bool disabled, int column, int row, ListHitTest pressed, ref ElementState columnState, ref ElementState rowState, ref ElementState cellState, ref ElementState elementState)
 		{
 			if (disabled) {
 				columnState = ElementState.Disabled;

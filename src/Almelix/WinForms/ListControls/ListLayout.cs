@@ -111,6 +111,12 @@ namespace Almelix.WinForms.ListControls
 		internal Rectangle ShowHideBounds;
 		internal Rectangle ToolBarBounds;
 
+		// The button rectangles under the names the shortcut handling uses.
+		internal Rectangle Button1Bounds { get { return HeaderButton1Bounds; } }
+		internal Rectangle Button2Bounds { get { return HeaderButton2Bounds; } }
+		internal Rectangle Button3Bounds { get { return HeaderButton3Bounds; } }
+		internal Rectangle Button4Bounds { get { return HeaderButton4Bounds; } }
+
 		internal ListGroupHeaderLayout(ThemeManager tm, Rectangle bounds, bool rightToLeft, int col, ListGroupHeaderElements elements)
 			: base(tm, bounds, rightToLeft, col)
 		{
@@ -496,6 +502,12 @@ namespace Almelix.WinForms.ListControls
 		internal Rectangle SortIndicatorBounds;
 		internal Rectangle ToggleFilterBounds;
 		internal Rectangle ToolBarBounds;
+
+		// The button rectangles under the names the shortcut handling uses; the filter button is
+		// the toggle part of the filter split button.
+		internal Rectangle Button1Bounds { get { return HeaderButton1Bounds; } }
+		internal Rectangle Button2Bounds { get { return HeaderButton2Bounds; } }
+		internal Rectangle FilterBounds { get { return ToggleFilterBounds; } }
 
 		internal ListHeaderLayout(ThemeManager tm, Rectangle bounds, bool rightToLeft, int col, ListHeaderElements elements)
 			: base(tm, bounds, rightToLeft, col)

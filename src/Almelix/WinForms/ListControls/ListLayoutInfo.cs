@@ -37,7 +37,7 @@ namespace Almelix.WinForms.ListControls
       {
         // EnsureReady runs before every query so the results reflect the current layout, not
         // values from before the last change.
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
         return internalLayout.BottomRow();
       }
@@ -50,14 +50,14 @@ namespace Almelix.WinForms.ListControls
     {
       get
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
 
         // When CurrentRow is -1 there is no top row, so no bottom row can be partial.
         if (internalLayout.CurrentRow() == -1)
           return false;
 
-        return internalLayout.BottomRowIsPartial();
+        return internalLayout.CanScrollVertically();
       }
     }
 
@@ -68,13 +68,13 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The visibility.</returns>
     public Visibility GetColumnVisibility(int col)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnBounds(col);
 
-      // All visibility and layout queries require GetScrollBarsExtent to be non-null, and throw
+      // All visibility and layout queries require GetHostControl to be non-null, and throw
       // InvalidOperationException with the not-visible message otherwise.
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -91,7 +91,7 @@ namespace Almelix.WinForms.ListControls
     /// to which the supplied index belongs.</returns>
     public int GetGroupHeaderFirstCol(int anyColInGroup)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       // Uses ValidateColumnIndex rather than ValidateColumnBounds, like the other group-header
       // queries.
@@ -108,11 +108,11 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The layout information.</returns>
     public ListGroupHeaderLayout GetGroupHeaderLayout(int anyColInGroup)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnIndex(anyColInGroup);
 
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -144,11 +144,11 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The visibility.</returns>
     public Visibility GetGroupHeaderVisibility(int anyColInGroup)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnIndex(anyColInGroup);
 
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -163,11 +163,11 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The layout information.</returns>
     public ListHeaderLayout GetHeaderLayout(int col)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnBounds(col);
 
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -196,11 +196,11 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The visibility.</returns>
     public Visibility GetHeaderVisibility(int col)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnBounds(col);
 
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -216,12 +216,12 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The layout information.</returns>
     public ListItemLayout GetItemLayout(int col, int row)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnBounds(col);
       internalLayout.ValidateRowIndex(row);
 
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -252,12 +252,12 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The visibility.</returns>
     public Visibility GetItemVisibility(int col, int row)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnBounds(col);
       internalLayout.ValidateRowIndex(row);
 
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -273,11 +273,11 @@ namespace Almelix.WinForms.ListControls
     /// <returns>The visibility.</returns>
     public Visibility GetRowVisibility(int row)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateRowIndex(row);
 
-      if (internalLayout.GetScrollBarsExtent() == null)
+      if (internalLayout.GetHostControl() == null)
       {
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
@@ -293,11 +293,11 @@ namespace Almelix.WinForms.ListControls
     {
       get
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
-        // This checks the same GetScrollBarsExtent result as VScrollVisible, so both properties
+        // This checks the same GetHostControl result as VScrollVisible, so both properties
         // always return the same value.
-        return (internalLayout.GetScrollBarsExtent() != null);
+        return (internalLayout.GetHostControl() != null);
       }
     }
 
@@ -310,7 +310,7 @@ namespace Almelix.WinForms.ListControls
       {
         // Sorting is reported when at least one sort entry exists. This property does not call
         // EnsureReady first.
-        return m_listControl.GetLayoutView().Sort().Count() > 0;
+        return m_listControl.GetRowManager().RowOrder.GetCount() > 0;
       }
     }
 
@@ -321,7 +321,7 @@ namespace Almelix.WinForms.ListControls
     {
       get 
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
         return internalLayout.LeftColumn();
       }
@@ -329,7 +329,7 @@ namespace Almelix.WinForms.ListControls
       // upper limit.
       set
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
         internalLayout.SetLeftColumn(value);
       }
@@ -342,7 +342,7 @@ namespace Almelix.WinForms.ListControls
     {
       get 
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
         return internalLayout.LastColumn();
       }
@@ -355,7 +355,7 @@ namespace Almelix.WinForms.ListControls
     {
       get 
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
         return internalLayout.LastRow();
       }
@@ -368,7 +368,7 @@ namespace Almelix.WinForms.ListControls
     {
       get 
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
         return internalLayout.RightColumn();
       }
@@ -381,7 +381,7 @@ namespace Almelix.WinForms.ListControls
     {
       get
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
 
         // When LeftColumn is -1 no columns are shown, so nothing can be partially visible.
@@ -399,7 +399,7 @@ namespace Almelix.WinForms.ListControls
     /// <param name="col">The index of the column to scroll into view.</param>
     public void ScrollColIntoView(int col)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateColumnBounds(col);
       internalLayout.EnsureColumnVisible(col);
@@ -412,7 +412,7 @@ namespace Almelix.WinForms.ListControls
     /// <param name="row">The index of the data row to scroll into view.</param>
     public void ScrollRowIntoView(int row)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.EnsureReady();
       internalLayout.ValidateRowIndex(row);
       internalLayout.EnsureRowVisible(row);
@@ -427,11 +427,11 @@ namespace Almelix.WinForms.ListControls
     {
       // Row translation skips EnsureReady, so it uses the current data order even if a layout
       // update is still pending.
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       internalLayout.ValidateRowIndex(displayRow);
       // Converts a display position to a data position through the offset provider. For example,
       // with a descending sort of three rows, display row 0 maps to data row 2.
-      return ((IOffsetProvider)internalLayout.Data()).GetOffset(displayRow);
+      return ((IOffsetProvider)internalLayout.RowOrder).GetOffset(displayRow);
     }
 
     /// <summary>
@@ -441,7 +441,7 @@ namespace Almelix.WinForms.ListControls
     /// <returns>Returns the translated index value.</returns>
     public int ToDisplayRow(int dataRow)
     {
-      ListRowManager internalLayout = m_listControl.GetLayoutView();
+      ListRowManager internalLayout = m_listControl.GetRowManager();
       // The data row is checked with the same row validation used for display rows, so both use
       // the same valid range.
       internalLayout.ValidateRowIndex(dataRow);
@@ -455,13 +455,13 @@ namespace Almelix.WinForms.ListControls
     {
       get 
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();        
         return internalLayout.CurrentRow();
       }
       set
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
         // Setting TopRow moves the current row. MaxTopRow gives the largest value allowed.
         internalLayout.SetCurrentRow(value);
@@ -476,9 +476,9 @@ namespace Almelix.WinForms.ListControls
     {
       get
       {
-        ListRowManager internalLayout = m_listControl.GetLayoutView();
+        ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
-        return (internalLayout.GetScrollBarsExtent() != null);
+        return (internalLayout.GetHostControl() != null);
       }
     }
   }

@@ -46,10 +46,10 @@ namespace Almelix.WinForms.ListControls
       }
 
       /// <summary>
-      /// The override is named CreateComboHelper, while itList overrides CreateListHelper. Both
-      /// assign the field as a side effect of returning.
+      /// Like itList, the combo creates its helper here; the override assigns the field as a side
+      /// effect of returning.
       /// </summary>
-      internal override ListRowManager CreateComboHelper()
+      internal override ListRowManager CreateListHelper()
       {
          // The field and the returned helper are one object. Every property below reads _impl, so
          // this must run before any of them is used.
@@ -582,13 +582,13 @@ namespace Almelix.WinForms.ListControls
       {
          get
          {
-            return _impl.EditCol;
+            return _impl.CurrentIndex;
          }
          set
          {
             // While EditMember is set, the only value EditCol accepts is -1. That value is ignored
             // and not stored; any other value throws InvalidOperationException.
-            if (_impl.EditMember != null)
+            if (_impl.BindingMember != null)
             {
                if (value == -1)
                {
@@ -598,7 +598,7 @@ namespace Almelix.WinForms.ListControls
                throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.NotWhenEditMemberMsg));
             }
             // EditCol is stored only when EditMember is null.
-            _impl.EditCol = value;
+            _impl.CurrentIndex = value;
          }
       }
 
@@ -684,11 +684,11 @@ namespace Almelix.WinForms.ListControls
       {
          get
          {
-            return _impl.EditMember;
+            return _impl.BindingMember;
          }
          set
          {
-            _impl.EditMember = value;
+            _impl.BindingMember = value;
          }
       }
 
@@ -1015,7 +1015,7 @@ namespace Almelix.WinForms.ListControls
       {
          // Calls base directly and skips the override below. This gives the helper a way to reach
          // the plain repaint without being sent back to itself.
-         base.CanRepaint();
+         base.Repaint();
       }
 
       internal void PlaceBounds(Rectangle clipRect)
@@ -1024,7 +1024,7 @@ namespace Almelix.WinForms.ListControls
          base.InvalidateRegion(clipRect);
       }
 
-      internal override void CanRepaint()
+      internal override void Repaint()
       {
          // For DropDown and DropDownList, painting goes to the helper, and only when
          // IsReadyToPaint returns true. Otherwise nothing is painted. Only Simple keeps the base
@@ -1038,13 +1038,13 @@ namespace Almelix.WinForms.ListControls
          }
          else
          {
-            base.CanRepaint();
+            base.Repaint();
          }
       }
 
       internal override void InvalidateRegion(Rectangle clipRect)
       {
-         // Same routing as CanRepaint: styles other than Simple hand the clip rectangle to the
+         // Same routing as Repaint: styles other than Simple hand the clip rectangle to the
          // helper, and only while the control is ready to paint.
          if (_impl.DropDownStyle != ComboBoxStyle.Simple)
          {
@@ -1147,6 +1147,17 @@ namespace Almelix.WinForms.ListControls
             // and a measured height of 13 give 1+13+2 = 16.
             return checked((int)BorderStyle + defHeight + 2);
          }
+      }
+
+      internal ComboLayoutHelper aus()
+      {
+         // The drop-down paints the list through the helper.
+         return _impl;
+      }
+
+      internal void FocusEditor()
+      {
+         _impl.FocusEditBox();
       }
 
       internal ComboLayoutHelper GetOrCreateComboHelper()

@@ -128,7 +128,7 @@ namespace App.WinForms.Internal
 			{
 				// Returning itself as parent would give a client an endless loop when walking up
 				// the tree, so that case is reported as S_FALSE (no parent).
-				IAccessible ht = this.GetParent();
+				IAccessible ht = this.ParentAccessible;
 				if (ht != null && !object.ReferenceEquals(ht, this))
 					return ht;
 				throw new COMException(null, S_FALSE);
@@ -322,6 +322,34 @@ namespace App.WinForms.Internal
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
+
+		/// <summary>
+		/// Maps a child id to its element kind and writes the element-level index to A_1, which
+		/// callers seed with -1. Ids past the last child throw E_INVALIDARG.
+		/// </summary>
+		internal abstract AccessibleElement GetAccessibleElement(int A_0, ref int A_1);
+
+		/// <summary>
+		/// Screen bounds of the element; Rectangle.Empty when it is not shown.
+		/// </summary>
+		internal abstract Rectangle GetLocation(int A_0, AccessibleElement A_1, int A_2);
+
+		internal abstract string GetName(int A_0, AccessibleElement A_1, int A_2);
+
+		internal abstract AccessibleRole GetRole(int A_0, AccessibleElement A_1, int A_2);
+
+		internal abstract AccessibleStates GetState(int A_0, AccessibleElement A_1, int A_2);
+
+		/// <summary>
+		/// Returns null, this, an int child id or another accessible object; ToVariant accepts
+		/// all four.
+		/// </summary>
+		internal abstract object HitTest(Point A_0);
+
+		/// <summary>
+		/// The accessible parent (IAccessible.accParent).
+		/// </summary>
+		internal abstract IAccessible ParentAccessible { get; }
 
 		internal virtual object FocusedChild
 		{

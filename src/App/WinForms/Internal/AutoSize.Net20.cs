@@ -6,6 +6,12 @@ namespace App.WinForms.Internal
 	partial class ListRowManager
 	{
 		[System.Runtime.CompilerServices.SpecialName]
+		internal int GetAutoSizeColsMaxWidth()
+		{
+			return Properties.GetInt( ComponentKey.AutoSizeColsMaxWidth, 400 );
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetAutoSizeColsMaxWidth( int value )
 		{
 			// The value must be -1, meaning no limit, or at least the current minimum width.
@@ -36,7 +42,7 @@ namespace App.WinForms.Internal
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal int FocusRectEnabled()
+		internal int GetAutoSizeRowsMaxHeight()
 		{
 			return Properties.GetInt( ComponentKey.AutoSizeRowsMaxHeight, 400 );
 		}
@@ -59,7 +65,7 @@ namespace App.WinForms.Internal
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetAutoSizeRowsMinHeight( int value )
 		{
-			int maxHeight = this.FocusRectEnabled();
+			int maxHeight = this.GetAutoSizeRowsMaxHeight();
 
 			// The value may be -1, and it may not exceed the maximum height unless that maximum is
 			// -1.
@@ -89,7 +95,7 @@ namespace App.WinForms.Internal
 				// The suspended flag affects layout only when item padding or indent is non-zero,
 				// so layout is requested only in that case.
 				if ( this.GetItemPadding() != 0 || this.GetIndentLevel() != 0 )
-					owner.CanLayout();
+					owner.UpdateMetrics();
 			}
 		}
 
@@ -111,7 +117,7 @@ namespace App.WinForms.Internal
 				SelectedCount = value;
 
 				if ( Columns2.count > 0 )
-					owner.CanLayout();
+					owner.UpdateMetrics();
 			}
 		}
 
@@ -128,7 +134,7 @@ namespace App.WinForms.Internal
 			// SetEnum returns true only when the value changed. Layout is requested only when it
 			// changed, SelectedCount is greater than 1 and columns exist.
 			if ( Properties.SetEnum( ComponentKey.ColumnSetWidth, value, 1 ) && SelectedCount > 1 && Columns2.count > 0 )
-				owner.CanLayout();
+				owner.UpdateMetrics();
 		}
 
 
@@ -145,7 +151,7 @@ namespace App.WinForms.Internal
 				throw new System.ArgumentOutOfRangeException( "value", value, ImageResources.GetString( ResourceKeys.ArgGreaterThanOrEqual0Msg ) );
 
 			if ( Properties.SetInt( ComponentKey.HeaderHeight, value, 75 ) && Columns2.count > 0 )
-				owner.CanLayout();
+				owner.UpdateMetrics();
 		}
 
 
@@ -163,12 +169,12 @@ namespace App.WinForms.Internal
 				throw new System.ArgumentOutOfRangeException( "value", value, ImageResources.GetString( ResourceKeys.ArgGreaterThanOrEqualMinus10Msg ) );
 
 			if ( Properties.SetInt( ComponentKey.ScrollOffset, value, -1 ) )
-				owner.CanLayout();
+				owner.UpdateMetrics();
 		}
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal int AllowUserSort()
+		internal int GetFrozenColumnCount()
 		{
 			return Properties.GetInt( ComponentKey.FrozenColumnCount, -1 );
 		}
@@ -176,7 +182,7 @@ namespace App.WinForms.Internal
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetFrozenColumnCount( int value )
 		{
-			if ( this.AllowUserSort() != value )
+			if ( this.GetFrozenColumnCount() != value )
 			{
 				// Values down to -1 are allowed, and the check runs only when the value changes.
 				ArgumentGuard.CheckNotLessThanMinusOne( value, "value" );
@@ -184,7 +190,7 @@ namespace App.WinForms.Internal
 				Properties.SetInt( ComponentKey.FrozenColumnCount, value, -1 );
 
 				if ( Columns2.count > 0 )
-					owner.CanLayout();
+					owner.UpdateMetrics();
 			}
 		}
 
@@ -203,7 +209,7 @@ namespace App.WinForms.Internal
 
 			// Indent changes layout only while the flag read by IsRedrawSuspended is set.
 			if ( Properties.SetInt( ComponentKey.IndentLevel, value, 0 ) && this.IsRedrawSuspended() )
-				owner.CanLayout();
+				owner.UpdateMetrics();
 		}
 
 
@@ -221,25 +227,27 @@ namespace App.WinForms.Internal
 
 			// Padding changes layout only while the flag read by IsRedrawSuspended is set.
 			if ( Properties.SetInt( ComponentKey.ItemPadding, value, 28 ) && this.IsRedrawSuspended() )
-				owner.CanLayout();
+				owner.UpdateMetrics();
 		}
 
 
-		[System.Runtime.CompilerServices.SpecialName]
-		internal Almelix.WinForms.ListControls.ListLayoutInfo GetLayoutInfo()
+		internal Almelix.WinForms.ListControls.ListLayoutInfo LayoutInfo
 		{
-			// The layout info is created on first access and then cached in Properties, so later
-			// calls return the same instance.
-			Almelix.WinForms.ListControls.ListLayoutInfo info = Properties.GetObject( ComponentKey.LayoutInfo ) as Almelix.WinForms.ListControls.ListLayoutInfo;
-
-			if ( info == null )
+			get
 			{
-				info = new Almelix.WinForms.ListControls.ListLayoutInfo( owner );
+				// The layout info is created on first access and then cached in Properties, so
+				// later calls return the same instance.
+				Almelix.WinForms.ListControls.ListLayoutInfo info = Properties.GetObject( ComponentKey.LayoutInfo ) as Almelix.WinForms.ListControls.ListLayoutInfo;
 
-				Properties.SetObject( ComponentKey.LayoutInfo, info );
+				if ( info == null )
+				{
+					info = new Almelix.WinForms.ListControls.ListLayoutInfo( owner );
+
+					Properties.SetObject( ComponentKey.LayoutInfo, info );
+				}
+
+				return info;
 			}
-
-			return info;
 		}
 
 
@@ -257,7 +265,7 @@ namespace App.WinForms.Internal
 				throw new System.ArgumentOutOfRangeException( "value", value, ImageResources.GetString( ResourceKeys.ListRowsMsg ) );
 
 			if ( Properties.SetInt( ComponentKey.ListRows, value, 8 ) )
-				owner.CanLayout();
+				owner.UpdateMetrics();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -270,7 +278,7 @@ namespace App.WinForms.Internal
 		internal void SetScrollBarVisibility( Almelix.WinForms.Drawing.ScrollBarVisibility value )
 		{
 			if ( Properties.SetEnum( ComponentKey.ScrollBarVisibility, value ) )
-				owner.CanLayout();
+				owner.UpdateMetrics();
 		}
 
 
@@ -418,7 +426,7 @@ namespace App.WinForms.Internal
 
 			switch ( column.HeaderContentType )
 			{
-				case Almelix.WinForms.Drawing.ContentType.Empty:
+				case Almelix.WinForms.Drawing.ContentType.CheckBox:
 					return padding + themeManager.CheckBoxSize.Width;
 
 				case Almelix.WinForms.Drawing.ContentType.Image:
@@ -437,7 +445,7 @@ namespace App.WinForms.Internal
 			// markup. The stripped result can be null.
 			if ( column.HeaderTextRenderMethod == Almelix.WinForms.Drawing.TextRenderMethod.FormattedText && text.IndexOf( '<' ) != -1 )
 			{
-				text = FormattedTextHelper.StripTags( text );
+				text = FormattedTextHelper.ToPlainText( text );
 
 				if ( text == null )
 					return padding;
@@ -459,7 +467,7 @@ namespace App.WinForms.Internal
 			}
 
 			TextFormatSpec cli = column.GetHeaderTextFormat();
-			System.Drawing.Font fnt = this.HeaderFont();
+			System.Drawing.Font fnt = this.ItemFont;
 
 			if ( fnt == null )
 				fnt = owner.Font;
@@ -467,7 +475,7 @@ namespace App.WinForms.Internal
 			int textWidth;
 
 			using ( TextMetrics metrics = cli.CreateMeasurer( graphics, fnt, this.IsRightToLeft(), owner.UseCompatibleTextRendering, 10000 ) )
-				textWidth = metrics.Measure( text, length );
+				textWidth = metrics.MeasureWidth( text, length );
 
 			return padding + textWidth;
 		}
@@ -539,7 +547,7 @@ namespace App.WinForms.Internal
 			if ( column.CellButton != null )
 				elements = Almelix.WinForms.ListControls.ListItemElements.CellButton;
 
-			if ( this.IsCheckedList() && columnIndex == this.CheckedListColumn() )
+			if ( this.CheckedList && columnIndex == this.CheckedListCol )
 				elements |= Almelix.WinForms.ListControls.ListItemElements.CheckedListCheckBox;
 
 			Almelix.WinForms.ListControls.ListItemLayout itemLayout = new Almelix.WinForms.ListControls.ListItemLayout( themeManager, new System.Drawing.Rectangle( 0, 0, 10000, 10000 ), this.IsRightToLeft(), columnIndex, elements, -1, this.GetMaxBorderWidth(), column.GetItemLayoutOptions() );
@@ -560,7 +568,7 @@ namespace App.WinForms.Internal
 
 			Almelix.WinForms.Drawing.ContentType contentType = column.ItemContentType;
 
-			if ( contentType == Almelix.WinForms.Drawing.ContentType.Empty )
+			if ( contentType == Almelix.WinForms.Drawing.ContentType.CheckBox )
 				return padding + themeManager.CheckBoxSize.Width;
 
 			int width = 0;
@@ -680,7 +688,7 @@ namespace App.WinForms.Internal
 
 			// Formatted text may contain markup that changes its width, so only plain text uses
 			// this shortcut.
-			if ( column.ItemTextRenderMethod != Almelix.WinForms.Drawing.TextRenderMethod.PlainText )
+			if ( column.ItemTextRenderMethod != Almelix.WinForms.Drawing.TextRenderMethod.Default )
 				return -1;
 
 			// When a merge format is set on a merged column, the displayed text is not the raw
@@ -786,7 +794,7 @@ namespace App.WinForms.Internal
 						{
 							int length = text.Length;
 							if ( length > 0 )
-								textWidth = System.Math.Max( textWidth, metrics.Measure( text, length ) );
+								textWidth = System.Math.Max( textWidth, metrics.MeasureWidth( text, length ) );
 						}
 					}
 
@@ -801,7 +809,7 @@ namespace App.WinForms.Internal
 							// The null text counts toward the width only if it is non-empty and a
 							// DBNull value actually occurs in the row range.
 							if ( nullLength > 0 && data.FindValue( System.DBNull.Value, firstRow, lastRow - firstRow + 1, DefaultFormat, false ) > 0 )
-								textWidth = System.Math.Max( textWidth, metrics.Measure( nullText, nullLength ) );
+								textWidth = System.Math.Max( textWidth, metrics.MeasureWidth( nullText, nullLength ) );
 						}
 					}
 				}
@@ -825,7 +833,7 @@ namespace App.WinForms.Internal
 			ArgumentGuard.CheckEnum( options, "options" );
 
 			int minHeight = this.GetAutoSizeRowsMinHeight();	
-			int maxHeight = this.FocusRectEnabled();	
+			int maxHeight = this.GetAutoSizeRowsMaxHeight();	
 
 			// A fixed height applies when min equals max, with max not -1, or when max is 0. All
 			// rows then get max with no measuring.
@@ -838,7 +846,7 @@ namespace App.WinForms.Internal
 
 				rowHeights.SetRange( firstRow, lastRow, DefaultFormat, maxHeight );
 
-				owner.CanLayout();
+				owner.UpdateMetrics();
 				return;
 			}
 
@@ -899,7 +907,7 @@ namespace App.WinForms.Internal
 			rowHeights.SetValues( firstRow, lastRow - firstRow + 1, DefaultFormat, heights );
 			ArgumentGuard.ReturnArray( heights );
 
-			owner.CanLayout();
+			owner.UpdateMetrics();
 		}
 
 		private void MeasureRowHeights( int columnIndex, Almelix.WinForms.ListControls.ListColumn column, int minHeight, int maxHeight, int firstRow, int lastRow, ref System.Drawing.Graphics graphics, int[] heights )
@@ -909,7 +917,7 @@ namespace App.WinForms.Internal
 			if ( column.CellButton != null )
 				elements = Almelix.WinForms.ListControls.ListItemElements.CellButton;
 
-			if ( this.IsCheckedList() && columnIndex == this.CheckedListColumn() )
+			if ( this.CheckedList && columnIndex == this.CheckedListCol )
 				elements |= Almelix.WinForms.ListControls.ListItemElements.CheckedListCheckBox;
 
             int width = column.ActualWidth;
@@ -952,7 +960,7 @@ namespace App.WinForms.Internal
 
 			switch ( column.ItemContentType )
 			{
-				case Almelix.WinForms.Drawing.ContentType.Empty:
+				case Almelix.WinForms.Drawing.ContentType.CheckBox:
 				{
 					int height = padding + themeManager.CheckBoxSize.Height;
 					
@@ -1030,20 +1038,20 @@ namespace App.WinForms.Internal
 		}
 
 		/// <summary>
-		/// This returns the wider of the two images. Each image counts only when its matching color
-		/// has a non-zero alpha.
+		/// This returns the thicker of the two grid lines. Each line counts only when its matching
+		/// color has a non-zero alpha.
 		/// </summary>
 		private int GetMaxBorderWidth()
 		{
 			int left = 0;
 			int right = 0;
-			System.Drawing.Color clr = this.SelectionBackColor();
+			System.Drawing.Color clr = this.SelectionBackColor;
 			
 			if ( clr.A > 0 )
-				left = PaintHelpers.GetImageWidth( this.SelectionImage() );
+				left = PaintHelpers.GetLineThickness( this.CellLineStyle );
 
-			if ( this.HighlightColor().A > 0 )
-				right = PaintHelpers.GetImageWidth( this.BackgroundImage() );
+			if ( this.HighlightColor.A > 0 )
+				right = PaintHelpers.GetLineThickness( this.HeaderLineStyle );
 
 			return System.Math.Max( left, right );
 		}

@@ -93,12 +93,23 @@ namespace App.WinForms.Internal
 			}
 			return false;
 		}
-		internal int Count
+		internal int Count()
 		{
-			get
-			{
-				return this.count;
-			}
+			return this.count;
+		}
+		/// <summary>
+		/// The same as Count().
+		/// </summary>
+		internal int a()
+		{
+			return this.count;
+		}
+		/// <summary>
+		/// Clears every bit.
+		/// </summary>
+		internal void Clear()
+		{
+			this.SetAll(false);
 		}
 		/// <summary>
 		/// Marks rows that fail the visibility test, so a set bit here means hidden. Bits already
@@ -483,6 +494,20 @@ namespace App.WinForms.Internal
 				start++;
 			}
 			return lastFound;
+		}
+		/// <summary>
+		/// The same as FindNthClear.
+		/// </summary>
+		internal int b(int start, int n, ISpanLayout layout)
+		{
+			return this.FindNthClear(start, n, layout);
+		}
+		/// <summary>
+		/// The same as FindNthClearBackward.
+		/// </summary>
+		internal int a(int start, int n, ISpanLayout layout)
+		{
+			return this.FindNthClearBackward(start, n, layout);
 		}
 		internal int FindNthClearBackward(int start, int n, ISpanLayout layout)
 		{

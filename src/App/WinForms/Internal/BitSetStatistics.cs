@@ -59,7 +59,7 @@ namespace App.WinForms.Internal
 			while (front <= back)
 			{
 				row = map.GetOffset(front);
-				group = layout.GetGroupIndex(row);
+				group = layout.IndexOf(row);
 				if (group >= low && group <= high)
 				{
 					if (test == null || test.IsVisible(row))
@@ -92,7 +92,7 @@ namespace App.WinForms.Internal
 					break;
 				}
 				row = map.GetOffset(back);
-				group = layout.GetGroupIndex(row);
+				group = layout.IndexOf(row);
 				if (group >= low && group <= high)
 				{
 					if (test == null || test.IsVisible(row))
@@ -149,7 +149,7 @@ namespace App.WinForms.Internal
 		/// Returns the value of the longest run of equal neighbours in sort order, found when
 		/// CountRows between two rows is zero. Returns null when no value repeats.
 		/// </summary>
-		internal static object ModeValue(int rowCount, int low, int high, ISpanLayout layout, IOffsetProvider offsets, ColumnBase column, BindingRow rows, IVisibilityTest test)
+		internal static object ModeValue(int rowCount, int low, int high, ISpanLayout layout, IOffsetProvider offsets, ColumnBase column, IRowSource rows, IVisibilityTest test)
 		{
 			if (low == high)
 			{
@@ -175,7 +175,7 @@ namespace App.WinForms.Internal
 			for (position = 0; position < rowCount; position++)
 			{
 				row = map.GetOffset(position);
-				group = layout.GetGroupIndex(row);
+				group = layout.IndexOf(row);
 				if (group >= low && group <= high)
 				{
 					if (test == null || test.IsVisible(row))
@@ -217,7 +217,7 @@ namespace App.WinForms.Internal
 			{
 				return null;
 			}
-			return rows.GetValue(bestRow);
+			return rows.a(bestRow);
 		}
 		/// <summary>
 		/// Weight of first..last as a percentage of the total over all rows. Returns 0 when either
@@ -276,7 +276,7 @@ namespace App.WinForms.Internal
 				for (position = rowCount - 1; position >= 0; position--)
 				{
 					row = map.GetOffset(position);
-					group = layout.GetGroupIndex(row);
+					group = layout.IndexOf(row);
 					if (group >= low && group <= high)
 					{
 						if (test == null || test.IsVisible(row))
@@ -292,7 +292,7 @@ namespace App.WinForms.Internal
 				for (position = 0; position < rowCount; position++)
 				{
 					row = map.GetOffset(position);
-					group = layout.GetGroupIndex(row);
+					group = layout.IndexOf(row);
 					if (group >= low && group <= high)
 					{
 						if (test == null || test.IsVisible(row))
@@ -339,7 +339,7 @@ namespace App.WinForms.Internal
 			for (position = 0; position < rowCount; position++)
 			{
 				row = map.GetOffset(position);
-				group = layout.GetGroupIndex(row);
+				group = layout.IndexOf(row);
 				if (group >= low && group <= high)
 				{
 					if (test == null || test.IsVisible(row))
@@ -359,7 +359,7 @@ namespace App.WinForms.Internal
 			for (position = rowCount - 1; position > firstPosition; position--)
 			{
 				row = map.GetOffset(position);
-				group = layout.GetGroupIndex(row);
+				group = layout.IndexOf(row);
 				if (group >= low && group <= high)
 				{
 					if (test == null || test.IsVisible(row))
@@ -424,7 +424,7 @@ namespace App.WinForms.Internal
 			for (position = 0; position < rowCount; position++)
 			{
 				row = map.GetOffset(position);
-				group = layout.GetGroupIndex(row);
+				group = layout.IndexOf(row);
 				if (group >= low && group <= high)
 				{
 					if (test == null || test.IsVisible(row))

@@ -131,10 +131,10 @@ namespace App.WinForms.Internal
 		{
 			var states = values;
 			int i = 0;
-			// Rows at or past layout.a() need no mapping, and a span covering all count rows is
+			// Rows at or past layout.GetMappedCount() need no mapping, and a span covering all count rows is
 			// counted in raw order, since order does not change a count. Otherwise each row goes
 			// through GetOffset first.
-			bool direct = start >= layout.a() || checked(end - start + 1) == count;
+			bool direct = start >= layout.GetMappedCount() || checked(end - start + 1) == count;
 			if (ignoreUnset)
 			{
 				if (direct)
@@ -193,7 +193,7 @@ namespace App.WinForms.Internal
 			int i = 0;
 			// The same shortcut as in CountFree. On the mapped path the excluded set is tested
 			// with the mapped index, so it is keyed by storage position, not display row.
-			bool direct = start >= layout.a() || checked(end - start + 1) == count;
+			bool direct = start >= layout.GetMappedCount() || checked(end - start + 1) == count;
 			if (ignoreUnset)
 			{
 				if (direct)
@@ -275,8 +275,8 @@ namespace App.WinForms.Internal
 			if (ignoreUnset)
 			{
 				// The forward search reads storage directly only when start is at or beyond
-				// layout.a(). The mapped loop still stops at count.
-				if (start >= layout.a())
+				// layout.GetMappedCount(). The mapped loop still stops at count.
+				if (start >= layout.GetMappedCount())
 				{
 					for (; start < count; start ++)
 					{
@@ -313,7 +313,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				if (start >= layout.a())
+				if (start >= layout.GetMappedCount())
 				{
 					for (; start < count; start ++)
 					{
@@ -354,7 +354,7 @@ namespace App.WinForms.Internal
 			int last = -1;
 			if (ignoreUnset)
 			{
-				if (start >= layout.a())
+				if (start >= layout.GetMappedCount())
 				{
 					for (; start < count; start ++)
 					{
@@ -389,7 +389,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				if (start >= layout.a())
+				if (start >= layout.GetMappedCount())
 				{
 					for (; start < count; start ++)
 					{
@@ -431,9 +431,9 @@ namespace App.WinForms.Internal
 			int last = -1;
 			if (ignoreUnset)
 			{
-				// Backward searches skip the mapping only when layout.a() is 0. Any other value
+				// Backward searches skip the mapping only when layout.GetMappedCount() is 0. Any other value
 				// maps every row, even those above it.
-				if (layout.a() == 0)
+				if (layout.GetMappedCount() == 0)
 				{
 					for (; start >= 0; start --)
 					{
@@ -468,7 +468,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				if (layout.a() == 0)
+				if (layout.GetMappedCount() == 0)
 				{
 					for (; start >= 0; start --)
 					{
@@ -509,7 +509,7 @@ namespace App.WinForms.Internal
 			int last = -1;
 			if (ignoreUnset)
 			{
-				if (layout.a() == 0)
+				if (layout.GetMappedCount() == 0)
 				{
 					for (; start >= 0; start --)
 					{
@@ -544,7 +544,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				if (layout.a() == 0)
+				if (layout.GetMappedCount() == 0)
 				{
 					for (; start >= 0; start --)
 					{
@@ -609,7 +609,7 @@ namespace App.WinForms.Internal
 			int[] states = values;
 			// This is the same direct/mapped split as in CountFree, but without the full-span
 			// shortcut. end is inclusive.
-			if (start >= layout.a())
+			if (start >= layout.GetMappedCount())
 			{
 				for (; start <= end; start ++)
 				{
@@ -630,7 +630,7 @@ namespace App.WinForms.Internal
 		{
 			// When there is no mapping, this is one block copy. Otherwise each source element is
 			// written to the mapped position of start+i.
-			if (layout.a() == 0)
+			if (layout.GetMappedCount() == 0)
 			{
 				ArgumentGuard.a( source, 0, this.values, start, length);
 			}
@@ -645,7 +645,7 @@ namespace App.WinForms.Internal
 		}
 
 		/// <summary>
-		/// indices are display rows, and each one is mapped only when layout.a() is nonzero.
+		/// indices are display rows, and each one is mapped only when layout.GetMappedCount() is nonzero.
 		/// Duplicate indices simply write the same value again.
 		/// </summary>
 		internal void SetAt( int[] indices, ISpanLayout layout, int value)
@@ -653,7 +653,7 @@ namespace App.WinForms.Internal
 			var states = values;
 			int i;
 
-			if (layout.a() == 0)
+			if (layout.GetMappedCount() == 0)
 			{
 				for (i = 0; i < indices.Length; i ++)
 				{

@@ -18,7 +18,7 @@ namespace App.WinForms.Internal
 		}
 		internal override CheckState GetCheckState(int row)
 		{
-			string text = source.a(row);
+			string text = source.GetText(row);
 			// Only text that passes the guard is compared; anything else is Indeterminate.
 			if (ArgumentGuard.bdr(text))
 			{

@@ -79,6 +79,61 @@ namespace App.WinForms.Internal {
 		} }
 
 		/// <summary>
+		/// Picks the menu item painter of the paint manager's menu style: OfficeXP paints in the
+		/// classic system colours, Office2003 in the colours of the active theme region and
+		/// Office2007 in the fixed warm palette.
+		/// </summary>
+		private MenuItemRendererBase GetMenuPainter(PaintManager paintManager) {
+			switch (paintManager.menuStyleValue) {
+				case MenuStyle.Office2003: return FallbackPainter;
+				case MenuStyle.Office2007: return ThemePainter;
+				default: return DefaultPainter;
+			}
+		}
+
+		/// <summary>
+		/// Draws a menu item.
+		/// </summary>
+		/// <param name="args">The arguments specifying what to draw.</param>
+		public override void DrawMenuItem(DrawMenuItemArgs args) {
+			GetMenuPainter(args.OwnerPaintManager).PaintItem(args);
+		}
+
+		/// <summary>
+		/// Draws a menu separator.
+		/// </summary>
+		/// <param name="args">The arguments specifying what to draw.</param>
+		public override void DrawMenuSeparator(DrawMenuItemArgsBase args) {
+			GetMenuPainter(args.OwnerPaintManager).PaintItem(args);
+		}
+
+		/// <summary>
+		/// Gets the width of a cell button, room for the ellipsis inside a 2-pixel frame.
+		/// </summary>
+		public override int CellButtonWidth { get { return 16; } }
+
+		/// <summary>
+		/// Gets the size of a header button: a 16x16 image inside a 2-pixel frame.
+		/// </summary>
+		public override Size HeaderButtonSize { get { return new Size(20, 20); } }
+
+		/// <summary>
+		/// Gets the width of a header drop-down button, room for the 7-pixel arrow and its border.
+		/// </summary>
+		public override int HeaderDropDownButtonWidth { get { return 11; } }
+
+		/// <summary>
+		/// Gets the width of a header tool bar separator.
+		/// </summary>
+		public override int HeaderSeparatorWidth { get { return 6; } }
+
+		/// <summary>
+		/// Gets the size of a show/hide button: the 9x5 glyph, either way round, inside a 2-pixel
+		/// inset.
+		/// </summary>
+		public override Size ShowHideButtonSize { get { return new Size(13, 13); } }
+
+		/// <summary>
 		/// Gets the amount of time between two repetitions of the Drop Down button is pressed.
 		/// </summary>
 		public override int DropDownRepeatTime { get { return 21; } }
@@ -595,7 +650,7 @@ namespace App.WinForms.Internal {
 						// The duplicate passed in is disposed here. Only the instance held by the
 						// cache stays alive.
 						value.Dispose();
-						return imageCache.GetValueAtIndex(index);
+						return imageCache.GetDisposable(index);
 					}
 				}
 			}
@@ -604,11 +659,11 @@ namespace App.WinForms.Internal {
 			}
 		}
 
-		internal static string BuildKeyPrefix(CacheKeys id, int c0) {
+		internal static string BuildKeyPrefix(ThemePart id, int c0) {
 			return checked((char)((int)id | (c0<<8))).ToString();
 		}
 
-		internal static string BuildKeyWithValue(CacheKeys id, int c0, int color) {
+		internal static string BuildKeyWithValue(ThemePart id, int c0, int color) {
 			char[] chars = new char[3];
 			chars[0] = checked((char)((int)id | (c0<<8)));
 			// The 32-bit colour is split into two 16-bit chars. For example, 0xFF102030 gives
@@ -640,7 +695,7 @@ namespace App.WinForms.Internal {
 					if (imageCache != null) {
 						int index = imageCache.IndexOf(key);
 						if (index != -1) {
-							return imageCache.GetValueAtIndex(index);
+							return imageCache.GetDisposable(index);
 						}
 					}
 				}
@@ -660,7 +715,7 @@ namespace App.WinForms.Internal {
 			// Whitespace-only text is skipped. The shortcut is drawn into the same bounds using
 			// its own format, which handles its placement.
 			if (text != null && (text = text.Trim()).Length != 0) {
-				format = TextFormatSpec.CreateMenuText();
+				format = TextFormatSpec.EllipsisLineLimitTextFormat;
 				if (paintManager.useCompatibleTextRenderingValue) {
 					paintManager.DrawStringWithFormat(graphics, ref bounds, text, textColor, args.FontValue, format);
 				}
@@ -672,7 +727,7 @@ namespace App.WinForms.Internal {
 			if (args.ShortcutValue != Shortcut.None) {
 				text = DrawingSupport.GetLocalizedString(args.ShortcutValue);
 				if (text != null && (text = text.Trim()).Length != 0) {
-					format = TextFormatSpec.CreateMenuShortcut();
+					format = TextFormatSpec.FarEllipsisTextFormat;
 					if (paintManager.useCompatibleTextRenderingValue) {
 						paintManager.DrawStringWithFormat(graphics, ref bounds, text, textColor, args.FontValue, format);
 						return;
@@ -702,7 +757,7 @@ namespace App.WinForms.Internal {
 			int colorArgb = color.ToArgb();
 			// The key packs the orientation, the hide flag (0 or 1) and the full ARGB colour. Any
 			// change to one of these gives a different cache entry.
-			string key = BuildKeyWithValue(orientation == Orientation.Horizontal ? CacheKeys.ShowHideHorizontal : CacheKeys.ShowHideVertical, args.HideFlag ? 1 : 0, colorArgb);
+			string key = BuildKeyWithValue(orientation == Orientation.Horizontal ? ThemePart.ShowHideHorizontal : ThemePart.ShowHideVertical, args.HideFlag ? 1 : 0, colorArgb);
 			Bitmap cachedBitmap = FindCachedImage(key) as Bitmap;
 			if (cachedBitmap == null) {
 				if (orientation == Orientation.Horizontal) {
@@ -785,5 +840,18 @@ namespace App.WinForms.Internal {
 					return ButtonState.Inactive;
 			}
 		}
+
+		/// <summary>
+		/// Held weakly by Instance, so the renderer and its image cache can be collected.
+		/// </summary>
+		private static WeakReference instanceReference;
+		/// <summary>
+		/// Images shared by both renderers, created lazily and guarded by cacheLock.
+		/// </summary>
+		private DisposableTranslationList imageCache;
+		private ReaderWriterLock cacheLock;
+		private MenuItemRendererBase defaultPainter;
+		private MenuItemRendererBase fallbackPainter;
+		private MenuItemRendererBase themePainter;
 	}
 }

@@ -43,6 +43,55 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    internal abstract void SetValue(int row, object value);
 
    /// <summary>
+   /// Returns the value of the row, DBNull for a null cell of a nullable column.
+   /// </summary>
+   public abstract object GetValue(int row);
+
+   internal abstract DataMode GetDataMode();
+
+   /// <summary>
+   /// Index and name of the source field a bound column reads; -1 and null for other columns.
+   /// </summary>
+   internal virtual int GetBoundIndex()
+   {
+      return -1;
+   }
+
+   internal virtual string GetBoundName()
+   {
+      return null;
+   }
+
+   /// <summary>
+   /// True when text cursors over the column should read through a cached text source. Columns
+   /// that hold their values in memory answer false.
+   /// </summary>
+   internal virtual bool HasCursor(HitTestFlags options)
+   {
+      return true;
+   }
+
+   object IRowSource.a(int row)
+   {
+      return this.GetValue(row);
+   }
+
+   double IAggregateSource.GetValue(int row)
+   {
+      return this.GetDouble(row);
+   }
+
+   string ColumnFilterView.GetValue(int row, string nullText)
+   {
+      return this.GetString(row, nullText);
+   }
+
+   void ColumnFilterView.GetValue(int row, string nullText, TextWriter writer)
+   {
+      this.WriteValue(row, nullText, writer);
+   }
+
+   /// <summary>
    /// Sets the type bits once. Only Reset and the indexed and sortable setters change flags
    /// afterwards.
    /// </summary>
@@ -325,7 +374,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
          {
             return comparer;
          }
-         return new NullableIndex((IRowBuffer) comparer, nulls);
+         return new NullMaskCursor((IRowBuffer) comparer, nulls);
       }
       // String columns never take the typed array path above, because the typed comparer needs a
       // mapped snapshot.
@@ -512,7 +561,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       this.compareOptions = CompareOptions.None;
    }
 
-   internal int GetLength()
+   internal int GetRowCount()
    {
       return this.length;
    }
@@ -656,7 +705,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
             if (row != -1)
             {
                // A found position is mapped back through the layout before it is returned.
-               return layout.MapIndex(row);
+               return layout.IndexOf(row);
             }
             return row;
          }
@@ -911,7 +960,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       return convertible.ToString(ArgumentGuard.InvariantCulture);
    }
 
-   internal virtual bool IsNull(int row)
+   internal virtual bool IsDBNull(int row)
    {
       return ((this.flags & 1) != 0 && Convert.IsDBNull(this.GetValue(row)));
    }
@@ -1258,6 +1307,14 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
          this.flags &= -513;
          this.SetIndexed(true);
       }
+   }
+
+   /// <summary>
+   /// The same as SetLength.
+   /// </summary>
+   internal void SetRowCount(int length)
+   {
+      this.SetLength(length);
    }
 
    internal virtual void LoadArray(int start, Array values, Type type, ISpanLayout layout)

@@ -11,6 +11,10 @@ namespace App.WinForms.Internal
 
 	internal sealed partial class ColumnCellAccessible : AccessibleObjectBase
 	{
+		private readonly ListRowAccessible rowAccessible;
+		private readonly ListColumn column;
+		private readonly int rowIndex;
+
 		internal ColumnCellAccessible(ListRowAccessible rowAccessible, ListColumn column, int rowIndex)
 		{
 			this.column = column;
@@ -22,21 +26,21 @@ namespace App.WinForms.Internal
 		{
 			// The cell itself and its content have no default action. Only the check box and
 			// button elements can be invoked.
-			if (elementType == AccessibleElement.None || elementType == AccessibleElement.CellContent)
+			if (elementType == AccessibleElement.Cell || elementType == AccessibleElement.CellContent)
 			{
 				throw new COMException(null, -2147352573);
 			}
 			// The list is prepared first so that the availability check and the action run against
 			// its current state.
-			this.rowAccessible.GetListControl().PrepareAccessibleAction();
+			this.rowAccessible.ListControl.PrepareAccessibleAction();
 			this.ThrowIfUnavailable(childId, elementType, elementIndex);
-			ListRowManager almelixListControlBase = this.rowAccessible.GetRowManager();
+			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
 			switch (elementType)
 			{
 				case AccessibleElement.CellButton:
 					// The button's current screen bounds are passed along with the click, so they
 					// can be computed only while the cell is visible.
-					almelixListControlBase.RaiseCellButtonClick(this.column.Index, this.rowIndex, this.GetBounds(childId, elementType, elementIndex));
+					almelixListControlBase.RaiseCellButtonClick(this.column.Index, this.rowIndex, this.GetLocation(childId, elementType, elementIndex));
 					return;
 				case AccessibleElement.CellCheckedListCheckBox:
 					// The toggle is tagged as coming from accessibility, with no key pressed, so
@@ -48,16 +52,16 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override System.Drawing.Rectangle GetBounds(int childId, AccessibleElement elementType, int elementIndex)
+		internal override System.Drawing.Rectangle GetLocation(int childId, AccessibleElement elementType, int elementIndex)
 		{
 			ListItemLayout almelixListItemLayout;
-			ListRowManager almelixListControlBase = this.rowAccessible.GetRowManager();
+			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
 			// Bounds are reported only for a displayed list with columns and a visible item.
 			// Everything else yields Rectangle.Empty, which GetState treats as invisible.
-			if (almelixListControlBase.IsDisplayed())
+			if (almelixListControlBase.BoundRow())
 			{
-				Control ctl = almelixListControlBase.GetControl();
-				if (((ctl != null) && (almelixListControlBase.GetColumns().GetCount() > 0)) && (almelixListControlBase.GetItemVisibility(this.column.Index, this.rowIndex) == Visibility.Visible))
+				Control ctl = almelixListControlBase.GetHostControl();
+				if (((ctl != null) && (almelixListControlBase.Columns.GetCount() > 0)) && (almelixListControlBase.GetItemVisibility(this.column.Index, this.rowIndex) == Visibility.Visible))
 				{
 					almelixListItemLayout = almelixListControlBase.GetItemLayout(this.column.Index, this.rowIndex);
 					Rectangle rect = new Rectangle();
@@ -92,11 +96,11 @@ namespace App.WinForms.Internal
 			return Rectangle.Empty;
 		}
 
-		internal override int GetChildCount()
+		internal override int ChildCount()
 		{
 			int iCount = 1;
-			ListRowManager almelixListControlBase = this.rowAccessible.GetRowManager();
-			if (almelixListControlBase.IsCheckedList() && (this.column.Index == almelixListControlBase.GetCheckedListColumn()))
+			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
+			if (almelixListControlBase.CheckedList && (this.column.Index == almelixListControlBase.CheckedListCol))
 			{
 				iCount++;
 			}
@@ -109,42 +113,42 @@ namespace App.WinForms.Internal
 
 		internal override string GetDefaultAction(int childId, AccessibleElement elementType, int elementIndex)
 		{
-			if (elementType == AccessibleElement.None || elementType == AccessibleElement.CellContent)
+			if (elementType == AccessibleElement.Cell || elementType == AccessibleElement.CellContent)
 			{
 				throw new COMException(null, -2147352573);
 			}
-			return this.rowAccessible.GetRowManager().GetAccessibleActionText(elementType, this.column.Index, this.rowIndex);
+			return this.rowAccessible.ParentList.ProvideDefaultAction(elementType, this.column.Index, this.rowIndex);
 		}
 
 		internal override string GetDescription(int childId, AccessibleElement elementType, int elementIndex)
 		{
-			// Only the cell button has a description, and it reuses the action text.
+			// Only the cell button has a description.
 			if (elementType != AccessibleElement.CellButton)
 			{
 				throw new COMException(null, -2147352573);
 			}
-			return this.rowAccessible.GetRowManager().GetAccessibleActionText(elementType, this.column.Index, this.rowIndex);
+			return this.rowAccessible.ParentList.ProvideDescription(elementType, this.column.Index, this.rowIndex);
 		}
 
 		internal override object HitTest(Point point)
 		{
-			ListRowManager almelixListControlBase = this.rowAccessible.GetRowManager();
-			if (!almelixListControlBase.IsDisplayed())
+			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
+			if (!almelixListControlBase.BoundRow())
 			{
 				return null;
 			}
 			ListHitTest almelixListHitTest = almelixListControlBase.HitTest2(point);
 			// The hit counts only if it falls in the rows region on this exact row and column.
-			if ((almelixListHitTest.region == ListRegion.ListRows) && ((almelixListHitTest.row == this.rowIndex) && (almelixListHitTest.column == this.column.Index)))
+			if ((almelixListHitTest.Region == ListRegion.ListRows) && ((almelixListHitTest.MouseRow == this.rowIndex) && (almelixListHitTest.MouseCol == this.column.Index)))
 			{
-				return this.GetChildId(almelixListHitTest.element);
+				return this.GetChildId(almelixListHitTest.Element);
 			}
 			return null;
 		}
 
 		internal override string GetName(int childId, AccessibleElement elementType, int elementIndex)
 		{
-			return this.rowAccessible.GetRowManager().GetAccessibleName(elementType, this.column.Index, this.rowIndex);
+			return this.rowAccessible.ParentList.ProvideName(elementType, this.column.Index, this.rowIndex);
 		}
 
 		internal override AccessibleRole GetRole(int childId, AccessibleElement elementType, int elementIndex)
@@ -176,11 +180,11 @@ namespace App.WinForms.Internal
 
 		internal override AccessibleStates GetState(int childId, AccessibleElement elementType, int elementIndex)
 		{
-			ListRowManager almelixListControlBase = this.rowAccessible.GetRowManager();
+			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
 			AccessibleStates states = AccessibleStates.None;
 			// When the list is not displayed or has no columns, the whole cell is reported as
 			// invisible.
-			if (almelixListControlBase.IsDisplayed() && ((almelixListControlBase.GetControl() != null) && (almelixListControlBase.GetColumns().GetCount() > 0)))
+			if (almelixListControlBase.BoundRow() && ((almelixListControlBase.GetHostControl() != null) && (almelixListControlBase.Columns.GetCount() > 0)))
 			{
 				Visibility visibility = almelixListControlBase.GetItemVisibility(this.column.Index, this.rowIndex);
 				switch (visibility)
@@ -219,7 +223,7 @@ namespace App.WinForms.Internal
 					}
 					// A read-only check box is reported as ReadOnly instead of Focusable, never
 					// both.
-					if (almelixListControlBase.IsCheckBoxReadOnly())
+					if (almelixListControlBase.ReadOnly)
 					{
 						states |= AccessibleStates.ReadOnly;
 						break;
@@ -234,7 +238,7 @@ namespace App.WinForms.Internal
 			// A child element that is otherwise visible but has empty screen bounds is marked
 			// invisible. This keeps tools from reporting a check box or button that the layout did
 			// not place. Id 0, the cell itself, is left to the visibility check above.
-			if (((childId > 0) && ((states & AccessibleStates.Invisible) == AccessibleStates.None)) && this.GetBounds(childId, elementType, elementIndex).IsEmpty)
+			if (((childId > 0) && ((states & AccessibleStates.Invisible) == AccessibleStates.None)) && this.GetLocation(childId, elementType, elementIndex).IsEmpty)
 			{
 				states |= AccessibleStates.Invisible;
 			}
@@ -244,16 +248,16 @@ namespace App.WinForms.Internal
 		internal override string GetValue(int childId, AccessibleElement elementType, int elementIndex)
 		{
 			// Only the cell itself exposes a value; its child elements have none.
-			if (elementType != AccessibleElement.None)
+			if (elementType != AccessibleElement.Cell)
 			{
 				throw new COMException(null, -2147352573);
 			}
-			return this.rowAccessible.GetRowManager().GetAccessibleValue(elementType, this.column.Index, this.rowIndex);
+			return this.rowAccessible.ParentList.ProvideValue(elementType, this.column.Index, this.rowIndex);
 		}
 
 		internal override object Navigate(int childId, AccessibleElement elementType, int elementIndex, AccessibleNavigation navigation)
 		{
-			ListRowManager almelixListControlBase = this.rowAccessible.GetRowManager();
+			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
 			// In right-to-left layout, screen-left is the logical next column. Swapping Left and
 			// Right here means the column walks below can always work in logical index order.
 			if (almelixListControlBase.IsRightToLeft())
@@ -278,7 +282,7 @@ namespace App.WinForms.Internal
 							return 1;
 
 						case AccessibleNavigation.LastChild:
-							return this.GetChildCount();
+							return this.ChildCount();
 
 						case AccessibleNavigation.Up:
 							return this.GetCellAbove();
@@ -314,7 +318,7 @@ namespace App.WinForms.Internal
 						case AccessibleNavigation.LastChild:
 							return null;
 					}
-					if (!almelixListControlBase.IsDisplayed())
+					if (!almelixListControlBase.BoundRow())
 					{
 						return null;
 					}
@@ -322,7 +326,7 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override Accessibility.IAccessible Parent
+		internal override Accessibility.IAccessible ParentAccessible
 		{
 			get
 			{
@@ -336,14 +340,14 @@ namespace App.WinForms.Internal
 		/// one). GetChildId must keep this same order so that hit-test ids map back to the same
 		/// elements.
 		/// </summary>
-		internal override AccessibleElement GetChild(int index, ref int elementIndex)
+		internal override AccessibleElement GetAccessibleElement(int index, ref int elementIndex)
 		{
 			if (index == 0)
 			{
 				return AccessibleElement.Cell;
 			}
 			index--;
-			ListControlBase almelixListControlBase = this.rowAccessible.GetListControl();
+			ListControlBase almelixListControlBase = this.rowAccessible.ListControl;
 			if (almelixListControlBase.CheckedList && (this.column.Index == almelixListControlBase.CheckedListCol))
 			{
 				if (index == 0)
@@ -366,16 +370,16 @@ namespace App.WinForms.Internal
 
 		private AccessibleObjectBase GetPreviousCell(bool wrap)
 		{
-			ListControlBase almelixListControlBase = this.rowAccessible.GetListControl();
+			ListControlBase almelixListControlBase = this.rowAccessible.ListControl;
 			ListRowManager almelixListColumnControl = almelixListControlBase.GetRowManager();
-			ListColumnCollection almelixListColumnCollection = almelixListColumnControl.GetColumns();
+			ListColumnCollection almelixListColumnCollection = almelixListColumnControl.Columns;
 			int iPropertiesColumnCount = almelixListColumnCollection.GetCount();
 			int i;
 			for (i = this.column.Index - 1; i >= 0; i--)
 			{
 				if (almelixListColumnControl.IsRowRendered(i))
 				{
-					return almelixListColumnControl.GetColumn(i).GetCellAccessible(this.rowAccessible, this.rowIndex);
+					return almelixListColumnControl.GetColumn(i).GetAccessibleObject(this.rowAccessible, this.rowIndex);
 				}
 			}
 			// Wrapping moves to the last rendered column of the nearest displayable row above.
@@ -405,8 +409,8 @@ namespace App.WinForms.Internal
 					int num3 = almelixListColumnControl.GetLastVisibleRow(this.rowIndex - 1, 1);
 					if (num3 != -1)
 					{
-						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.GetParentAccessible(), num3);
-						return almelixListColumnControl.GetColumn(i).GetCellAccessible(adapter, num3);
+						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num3);
+						return almelixListColumnControl.GetColumn(i).GetAccessibleObject(adapter, num3);
 					}
 				}
 			}
@@ -415,17 +419,17 @@ namespace App.WinForms.Internal
 
 		private AccessibleObjectBase GetCellBelow()
 		{
-			ListControlBase almelixListControlBase = this.rowAccessible.GetListControl();
+			ListControlBase almelixListControlBase = this.rowAccessible.ListControl;
 			ListRowManager almelixListColumnControl = almelixListControlBase.GetRowManager();
 			// The row below exists only when this row is not the last one. Hidden rows are skipped
 			// by asking for the nearest displayable row from rowIndex + 1.
-			if (((almelixListColumnControl.GetColumns().GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex < (almelixListColumnControl.TotalRows() - 1)))
+			if (((almelixListColumnControl.Columns.GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex < (almelixListColumnControl.TotalRows() - 1)))
 			{
 				int num = almelixListColumnControl.GetLastVisibleRow(this.rowIndex + 1, 1);
 				if (num != -1)
 				{
-					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.GetParentAccessible(), num);
-					return this.column.GetCellAccessible(adapter, num);
+					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num);
+					return this.column.GetAccessibleObject(adapter, num);
 				}
 			}
 			return null;
@@ -433,16 +437,16 @@ namespace App.WinForms.Internal
 
 		private AccessibleObjectBase GetNextCell(bool wrap)
 		{
-			ListControlBase almelixListControlBase = this.rowAccessible.GetListControl();
+			ListControlBase almelixListControlBase = this.rowAccessible.ListControl;
 			ListRowManager almelixListColumnControl = almelixListControlBase.GetRowManager();
-			ListColumnCollection almelixListColumnCollection = almelixListColumnControl.GetColumns();
+			ListColumnCollection almelixListColumnCollection = almelixListColumnControl.Columns;
 			int iPropertiesColumnCount = almelixListColumnCollection.GetCount();
 			int i;
 			for (i = this.column.Index + 1; i < iPropertiesColumnCount; i++)
 			{
 				if (almelixListColumnControl.IsRowRendered(i))
 				{
-					return almelixListColumnControl.GetColumn(i).GetCellAccessible(this.rowAccessible, this.rowIndex);
+					return almelixListColumnControl.GetColumn(i).GetAccessibleObject(this.rowAccessible, this.rowIndex);
 				}
 			}
 			// Wrapping mirrors GetPreviousCell: it goes to the first rendered column of the next
@@ -470,8 +474,8 @@ namespace App.WinForms.Internal
 					int num3 = almelixListColumnControl.GetLastVisibleRow(this.rowIndex + 1, 1);
 					if (num3 != -1)
 					{
-						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.GetParentAccessible(), num3);
-						return almelixListColumnControl.GetColumn(i).GetCellAccessible(adapter, num3);
+						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num3);
+						return almelixListColumnControl.GetColumn(i).GetAccessibleObject(adapter, num3);
 					}
 				}
 			}
@@ -480,17 +484,17 @@ namespace App.WinForms.Internal
 
 		private AccessibleObjectBase GetCellAbove()
 		{
-			ListControlBase almelixListControlBase = this.rowAccessible.GetListControl();
+			ListControlBase almelixListControlBase = this.rowAccessible.ListControl;
 			ListRowManager almelixListColumnControl = almelixListControlBase.GetRowManager();
 			// There is no row above row 0. Otherwise the nearest displayable row at or before
 			// rowIndex - 1 is used.
-			if (((almelixListColumnControl.GetColumns().GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex > 0))
+			if (((almelixListColumnControl.Columns.GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex > 0))
 			{
 				int num = almelixListColumnControl.GetLastVisibleRow(this.rowIndex - 1, 1);
 				if (num != -1)
 				{
-					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.GetParentAccessible(), num);
-					return this.column.GetCellAccessible(adapter, num);
+					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num);
+					return this.column.GetAccessibleObject(adapter, num);
 				}
 			}
 			return null;
@@ -502,7 +506,7 @@ namespace App.WinForms.Internal
 			// is absent shifts the later ids down by one. Returning 0 means the hit landed on no
 			// child element, so the caller gets the cell.
 			int iCount = 1;
-			ListControlBase almelixListControlBase = this.rowAccessible.GetListControl();
+			ListControlBase almelixListControlBase = this.rowAccessible.ListControl;
 			if (almelixListControlBase.CheckedList && (this.column.Index == almelixListControlBase.CheckedListCol))
 			{
 				if (element == ListElement.CheckedListCheckBox)

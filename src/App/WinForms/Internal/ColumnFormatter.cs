@@ -21,7 +21,7 @@ namespace App.WinForms.Internal
 			this.format = format;
 			this.formatProvider = formatProvider;
 		}
-		public string FormatValue(int row, string nullText)
+		public string GetValue(int row, string nullText)
 		{
 			object obj = rowSource.a(row);
 			// DBNull is checked only for nullable columns; otherwise it goes to string.Format like
@@ -34,12 +34,12 @@ namespace App.WinForms.Internal
 			formatArgs[0] = obj;
 			return string.Format(formatProvider, format, formatArgs);
 		}
-		public void WriteValue(int row, string nullText, TextWriter writer)
+		public void GetValue(int row, string nullText, TextWriter writer)
 		{
 			object obj = rowSource.a(row);
 			if (isNullable && Convert.IsDBNull(obj))
 			{
-				// Writes the same text FormatValue would return, straight to the writer.
+				// Writes the same text the other GetValue would return, straight to the writer.
 				writer.Write(nullText);
 				return;
 			}

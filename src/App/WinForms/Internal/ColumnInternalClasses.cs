@@ -13,13 +13,13 @@ namespace App.WinForms.Internal
 
 		/// <summary>
 		/// With no data and a positive count, the typed field is taken from Values. With count 0 it
-		/// stays null until GetTypeCode runs again, and any read or write before that throws
+		/// stays null until OnValuesChanged runs, and any read or write before that throws
 		/// NullReferenceException.
 		/// </summary>
 		internal DecimalColumn(Type type, int count, Array data) : base(type, count, data) {
 			if (data == null) {
 				if (count > 0)
-					GetTypeCode();
+					OnValuesChanged();
 				return;
 			}
 			// The as cast yields null when Values is not a decimal array, so a mismatch shows only
@@ -35,7 +35,7 @@ namespace App.WinForms.Internal
 			return (double)values[index];
 		}
 
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			// Any value equal to ArgumentGuard.DecimalZero comes back as the one shared BoxedZero
 			// instance, not as a new box.
 			if (values[index] == ArgumentGuard.DecimalZero) return BoxedZero;
@@ -69,7 +69,7 @@ namespace App.WinForms.Internal
 			values[index] = value;
 		}
 
-		internal override void GetTypeCode() {
+		internal override void OnValuesChanged() {
 			values = Values as decimal[];
 		}
 
@@ -82,7 +82,7 @@ namespace App.WinForms.Internal
 		internal DoubleColumn(Type type, int count, Array data) : base(type, count, data) {
 			if (data == null) {
 				if (count > 0)
-					GetTypeCode();
+					OnValuesChanged();
 				return;
 			}
 			values = Values as double[];
@@ -100,7 +100,7 @@ namespace App.WinForms.Internal
 			return values[index];
 		}
 
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			// -0.0 equals 0, so negative zero is returned as the shared positive zero and written
 			// as 0.
 			if (values[index] == 0) return BoxedZero;
@@ -131,7 +131,7 @@ namespace App.WinForms.Internal
 			values[index] = value;
 		}
 
-		internal override void GetTypeCode() {
+		internal override void OnValuesChanged() {
 			values = Values as double[];
 		}
 
@@ -144,7 +144,7 @@ namespace App.WinForms.Internal
 		internal ShortColumn(Type type, int count, Array data) : base(type, count, data) {
 			if (data == null) {
 				if (count > 0)
-					GetTypeCode();
+					OnValuesChanged();
 				return;
 			}
 			values = Values as short[];
@@ -166,7 +166,7 @@ namespace App.WinForms.Internal
 			return values[index];
 		}
 
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			if (values[index] == 0) return BoxedZero;
 			return values[index];
 		}
@@ -187,7 +187,7 @@ namespace App.WinForms.Internal
 			values[index] = value;
 		}
 
-		internal override void GetTypeCode() {
+		internal override void OnValuesChanged() {
 			values = Values as short[];
 		}
 
@@ -200,7 +200,7 @@ namespace App.WinForms.Internal
 		internal IntColumn(Type type, int count, Array data) : base(type, count, data) {
 			if (data == null) {
 				if (count > 0)
-					GetTypeCode();
+					OnValuesChanged();
 				return;
 			}
 			values = Values as int[];
@@ -221,7 +221,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// There is no zero shortcut here, so every call returns a new box.
 		/// </summary>
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			return values[index];
 		}
 
@@ -242,7 +242,7 @@ namespace App.WinForms.Internal
 			values[index] = value;
 		}
 
-		internal override void GetTypeCode() {
+		internal override void OnValuesChanged() {
 			values = Values as int[];
 		}
 
@@ -258,7 +258,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// There is no typed field to rebind.
 		/// </summary>
-		internal override void GetTypeCode()  {
+		internal override void OnValuesChanged()  {
 		}
 	}
 
@@ -268,7 +268,7 @@ namespace App.WinForms.Internal
 		internal FloatColumn(Type type, int count, Array data) : base(type, count, data) {
 			if (data == null) {
 				if (count > 0)
-					GetTypeCode();
+					OnValuesChanged();
 				return;
 			}
 			values = Values as float[];
@@ -283,7 +283,7 @@ namespace App.WinForms.Internal
 			return values[index];
 		}
 
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			if (values[index] == 0) return BoxedZero;
 			return values[index];
 		}
@@ -309,7 +309,7 @@ namespace App.WinForms.Internal
 			values[index] = value;
 		}
 
-		internal override void GetTypeCode() {
+		internal override void OnValuesChanged() {
 			values = Values as float[];
 		}
 
@@ -322,7 +322,7 @@ namespace App.WinForms.Internal
 		internal StringColumn(Type type, int count, Array data) : base(type, count, data) {
 			if (data == null) {
 				if (count > 0)
-					GetTypeCode();
+					OnValuesChanged();
 				return;
 			}
 			values = Values as string[];
@@ -355,7 +355,7 @@ namespace App.WinForms.Internal
 			return base.CreateSortedView(array, type);
 		}
 
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			return values[index];
 		}
 
@@ -371,7 +371,7 @@ namespace App.WinForms.Internal
 			values[index] = value;
 		}
 
-		internal override void GetTypeCode() {
+		internal override void OnValuesChanged() {
 			values = Values as string[];
 		}
 	}
@@ -392,9 +392,9 @@ namespace App.WinForms.Internal
 		}
 
 		/// <summary>
-		/// Storage is sized to count before any row is copied. Values come over only when
-		/// source.IsValueType() is positive. DBNull rows set their bit and leave the slot
-		/// untouched, and otherwise the mask starts all clear.
+		/// Storage is sized to count before any row is copied. Values come over only when the
+		/// source has rows. DBNull rows set their bit and leave the slot untouched, and otherwise
+		/// the mask starts all clear.
 		/// </summary>
 		internal UnboundColumnData(Type type, int count, ArrayStorage storage, ColumnBase source) : base(type, count) {
 			valueStorage = storage;
@@ -403,9 +403,9 @@ namespace App.WinForms.Internal
 			flags |= 1;
 			if (count > 0) {
 				((ColumnBase)storage).SetLength(count);
-				if (source.IsValueType() > 0) {
+				if (source.GetRowCount() > 0) {
 					for (int row = 0; row < count; ++row) {
-						object value = source.GetRawValue(row);
+						object value = source.GetValue(row);
 						if (Convert.IsDBNull(value)) {
 							mask.SetBit(row, true);
 						} else {
@@ -446,12 +446,12 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override DataMode GetTypeCode() {
-			return ((ColumnBase)valueStorage).GetTypeCode();
+		internal override DataMode GetDataMode() {
+			return ((ColumnBase)valueStorage).GetDataMode();
 		}
 
 		internal override byte GetByte(int index) {
-			// Typed getters throw on a null row. GetBoolean gives DBNull.Value, GetString gives
+			// Typed getters throw on a null row. GetValue gives DBNull.Value, GetString gives
 			// nullText and WriteValue writes the format text instead.
 			if (nullMask.IsSet(index)) throw new InvalidCastException();
 			return ((ColumnBase)valueStorage).GetByte(index);
@@ -462,9 +462,9 @@ namespace App.WinForms.Internal
 			return ((ColumnBase)valueStorage).GetDateTime(index);
 		}
 	
-		internal override long GetInt64(int index) {
+		internal override long GetTicks(int index) {
 			if (nullMask.IsSet(index)) throw new InvalidCastException();
-			return ((ColumnBase)valueStorage).GetInt64(index);
+			return ((ColumnBase)valueStorage).GetTicks(index);
 		}
 	
 		internal override decimal GetDecimal(int index) {
@@ -487,9 +487,9 @@ namespace App.WinForms.Internal
 			return ((ColumnBase)valueStorage).GetInt32(index);
 		}
 
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			if (nullMask.IsSet(index)) return DBNull.Value;
-			return ((ColumnBase)valueStorage).GetBoolean(index);
+			return ((ColumnBase)valueStorage).GetValue(index);
 		}
 	
 		internal override IRowBuffer GetCursorForValue(HitTestFlags options, object value) {
@@ -524,7 +524,7 @@ namespace App.WinForms.Internal
 		internal override int FindValue(object value, int start, int count, ISpanLayout layout, bool fromEnd) {
 			// Indexed columns and starts inside the mapped range go through the base. Otherwise a
 			// DBNull search scans the mask and any other value scans storage.
-			if (this.IsIndexed() || (start < layout.MappedCount())) {
+			if (this.IsIndexed() || (start < layout.GetMappedCount())) {
 				return base.FindValue(value, start, count, layout, fromEnd);
 			} else if (Convert.IsDBNull(value)) {
 				if (fromEnd) {
@@ -542,7 +542,7 @@ namespace App.WinForms.Internal
 			nullMask.InsertGap(index, count);
 		}
 	
-		internal override bool IsNull(int index) {
+		internal override bool IsDBNull(int index) {
 			return nullMask.IsSet(index);
 		}
 	
@@ -561,7 +561,7 @@ namespace App.WinForms.Internal
 			nullMask.RemoveIndices(index, indices, count);
 		}
 
-		internal override bool SupportsCursor(HitTestFlags options) {
+		internal override bool HasCursor(HitTestFlags options) {
 			return false;
 		}
 	
@@ -650,15 +650,15 @@ namespace App.WinForms.Internal
 			this.sourceName = sourceName;
 		}
 
-		internal override int GetSourceIndex() {
+		internal override int GetBoundIndex() {
 			return sourceIndex;
 		}
 
-		internal override string GetSourceName() {
+		internal override string GetBoundName() {
 			return sourceName;
 		}
 
-		internal override DataMode GetTypeCode() {
+		internal override DataMode GetDataMode() {
 			return DataMode.Bound;
 		}
 
@@ -673,14 +673,14 @@ namespace App.WinForms.Internal
 		}
 	}
 
-	internal sealed class ListColumn : BoundColumnBase {
+	internal sealed class BoundListColumn : BoundColumnBase {
 		private IList	list;
 
 		/// <summary>
 		/// list must not be null because IsReadOnly is read from it at once. Bit 1024 records a
 		/// read-only list.
 		/// </summary>
-		internal ListColumn(Type type, int count, IList list) : base(type, count, 0, null) {
+		internal BoundListColumn(Type type, int count, IList list) : base(type, count, 0, null) {
 			if (type.IsAssignableFrom(typeof(DBNull))) {
 				flags |= 1;
 			}
@@ -701,7 +701,7 @@ namespace App.WinForms.Internal
 				int end = start + count;
 				// Rows at or past the mapped count use their index directly, and earlier rows are
 				// translated through the layout offset.
-				if (start >= layout.MappedCount()) {
+				if (start >= layout.GetMappedCount()) {
 					while (index < end) {
 						list[index] = null;
 						++index;
@@ -719,7 +719,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// The index goes straight into the list, with no layout mapping.
 		/// </summary>
-		public override object GetBoolean(int index) {
+		public override object GetValue(int index) {
 			return list[index];
 		}
 

@@ -12,6 +12,8 @@ namespace App.WinForms.Internal
 
 		private ListAccessible listAccessible;
 
+		private ComboButtonsAccessible buttonsAccessible;
+
 		internal ComboBoxAccessible(Almelix.WinForms.ListControls.itCombo combo) : base(combo)
 		{
 		}
@@ -35,7 +37,7 @@ namespace App.WinForms.Internal
 			EnsureAvailable();
 			EnsureInteractable(childId, element, index);
 			Almelix.WinForms.ListControls.itCombo combo = this.Combo;
-			ComboBoxState state = combo.GetOrCreateComboHelper();
+			ComboLayoutHelper state = combo.GetOrCreateComboHelper();
 			// Focus comes before toggling, so the drop-down opens on a focused control; a control
 			// that cannot take focus fails with a COM error instead.
 			if (!combo.Focused)
@@ -47,7 +49,7 @@ namespace App.WinForms.Internal
 				combo.Focus();
 			}
 			// Toggles the list: an open list closes and a closed one opens.
-			state.SetDroppedDown(!state.IsDroppedDown());
+			state.DroppedDown = !state.DroppedDown;
 		}
 
 		internal override object FocusedChild
@@ -85,7 +87,7 @@ namespace App.WinForms.Internal
 				throw new System.Runtime.InteropServices.COMException(null, -2147024809);
 			}
 			Almelix.WinForms.ListControls.itCombo combo = this.Combo;
-			ComboBoxState state = combo.GetOrCreateComboHelper();
+			ComboLayoutHelper state = combo.GetOrCreateComboHelper();
 			// An unbound helper has no layout, so the bounds stay empty and GetState then reports
 			// the element as invisible.
 			if (state.BoundRow())
@@ -97,7 +99,7 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					bounds = state.GetDropDownButtonBounds();
+					bounds = state.DropDownButtonBounds;
 				}
 				if (!bounds.IsEmpty)
 				{
@@ -140,7 +142,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal override int ChildCount()
 		{
-			if ((int)this.ComboState.GetButtonStyle() == 0)
+			if ((int)this.ComboState.DropDownStyle == 0)
 			{
 				return 2;
 			}
@@ -180,13 +182,13 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal override object HitTestObject(System.Drawing.Point point)
 		{
-			ComboBoxState state = this.ComboState;
+			ComboLayoutHelper state = this.ComboState;
 			if (!state.BoundRow())
 			{
 				return null;
 			}
 			Almelix.WinForms.ListControls.ListHitTest hit = state.HitTest2(point);
-			switch (hit.region)
+			switch (hit.Region)
 			{
 				// Any hit in the drop-down list area is reported as the list child, without going
 				// deeper.
@@ -204,7 +206,7 @@ namespace App.WinForms.Internal
 				case Almelix.WinForms.ListControls.ListRegion.ComboBorder:
 				case Almelix.WinForms.ListControls.ListRegion.ComboUnused:
 				{
-					switch (hit.element)
+					switch (hit.Element)
 					{
 						case Almelix.WinForms.ListControls.ListElement.EditText:
 						{
@@ -378,11 +380,11 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override Accessibility.IAccessible Parent
+		internal override Accessibility.IAccessible ParentAccessible
 		{
 			get
 			{
-				return base.Parent;
+				return base.ParentAccessible;
 			}
 		}
 
@@ -425,14 +427,14 @@ namespace App.WinForms.Internal
 				return Almelix.WinForms.Common.AccessibleElement.ComboEdit;
 			}
 			childId = checked(childId - 1);
-			ComboBoxState state = this.ComboState;
+			ComboLayoutHelper state = this.ComboState;
 			// The button slot exists only when the button style is non-zero, which matches
 			// ChildCount.
-			if ((int)state.GetButtonStyle() != 0)
+			if ((int)state.DropDownStyle != 0)
 			{
 				if (childId == 0)
 				{
-					if (state.IsUpDownStyle())
+					if (state.UpDown)
 					{
 						return Almelix.WinForms.Common.AccessibleElement.ComboUpDownButton;
 					}
@@ -456,7 +458,7 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal ComboBoxState ComboState
+		internal ComboLayoutHelper ComboState
 		{
 			get
 			{

@@ -16,6 +16,8 @@ namespace App.WinForms.Internal
 	/// </summary>
 	internal sealed partial class ComboButtonsAccessible : AccessibleObjectBase
 	{
+		private readonly ComboBoxAccessible parent;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="ComboButtonsAccessible"/> class.
 		/// </summary>
@@ -43,7 +45,7 @@ namespace App.WinForms.Internal
 			parent.EnsureAvailable();
 			ThrowIfUnavailable( childID, element, itemID );
 			// Elements other than the two buttons fall through the switch and do nothing.
-			ComboLayoutHelper c = parent.ComboHelper;
+			ComboLayoutHelper c = parent.ComboState;
 			switch ( element )
 			{
 				case AccessibleElement.ComboUpButton:
@@ -70,7 +72,7 @@ namespace App.WinForms.Internal
 			ComboLayoutHelper list = owner.GetOrCreateComboHelper();
 			// Without a bound row there is no layout to measure, so every element reports an empty
 			// rectangle.
-			if ( list.BoundRow )
+			if ( list.BoundRow() )
 			{
 				Rectangle bounds;
 				switch ( element )
@@ -99,7 +101,7 @@ namespace App.WinForms.Internal
 		/// Gets the number of children in the up-down button.
 		/// </summary>
 		/// <returns>The number of children in the up-down button.</returns>
-		internal override int GetChildCount()
+		internal override int ChildCount()
 		{
 			// Fixed at two, the up button (child 1) and the down button (child 2); child 0 is the
 			// container itself and is not counted.
@@ -135,13 +137,13 @@ namespace App.WinForms.Internal
 		/// <returns>An <see cref="int"/> representing the child at the specified point.</returns>
 		internal override object HitTest(Point point)
 		{
-			ComboLayoutHelper c = parent.ComboHelper;
+			ComboLayoutHelper c = parent.ComboState;
 			// With no bound row the buttons have no bounds, so no point can hit them.
-			if ( !c.BoundRow )
+			if ( !c.BoundRow() )
 				return null;
 
-			// The returned IDs match GetChild, with 1 for the up button and 2 for the down button;
-			// any other element returns null.
+			// The returned IDs match GetAccessibleElement, with 1 for the up button and 2 for the
+			// down button; any other element returns null.
 			ListHitTest info = c.HitTest2( point );
 			switch ( info.Element )
 			{
@@ -256,7 +258,7 @@ namespace App.WinForms.Internal
 		/// Gets the base accessible object.
 		/// </summary>
 		/// <value>The base accessible object.</value>
-		internal override IAccessible Parent
+		internal override IAccessible ParentAccessible
 		{
 			get
 			{
@@ -273,7 +275,7 @@ namespace App.WinForms.Internal
 		/// <exception cref="COMException">
 		/// If childID is not in the range [0,2] (E_INVALIDARG).
 		/// </exception>
-		internal override AccessibleElement GetChild(int childID, ref int itemID)
+		internal override AccessibleElement GetAccessibleElement(int childID, ref int itemID)
 		{
 			switch ( childID )
 			{

@@ -108,7 +108,7 @@ namespace App.WinForms.Internal
 
         protected override AccessibleObject CreateAccessibilityInstance()
         {
-            return combo.GetAccessibleInstance().a();
+            return combo.GetAccessibleInstance().ListChild;
         }
 
         /// <summary>

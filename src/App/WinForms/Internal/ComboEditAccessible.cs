@@ -36,10 +36,10 @@ namespace App.WinForms.Internal
 		internal override System.Drawing.Rectangle GetBounds(int childId, Almelix.WinForms.Common.AccessibleElement element, int index)
 		{
 			Almelix.WinForms.ListControls.itCombo combo = this.comboAccessible.Combo;
-			ComboBoxState state = combo.GetOrCreateComboHelper();
+			ComboLayoutHelper state = combo.GetOrCreateComboHelper();
 			if (state.BoundRow())
 			{
-				System.Drawing.Rectangle bounds = state.GetEditBounds();
+				System.Drawing.Rectangle bounds = state.EditTextBounds;
 				if (!bounds.IsEmpty)
 				{
 					return combo.RectangleToScreen(bounds);
@@ -55,13 +55,13 @@ namespace App.WinForms.Internal
 
 		internal override object HitTestObject(System.Drawing.Point point)
 		{
-			ComboBoxState state = this.comboAccessible.ComboState;
+			ComboLayoutHelper state = this.comboAccessible.ComboState;
 			if (!state.BoundRow())
 			{
 				return null;
 			}
 			// Only a hit on the edit text counts; any other point inside the combo returns null.
-			if (state.HitTest2(point).element == Almelix.WinForms.ListControls.ListElement.EditText)
+			if (state.HitTest2(point).Element == Almelix.WinForms.ListControls.ListElement.EditText)
 			{
 				return 0;
 			}
@@ -109,7 +109,7 @@ namespace App.WinForms.Internal
 			return this.comboAccessible.Combo.Text;
 		}
 
-		internal override Accessibility.IAccessible Parent
+		internal override Accessibility.IAccessible ParentAccessible
 		{
 			get
 			{

@@ -40,7 +40,7 @@ namespace App.WinForms.Internal {
         /// The nested finally blocks make sure the edit box is removed and the fields are released
         /// even if closing the drop-down throws.
         /// </summary>
-        internal override void ReleaseResources() {
+        internal override void Dispose() {
             try {
                 try {
                     this.CloseDropDown(false, false);
@@ -57,11 +57,11 @@ namespace App.WinForms.Internal {
                 owner = null;
                 editStateSnapshot = null;
                 editBox = null;
-                base.ReleaseResources();
+                base.Dispose();
             }
         }
 
-        internal string EditText {
+        internal string CueText {
             get {
                 return this.EditState.Text;
             }
@@ -78,7 +78,7 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal Color CueTextColor {
+        internal Color CueTextForeColor {
             get {
                 return this.EditState.CueTextColor;
             }
@@ -109,13 +109,13 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal Color HighlightColor2 {
+        internal Color EditHighlightBackColor {
             get {
-                return Properties.a(ComponentKey.ag, SystemColors.Highlight);
+                return Properties.GetColor(ComponentKey.ag, SystemColors.Highlight);
             }
             set {
-                if (this.HighlightColor2 != value) {
-                    Properties.a(ComponentKey.ag, value, SystemColors.Highlight);
+                if (this.EditHighlightBackColor != value) {
+                    Properties.SetColor(ComponentKey.ag, value, SystemColors.Highlight);
                     // Highlight colours are seen only while IsSelectionHighlighted is true, so
                     // only then is a repaint needed.
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsSelectionHighlighted()) {
@@ -125,13 +125,13 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal Color HighlightTextColor {
+        internal Color EditHighlightForeColor {
             get {
-                return Properties.a(ComponentKey.ah, SystemColors.HighlightText);
+                return Properties.GetColor(ComponentKey.ah, SystemColors.HighlightText);
             }
             set {
-                if (this.HighlightTextColor != value) {
-                    Properties.a(ComponentKey.ah, value, SystemColors.HighlightText);
+                if (this.EditHighlightForeColor != value) {
+                    Properties.SetColor(ComponentKey.ah, value, SystemColors.HighlightText);
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsSelectionHighlighted()) {
                         owner.PlaceBounds(editContentBounds);
                     }
@@ -139,18 +139,18 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal Image ThemeImage {
+        internal Image EditImage {
             get {
-                return Properties.bdc(ComponentKey.ai) as Image;
+                return Properties.GetObject(ComponentKey.ai) as Image;
             }
             set {
-                if (Properties.a(ComponentKey.ai, value)) {
-                    owner.CanLayout();
+                if (Properties.SetObject(ComponentKey.ai, value)) {
+                    owner.UpdateMetrics();
                 }
             }
         }
 
-        internal string HasPrimaryKeyColumn {
+        internal string Text {
             get {
                 return this.EditState.CueText;
             }
@@ -165,7 +165,7 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal bool GetMaxBorderWidth {
+        internal bool HasFocus {
             get {
                 return editBox != null && editBox.Focused;
             }
@@ -177,13 +177,13 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal bool Bounds {
+        internal bool UpDown {
             get {
                 return (Flags & 131072) != 0;
             }
-            // Turning this on closes the drop-down. IsDropped cannot be set while it is on.
+            // Turning this on closes the drop-down. DroppedDown cannot be set while it is on.
             set {
-                if (this.Bounds != value) {
+                if (this.UpDown != value) {
                     if (value) {
                         Flags |= 131072;
                         this.CloseDropDown(true, true);
@@ -191,12 +191,12 @@ namespace App.WinForms.Internal {
                     else {
                         Flags &= -131073;
                     }
-                    owner.CanLayout();
+                    owner.UpdateMetrics();
                 }
             }
         }
 
-        internal ContextMenu ListContextMenu {
+        internal ContextMenu EditMenu {
             get {
                 return this.EditState.ContextMenu;
             }
@@ -205,7 +205,7 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal ContextMenuStrip ListContextMenuStrip {
+        internal ContextMenuStrip EditMenuStrip {
             get {
                 return this.EditState.ContextMenuStrip;
             }
@@ -214,7 +214,7 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal bool IsAutoFindSuspended {
+        internal bool LimitToList {
             get {
                 return (Flags & 512) != 0;
             }
@@ -227,23 +227,23 @@ namespace App.WinForms.Internal {
             }
         }
 
-        protected override void GetHeaderHeight() {
+        protected override void ListIndexChanged() {
             this.ClearTypeAhead();
             this.SyncTextFromSelection();
             this.AllowUserSort();
         }
 
-        internal string FormatString {
+        internal string EditFormat {
             get {
-                return Properties.bdc(ComponentKey.ad) as string;
+                return Properties.GetObject(ComponentKey.ad) as string;
             }
             // A new format clears bit 16 and the cached pattern and indexes, so the next text
             // lookup parses it again.
             set {
-                if (Properties.a(ComponentKey.ad, value)) {
+                if (Properties.SetObject(ComponentKey.ad, value)) {
                     stateFlags &= -17;
-                    Properties.bde(ComponentKey.ae);
-                    Properties.bde(ComponentKey.af);
+                    Properties.Remove(ComponentKey.ae);
+                    Properties.Remove(ComponentKey.af);
                     this.ClearTypeAhead();
                     this.SyncTextFromSelection();
                     this.AllowUserSort();
@@ -253,31 +253,31 @@ namespace App.WinForms.Internal {
 
         internal ListDropDownAutoResizeMethod DropDownAutoResizeMethod {
             get {
-                return (ListDropDownAutoResizeMethod)Properties.a(ComponentKey.aa, 0);
+                return (ListDropDownAutoResizeMethod)Properties.GetInt(ComponentKey.aa, 0);
             }
             set {
                 // Switching to None keeps the last computed width, so no layout is needed.
-                if (Properties.a(ComponentKey.aa, value, 0) && value != ListDropDownAutoResizeMethod.None) {
-                    owner.CanLayout();
+                if (Properties.SetEnum(ComponentKey.aa, value, 0) && value != ListDropDownAutoResizeMethod.None) {
+                    owner.UpdateMetrics();
                 }
             }
         }
 
         internal DropDownPosition DropDownPosition {
             get {
-                return (DropDownPosition)Properties.a(ComponentKey.ac);
+                return (DropDownPosition)Properties.GetInt(ComponentKey.ac);
             }
             set {
-                if (Properties.a(ComponentKey.ac, value)) {
+                if (Properties.SetEnum(ComponentKey.ac, value)) {
                     ComboDropDown dropDown = this.DropDown;
                     if (dropDown != null) {
-                        dropDown.a(owner, value, HeaderBounds.Size);
+                        dropDown.PositionDropDown(owner, value, HeaderBounds.Size);
                     }
                 }
             }
         }
 
-        internal int RemoveRow {
+        internal int DropDownWidth {
             get {
                 return dropDownWidth;
             }
@@ -290,24 +290,24 @@ namespace App.WinForms.Internal {
                 if (dropDownWidth != value) {
                     ArgumentGuard.d(value, "value");
                     dropDownWidth = value;
-                    owner.CanLayout();
+                    owner.UpdateMetrics();
                     owner.OnDropDownWidthChanged(EventArgs.Empty);
                 }
             }
         }
 
-        internal bool IsDropped {
+        internal bool DroppedDown {
             get {
                 return this.DropDown != null;
             }
-            // Opening requires a style other than Simple, Bounds off, and an enabled, focused
+            // Opening requires a style other than Simple, UpDown off, and an enabled, focused
             // owner. Closing has no preconditions.
             set {
                 if (value) {
                     if (dropDownStyle == ComboBoxStyle.Simple) {
                         throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.DropDownStyleNotSimpleMsg));
                     }
-                    if (this.Bounds) {
+                    if (this.UpDown) {
                         throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.UpDownNotTrueMsg));
                     }
                     this.EnsureReady();
@@ -318,7 +318,7 @@ namespace App.WinForms.Internal {
                         throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ControlNotFocusedMsg));
                     }
                 }
-                if (this.IsDropped != value) {
+                if (this.DroppedDown != value) {
                     this.ToggleDropDown();
                 }
             }
@@ -348,7 +348,7 @@ namespace App.WinForms.Internal {
         }
 
         private bool CanDropDown() {
-            if (dropDownStyle == ComboBoxStyle.Simple || this.Bounds || !this.IsListVisible() || !owner.Enabled || !owner.Focused) {
+            if (dropDownStyle == ComboBoxStyle.Simple || this.UpDown || !this.BoundRow() || !owner.Enabled || !owner.Focused) {
                 return false;
             }
             return true;
@@ -356,7 +356,7 @@ namespace App.WinForms.Internal {
 
         internal ComboDropDown DropDown {
             get {
-                return Properties.bdc(ComponentKey.ab) as ComboDropDown;
+                return Properties.GetObject(ComponentKey.ab) as ComboDropDown;
             }
         }
 
@@ -383,13 +383,13 @@ namespace App.WinForms.Internal {
             pendingIndex = -1;
             ComboDropDown dropDown = this.DropDown;
             if (dropDown != null) {
-                MessageHook hook = Properties.bdc(ComponentKey.au) as MessageHook;
+                MessageHook hook = Properties.GetObject(ComponentKey.au) as MessageHook;
                 hook.RemoveCallback(new MessageHook.MessageCallback(this.OnHookMouseDown));
                 hook.Dispose();
                 // The drop-down is removed from Properties before Hide, Close and Dispose.
-                // IsDropped is therefore already false in any handler those raise.
-                Properties.bde(ComponentKey.au);
-                Properties.bde(ComponentKey.ab);
+                // DroppedDown is therefore already false in any handler those raise.
+                Properties.Remove(ComponentKey.au);
+                Properties.Remove(ComponentKey.ab);
                 dropDown.MouseDown -= new MouseEventHandler(this.OnDropDownMouseDown);
                 dropDown.MouseUp -= new MouseEventHandler(this.OnDropDownMouseUp);
                 dropDown.Hide();
@@ -404,7 +404,7 @@ namespace App.WinForms.Internal {
                 }
                 this.ClearResizeState();
                 if (refresh) {
-                    owner.IsLayoutReadyCore();
+                    owner.UpdateLayout();
                 }
                 if (raiseEvent) {
                     owner.OnListHidden(EventArgs.Empty);
@@ -412,14 +412,14 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal void FilteredCount() {
+        internal void OnPaintBackAdd() {
             ComboDropDown dropDown = this.DropDown;
             if (dropDown != null) {
                 dropDown.InvalidateIfNeeded();
             }
         }
 
-        internal void SetDropDownBounds(Rectangle bounds) {
+        internal void OnPaintWorkArea(Rectangle bounds) {
             ComboDropDown dropDown = this.DropDown;
             if (dropDown != null) {
                 dropDown.InvalidateRegion(bounds);
@@ -448,9 +448,9 @@ namespace App.WinForms.Internal {
                     }
                 }
                 dropDown = new ComboDropDown(owner, this.DropDownPosition, HeaderBounds.Size);
-                Properties.a(ComponentKey.ab, dropDown);
+                Properties.SetObject(ComponentKey.ab, dropDown);
                 MessageHook hook = new MessageHook();
-                Properties.a(ComponentKey.au, hook);
+                Properties.SetObject(ComponentKey.au, hook);
                 dropDown.MouseDown += new MouseEventHandler(this.OnDropDownMouseDown);
                 dropDown.MouseUp += new MouseEventHandler(this.OnDropDownMouseUp);
                 hook.AddCallback(new MessageHook.MessageCallback(this.OnHookMouseDown));
@@ -469,8 +469,8 @@ namespace App.WinForms.Internal {
                     if (failed) {
                         hook.RemoveCallback(new MessageHook.MessageCallback(this.OnHookMouseDown));
                         hook.Dispose();
-                        Properties.bde(ComponentKey.au);
-                        Properties.bde(ComponentKey.ab);
+                        Properties.Remove(ComponentKey.au);
+                        Properties.Remove(ComponentKey.ab);
                         dropDown.MouseDown -= new MouseEventHandler(this.OnDropDownMouseDown);
                         dropDown.MouseUp -= new MouseEventHandler(this.OnDropDownMouseUp);
                         dropDown.Hide();
@@ -483,7 +483,7 @@ namespace App.WinForms.Internal {
         }
 
         private void ToggleDropDown() {
-            if (this.IsDropped) {
+            if (this.DroppedDown) {
                 this.CloseDropDown(true, true);
                 return;
             }
@@ -513,7 +513,7 @@ namespace App.WinForms.Internal {
             switch (keyCode) {
                 case Keys.Return:
                 case Keys.Escape:
-                    if ((keyData & Keys.Control) == 0 && dropDownStyle != ComboBoxStyle.Simple && this.IsDropped) {
+                    if ((keyData & Keys.Control) == 0 && dropDownStyle != ComboBoxStyle.Simple && this.DroppedDown) {
                         return true;
                     }
                     return false;
@@ -581,7 +581,7 @@ namespace App.WinForms.Internal {
                     index = pendingIndex;
                     if (keyCode == Keys.Return && index != -1 && !this.IsRowHidden(index)) {
                         changed = this.SetCurrentRowCore(index);
-                        if (!this.IsReadOnly()) {
+                        if (!this.ReadOnly) {
                             this.ChangeRowSelection(index, false, false, ListUserAction.DialogKey, '\0', keyData, false, changed);
                         }
                         else if (changed) {
@@ -625,12 +625,12 @@ namespace App.WinForms.Internal {
                     if (dropDownStyle == ComboBoxStyle.DropDownList) {
                         return base.HandleNavigationKey(keyData);
                     }
-                    if (this.IsReadOnly()) {
+                    if (this.ReadOnly) {
                         return true;
                     }
-                    // Under IsAutoFindSuspended, Delete goes through DeleteText so the result must
+                    // Under LimitToList, Delete goes through DeleteText so the result must
                     // still match a row.
-                    if (this.IsAutoFindSuspended && this.DeleteText(false, ListUserAction.KeyDown, '\0', keyData)) {
+                    if (this.LimitToList && this.DeleteText(false, ListUserAction.KeyDown, '\0', keyData)) {
                         return true;
                     }
                     return false;
@@ -660,14 +660,14 @@ namespace App.WinForms.Internal {
                 base.SearchByKey(keyChar, modifiers);
                 return;
             }
-            if (this.IsReadOnly()) {
+            if (this.ReadOnly) {
                 e.Handled = true;
                 return;
             }
-            // Backspace is handled here only under IsAutoFindSuspended. Otherwise it edits the
+            // Backspace is handled here only under LimitToList. Otherwise it edits the
             // text normally.
             if (key == Keys.Back) {
-                if (this.IsAutoFindSuspended && this.DeleteText(true, ListUserAction.EditText, keyChar, modifiers)) {
+                if (this.LimitToList && this.DeleteText(true, ListUserAction.EditText, keyChar, modifiers)) {
                     e.Handled = true;
                     return;
                 }
@@ -677,38 +677,38 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal void CheckedRowCount2() {
+        internal void OnBackColorChangedUIParent() {
             if (editBox != null) {
                 editBox.BackColor = owner.BackColor;
             }
         }
 
-        internal void InvalidateDropDown() {
+        internal void OnContextMenuChangedUIParent() {
             ComboDropDown dropDown = this.DropDown;
             if (dropDown != null) {
                 dropDown.SyncContextMenu();
             }
         }
 
-        internal void GetColumnSetWidthRatio() {
+        internal void OnContextMenuStripChangedUIParent() {
             ComboDropDown dropDown = this.DropDown;
             if (dropDown != null) {
                 dropDown.SyncContextMenuStrip();
             }
         }
 
-        internal void HideIfDisabled() {
+        internal void OnEnabledChangedUIParent() {
             if (!owner.Enabled) {
                 this.CloseDropDown(true, true);
             }
         }
 
-        internal void SyncEditForeColor() {
+        internal void OnForeColorChangedUIParent() {
             this.EditState.ForeColor = owner.ForeColor;
         }
 
-        internal override void BoundRow() {
-            base.BoundRow();
+        internal override void ReleaseTransientState() {
+            base.ReleaseTransientState();
             this.CloseDropDown(true, true);
         }
 
@@ -752,7 +752,7 @@ namespace App.WinForms.Internal {
                         break;
                 }
                 // The repeat timer is created once and reused, and is stopped in CloseDropDown,
-                // UpdateHotTracking and IsPendingSort.
+                // UpdateHotTracking and ResetScrollState.
                 if (repeat) {
                     if (RefreshTimer == null) {
                         RefreshTimer = new Timer();
@@ -773,7 +773,7 @@ namespace App.WinForms.Internal {
         /// after that runs at 50 ms, and the timer stops once row is no longer below last.
         /// </summary>
         private void PressDownButton(ref bool repeat, ref int interval) {
-            if (rowCount == 0 || this.IsReadOnly()) {
+            if (rowCount == 0 || this.ReadOnly) {
                 return;
             }
             int row = selectedIndex;
@@ -805,7 +805,7 @@ namespace App.WinForms.Internal {
         /// Mirror of PressDownButton. Repeating stops once row is no longer above first.
         /// </summary>
         private void PressUpButton(ref bool repeat, ref int interval) {
-            if (rowCount == 0 || this.IsReadOnly()) {
+            if (rowCount == 0 || this.ReadOnly) {
                 return;
             }
             int row = selectedIndex;
@@ -836,11 +836,11 @@ namespace App.WinForms.Internal {
         internal override void OnMouseWheelScroll(MouseEventArgs e) {
             // In Simple style, or while dropped, the wheel scrolls the list instead of changing
             // the selection.
-            if (dropDownStyle == ComboBoxStyle.Simple || this.IsDropped) {
+            if (dropDownStyle == ComboBoxStyle.Simple || this.DroppedDown) {
                 base.OnMouseWheelScroll(e);
                 return;
             }
-            if (rowCount > 0 && !this.IsReadOnly()) {
+            if (rowCount > 0 && !this.ReadOnly) {
                 // With no selection, any wheel direction selects the next row from index 0.
                 // Otherwise a negative delta moves down and a positive one moves up. Each move
                 // raises SelectedIndexChanging, which can cancel it.
@@ -881,9 +881,9 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal void SyncEditReadOnly() {
+        internal void OnReadOnlyChangedUIParent() {
             if (editBox != null) {
-                editBox.ReadOnly = this.IsReadOnly();
+                editBox.ReadOnly = this.ReadOnly;
             }
         }
 
@@ -891,7 +891,7 @@ namespace App.WinForms.Internal {
         /// The box is hidden first and shown again only with a non-zero text area, and it takes
         /// focus back if the owner had it.
         /// </summary>
-        internal void UpdateEditBoxVisibility() {
+        internal void OnRightToLeftChangedUIParent() {
             if (editBox != null) {
                 editBox.Visible = false;
                 if (editTextBounds.Width > 0) {
@@ -903,7 +903,7 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal void HideIfInvisible() {
+        internal void OnVisibleChangedUIParent() {
             if (!owner.Visible) {
                 this.CloseDropDown(true, true);
             }
@@ -957,8 +957,8 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal void SelectNextRow(ListUserAction action) {
-            if (rowCount == 0 || this.IsReadOnly()) {
+        internal void ClickDownButton(ListUserAction action) {
+            if (rowCount == 0 || this.ReadOnly) {
                 return;
             }
             int row = selectedIndex;
@@ -973,8 +973,8 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal void SelectPreviousRow(ListUserAction action) {
-            if (rowCount == 0 || this.IsReadOnly()) {
+        internal void ClickUpButton(ListUserAction action) {
+            if (rowCount == 0 || this.ReadOnly) {
                 return;
             }
             int row = selectedIndex;
@@ -1034,7 +1034,7 @@ namespace App.WinForms.Internal {
                         state = ElementState.Normal;
                     }
                 }
-                paintManager.DispatchDrawComboEditImage(new DrawImageArgs(paintManager, graphics, bounds, state, this.ThemeImage, ImageRenderMethod.MiddleCenterBestFit));
+                paintManager.DispatchDrawComboEditImage(new DrawImageArgs(paintManager, graphics, bounds, state, this.EditImage, ImageRenderMethod.MiddleCenterBestFit));
             }
             if (dropDownStyle == ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized()) {
                 bounds = editContentBounds;
@@ -1073,8 +1073,8 @@ namespace App.WinForms.Internal {
                         }
                         else {
                             if (highlighted) {
-                                textColor = this.HighlightTextColor;
-                                backColor = this.HighlightColor2;
+                                textColor = this.EditHighlightForeColor;
+                                backColor = this.EditHighlightBackColor;
                             }
                             else {
                                 textColor = editState.ForeColor;
@@ -1082,7 +1082,7 @@ namespace App.WinForms.Internal {
                             text = editState.CueText;
                         }
                     }
-                    TextStyle textStyle = new TextStyle(paintManager.Font, textColor, TextFormatSpec.a(), TextRenderMethod.Default);
+                    TextStyle textStyle = new TextStyle(paintManager.Font, textColor, TextFormatSpec.WordBreakTextFormat, TextRenderMethod.Default);
                     if (state == ElementState.Disabled) {
                         textStyle.TextColor = SystemColors.GrayText;
                     }
@@ -1093,7 +1093,7 @@ namespace App.WinForms.Internal {
                     // stored find row is the selected row and the text still starts with the
                     // matched prefix. matchLength is prefixLength - 1.
                     if (!designMode && paintManager.focusedValue && text != null && this.AutoFindMethod == ListAutoFindMethod.TypeAhead) {
-                        findRow = Properties.a(ComponentKey.e, -1);
+                        findRow = Properties.GetInt(ComponentKey.TypeAheadRow, -1);
                         if (findRow >= 0 && findRow < rowCount && findRow == selectedIndex) {
                             prefixLength = 0;
                             if (this.MatchPrefix(text, ref prefixLength)) {
@@ -1109,7 +1109,7 @@ namespace App.WinForms.Internal {
                         textBounds.Inflate(-2, 0);
                     }
                     DrawComboEditEventArgs drawArgs = new DrawComboEditEventArgs(paintManager, graphics, textStyle, bounds, textBounds, cueVisible, this.GetIndentLevel(), highlighted, backColor, state, text, indicator, matchLength);
-                    if (((ListRowManager)this).GetColumnSetWidthRatio()) {
+                    if ((Flags & 64) != 0) {
                         owner.OnDrawComboEdit(drawArgs);
                         if (!drawArgs.Handled) {
                             drawArgs.Draw();
@@ -1125,7 +1125,7 @@ namespace App.WinForms.Internal {
                 ElementState upState = ElementState.Normal;
                 // In up/down mode both halves are drawn together whenever either one meets the
                 // clip.
-                if (this.Bounds) {
+                if (this.UpDown) {
                     if (clip.IntersectsWith(bounds) || clip.IntersectsWith(downButtonBounds)) {
                         ElementState downState = ElementState.Normal;
                         if (!designMode && state != ElementState.Disabled) {
@@ -1185,13 +1185,13 @@ namespace App.WinForms.Internal {
         /// and while the list is open.
         /// </summary>
         private bool IsSelectionHighlighted() {
-            if ((stateFlags & 64) != 0 || dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized() || !owner.Focused || this.IsDropped) {
+            if ((stateFlags & 64) != 0 || dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized() || !owner.Focused || this.DroppedDown) {
                 return false;
             }
             return true;
         }
 
-        protected override void IsPendingSort() {
+        protected override void ResetScrollState() {
             stateFlags &= -2;
             if (RefreshTimer != null && RefreshTimer.Enabled) {
                 RefreshTimer.Enabled = false;
@@ -1203,13 +1203,13 @@ namespace App.WinForms.Internal {
             if (editBox != null) {
                 editBox.ClearNativeState();
             }
-            base.IsPendingSort();
+            base.ResetScrollState();
         }
 
         internal override void ResetLayout() {
             stateFlags &= -385;
             // Bounds are cleared only after a layout has completed. Bit 32 is set at the end of
-            // AlternatingRows.
+            // PerformLayout.
             if ((stateFlags & 32) != 0) {
                 base.ResetLayout();
                 dropDownButtonBounds = Rectangle.Empty;
@@ -1247,13 +1247,13 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal Rectangle ButtonsBounds {
+        internal Rectangle UpDownBounds {
             get {
                 return Rectangle.Union(dropDownButtonBounds, downButtonBounds);
             }
         }
 
-        internal override void AlternatingRows() {
+        internal override void PerformLayout() {
             // Bit 4096 guards re-entry. Setting owner.Height below can raise a layout that calls
             // back into this method.
             if (this.IsHeaderVisible() || (stateFlags & 4096) != 0) {
@@ -1275,7 +1275,7 @@ namespace App.WinForms.Internal {
                 int editHeight = owner.GetDefaultHeight();
                 clientBounds = owner.ClientRectangle;
                 int index;
-                // None keeps the width set through RemoveRow, and Control uses the client width.
+                // None keeps the width set through DropDownWidth, and Control uses the client width.
                 // Otherwise the width is the sum of the column widths that are not -1, plus 2.
                 // With no such column it falls back to the client width.
                 if (resizeMethod == ListDropDownAutoResizeMethod.None) {
@@ -1304,7 +1304,7 @@ namespace App.WinForms.Internal {
                     }
                 }
                 if (style == ComboBoxStyle.Simple) {
-                    if (((ListRowManager)this).FilteredCount()) {
+                    if (this.GetFilterEnabled()) {
                         switch (owner.Dock) {
                             case DockStyle.Left:
                             case DockStyle.Right:
@@ -1401,9 +1401,9 @@ namespace App.WinForms.Internal {
                             available = 0;
                         }
                         else {
-                            if (this.Bounds) {
+                            if (this.UpDown) {
                                 half = button.Height / 2;
-                                // When Bounds is true the button splits into an up half and a down
+                                // When UpDown is true the button splits into an up half and a down
                                 // half. With an odd height such as 19, half is 9 and the middle
                                 // pixel row belongs to neither half.
                                 buttonBounds = Rectangle.FromLTRB(button.X, button.Y, button.Right, checked(button.Y + half));
@@ -1419,7 +1419,7 @@ namespace App.WinForms.Internal {
                         }
                     }
                 }
-                Image image = this.ThemeImage;
+                Image image = this.EditImage;
                 if (image != null) {
                     if (available <= 2) {
                         available = 0;
@@ -1540,7 +1540,7 @@ namespace App.WinForms.Internal {
                 }
                 ComboDropDown dropDown = this.DropDown;
                 if (dropDown != null) {
-                    dropDown.a(owner, this.DropDownPosition, HeaderBounds.Size);
+                    dropDown.PositionDropDown(owner, this.DropDownPosition, HeaderBounds.Size);
                 }
                 // The event fires only if this layout changed the width, for example through
                 // autosizing.
@@ -1555,7 +1555,7 @@ namespace App.WinForms.Internal {
         }
 
         internal override ListHitTest HitTest2(Point screenPoint) {
-            if (!this.IsListVisible()) {
+            if (!this.BoundRow()) {
                 return new ListHitTest(ListRegion.None);
             }
             return this.HitTestCore(screenPoint);
@@ -1568,7 +1568,7 @@ namespace App.WinForms.Internal {
             return this.HitTestCore(screenPoint);
         }
 
-        protected override ListHitTest HitTestMouse() {
+        protected override ListHitTest GetCurrentHitTestInfo() {
             if (!owner.CanRepaint()) {
                 return new ListHitTest(ListRegion.None);
             }
@@ -1598,7 +1598,7 @@ namespace App.WinForms.Internal {
                 point = owner.PointToClient(screenPoint);
             }
             if (dropDownButtonBounds.Contains(point)) {
-                if (this.Bounds) {
+                if (this.UpDown) {
                     return new ListHitTest(ListRegion.Combo, ListElement.UpButton, dropDownButtonBounds, dropDownButtonBounds);
                 }
                 return new ListHitTest(ListRegion.Combo, ListElement.DropDownButton, dropDownButtonBounds, dropDownButtonBounds);
@@ -1630,13 +1630,11 @@ namespace App.WinForms.Internal {
             return new ListHitTest(ListRegion.None);
         }
 
-        protected override int CurrentHitTest2 {
-            get {
-                if (pendingIndex != -1) {
-                    return pendingIndex;
-                }
-                return base.CurrentHitTest2;
+        protected override int GetFocusedRow() {
+            if (pendingIndex != -1) {
+                return pendingIndex;
             }
+            return base.GetFocusedRow();
         }
 
         /// <summary>
@@ -1649,7 +1647,7 @@ namespace App.WinForms.Internal {
             if (rowCount == 0 || columns.nd == 0) {
                 return null;
             }
-            string format = this.FormatString;
+            string format = this.EditFormat;
             int index;
             if (ArgumentGuard.bdr(format)) {
                 string pattern = null;
@@ -1660,8 +1658,8 @@ namespace App.WinForms.Internal {
                     this.ParseFormatString(format, ref pattern, ref columnIndexes);
                 }
                 else {
-                    pattern = Properties.bdc(ComponentKey.af) as string;
-                    columnIndexes = Properties.bdc(ComponentKey.ae) as int[];
+                    pattern = Properties.GetObject(ComponentKey.af) as string;
+                    columnIndexes = Properties.GetObject(ComponentKey.ae) as int[];
                 }
                 if (pattern != null && columnIndexes != null) {
                     int count = columnIndexes.Length;
@@ -1687,57 +1685,47 @@ namespace App.WinForms.Internal {
                 }
                 return null;
             }
-            index = this.CurrentIndex();
+            index = this.CurrentIndex;
             if (index == -1 || index >= columns.nd) {
                 return null;
             }
             return columns.ng[index].a(uiText);
         }
 
-        protected override bool CanEditContent {
-            get {
-                return dropDownStyle != ComboBoxStyle.DropDownList || this.IsDropped;
-            }
+        protected override bool CanEditContent() {
+            return dropDownStyle != ComboBoxStyle.DropDownList || this.DroppedDown;
         }
 
-        protected override BorderStyle ListBorderStyle {
-            get {
-                if (dropDownStyle == ComboBoxStyle.Simple) {
-                    return owner.BorderStyle;
-                }
-                return BorderStyle.FixedSingle;
+        protected override BorderStyle GetBorderStyle() {
+            if (dropDownStyle == ComboBoxStyle.Simple) {
+                return owner.BorderStyle;
             }
+            return BorderStyle.FixedSingle;
         }
 
         /// <summary>
         /// A focused, dropped DropDownList shows scroll bars only as needed, any other focused
         /// state always shows them, and an unfocused control shows none.
         /// </summary>
-        internal override ScrollMode ScrollBarMode {
-            get {
-                if (owner.Focused) {
-                    if (dropDownStyle == ComboBoxStyle.DropDownList && this.IsDropped) {
-                        return ScrollMode.Auto;
-                    }
-                    return ScrollMode.Always;
+        internal override ScrollMode GetFocusMode() {
+            if (owner.Focused) {
+                if (dropDownStyle == ComboBoxStyle.DropDownList && this.DroppedDown) {
+                    return ScrollMode.Auto;
                 }
-                return ScrollMode.Off;
+                return ScrollMode.Always;
             }
+            return ScrollMode.Off;
         }
 
-        protected override int GetDefaultIndex {
-            get {
-                return pendingIndex;
-            }
+        protected override int GetDefaultIndex() {
+            return pendingIndex;
         }
 
-        internal override Control ListHost {
-            get {
-                if (dropDownStyle == ComboBoxStyle.Simple) {
-                    return owner;
-                }
-                return this.DropDown;
+        internal override Control GetHostControl() {
+            if (dropDownStyle == ComboBoxStyle.Simple) {
+                return owner;
             }
+            return this.DropDown;
         }
 
         /// <summary>
@@ -1760,7 +1748,7 @@ namespace App.WinForms.Internal {
             }
         }
 
-        protected override void CurrentRow2() {
+        protected override void OnBindingMemberChanged() {
             owner.OnEditMemberChanged(EventArgs.Empty);
         }
 
@@ -1791,11 +1779,11 @@ namespace App.WinForms.Internal {
         /// <summary>
         /// The row order is reversed. Example: 10 rows, pending 2 becomes 7.
         /// </summary>
-        protected override void IsRedrawSuspended() {
+        protected override void OnRowsReversed() {
             if (pendingIndex != -1) {
                 pendingIndex = checked(rowCount - 1 - pendingIndex);
             }
-            base.IsRedrawSuspended();
+            base.OnRowsReversed();
         }
 
         /// <summary>
@@ -1877,10 +1865,8 @@ namespace App.WinForms.Internal {
             base.OnColumnChanged(index);
         }
 
-        protected override bool GetDataMember {
-            get {
-                return dropDownStyle == ComboBoxStyle.DropDownList;
-            }
+        protected override bool IsListStyle() {
+            return dropDownStyle == ComboBoxStyle.DropDownList;
         }
 
         /// <summary>
@@ -1923,7 +1909,7 @@ namespace App.WinForms.Internal {
         /// </summary>
         protected override bool IsEditable {
             get {
-                if (this.FormatString == null) {
+                if (this.EditFormat == null) {
                     if (ArgumentGuard.bdr(BindingInfo.BindingMember)) {
                         if (BoundColumn != null) {
                             if (ItemIndexes == null || ItemIndexes[BoundColumn.Index] == 0) {
@@ -1932,7 +1918,7 @@ namespace App.WinForms.Internal {
                         }
                         return false;
                     }
-                    int column = this.CurrentIndex();
+                    int column = this.CurrentIndex;
                     if (column != -1 && column < Columns2.nd) {
                         if (ItemIndexes == null || ItemIndexes[column] == 0) {
                             return true;
@@ -1949,7 +1935,7 @@ namespace App.WinForms.Internal {
                 return;
             }
             ListHitTest previous = HitTest;
-            ListHitTest current = this.HitTestMouse();
+            ListHitTest current = this.GetCurrentHitTestInfo();
             bool changed = false;
             bool focusEnabled = this.FocusRectEnabled();
             bool oldNone = false;
@@ -2023,12 +2009,12 @@ namespace App.WinForms.Internal {
             }
             if (order == SortOrder.Third) {
                 if (dropDownStyle == ComboBoxStyle.Simple) {
-                    owner.CanRepaint();
+                    owner.Repaint();
                 }
                 else {
                     owner.RefreshBaseState();
-                    if (this.IsDropped) {
-                        owner.CanRepaint();
+                    if (this.DroppedDown) {
+                        owner.Repaint();
                     }
                 }
             }
@@ -2323,7 +2309,7 @@ namespace App.WinForms.Internal {
             }
             // No rows, no columns, or no column to read text from: nothing can match, so the edit
             // is refused as not in the list.
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex() == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.FormatString)) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
                 owner.OnNotInList(EventArgs.Empty);
                 return true;
             }
@@ -2367,7 +2353,7 @@ namespace App.WinForms.Internal {
             if (!ArgumentGuard.bdr(insert)) {
                 return true;
             }
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex() == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.FormatString)) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
                 owner.OnNotInList(EventArgs.Empty);
                 return true;
             }
@@ -2427,7 +2413,7 @@ namespace App.WinForms.Internal {
         /// clears the selection.
         /// </summary>
         private bool RejectEditText(string text) {
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex() == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.FormatString)) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
                 return true;
             }
             int row = owner.RowFromEditText(text, AutoFindRowOptions.Default);
@@ -2451,20 +2437,20 @@ namespace App.WinForms.Internal {
         }
 
         private bool TryDeleteSelection(ListUserAction action, char keyChar, Keys keys) {
-            if (this.IsReadOnly()) {
+            if (this.ReadOnly) {
                 return true;
             }
-            if (this.IsAutoFindSuspended && this.DeleteText(false, action, keyChar, keys)) {
+            if (this.LimitToList && this.DeleteText(false, action, keyChar, keys)) {
                 return true;
             }
             return false;
         }
 
         private bool TryPaste(ListUserAction action, char keyChar, Keys keys) {
-            if (this.IsReadOnly()) {
+            if (this.ReadOnly) {
                 return true;
             }
-            if (this.IsAutoFindSuspended) {
+            if (this.LimitToList) {
                 IDataObject data = Clipboard.GetDataObject();
                 if (data == null) {
                     return true;
@@ -2478,8 +2464,8 @@ namespace App.WinForms.Internal {
         }
 
         private void AutoCompleteKeyPress(KeyPressEventArgs e, char keyChar, Keys keys) {
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex() == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.FormatString)) {
-                if (this.IsAutoFindSuspended) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
+                if (this.LimitToList) {
                     e.Handled = true;
                     owner.OnNotInList(EventArgs.Empty);
                 }
@@ -2527,9 +2513,9 @@ namespace App.WinForms.Internal {
                     }
                 }
             }
-            // Under IsAutoFindSuspended a key that completes nothing is swallowed and NotInList is
+            // Under LimitToList a key that completes nothing is swallowed and NotInList is
             // raised.
-            if (this.IsAutoFindSuspended) {
+            if (this.LimitToList) {
                 e.Handled = true;
                 owner.OnNotInList(EventArgs.Empty);
             }
@@ -2537,12 +2523,12 @@ namespace App.WinForms.Internal {
 
         private void SyncSelectionFromText(ListUserAction action, char keyChar, Keys keys) {
             // With no column to read text from, text and selection are not linked.
-            if (this.CurrentIndex() == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.FormatString)) {
+            if (this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
                 return;
             }
             int row = -1;
             if (rowCount > 0 && Columns2.nd > 0) {
-                string text = this.HasPrimaryKeyColumn;
+                string text = this.Text;
                 row = owner.RowFromEditText(text, AutoFindRowOptions.Default);
             }
             if (row != selectedIndex) {
@@ -2559,7 +2545,7 @@ namespace App.WinForms.Internal {
         }
 
         private void SyncTextFromSelection() {
-            if (this.CurrentIndex() == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.FormatString)) {
+            if (this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
                 return;
             }
             string text = null;
@@ -2581,7 +2567,7 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal string TextFromRow(int row, AutoFindRowOptions options) {
+        internal string EditTextFromRow(int row, AutoFindRowOptions options) {
             if (Columns2.nd == 0 || row < 0 || row >= rowCount) {
                 return null;
             }
@@ -2593,7 +2579,7 @@ namespace App.WinForms.Internal {
             return writer.a(((IOffsetProvider)DefaultFormat).GetOffset(row));
         }
 
-        internal int RowFromText(string text, AutoFindRowOptions options) {
+        internal int RowFromEditText(string text, AutoFindRowOptions options) {
             // Without a matcher only an exact ordinal match counts. Filtered rows are skipped when
             // requested, and the first matching row wins.
             if (rowCount == 0 || Columns2.nd == 0 || !ArgumentGuard.bdr(text)) {
@@ -2682,10 +2668,10 @@ namespace App.WinForms.Internal {
                     builder.Append(format, position, checked(format.Length - position));
                 }
                 pattern = builder.ToString();
-                Properties.a(ComponentKey.ae, columnIndexes);
-                Properties.a(ComponentKey.af, pattern);
+                Properties.SetObject(ComponentKey.ae, columnIndexes);
+                Properties.SetObject(ComponentKey.af, pattern);
             }
-            // Set even when nothing matched, so the format is not parsed again until FormatString
+            // Set even when nothing matched, so the format is not parsed again until EditFormat
             // changes.
             stateFlags |= 16;
         }
@@ -2981,7 +2967,7 @@ namespace App.WinForms.Internal {
             }
 
             protected override AccessibleObject CreateAccessibilityInstance() {
-                return combo.GetAccessibleInstance().a();
+                return combo.GetAccessibleInstance().EditChild;
             }
 
             protected override CreateParams CreateParams {
@@ -3213,7 +3199,7 @@ namespace App.WinForms.Internal {
             }
 
             /// <summary>
-            /// Under IsAutoFindSuspended, pasted text must produce a matching row, otherwise it is
+            /// Under LimitToList, pasted text must produce a matching row, otherwise it is
             /// refused.
             /// </summary>
             private void HandlePaste(ref Message m) {

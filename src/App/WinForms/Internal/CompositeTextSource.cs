@@ -33,7 +33,7 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 	/// </summary>
 	internal override int CompareRows(int index, TextMetrics metrics)
 	{
-		string text = this.LoadImage(index);
+		string text = this.GetText(index);
 		int itemLength;
 		if ((text == null) || ((itemLength = text.Length) == 0))
 		{
@@ -61,7 +61,7 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 	/// </summary>
 	internal override int GetSortOrder(int index, TextMetrics metrics)
 	{
-		string text = this.LoadImage(index);
+		string text = this.GetText(index);
 		int itemLength;
 		if ((text == null) || ((itemLength = text.Length) == 0))
 		{
@@ -83,16 +83,16 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 		return metrics.MeasureWidth(text, itemLength);
 	}
 
-	public override string LoadImage(int index)
+	public override string GetText(int index)
 	{
 		if (itemCount == 1)
 		{
-			return this.sources[0].LoadImage(index);
+			return this.sources[0].GetText(index);
 		}
 
 		for (int i = 0; i < this.itemCount; i++)
 		{
-			matchingArgs[i] = sources[i].LoadImage(index);
+			matchingArgs[i] = sources[i].GetText(index);
 		}
 		// Formatting uses the current culture, then escape sequences in the result are turned into
 		// real characters.
@@ -101,7 +101,7 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 
 	bool ISearchMatcher.MatchText(string searchString, int searchLength, int index)
 	{
-		string nextString = sources[0].LoadImage(index);
+		string nextString = sources[0].GetText(index);
 		if (this.itemCount > 1)
 		{
 			if (!this.checking)
@@ -136,7 +136,7 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 			this.matchingArgs[0] = nextString;
 			for (int i = 1; i < this.itemCount; i++)
 			{
-				this.matchingArgs[i] = this.sources[i].LoadImage(index);
+				this.matchingArgs[i] = this.sources[i].GetText(index);
 			}
 			nextString = Regex.Unescape(string.Format(ArgumentGuard.CurrentCulture, this.itemFormat, this.matchingArgs));
 		}
@@ -160,7 +160,7 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 	/// </summary>
 	bool ISearchMatcher.MatchTextWithOptions(ref string searchString, int searchLength, char searchChar, string found, int index, CompareInfo ci, bool trim, AutoFindOptions compareOptions)
 	{
-		string text = this.sources[0].LoadImage(index);
+		string text = this.sources[0].GetText(index);
 		int count;
 		int start = searchLength;
 		bool startWithLast = false;
@@ -225,7 +225,7 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 			this.matchingArgs[0] = text;
 			for (int i = 1; i < this.itemCount; i++)
 			{
-				this.matchingArgs[i] = this.sources[i].LoadImage(index);
+				this.matchingArgs[i] = this.sources[i].GetText(index);
 			}
 			text = Regex.Unescape(string.Format(ArgumentGuard.CurrentCulture, this.itemFormat, this.matchingArgs));
 		}

@@ -33,7 +33,7 @@ namespace App.WinForms.Internal
         object IAccessible.accFocus
         {
             get {
-                object obj2 = this.ToAccessibleResult(this.FocusedChild());
+                object obj2 = this.ToAccessibleResult(this.FocusedChild);
                 if (obj2 == null) {
                     // A null result is reported to the client as S_FALSE rather than as a null
                     // VARIANT.
@@ -62,7 +62,7 @@ namespace App.WinForms.Internal
             int v = AccessibleObjectBase.ToChildId(varChild);
             int val = -1;
             AccessibleElement element = this.GetElement(v, ref val);
-            Rectangle rectangle = this.ReadBounds(v, element, val);
+            Rectangle rectangle = this.GetBounds(v, element, val);
             pxLeft = rectangle.X;
             pyTop = rectangle.Y;
             pcxWidth = rectangle.Width;
@@ -90,7 +90,7 @@ namespace App.WinForms.Internal
                 // Handing out the parent IAccessible requires unmanaged-code permission; the
                 // demand fails for callers lacking it.
                 ArgumentGuard.UnmanagedCodePermission().Demand();
-                Accessibility.IAccessible iAccessible = this.ParentObject();
+                Accessibility.IAccessible iAccessible = this.ParentAccessible;
                 // Returning this as its own parent would create a navigation loop, so it is
                 // reported as S_FALSE instead.
                 if ((iAccessible != null) && !ReferenceEquals(iAccessible, this)) {
@@ -112,7 +112,7 @@ namespace App.WinForms.Internal
         object IAccessible.accSelection
         {
             // Unlike accFocus, a null selection is returned as-is rather than raised as S_FALSE.
-            get { return this.ToAccessibleResult(this.Selection()); }
+            get { return this.ToAccessibleResult(this.Selection); }
         }
 	
         object IAccessible.get_accChild(object varChild)	{
@@ -124,7 +124,7 @@ namespace App.WinForms.Internal
             }
             int val = -1;
             AccessibleElement element = this.GetElement(v, ref val);
-            Accessibility.IAccessible child = this.ReadChild(v, element, val);
+            Accessibility.IAccessible child = this.GetChild(v, element, val);
             // A child that is this object, or that has no IAccessible, makes the client treat the
             // id as a simple element.
             if ((child != null) && !ReferenceEquals(child, this)) {
@@ -191,7 +191,7 @@ namespace App.WinForms.Internal
             int v = AccessibleObjectBase.ToChildId(varChild);
             int val = -1;
             AccessibleElement element = this.GetElement(v, ref val);
-            string str = this.ReadName(v, element, val);
+            string str = this.GetName(v, element, val);
             if (!ArgumentGuard.HasText(str)) {
                 throw new COMException(null, 1);
             }
@@ -203,14 +203,14 @@ namespace App.WinForms.Internal
             int val = -1;
             AccessibleElement element = this.GetElement(v, ref val);
             // Role and state are boxed as ints, since MSAA VARIANTs carry them as VT_I4.
-            return (int) this.ReadRole(v, element, val);
+            return (int) this.GetRole(v, element, val);
         }
 	
         object IAccessible.get_accState(object varChild) {
             int v = AccessibleObjectBase.ToChildId(varChild);
             int val = -1;
             AccessibleElement element = this.GetElement(v, ref val);
-            return (int) this.ReadState(v, element, val);
+            return (int) this.GetState(v, element, val);
         }
 	
         string IAccessible.get_accValue(object varChild) {
@@ -288,12 +288,12 @@ namespace App.WinForms.Internal
             throw new COMException(null, unchecked((int)0x80020003));
         }
 
-        internal virtual object FocusedChild()
+        internal virtual object FocusedChild
         {
-            throw new COMException(null, unchecked((int)0x80020003));
+            get { throw new COMException(null, unchecked((int)0x80020003)); }
         }
 
-        internal virtual Accessibility.IAccessible ReadChild(int childId, AccessibleElement element, int elementId)
+        internal virtual Accessibility.IAccessible GetChild(int childId, AccessibleElement element, int elementId)
         {
             if (childId > this.ChildCount())
             {
@@ -366,9 +366,29 @@ namespace App.WinForms.Internal
             throw new COMException(null, unchecked((int)0x80020003));
         }
 
-        internal virtual object Selection()
+        internal virtual object Selection
         {
-            throw new COMException(null, unchecked((int)0x80020003));
+            get { throw new COMException(null, unchecked((int)0x80020003)); }
+        }
+
+        /// <summary>
+        /// Screen bounds of the element; Rectangle.Empty when it is not shown.
+        /// </summary>
+        internal abstract Rectangle GetBounds(int childId, AccessibleElement element, int elementId);
+
+        internal abstract string GetName(int childId, AccessibleElement element, int elementId);
+
+        internal abstract AccessibleRole GetRole(int childId, AccessibleElement element, int elementId);
+
+        internal abstract AccessibleStates GetState(int childId, AccessibleElement element, int elementId);
+
+        /// <summary>
+        /// The accessible parent used by accParent and Parent; by default the framework's parent,
+        /// read through ParentObject.
+        /// </summary>
+        internal virtual Accessibility.IAccessible ParentAccessible
+        {
+            get { return this.ParentObject(); }
         }
 
         /// <summary>
@@ -420,7 +440,7 @@ namespace App.WinForms.Internal
             {
                 int val = -1;
                 AccessibleElement element = this.GetElement(0, ref val);
-                return this.ReadBounds(0, element, val);
+                return this.GetBounds(0, element, val);
             }
         }
 
@@ -480,7 +500,7 @@ namespace App.WinForms.Internal
             {
                 int val = -1;
                 AccessibleElement element = this.GetElement(checkIndex, ref val);
-                iAccessible = this.ReadChild(checkIndex, element, val);
+                iAccessible = this.GetChild(checkIndex, element, val);
             }
             catch (COMException exception)
             {
@@ -519,7 +539,7 @@ namespace App.WinForms.Internal
         {
             try
             {
-                return ToAccessibleObject(this.FocusedChild());
+                return ToAccessibleObject(this.FocusedChild);
             }
             catch (COMException exception)
             {
@@ -534,7 +554,7 @@ namespace App.WinForms.Internal
         {
             try
             {
-                return ToAccessibleObject(this.Selection());
+                return ToAccessibleObject(this.Selection);
             }
             catch (COMException exception)
             {
@@ -600,7 +620,7 @@ namespace App.WinForms.Internal
                 {
                     int val = -1;
                     AccessibleElement element = this.GetElement(0, ref val);
-                    return this.ReadName(0, element, val);
+                    return this.GetName(0, element, val);
                 }
                 catch (COMException exception)
                 {
@@ -646,7 +666,7 @@ namespace App.WinForms.Internal
                 Accessibility.IAccessible iAccessible;
                 try
                 {
-                    iAccessible = this.ParentObject();
+                    iAccessible = this.ParentAccessible;
                 }
                 catch (COMException exception)
                 {
@@ -682,7 +702,7 @@ namespace App.WinForms.Internal
             {
                 int val = -1;
                 AccessibleElement element = this.GetElement(0, ref val);
-                return this.ReadRole(0, element, val);
+                return this.GetRole(0, element, val);
             }
         }
 
@@ -692,7 +712,7 @@ namespace App.WinForms.Internal
             {
                 int val = -1;
                 AccessibleElement element = this.GetElement(0, ref val);
-                return this.ReadState(0, element, val);
+                return this.GetState(0, element, val);
             }
         }
 
@@ -728,7 +748,7 @@ namespace App.WinForms.Internal
             AccessibleElement element = this.GetElement(0, ref val);
             // Busy is part of this mask but ReadOnly is not; EnsureInteractable uses the opposite
             // pair.
-            if ((((AccessibleStates) (this.ReadState(0, element, val))) & (AccessibleStates.Unavailable | AccessibleStates.Busy | AccessibleStates.Invisible)) != AccessibleStates.None) {
+            if ((((AccessibleStates) (this.GetState(0, element, val))) & (AccessibleStates.Unavailable | AccessibleStates.Busy | AccessibleStates.Invisible)) != AccessibleStates.None) {
                 throw new COMException(null, 1);
             }
         }
@@ -742,7 +762,7 @@ namespace App.WinForms.Internal
         protected void EnsureInteractable(int childId, AccessibleElement element, int elementId) {
             // Uses the caller's element ids rather than 0, so the check applies to that element
             // and not to the whole control.
-            if ((((AccessibleStates) (this.ReadState(childId, element, elementId))) & (AccessibleStates.Unavailable | AccessibleStates.ReadOnly | AccessibleStates.Invisible)) != AccessibleStates.None) {
+            if ((((AccessibleStates) (this.GetState(childId, element, elementId))) & (AccessibleStates.Unavailable | AccessibleStates.ReadOnly | AccessibleStates.Invisible)) != AccessibleStates.None) {
                 throw new COMException(null, 1);
             }
         }
@@ -764,7 +784,7 @@ namespace App.WinForms.Internal
             AccessibleObjectBase item = value as AccessibleObjectBase;
             if (item != null)
             {
-                return item.GetAccessibleObject();
+                return item.InnerAccessibleObject;
             }
             if (value is int)
             {

@@ -130,7 +130,7 @@ namespace App.WinForms.Internal
         /// <summary>
         /// Formats the column value at the given index, or returns <paramref name="default_value"/> for a null value.
         /// </summary>
-        public string FormatColumn(int index, string default_value) 
+        public override string GetValue(int index, string default_value) 
         {
             DateTime value;
 
@@ -163,7 +163,7 @@ namespace App.WinForms.Internal
         /// <summary>
         /// Writes the column value at the given index, or <paramref name="default_value"/> for a null value.
         /// </summary>
-        public void WriteColumn(int index, string default_value, TextWriter writer) 
+        public override void GetValue(int index, string default_value, TextWriter writer) 
         {
             DateTime value;
 
@@ -1073,7 +1073,7 @@ namespace App.WinForms.Internal
         /// <summary>
         /// A compiled part of a format pattern.
         /// </summary>
-        private interface IPatternPart
+        internal interface IPatternPart
         {
             void Write(TextWriter writer, DateTime dateTime, long ticksUnconverted, bool isTimeOnly);
         }

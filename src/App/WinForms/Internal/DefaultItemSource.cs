@@ -32,9 +32,30 @@ namespace App.WinForms.Internal
 		{
 			return null;
 		}
-		public virtual string a(int row)
+		/// <summary>
+		/// The same picture as LoadImage.
+		/// </summary>
+		internal Image GetImage(int row)
+		{
+			return this.LoadImage(row);
+		}
+		/// <summary>
+		/// The same as Reset.
+		/// </summary>
+		internal void Release()
+		{
+			this.Reset();
+		}
+		public virtual string GetText(int row)
 		{
 			return null;
+		}
+		/// <summary>
+		/// The same text as GetText.
+		/// </summary>
+		public string a(int row)
+		{
+			return this.GetText(row);
 		}
 		public virtual void WriteDump(int row, TextWriter writer)
 		{

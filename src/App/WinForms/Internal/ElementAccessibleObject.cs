@@ -14,6 +14,11 @@ namespace App.WinForms.Internal
 	/// </summary>
 	internal sealed partial class ElementAccessibleObject : AccessibleObject {
 		/// <summary>
+		/// The owner whose IAccessible members every property and method here forwards to.
+		/// </summary>
+		private readonly AccessibleObjectBase aru;
+
+		/// <summary>
 		/// Child id of the represented element; the owner-only constructor leaves it at 0, which
 		/// stands for the owner itself.
 		/// </summary>
@@ -38,13 +43,13 @@ namespace App.WinForms.Internal
 		}
 
 		/// <summary>
-		/// GetElementType fills childID with the element-level id (seeded as -1), and each call
-		/// passes the child id, the element kind and that element id together.
+		/// GetAccessibleElement fills childID with the element-level id (seeded as -1), and each
+		/// call passes the child id, the element kind and that element id together.
 		/// </summary>
 		public override void DoDefaultAction() {
 			try {
 				int childID = -1;
-				AccessibleElement element = aru.GetElementType(this.id, ref childID);
+				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 				aru.DoDefaultAction(this.id, element, childID);
 			}
 			catch (COMException ex) {
@@ -64,8 +69,8 @@ namespace App.WinForms.Internal
 		public override Rectangle Bounds {
 			get {
 				int childID = -1;
-				AccessibleElement element = aru.GetElementType(this.id, ref childID);
-				return aru.GetBounds(this.id, element, childID);
+				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
+				return aru.GetLocation(this.id, element, childID);
 			}
 		}
 
@@ -73,7 +78,7 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetElementType(this.id, ref childID);
+					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 					return aru.GetDefaultAction(this.id, element, childID);
 				}
 				catch (COMException ex) {
@@ -90,7 +95,7 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetElementType(this.id, ref childID);
+					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 					return aru.GetDescription(this.id, element, childID);
 				}
 				catch (COMException ex) {
@@ -114,8 +119,8 @@ namespace App.WinForms.Internal
 			Accessibility.IAccessible child;
 			try {
 				int childID = -1;
-				AccessibleElement element = aru.GetElementType(childIndex, ref childID);
-				child = aru.GetChildAccessible(childIndex, element, childID);
+				AccessibleElement element = aru.GetAccessibleElement(childIndex, ref childID);
+				child = aru.GetChild(childIndex, element, childID);
 			}
 			catch (COMException ex) {
 				// -2147024809 is 0x80070057 (E_INVALIDARG), which the owner raises for a child id
@@ -146,7 +151,7 @@ namespace App.WinForms.Internal
 
 		public override AccessibleObject GetFocused() {
 			try {
-				return ToAccessibleObject(aru.FocusedChild());
+				return ToAccessibleObject(aru.FocusedChild);
 			}
 			catch (COMException ex) {
 				if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -157,7 +162,7 @@ namespace App.WinForms.Internal
 
 		public override AccessibleObject GetSelected() {
 			try {
-				return ToAccessibleObject(aru.Selection());
+				return ToAccessibleObject(aru.Selection);
 			}
 			catch (COMException ex) {
 				if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -193,7 +198,7 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetElementType(this.id, ref childID);
+					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 					return aru.GetKeyboardShortcut(this.id, element, childID);
 				}
 				catch (COMException ex) {
@@ -208,7 +213,7 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetElementType(this.id, ref childID);
+					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 					return aru.GetName(this.id, element, childID);
 				}
 				catch (COMException ex) {
@@ -222,7 +227,7 @@ namespace App.WinForms.Internal
 		public override AccessibleObject Navigate(AccessibleNavigation navdir) {
 			try {
 				int childID = -1;
-				AccessibleElement element = aru.GetElementType(this.id, ref childID);
+				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 				return ToAccessibleObject(aru.Navigate(this.id, element, childID, navdir));
 			}
 			catch (COMException ex) {
@@ -239,7 +244,7 @@ namespace App.WinForms.Internal
 			get {			
 				Accessibility.IAccessible parent;
 				try {
-					parent = aru.ParentAccessible();
+					parent = aru.ParentAccessible;
 				}
 				catch (COMException ex) {
 					// No parent is available.
@@ -259,7 +264,7 @@ namespace App.WinForms.Internal
 		public override void Select(AccessibleSelection flags) {
 			try {
 				int childID =  -1;
-				AccessibleElement element = aru.GetElementType(this.id, ref childID);
+				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 				aru.Select(this.id, element, childID, flags);
 			}
 			catch (COMException ex) {
@@ -272,7 +277,7 @@ namespace App.WinForms.Internal
 		public override AccessibleRole Role {
 			get {
 				int childID = -1;
-				AccessibleElement element = aru.GetElementType(this.id, ref childID);
+				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 				return aru.GetRole(this.id, element, childID);
 			}
 		}
@@ -280,7 +285,7 @@ namespace App.WinForms.Internal
 		public override AccessibleStates State {
 			get {
 				int childID = -1;
-				AccessibleElement element = aru.GetElementType(this.id, ref childID);
+				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 				return (AccessibleStates) aru.GetState(this.id, element, childID);
 			}
 		}
@@ -289,7 +294,7 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetElementType(this.id, ref childID);
+					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
 					return aru.GetValue(this.id, element, childID);
 				}
 				catch (COMException ex) {
@@ -318,7 +323,7 @@ namespace App.WinForms.Internal
 
             AccessibleObjectBase item = value as AccessibleObjectBase;
             if (item != null) {
-                return item.GetAccessibleObject();
+                return item.InnerAccessibleObject;
             }
             // An int is a child id: 0 is the owner itself and n maps to GetChild(n - 1); for
             // example, id 3 becomes GetChild(2), which asks the owner for child id 3.

@@ -24,24 +24,25 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override int BoundIndex
+		internal override int GetBoundIndex()
 		{
-			get
-			{
-				return this.boundIndex;
-			}
+			return this.boundIndex;
 		}
 
-		internal override DataMode Mode
+		internal override DataMode GetDataMode()
 		{
-			get
+			if (this.boundIndex == -1)
 			{
-				if (this.boundIndex == -1)
-				{
-					return DataMode.Unbound;
-				}
-				return DataMode.Bound;
+				return DataMode.Unbound;
 			}
+			return DataMode.Bound;
+		}
+
+		/// <summary>
+		/// Rebinds a subclass's typed array field after Values has been replaced.
+		/// </summary>
+		internal virtual void OnValuesChanged()
+		{
 		}
 
 		internal void ClearSlot(int index)
@@ -234,7 +235,7 @@ namespace App.WinForms.Internal
 		{
 			if (this.boundIndex == -1)
 			{
-				ArrayHelper.ClearRange(this.Values, index, count);
+				ArrayHelper.MoveItem(this.Values, index, count);
 			}
 			base.OnRangeChanged(index, count);
 		}
@@ -255,7 +256,7 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override bool SupportsCursor(HitTestFlags hitFlags)
+		internal override bool HasCursor(HitTestFlags hitFlags)
 		{
 			return false;
 		}
@@ -563,7 +564,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Returns the raw tick count, with no conversion of the DateTime kind.
 		/// </summary>
-		internal override long GetInt64(int index)
+		internal override long GetTicks(int index)
 		{
 			return this.dates[index].Ticks;
 		}

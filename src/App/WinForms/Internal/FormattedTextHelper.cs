@@ -459,7 +459,7 @@ namespace App.WinForms.Internal
 			plainText = builder.ToString();
 		}
 
-		internal static string StripTags(string text)
+		internal static string ToPlainText(string text)
 		{
 			string result = TagRegex.Replace(text, String.Empty);
 			// An input made entirely of tags yields null rather than an empty string.

@@ -32,7 +32,7 @@ namespace App.WinForms.Internal
 			if (ht.BoundRow() && ht.IsRedrawSuspended() && ht.GetIndentLevel() != 0)
 			{
 				Control ia;
-				if ((ia = ht.GetControl()) != null && ht.GetColumns().GetCount() > 0)
+				if ((ia = ht.GetHostControl()) != null && ht.Columns.GetCount() > 0)
 				{
 					System.Drawing.Rectangle id = ht.GetGroupHeaderBounds();
 					if (!id.IsEmpty)
@@ -67,7 +67,7 @@ namespace App.WinForms.Internal
 			// Only hits inside the group header row map to a column cell; any other region returns
 			// null, which the caller reports as S_FALSE.
 			if (ia.Region == ListRegion.GroupHeaderRow)
-				return ht.GetColumn(ia.ColumnIndex).GetAccessibleObject(this);
+				return ht.GetColumn(ia.MouseCol).GetAccessibleObject(this);
 			return null;
 		}
 
@@ -99,7 +99,7 @@ namespace App.WinForms.Internal
 				}
 				case AccessibleNavigation.Next:
 				case AccessibleNavigation.Down:
-					return AccessibleTextHelper.GetNextChild(ColumnAlignment.Left, -1);
+					return base.ParentList.GetNextChild(ColumnAlignment.Left, -1);
 				default:
 					return null;
 			}
@@ -128,7 +128,7 @@ namespace App.WinForms.Internal
 		{
 			if (A_0 != 0)
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
-			return AccessibleTextHelper.GetName(A_1, -1, -1);
+			return base.ParentList.ProvideName(A_1, -1, -1);
 		}
 
 		/*

@@ -9,5 +9,10 @@ namespace App.WinForms.Internal
 		/// The indent is a parameter.
 		/// </summary>
 		void WriteDump(Int32 indent, System.IO.TextWriter writer);
+		/// <summary>
+		/// Returns the text of the row. a(int) returns the same text.
+		/// </summary>
+		String GetText(Int32 row);
+		String a(Int32 row);
 	}
 }

@@ -9,5 +9,10 @@ namespace App.WinForms.Internal
 		/// Returns the offset at the given index.
 		/// </summary>
 		Int32 GetOffset(Int32 index);
+		/// <summary>
+		/// Lets the storage go once the provider is no longer used. a() does the same.
+		/// </summary>
+		void Release();
+		void a();
 	}
 }

@@ -82,7 +82,7 @@ namespace App.WinForms.Internal
                 // only until the next LoadImage or Reset.
                 this.Reset();
                 this.embeddedImage = new App.WinForms.Internal.EmbeddedImage(bytes);
-                return this.embeddedImage.Picture();
+                return this.embeddedImage.Picture;
             }
 
             Icon icon = obj as Icon;
@@ -97,7 +97,7 @@ namespace App.WinForms.Internal
             if(obj is Almelix.WinForms.Data.TranslationListItem)
             {
                 // Yields null when the item holds no Image.
-                img = ((Almelix.WinForms.Data.TranslationListItem)obj).a as Image;
+                img = ((Almelix.WinForms.Data.TranslationListItem)obj).Item as Image;
                 if(img != null)
                     return img;
             }

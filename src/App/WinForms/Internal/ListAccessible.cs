@@ -10,6 +10,15 @@ namespace App.WinForms.Internal
 	{
 		private readonly ComboBoxAccessible comboAccessible;
 
+		/// <summary>
+		/// Child objects, each created on first use by its property below and reused afterwards.
+		/// </summary>
+		private GroupRowAccessible groupHeaderAccessible;
+		private ListHeaderAccessible headerAccessible;
+		private ScrollButtonAccessible hScrollAccessible;
+		private ScrollButtonAccessible vScrollAccessible;
+		private SelectedRowsAccessible selectionAccessible;
+
 		internal ListAccessible(Almelix.WinForms.ListControls.itList list) : base(list)
 		{
 		}
@@ -49,7 +58,7 @@ namespace App.WinForms.Internal
 			if (rows.BoundRow())
 			{
 				System.Windows.Forms.Control control;
-				if ((control = rows.GetOwnerControl()) != null)
+				if ((control = rows.GetHostControl()) != null)
 				{
 					System.Drawing.Rectangle bounds = rows.Bounds();
 					if (!bounds.IsEmpty)
@@ -107,7 +116,7 @@ namespace App.WinForms.Internal
 			}
 			ListRowManager rows = list.GetRowManager();
 			int count = 2;
-			Almelix.WinForms.ListControls.ListColumnCollection columns = rows.GetColumns();
+			Almelix.WinForms.ListControls.ListColumnCollection columns = rows.Columns;
 			// With no visible columns, neither the header rows nor the data rows are counted,
 			// leaving only the two scroll bars.
 			if (columns.VisibleColumnCount() > 0)
@@ -152,24 +161,24 @@ namespace App.WinForms.Internal
 				return null;
 			}
 			Almelix.WinForms.ListControls.ListHitTest hit = rows.HitTest2(point);
-			switch (hit.region)
+			switch (hit.Region)
 			{
 				case ListRegion.GroupHeaderRow:
 				{
 					GroupRowAccessible groupHeader = this.GroupHeaderAccessible;
 					// A header or row hit resolves to the cell object of the column that was hit,
 					// under its row.
-					return rows.GetColumn(hit.column).GetAccessibleChild(groupHeader);
+					return rows.GetColumn(hit.MouseCol).GetAccessibleObject(groupHeader);
 				}
 				case ListRegion.HeaderRow:
 				{
 					ListHeaderAccessible header = this.HeaderAccessible;
-					return rows.GetColumn(hit.column).GetAccessibleChild(header);
+					return rows.GetColumn(hit.MouseCol).GetAccessibleObject(header);
 				}
 				case ListRegion.ListRows:
 				{
-					ListRowAccessible row = rows.GetCachedItem(this, hit.row);
-					return rows.GetColumn(hit.column).GetAccessibleChild(row, hit.row);
+					ListRowAccessible row = rows.GetCachedItem(this, hit.MouseRow);
+					return rows.GetColumn(hit.MouseCol).GetAccessibleObject(row, hit.MouseRow);
 				}
 				case ListRegion.HScroll:
 				{
@@ -315,13 +324,13 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override Accessibility.IAccessible Parent
+		internal override Accessibility.IAccessible ParentAccessible
 		{
 			get
 			{
 				if (this.comboAccessible == null)
 				{
-					return base.Parent;
+					return base.ParentAccessible;
 				}
 				return this.comboAccessible;
 			}
@@ -380,7 +389,7 @@ namespace App.WinForms.Internal
 				throw new System.Runtime.InteropServices.COMException(null, -2147024809);
 			}
 			ListRowManager rows = list.GetRowManager();
-			Almelix.WinForms.ListControls.ListColumnCollection columns = rows.GetColumns();
+			Almelix.WinForms.ListControls.ListColumnCollection columns = rows.Columns;
 			if (columns.VisibleColumnCount() > 0)
 			{
 				if (rows.IsRedrawSuspended())
@@ -454,7 +463,7 @@ namespace App.WinForms.Internal
 		internal object GetNextChild(ColumnAlignment part, int row)
 		{
 			ListRowManager rows = this.Rows;
-			if (rows.GetColumns().VisibleColumnCount() > 0)
+			if (rows.Columns.VisibleColumnCount() > 0)
 			{
 				if ((int)part < 1 && rows.IsRedrawSuspended() && rows.GetItemPadding() != 0)
 				{
@@ -484,7 +493,7 @@ namespace App.WinForms.Internal
 			{
 				return this.VScrollAccessible;
 			}
-			if ((int)part < 4 && rows.CurrentHitTest2() != null)
+			if ((int)part < 4 && rows.GetHorizontalScrollBar() != null)
 			{
 				return this.HScrollAccessible;
 			}
@@ -502,7 +511,7 @@ namespace App.WinForms.Internal
 			{
 				return this.VScrollAccessible;
 			}
-			Almelix.WinForms.ListControls.ListColumnCollection columns = rows.GetColumns();
+			Almelix.WinForms.ListControls.ListColumnCollection columns = rows.Columns;
 			if (columns.VisibleColumnCount() == 0)
 			{
 				return null;
@@ -535,6 +544,19 @@ namespace App.WinForms.Internal
 				return this.GroupHeaderAccessible;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The child's own accessible object, or its child id when it has none.
+		/// </summary>
+		private object GetChildObject(int childId, Almelix.WinForms.Common.AccessibleElement element, int index)
+		{
+			Accessibility.IAccessible child = this.GetChild(childId, element, index);
+			if (child != null)
+			{
+				return child;
+			}
+			return childId;
 		}
 
 		private GroupRowAccessible GroupHeaderAccessible

@@ -13,6 +13,11 @@ namespace App.WinForms.Internal
 	/// </summary>
 	internal abstract partial class ListAccessibleBase : AccessibleObjectBase
 	{
+		/// <summary>
+		/// The list accessible object this object belongs to.
+		/// </summary>
+		private readonly ListAccessible parent;
+
 		#region Construction/Destruction
 
 		/// <summary>
@@ -36,7 +41,7 @@ namespace App.WinForms.Internal
 		/// <implements>
 		/// IAccessible.accParent
 		/// </implements>
-		internal sealed override IAccessible Parent
+		internal sealed override IAccessible ParentAccessible
 		{
 			get
 			{
@@ -85,7 +90,7 @@ namespace App.WinForms.Internal
 		{
 			get
 			{
-				return parent.RowManager;
+				return parent.Rows;
 			}
 		}
 		#endregion

@@ -9,7 +9,7 @@ namespace App.WinForms.Internal
 {
 	/// <summary>
 	/// Accessible object for one column header: child 0 is the header itself, higher child ids map
-	/// to the header's buttons and content in a fixed order that ChildCount, GetChildElement and
+	/// to the header's buttons and content in a fixed order that ChildCount, GetAccessibleElement and
 	/// GetChild must all follow.
 	/// </summary>
 	internal sealed class ListColumnAccessible : AccessibleObjectBase
@@ -32,7 +32,7 @@ namespace App.WinForms.Internal
 				element == AccessibleElement.HeaderContent)
 				throw new global::System.Runtime.InteropServices.COMException(null, -2147352573);
 
-			((ListAccessibleBase) owner).ControlAccessible.EnsureAvailable();
+			((ListAccessibleBase) owner).ParentList.EnsureAvailable();
 
 			ThrowIfUnavailable(childId, element, localId);
 
@@ -47,10 +47,10 @@ namespace App.WinForms.Internal
 					// HeaderButton1 and HeaderButton2 map onto consecutive HeaderButtonId values;
 					// with HeaderButton1 at 20 in AccessibleElement this gives 4 and 5, so
 					// reordering either enum breaks the mapping.
-					rowManager.RaiseHeaderButtonClick(column.Index, GetBounds(childId, element, localId), (HeaderButtonId) (4 + ((int) element - 20)));
+					rowManager.RaiseHeaderButtonClick(column.Index, GetLocation(childId, element, localId), (HeaderButtonId) (4 + ((int) element - 20)));
 					break;
 				case AccessibleElement.HeaderFilterBySelectionButton:
-					rowManager.RaiseFilterBySelectionClick(column, GetBounds(childId, element, localId));
+					rowManager.RaiseFilterBySelectionClick(column, GetLocation(childId, element, localId));
 					break;
 				case AccessibleElement.HeaderFilterMenuButton:
 					rowManager.RaiseFilterMenuClick(column.Index);
@@ -59,20 +59,20 @@ namespace App.WinForms.Internal
 					rowManager.RaiseShowHideButtonClick(column.Index, column.ShowHideButton, ShowHideButtonLocation.Header);
 					break;
 				case AccessibleElement.HeaderToggleFilterButton:
-					rowManager.ToggleColumnFilter(column, GetBounds(childId, element, localId));
+					rowManager.ToggleColumnFilter(column, GetLocation(childId, element, localId));
 					break;
 			}
 		}
-		internal override Rectangle GetBounds(int childId, AccessibleElement element, int localId)
+		internal override Rectangle GetLocation(int childId, AccessibleElement element, int localId)
 		{
 			ListRowManager rowManager = ((ListAccessibleBase) owner).RowManager;
 
 			// Bounds are only computed when a row is bound, redraw is suspended and item padding
 			// is non-zero; in every other state the header reports an empty rectangle.
-			if (rowManager.BoundRow && rowManager.IsRedrawSuspended &&
+			if (rowManager.BoundRow() && rowManager.IsRedrawSuspended() &&
 				rowManager.GetItemPadding() != 0)
 			{
-				Control control = rowManager.ToListControl();
+				Control control = rowManager.GetHostControl();
 
 				if (control != null && rowManager.Columns.Count > 0 && rowManager.GetCellVisibility(column.Index) == Visibility.Visible)
 				{
@@ -122,7 +122,7 @@ namespace App.WinForms.Internal
 			// are hidden.
 			int count = 1;
 
-			if (column.HeaderVisibility())
+			if (column.InternalHasButtons)
 			{
 				if (column.HeaderButton1 != null) count++;
 				if (column.HeaderButton2 != null) count++;
@@ -132,7 +132,7 @@ namespace App.WinForms.Internal
 				if (column.HeaderFilterBySelectionButton != null) count++;
 
 				ShowHideButton btn = column.ShowHideButton;
-				// A settings-only show/hide button is not listed as a child; GetChildElement and
+				// A settings-only show/hide button is not listed as a child; GetAccessibleElement and
 				// GetChild skip it the same way.
 				if (btn != null && !btn.SettingsOnly) count++;
 			}
@@ -148,7 +148,7 @@ namespace App.WinForms.Internal
 				throw new global::System.Runtime.InteropServices.COMException(null, -2147352573);
 			}
 
-			return ((ListAccessibleBase) owner).ControlAccessible.ProvideDefaultAction(element, column.Index, -1);
+			return ((ListAccessibleBase) owner).ParentList.ProvideDefaultAction(element, column.Index, -1);
 		}
 		internal override string GetDescription(int childId, AccessibleElement element, int localId)
 		{
@@ -159,27 +159,27 @@ namespace App.WinForms.Internal
 				throw new global::System.Runtime.InteropServices.COMException(null, -2147352573);
 			}
 
-			return ((ListControlAccessible) ((ListAccessibleBase) owner).ControlAccessible).ProvideDescription(element, column.Index, -1);
+			return ((ListControlAccessible) ((ListAccessibleBase) owner).ParentList).ProvideDescription(element, column.Index, -1);
 		}
 		internal override object HitTest(Point p)
 		{
 			ListRowManager rowManager = ((ListAccessibleBase) owner).RowManager;
 
-			if (rowManager.BoundRow == false)
+			if (rowManager.BoundRow() == false)
 				return null;
 
 			ListHitTest hit = rowManager.HitTest2(p);
 
-			if (hit.region == ListRegion.HeaderRow && hit.col == column.Index)
-				return GetChild(hit.element);
+			if (hit.Region == ListRegion.HeaderRow && hit.MouseCol == column.Index)
+				return GetChild(hit.Element);
 
 			return null;
 		}
-		internal override string GetAccessibleName(int childId, AccessibleElement element, int localId)
+		internal override string GetName(int childId, AccessibleElement element, int localId)
 		{
-			return ((ListAccessibleBase) owner).ControlAccessible.ProvideName(element, column.Index, -1);
+			return ((ListAccessibleBase) owner).ParentList.ProvideName(element, column.Index, -1);
 		}
-		internal override AccessibleRole GetAccessibleRole(int childId, AccessibleElement element, int localId)
+		internal override AccessibleRole GetRole(int childId, AccessibleElement element, int localId)
 		{
 			switch (element)
 			{
@@ -202,15 +202,15 @@ namespace App.WinForms.Internal
 					return AccessibleRole.PushButton;
 			}
 		}
-		internal override AccessibleStates GetAccessibleState(int childId, AccessibleElement element, int localId)
+		internal override AccessibleStates GetState(int childId, AccessibleElement element, int localId)
 		{
 			ListRowManager rowManager = ((ListAccessibleBase) owner).RowManager;
 			AccessibleStates state = AccessibleStates.None;
 
 			// If any precondition for layout fails the header is reported invisible, matching
-			// GetBounds returning an empty rectangle in the same cases.
-			if (rowManager.BoundRow && rowManager.ToListControl() != null && rowManager.Columns.Count > 0 &&
-				rowManager.IsRedrawSuspended && rowManager.GetItemPadding() != 0)
+			// GetLocation returning an empty rectangle in the same cases.
+			if (rowManager.BoundRow() && rowManager.GetHostControl() != null && rowManager.Columns.Count > 0 &&
+				rowManager.IsRedrawSuspended() && rowManager.GetItemPadding() != 0)
 			{
 				switch (rowManager.GetCellVisibility(column.Index))
 				{
@@ -244,7 +244,7 @@ namespace App.WinForms.Internal
 			if (childId > 0 && (state & AccessibleStates.Invisible) == 0)
 			{
 				// Check for an empty bounding rectangle
-				if (GetBounds(childId, element, localId).IsEmpty)
+				if (GetLocation(childId, element, localId).IsEmpty)
 				{
 					state |= AccessibleStates.Invisible;
 				}
@@ -260,21 +260,21 @@ namespace App.WinForms.Internal
 		{
 			switch (element)
 			{
-				case AccessibleElement.HeaderButton1:	return column.HeaderButton1.State;
-				case AccessibleElement.HeaderButton2:	return column.HeaderButton2.State;
+				case AccessibleElement.HeaderButton1:	return column.HeaderButton1.GetAccessibleStates();
+				case AccessibleElement.HeaderButton2:	return column.HeaderButton2.GetAccessibleStates();
 				case AccessibleElement.HeaderFilterBySelectionButton:
 					if ((state & AccessibleStates.Unavailable) == 0)
 					{
 						// Filter by selection needs a selected row; with SelectedIndex at -1 there
 						// is nothing to filter by.
-						if (rowManager.SelectedIndex == -1)
+						if (rowManager.SelectedIndex() == -1)
 							return AccessibleStates.Unavailable;
 					}
 					return AccessibleStates.Focusable;
 				case AccessibleElement.HeaderFilterMenuButton:
 					if ((state & AccessibleStates.Unavailable) == 0)
 					{
-						if (rowManager.TotalRows == 0)
+						if (rowManager.TotalRows() == 0)
 							return AccessibleStates.Unavailable;
 					}
 					return AccessibleStates.Focusable;
@@ -286,12 +286,12 @@ namespace App.WinForms.Internal
 				// use and match at least one row, and Unavailable when there are no rows or no
 				// filters.
 				default:
-					global::Almelix.WinForms.Data.ColumnFilterCollection filters = column.Filters;
-					if (filters != null && filters.Count > 0 && rowManager.FilteredCount > 0 && column.ColumnFiltersInUse)
+					global::Almelix.WinForms.Data.ColumnFilterCollection filters = column.InternalColumnFilters;
+					if (filters != null && filters.Count > 0 && rowManager.FilteredCount() > 0 && column.ColumnFiltersInUse)
 						state |= AccessibleStates.Checked;
 					if ((state & AccessibleStates.Unavailable) == 0)
 					{
-						if (rowManager.TotalRows == 0)
+						if (rowManager.TotalRows() == 0)
 						{
 							state |= AccessibleStates.Unavailable;
 						}
@@ -309,7 +309,7 @@ namespace App.WinForms.Internal
 
 			// In right-to-left layout visual left and right are swapped so that navigation follows
 			// the screen order of the columns.
-			if (rowManager.IsRightToLeft)
+			if (rowManager.IsRightToLeft())
 			{
 				switch (dir)
 				{
@@ -345,7 +345,7 @@ namespace App.WinForms.Internal
 					case System.Windows.Forms.AccessibleNavigation.LastChild:
 						return null;
 					default:
-						if (rowManager.BoundRow == false)
+						if (rowManager.BoundRow() == false)
 							return null;
 						return FindNavigationTarget(dir, childId);
 				}
@@ -353,14 +353,14 @@ namespace App.WinForms.Internal
 
 			return null;
 		}
-		internal override IAccessible Owner
+		internal override IAccessible ParentAccessible
 		{
 			get
 			{
 				return owner;
 			}
 		}
-		internal override AccessibleElement GetChildElement(int childId, ref int localId)
+		internal override AccessibleElement GetAccessibleElement(int childId, ref int localId)
 		{
 			if (childId == 0)
 				return AccessibleElement.Header;
@@ -369,7 +369,7 @@ namespace App.WinForms.Internal
 			// same order as ChildCount.
 			--childId;
 
-			if (column.HeaderVisibility())
+			if (column.InternalHasButtons)
 			{
 				if (column.HeaderButton1 != null)
 				{
@@ -423,7 +423,7 @@ namespace App.WinForms.Internal
 		private AccessibleObjectBase Previous()
 		{
 			ListControlBase listControl			= ((ListAccessibleBase) owner).ListControl;
-			ListRowManager rowManager = listControl.RowManager;
+			ListRowManager rowManager = listControl.GetRowManager();
 
 			// Skips columns that are not rendered, so navigation lands only on columns present on
 			// screen; null means no such column to the left.
@@ -438,7 +438,7 @@ namespace App.WinForms.Internal
 		private AccessibleObjectBase Next()
 		{
 			ListControlBase listControl = ((ListAccessibleBase) owner).ListControl;
-			ListRowManager rowManager = listControl.RowManager;
+			ListRowManager rowManager = listControl.GetRowManager();
 			int columnCount = rowManager.Columns.Count;
 
 			for (int i = column.Index + 1; i < columnCount; i++)
@@ -450,14 +450,14 @@ namespace App.WinForms.Internal
 			return null;
 		}
 		/// <summary>
-		/// Maps a hit-test element to its 1-based child id in the same order as GetChildElement; 0
+		/// Maps a hit-test element to its 1-based child id in the same order as GetAccessibleElement; 0
 		/// means the header itself, which HitTest also returns when the point hits no known part.
 		/// </summary>
 		private int GetChild(ListElement element)
 		{
 			int localChild = 1;		// Actual index of child element
 
-			if (column.HeaderVisibility())
+			if (column.InternalHasButtons)
 			{
 				if (column.HeaderButton1 != null)
 				{

@@ -15,11 +15,11 @@ namespace App.WinForms.Internal
         {
         }
 
-        internal string ProvideDefaultAction(AccessibleElement element, int row, int column) {
+        internal string ProvideDefaultAction(AccessibleElement element, int col, int row) {
             // Assumes the owner is a ListControlBase (the constructor requires one); any other
             // owner makes the cast yield null and the next line throw.
             Almelix.WinForms.ListControls.ListControlBase owner = Owner as Almelix.WinForms.ListControls.ListControlBase;
-            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.DefaultAction, element, row, column);
+            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.DefaultAction, element, col, row);
             // Only a null return falls through to the provider; an empty string from the owner is
             // returned as is.
             if (str != null) {
@@ -31,12 +31,12 @@ namespace App.WinForms.Internal
             if (accessibilityProvider == null) {
                 accessibilityProvider = Almelix.WinForms.Common.AccessibilityProvider.Default;
             }
-            return accessibilityProvider.GetDefaultAction(owner, element, row, column);
+            return accessibilityProvider.GetDefaultAction(owner, element, col, row);
         }
 
-        internal string ProvideDescription(AccessibleElement element, int row, int column) {
+        internal string ProvideDescription(AccessibleElement element, int col, int row) {
             Almelix.WinForms.ListControls.ListControlBase owner = Owner as Almelix.WinForms.ListControls.ListControlBase;
-            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.Description, element, row, column);
+            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.Description, element, col, row);
             if (str != null) {
                 return str;
             }
@@ -44,12 +44,12 @@ namespace App.WinForms.Internal
             if (accessibilityProvider == null) {
                 accessibilityProvider = Almelix.WinForms.Common.AccessibilityProvider.Default;
             }
-            return accessibilityProvider.GetDescription(owner, element, row, column);
+            return accessibilityProvider.GetDescription(owner, element, col, row);
         }
 
-        internal string ProvideName(AccessibleElement element, int row, int column) {
+        internal string ProvideName(AccessibleElement element, int col, int row) {
             Almelix.WinForms.ListControls.ListControlBase owner = Owner as Almelix.WinForms.ListControls.ListControlBase;
-            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.Name, element, row, column);
+            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.Name, element, col, row);
             if (str != null) {
                 return str;
             }
@@ -57,12 +57,12 @@ namespace App.WinForms.Internal
             if (accessibilityProvider == null) {
                 accessibilityProvider = Almelix.WinForms.Common.AccessibilityProvider.Default;
             }
-            return accessibilityProvider.GetName(owner, element, row, column);
+            return accessibilityProvider.GetName(owner, element, col, row);
         }
 
-        internal string ProvideValue(AccessibleElement element, int row, int column) {
+        internal string ProvideValue(AccessibleElement element, int col, int row) {
             Almelix.WinForms.ListControls.ListControlBase owner = Owner as Almelix.WinForms.ListControls.ListControlBase;
-            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.Value, element, row, column);
+            string str = owner.GetAccessibleText(Almelix.WinForms.Common.AccessibleTextProperty.Value, element, col, row);
             if (str != null) {
                 return str;
             }
@@ -70,7 +70,7 @@ namespace App.WinForms.Internal
             if (accessibilityProvider == null) {
                 accessibilityProvider = Almelix.WinForms.Common.AccessibilityProvider.Default;
             }
-            return accessibilityProvider.GetValue(owner, element, row, column);
+            return accessibilityProvider.GetValue(owner, element, col, row);
         }
     }
 }

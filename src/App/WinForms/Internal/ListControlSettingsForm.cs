@@ -1072,7 +1072,7 @@ internal sealed class ListControlSettingsForm : Form
 			// repaint.
 			if (String.CompareOrdinal(s0, s2) == 0 || String.CompareOrdinal(s1, s2) == 0)
 			{
-				((ThemedControlBase)m_intLayoutListBox).CanRepaint();
+				((ThemedControlBase)m_intLayoutListBox).Repaint();
 			}
 		}
 
@@ -1451,7 +1451,7 @@ internal sealed class ListControlSettingsForm : Form
 		{
 			ListRowManager handler = m_listControl.GetRowManager();
 			// Binding at the current column count appends the new bound column at the end.
-			handler.BindColumnByName(handler.GetColumns().m_count, text);
+			handler.BindColumnByName(handler.Columns.m_count, text);
 
 			SimpleTabularDataSourceChangedEventArgs e = new SimpleTabularDataSourceChangedEventArgs(SimpleTabularDataSourceChangedType.RowsInserted,
 				m_listControl.Columns.m_count - 1, -1, 1);

@@ -20,6 +20,16 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private const int E_INVALIDARG = -2147024809;
 
+		/// <summary>
+		/// The column whose group header this object stands for.
+		/// </summary>
+		private ListColumn ListColumn { get; }
+
+		/// <summary>
+		/// The group header row that owns this object.
+		/// </summary>
+		private GroupRowAccessible List { get; }
+
 		// Methods
 		internal ListGroupHeaderAccessible(GroupRowAccessible owner, ListColumn column)
 		{
@@ -38,9 +48,9 @@ namespace App.WinForms.Internal
 			}
 			// Availability is checked before raising any click so an unavailable control or part
 			// raises no event.
-			this.List.GetControlAccessible().EnsureAvailable();
+			this.List.ParentList.EnsureAvailable();
 			this.ThrowIfUnavailable(childId, element, index);
-			ListRowManager rows = this.List.GetRowManager();
+			ListRowManager rows = this.List.RowManager;
 			switch (element)
 			{
 				case AccessibleElement.GroupHeaderButton1:
@@ -51,7 +61,7 @@ namespace App.WinForms.Internal
 						// Relies on the four button elements being consecutive in the enum, so
 						// Button1 maps to 0 and Button4 to 3.
 						HeaderButtonId buttonId = (HeaderButtonId)checked(element - AccessibleElement.GroupHeaderButton1);
-						rows.RaiseHeaderButtonClick(this.ListColumn.Index, this.GetBounds(childId, element, index), buttonId);
+						rows.RaiseHeaderButtonClick(this.ListColumn.Index, this.GetLocation(childId, element, index), buttonId);
 						return;
 					}
 				case AccessibleElement.GroupHeaderShowHideButton:
@@ -72,12 +82,12 @@ namespace App.WinForms.Internal
 		/// on screen, either because the row state or column visibility rules it out or because the
 		/// layout gives it no area.
 		/// </summary>
-		internal override Rectangle GetBounds(int childId, AccessibleElement element, int index)
+		internal override Rectangle GetLocation(int childId, AccessibleElement element, int index)
 		{
-			ListRowManager rows = this.List.GetRowManager();
+			ListRowManager rows = this.List.RowManager;
 			if (rows.BoundRow() && rows.IsRedrawSuspended() && rows.GetIndentLevel() != 0)
 			{
-				Control control = rows.Control;
+				Control control = rows.GetHostControl();
 				if (control != null && rows.Columns.VisibleCount > 0 && rows.GetColumnVisibility(this.ListColumn.Index) == Visibility.Visible)
 				{
 					ListGroupHeaderLayout layout = rows.GetGroupHeaderLayout(this.ListColumn.Index);
@@ -176,7 +186,7 @@ namespace App.WinForms.Internal
 			{
 				throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 			}
-			return this.List.GetControlAccessible().ProvideDefaultAction(element, this.ListColumn.Index, -1);
+			return this.List.ParentList.ProvideDefaultAction(element, this.ListColumn.Index, -1);
 		}
 		
 
@@ -186,7 +196,7 @@ namespace App.WinForms.Internal
 			{
 				throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 			}
-			return ((ListControlAccessible)this.List.GetControlAccessible()).ProvideDescription(element, this.ListColumn.Index, -1);
+			return ((ListControlAccessible)this.List.ParentList).ProvideDescription(element, this.ListColumn.Index, -1);
 		}
 		
 
@@ -196,15 +206,15 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal override object HitTest(Point point)
 		{
-			ListRowManager rows = this.List.GetRowManager();
+			ListRowManager rows = this.List.RowManager;
 			if (!rows.BoundRow())
 			{
 				return null;
 			}
 			ListHitTest hitTest = rows.HitTest2(point);
-			if (hitTest.Region == ListRegion.GroupHeaderRow && hitTest.ColumnIndex == this.ListColumn.Index)
+			if (hitTest.Region == ListRegion.GroupHeaderRow && hitTest.MouseCol == this.ListColumn.Index)
 			{
-				return this.GetChildIndex(hitTest.ElementIndex);
+				return this.GetChildIndex(hitTest.Element);
 			}
 			return null;
 		}
@@ -212,7 +222,7 @@ namespace App.WinForms.Internal
 
 		internal override string GetName(int childId, AccessibleElement element, int index)
 		{
-			return this.List.GetControlAccessible().ProvideName(element, this.ListColumn.Index, -1);
+			return this.List.ParentList.ProvideName(element, this.ListColumn.Index, -1);
 		}
 		
 
@@ -238,11 +248,11 @@ namespace App.WinForms.Internal
 
 		internal override AccessibleStates GetState(int childId, AccessibleElement element, int index)
 		{
-			ListRowManager rows = this.List.GetRowManager();
+			ListRowManager rows = this.List.RowManager;
 			AccessibleStates states = AccessibleStates.None;
-			// Outside this row state the whole header reports Invisible, matching GetBounds, which
+			// Outside this row state the whole header reports Invisible, matching GetLocation, which
 			// then returns empty.
-			if (rows.BoundRow() && rows.Control != null && rows.Columns.VisibleCount > 0 && rows.IsRedrawSuspended() && rows.GetIndentLevel() != 0)
+			if (rows.BoundRow() && rows.GetHostControl() != null && rows.Columns.VisibleCount > 0 && rows.IsRedrawSuspended() && rows.GetIndentLevel() != 0)
 			{
 				switch (rows.GetColumnVisibility(this.ListColumn.Index))
 				{
@@ -275,7 +285,7 @@ namespace App.WinForms.Internal
 			}
 			// A child that would otherwise be visible but has no on-screen bounds is still marked
 			// Invisible; the header itself (childId 0) is exempt.
-			if (childId > 0 && (states & AccessibleStates.Invisible) == 0 && this.GetBounds(childId, element, index).IsEmpty)
+			if (childId > 0 && (states & AccessibleStates.Invisible) == 0 && this.GetLocation(childId, element, index).IsEmpty)
 			{
 				states |= AccessibleStates.Invisible;
 			}
@@ -285,7 +295,7 @@ namespace App.WinForms.Internal
 
 		/// <summary>
 		/// Callers pass only button and show/hide elements; a null button here would throw, so
-		/// GetChildElement must not have produced it.
+		/// GetAccessibleElement must not have produced it.
 		/// </summary>
 		private AccessibleStates GetButtonState(AccessibleElement element, AccessibleStates states)
 		{
@@ -294,19 +304,19 @@ namespace App.WinForms.Internal
 			{
 				case AccessibleElement.GroupHeaderButton1:
 					{
-						return settings.Button1.GetAccessibleState();
+						return settings.Button1.GetAccessibleStates();
 					}
 				case AccessibleElement.GroupHeaderButton2:
 					{
-						return settings.Button2.GetAccessibleState();
+						return settings.Button2.GetAccessibleStates();
 					}
 				case AccessibleElement.GroupHeaderButton3:
 					{
-						return settings.Button3.GetAccessibleState();
+						return settings.Button3.GetAccessibleStates();
 					}
 				case AccessibleElement.GroupHeaderButton4:
 					{
-						return settings.Button4.GetAccessibleState();
+						return settings.Button4.GetAccessibleStates();
 					}
 				default:
 					{
@@ -324,7 +334,7 @@ namespace App.WinForms.Internal
 
 		internal override object Navigate(int childId, AccessibleElement element, int index, AccessibleNavigation navigation)
 		{
-			ListRowManager rows = this.List.GetRowManager();
+			ListRowManager rows = this.List.RowManager;
 			// Left and Right are swapped in right-to-left layout so navigation follows visual
 			// order.
 			if (rows.IsRightToLeft())
@@ -353,8 +363,8 @@ namespace App.WinForms.Internal
 					{
 						if (this.ChildCount() > 0)
 						{
-							element = this.GetChildElement(1, ref index);
-							return this.GetAccessible(1, element, index);
+							element = this.GetAccessibleElement(1, ref index);
+							return this.GetChildObject(1, element, index);
 						}
 						break;
 					}
@@ -363,8 +373,8 @@ namespace App.WinForms.Internal
 						int count = this.ChildCount();
 						if (count > 0)
 						{
-							element = this.GetChildElement(count, ref index);
-							return this.GetAccessible(count, element, index);
+							element = this.GetAccessibleElement(count, ref index);
+							return this.GetChildObject(count, element, index);
 						}
 						break;
 					}
@@ -402,9 +412,26 @@ namespace App.WinForms.Internal
 		}
 		
 
-		internal override IAccessible GetAccessibleObject()
+		internal override IAccessible ParentAccessible
 		{
-			return this.List;
+			get
+			{
+				return this.List;
+			}
+		}
+
+
+		/// <summary>
+		/// The child's own accessible object, or its child id when it has none.
+		/// </summary>
+		private object GetChildObject(int childId, AccessibleElement element, int index)
+		{
+			IAccessible child = this.GetChild(childId, element, index);
+			if (child != null)
+			{
+				return child;
+			}
+			return childId;
 		}
 		
 
@@ -413,7 +440,7 @@ namespace App.WinForms.Internal
 		/// show/hide button. Example: only Button2 and Button4 set gives 1 = Button2, 2 = Button4,
 		/// 3 = Content, 4 = ShowHide. This order must match ChildCount and GetChildIndex.
 		/// </summary>
-		internal override AccessibleElement GetChildElement(int childId, ref int index)
+		internal override AccessibleElement GetAccessibleElement(int childId, ref int index)
 		{
 			if (childId == 0)
 			{
@@ -479,7 +506,7 @@ namespace App.WinForms.Internal
 
 		private AccessibleObjectBase FindPreviousColumn()
 		{
-			ListRowManager rows = this.List.GetRowManager();
+			ListRowManager rows = this.List.RowManager;
 			ListColumnCollection columns = rows.Columns;
 			// With a single visible column there is no other header to move to.
 			if (columns.VisibleCount == 1)
@@ -498,7 +525,7 @@ namespace App.WinForms.Internal
 				int otherGroupId;
 				if ((otherGroupId = rows.GetGroupId(i)) < groupId && rows.HasVisibleColumnGroup(i))
 				{
-					return rows.OnColumnChanged(otherGroupId).GetAccessibleObject(this.List);
+					return rows.GetColumn(otherGroupId).GetAccessibleObject(this.List);
 				}
 			}
 			return null;
@@ -507,7 +534,7 @@ namespace App.WinForms.Internal
 
 		private AccessibleObjectBase FindNextColumn()
 		{
-			ListRowManager rows = this.List.GetRowManager();
+			ListRowManager rows = this.List.RowManager;
 			ListColumnCollection columns = rows.Columns;
 			int count = columns.VisibleCount;
 			if (count == 1)
@@ -530,7 +557,7 @@ namespace App.WinForms.Internal
 				int otherGroupId;
 				if ((otherGroupId = rows.GetGroupId(i)) > groupId && rows.HasVisibleColumnGroup(i))
 				{
-					return rows.OnColumnChanged(otherGroupId).GetAccessibleObject(this.List);
+					return rows.GetColumn(otherGroupId).GetAccessibleObject(this.List);
 				}
 				i = checked(i + 1);
 			}
@@ -539,7 +566,7 @@ namespace App.WinForms.Internal
 		
 
 		/// <summary>
-		/// Inverse of GetChildElement for hit-test results, so the same ordering applies; 0 means
+		/// Inverse of GetAccessibleElement for hit-test results, so the same ordering applies; 0 means
 		/// the point hit the header itself or a part not exposed as a child.
 		/// </summary>
 		private int GetChildIndex(ListElement element)

@@ -20,17 +20,17 @@ namespace App.WinForms.Internal
       }
 
       //****************************************************************
-      // GetElementType
+      // GetAccessibleElement
 
       //================================================================
-      internal override AccessibleElement GetElementType ( int varChild, ref int param )
+      internal override AccessibleElement GetAccessibleElement ( int varChild, ref int param )
       {
          // Child IDs run from 0 (the header row) to the column count, with child n being column n
          // - 1.
          if ( varChild == 0 )
             return AccessibleElement.HeaderRow;
 
-         if ( varChild > GetColumns().GetCount() )
+         if ( varChild > Columns.GetCount() )
             throw new COMException( null, E_INVALIDARG );
 
          return AccessibleElement.Header;
@@ -46,7 +46,7 @@ namespace App.WinForms.Internal
       internal override int ChildCount ()
       {
          // One child per column.
-         return GetColumns().GetCount();
+         return Columns.GetCount();
       }
 
       //****************************************************************
@@ -58,12 +58,12 @@ namespace App.WinForms.Internal
          if ( varChild != 0 ) // Param != SELF?
             throw new COMException( null, E_INVALIDARG );
 
-         ListRowManager  rows = GetRowManager();
+         ListRowManager  rows = RowManager;
 
          // The header has a location only when the control is shown, redraw is suspended and item
          // padding is not zero; in every other case it reports an empty rectangle, which GetState
          // reads as invisible.
-         if ( rows.IsShown() && rows.IsRedrawSuspended() && rows.GetItemPadding() != 0 )
+         if ( rows.BoundRow() && rows.IsRedrawSuspended() && rows.GetItemPadding() != 0 )
          {
             // Get the hosting control.
 
@@ -71,7 +71,7 @@ namespace App.WinForms.Internal
 
             // The location is only known when there is at least one column.
 
-            if ( host != null && rows.GetColumns().GetCount() > 0 )
+            if ( host != null && rows.Columns.GetCount() > 0 )
             {
                // The group bounds are converted to screen coordinates before being returned.
                Rectangle  bounds = rows.GroupBounds();
@@ -91,7 +91,7 @@ namespace App.WinForms.Internal
       internal override IAccessible  GetChild ( int varChild, AccessibleElement ae, int param )
       {
          // Child IDs are 1-based and column indexes are 0-based, so child 1 is column 0.
-         return GetColumns().GetColumn( varChild - 1 ).GetAccessibleObject( this );
+         return Columns.GetColumn( varChild - 1 ).GetAccessibleObject( this );
       }
 
       //****************************************************************
@@ -100,9 +100,9 @@ namespace App.WinForms.Internal
       //================================================================
       internal override object HitTest ( Point pt )
       {
-         ListRowManager  rows = GetRowManager();
+         ListRowManager  rows = RowManager;
 
-         if ( !rows.IsShown() )
+         if ( !rows.BoundRow() )
             return null;
 
          // Only points inside the header row resolve to a header; anything else gives null.
@@ -115,7 +115,7 @@ namespace App.WinForms.Internal
 
          // Creates the Header accessibility object for the point.
 
-         return rows.GetColumn( hit.Column ).GetAccessibleObject( this );
+         return rows.GetColumn( hit.MouseCol ).GetAccessibleObject( this );
       }
 
       //****************************************************************
@@ -127,7 +127,7 @@ namespace App.WinForms.Internal
          if ( varChild != 0 )
             throw new COMException( null, E_INVALIDARG );
 
-         return ownerAccessible.ProvideName( ae, -1, -1 );
+         return ParentList.ProvideName( ae, -1, -1 );
       }
 
       //****************************************************************
@@ -178,14 +178,14 @@ namespace App.WinForms.Internal
          switch ( nav )
          {
             case AccessibleNavigation.FirstChild :
-               columns = GetColumns();
+               columns = Columns;
                // With no columns, FirstChild and LastChild return null.
                if ( columns.GetCount() > 0 )
                   return columns.GetColumn( 0 ).GetAccessibleObject( this );
                break;
 
             case AccessibleNavigation.LastChild :
-               columns = GetColumns();
+               columns = Columns;
                int  count = columns.GetCount();
                if ( count > 0 )
                   return columns.GetColumn( count - 1 ).GetAccessibleObject( this );
@@ -195,11 +195,11 @@ namespace App.WinForms.Internal
             case AccessibleNavigation.Previous :
                // Sibling moves are handed to the owner, which finds the neighbour of the header
                // row; -1 means there is no row index.
-               return ownerAccessible.GetPreviousChild( ColumnAlignment.Center, -1 );
+               return ParentList.GetPreviousChild( ColumnAlignment.Center, -1 );
 
             case AccessibleNavigation.Down :
             case AccessibleNavigation.Next :
-               return ownerAccessible.GetNextChild( ColumnAlignment.Center, -1 );
+               return ParentList.GetNextChild( ColumnAlignment.Center, -1 );
          }
 
          return null; // not supported

@@ -38,13 +38,13 @@ namespace App.WinForms.Internal
 
          // Availability is checked before the row is selected, so an unavailable control changes
          // nothing.
-         ownerAccessible.EnsureAvailable();
+         ParentList.EnsureAvailable();
 
          ThrowIfUnavailable( varChild, ae, param );
 
          // The selection is tagged as coming from accessibility, so it goes the same path as a
          // user click.
-         GetRowManager().SelectRowFromUser( rowIndex, ListUserAction.Accessibility );
+         RowManager.SelectRowFromUser( rowIndex, ListUserAction.Accessibility );
       }
 
       //****************************************************************
@@ -56,15 +56,15 @@ namespace App.WinForms.Internal
          if ( varChild != 0 )
             throw new COMException( null, E_INVALIDARG );
 
-         ListRowManager  rows = GetRowManager();
+         ListRowManager  rows = RowManager;
 
-         if ( rows.IsShown() )
+         if ( rows.BoundRow() )
          {
             Control  host = rows.GetHostControl();
 
             // A row has a location only when the control shows columns and the row's group is
             // visible; collapsed or off-screen rows report empty.
-            if ( host != null && rows.GetColumns().GetCount() > 0 && rows.GetGroupVisibility( rowIndex ) == Visibility.Visible )
+            if ( host != null && rows.Columns.GetCount() > 0 && rows.GetGroupVisibility( rowIndex ) == Visibility.Visible )
             {
                Rectangle  bounds = rows.GetRowBounds( rowIndex );
 
@@ -83,7 +83,7 @@ namespace App.WinForms.Internal
       internal override IAccessible  GetChild ( int varChild, AccessibleElement ae, int param )
       {
          // Child IDs are 1-based and column indexes are 0-based; the cell is made for this row.
-         return GetColumns().GetColumn( varChild - 1 ).GetAccessibleObject( this, rowIndex );
+         return Columns.GetColumn( varChild - 1 ).GetAccessibleObject( this, rowIndex );
       }
 
       //****************************************************************
@@ -92,7 +92,7 @@ namespace App.WinForms.Internal
       //================================================================
       internal override int ChildCount ()
       {
-         return GetColumns().GetCount();
+         return Columns.GetCount();
       }
 
       //****************************************************************
@@ -104,7 +104,7 @@ namespace App.WinForms.Internal
          if ( varChild != 0 )
             throw new COMException( null, E_INVALIDARG );
 
-         return ownerAccessible.ProvideDefaultAction( ae, -1, rowIndex );
+         return ParentList.ProvideDefaultAction( ae, -1, rowIndex );
       }
 
       //****************************************************************
@@ -113,10 +113,10 @@ namespace App.WinForms.Internal
       //================================================================
       internal override object HitTest ( Point pt )
       {
-         ListControlBase  control = GetControl();
+         ListControlBase  control = ListControl;
          ListRowManager  rows = control.GetRowManager();
 
-         if ( !rows.IsShown() )
+         if ( !rows.BoundRow() )
             return null;
 
          // A point resolves to a cell only when it falls in this row's area; other rows, headers
@@ -125,8 +125,8 @@ namespace App.WinForms.Internal
 
          // Only cells of this row are children.
 
-         if ( hit.Region == ListRegion.ListRows && hit.Row == rowIndex )
-            return rows.GetColumn( hit.Column ).GetAccessibleObject( this, rowIndex );
+         if ( hit.Region == ListRegion.ListRows && hit.MouseRow == rowIndex )
+            return rows.GetColumn( hit.MouseCol ).GetAccessibleObject( this, rowIndex );
 
          return null;
       }
@@ -140,7 +140,7 @@ namespace App.WinForms.Internal
          if ( varChild != 0 )
             throw new COMException( null, E_INVALIDARG );
 
-         return ownerAccessible.ProvideName( ae, -1, rowIndex );
+         return ParentList.ProvideName( ae, -1, rowIndex );
       }
 
       //****************************************************************
@@ -164,11 +164,11 @@ namespace App.WinForms.Internal
          if ( varChild != 0 )
             throw new COMException( null, E_INVALIDARG );
 
-         ListRowManager  rows = GetRowManager();
+         ListRowManager  rows = RowManager;
          AccessibleStates  states = AccessibleStates.None;
 
          // Without a host or columns the row is not laid out, so it is only marked invisible.
-         if ( rows.IsShown() && rows.GetHostControl() != null && rows.GetColumns().GetCount() > 0 )
+         if ( rows.BoundRow() && rows.GetHostControl() != null && rows.Columns.GetCount() > 0 )
          {
             switch ( rows.GetGroupVisibility( rowIndex ) )
             {
@@ -190,14 +190,14 @@ namespace App.WinForms.Internal
 
          // The selection flags are added even to invisible rows; a None selection mode makes the
          // row read-only.
-         switch ( rows.SelectionMode() )
+         switch ( rows.SelectionMode )
          {
             case SelectionMode.None:
                states |= AccessibleStates.ReadOnly;
                break;
 
             case SelectionMode.One:
-               if ( rows.ReadOnly() )
+               if ( rows.ReadOnly )
                   states |= AccessibleStates.ReadOnly;
                else
                   states |= AccessibleStates.Selectable;
@@ -208,7 +208,7 @@ namespace App.WinForms.Internal
 
             case SelectionMode.MultiSimple:
             case SelectionMode.MultiExtended:
-               if ( rows.ReadOnly() )
+               if ( rows.ReadOnly )
                   states |= AccessibleStates.ReadOnly;
                else
                   states |= AccessibleStates.Selectable | AccessibleStates.MultiSelectable;
@@ -230,7 +230,7 @@ namespace App.WinForms.Internal
          if ( varChild != 0 )
             throw new COMException( null, E_INVALIDARG );
 
-         return ownerAccessible.ProvideValue( ae, -1, rowIndex );
+         return ParentList.ProvideValue( ae, -1, rowIndex );
       }
 
       //****************************************************************
@@ -247,13 +247,13 @@ namespace App.WinForms.Internal
          switch ( nav )
          {
             case AccessibleNavigation.FirstChild :
-               columns = GetColumns();
+               columns = Columns;
                if ( columns.GetCount() > 0 )
                   return columns.GetColumn( 0 ).GetAccessibleObject( this, rowIndex );
                break;
 
             case AccessibleNavigation.LastChild :
-               columns = GetColumns();
+               columns = Columns;
                int  count = columns.GetCount();
                if ( count > 0 )
                   return columns.GetColumn( count - 1 ).GetAccessibleObject( this, rowIndex );
@@ -261,11 +261,11 @@ namespace App.WinForms.Internal
 
             case AccessibleNavigation.Up :
             case AccessibleNavigation.Previous :
-               return ownerAccessible.GetPreviousChild( ColumnAlignment.Right, rowIndex );
+               return ParentList.GetPreviousChild( ColumnAlignment.Right, rowIndex );
 
             case AccessibleNavigation.Down :
             case AccessibleNavigation.Next :
-               return ownerAccessible.GetNextChild( ColumnAlignment.Right, rowIndex );
+               return ParentList.GetNextChild( ColumnAlignment.Right, rowIndex );
          }
 
          return null; // not supported
@@ -280,7 +280,7 @@ namespace App.WinForms.Internal
          if ( varChild != 0 )
             throw new COMException( null, E_INVALIDARG );
 
-         ListControlBase  control = GetControl();
+         ListControlBase  control = ListControl;
          ListRowManager  rows = control.GetRowManager();
 
          // The focus step runs first, so the current row is moved before any selection change in
@@ -290,7 +290,7 @@ namespace App.WinForms.Internal
             if ( !control.Focused && control.CanFocus )
                control.Focus();
 
-            rows.CurrentRow( rowIndex );
+            rows.SetCurrentItemRow( rowIndex );
          }
 
          if ( ( selection & AccessibleSelection.TakeSelection ) != 0 )
@@ -305,7 +305,7 @@ namespace App.WinForms.Internal
          {
             // Extending needs a multi-select mode; in None or One mode the call fails with invalid
             // argument.
-            switch ( rows.SelectionMode() )
+            switch ( rows.SelectionMode )
             {
                case SelectionMode.None:
                case SelectionMode.One:
@@ -330,16 +330,16 @@ namespace App.WinForms.Internal
       }
 
       //****************************************************************
-      // GetElementType
+      // GetAccessibleElement
 
       //================================================================
-      internal override AccessibleElement GetElementType ( int varChild, ref int param )
+      internal override AccessibleElement GetAccessibleElement ( int varChild, ref int param )
       {
          if ( varChild == 0 )
             return AccessibleElement.Row;
 
          // Child IDs run from 0 (the row itself) to the column count; each higher ID is a cell.
-         if ( varChild > GetColumns().GetCount() )
+         if ( varChild > Columns.GetCount() )
             throw new COMException( null, E_INVALIDARG );
 
          return AccessibleElement.Cell;

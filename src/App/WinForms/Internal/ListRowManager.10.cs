@@ -75,7 +75,7 @@ namespace App.WinForms.Internal
 				A_0--;
 				checked { --num6; }
 			}
-			var selectThisRow = this.ShowsFocusedColumn();
+			var selectThisRow = this.CheckedList;
 			var num7 = 0;
 			var flag = num2 == 1;
 			var color = flag ? this.HighlightColor : Color.Empty;
@@ -122,7 +122,7 @@ namespace App.WinForms.Internal
 					{
 						listSubItemRectangles = this.RowLayouts[this.RowIndexes[num6]];
 					}
-					var listDisplayInfo = new ColumnLayout(listColumnCollection.ItemArray[num6], listColumnCollection, num7, selectThisRow && num6 == this.GetFocusedColumn(), color3, lineStyle3, flag2, flag3, listSubItemRectangles);
+					var listDisplayInfo = new ColumnLayout(listColumnCollection.ItemArray[num6], listColumnCollection, num7, selectThisRow && num6 == this.CheckedListCol, color3, lineStyle3, flag2, flag3, listSubItemRectangles);
 					array4[num6 - num3] = listDisplayInfo;
 				}
 				checked { ++num6; }
@@ -152,7 +152,7 @@ namespace App.WinForms.Internal
 			// Auto-find highlighting applies only with focus, an editable list and a non-standard
 			// find method, and it needs both a current column and a stored auto-find row; if
 			// either is -1 it is turned off.
-			var flag = A_0.focusedValue && this.IsEditable() && this.AutoFindMethod != ListAutoFindMethod.Standard;
+			var flag = A_0.focusedValue && this.IsEditable && this.AutoFindMethod != ListAutoFindMethod.Standard;
 			var num5 = -1;
 			var num6 = -1;
 			if (flag)
@@ -164,7 +164,7 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					num6 = this.Properties.GetInt(ComponentKey.AutoFindRow, -1);
+					num6 = this.Properties.GetInt(ComponentKey.TypeAheadRow, -1);
 					if (num6 == -1)
 					{
 						num5 = -1;
@@ -202,9 +202,9 @@ namespace App.WinForms.Internal
 			{
 				focusableStyle = -1;
 			}
-			// Uses the default index when one is set and GetHeaderHeight is false; otherwise the
+			// Uses the default index when one is set and ReadOnly is false; otherwise the
 			// selected index marks the selected row.
-			var num9 = this.GetDefaultIndex() != -1 && !this.GetHeaderHeight() ? this.GetDefaultIndex() : this.selectedIndex;
+			var num9 = this.GetDefaultIndex() != -1 && !this.ReadOnly ? this.GetDefaultIndex() : this.selectedIndex;
 			var invokeDrawItem = (this.Flags & 64) != 0;
 			var rowPaintComplete = invokeDrawItem;
 			DrawListItemEventHandler drawListItemEventHandler = null;
@@ -511,8 +511,8 @@ namespace App.WinForms.Internal
 						}
 						checked { ++j; }
 					}
-					var drawFocusRect = rowDataIndex == focusableStyle && this.ShowsFocusRectangle();
-					if (drawFocusRect && this.GetIndentLevel())
+					var drawFocusRect = rowDataIndex == focusableStyle && this.ShowsFocusRectangle;
+					if (drawFocusRect && this.ShowKeyboardCues)
 					{
 						// The row focus rectangle is drawn after all cells so it stays on top.
 						A_0.DispatchDrawFocusRectangle(new DrawRectangleArgs(A_0, A_1, bounds), false);
@@ -598,7 +598,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private void PaintArea(Graphics A_0, PaintManager A_1, ref Rectangle A_2, ref Rectangle A_3)
 		{
-			var listBorderStyle = this.BorderStyle;
+			var listBorderStyle = this.GetBorderStyle();
 			if (listBorderStyle != System.Windows.Forms.BorderStyle.None)
 			{
 				A_1.DispatchDrawBorder(new DrawBorderArgs(A_1, A_0, A_3, listBorderStyle), false);
@@ -686,7 +686,7 @@ namespace App.WinForms.Internal
 			if (A_3)
 			{
 				var comboLayout = this as ComboLayoutHelper;
-				if (comboLayout != null && (int)comboLayout.GetDropDownStyle() == 0)
+				if (comboLayout != null && (int)comboLayout.DropDownStyle == 0)
 				{
 					return;
 				}
@@ -698,7 +698,7 @@ namespace App.WinForms.Internal
 				}
 				if (headerTwoBounds.Width > 1 && headerTwoBounds.Height > 1)
 				{
-					A_0.RenderText(A_1, ref headerTwoBounds, new TextStyle(A_0.Font, A_0.foreColorValue, TextFormatSpec.CreateDefault(), TextRenderMethod.Default), this.owner.Name);
+					A_0.RenderText(A_1, ref headerTwoBounds, new TextStyle(A_0.Font, A_0.foreColorValue, TextFormatSpec.WordBreakTextFormat, TextRenderMethod.Default), this.owner.Name);
 				}
 			}
 		}
@@ -841,7 +841,7 @@ namespace App.WinForms.Internal
 			{
 				customPaintProvider.DrawGroupHeader(paintItem);
 			}
-			if (this.GetColumnSetWidthRatio())
+			if ((this.Flags & 64) != 0)
 			{
 				this.owner.OnDrawGroupHeader(paintItem);
 			}
@@ -966,7 +966,7 @@ namespace App.WinForms.Internal
 					{
 						customPaintProvider.DrawHeader(paintItem);
 					}
-					if (this.GetColumnSetWidthRatio())
+					if ((this.Flags & 64) != 0)
 					{
 						this.owner.OnDrawHeader(paintItem);
 					}
@@ -997,7 +997,7 @@ namespace App.WinForms.Internal
 			var area = this.ContentBounds;
 			area.Y = this.ClientArea.Y;
 			area.Height = checked(this.ClientArea.Height - this.BottomRect.Height);
-			var cursor = this.CursorPosition;
+			var cursor = this.GetCursorPosition();
 			var position = cursor.X;
 			var columnWidth = this.Columns2.ItemArray[this.CurrentHitTest.ColumnIndex].ActualWidth;
 			var rightToLeft = this.IsRightToLeft();
@@ -1062,7 +1062,7 @@ namespace App.WinForms.Internal
 			// Without a Graphics the host control's window handle is used for drawing.
 			if (A_0 == null)
 			{
-				handle = this.HostControl.Handle;
+				handle = this.GetHostControl().Handle;
 			}
 			PaintHelpers.DrawDitheredRegions(A_0, handle, eraseOld, drawNew, ref oldMarker, ref newMarker);
 			// The drawn position is stored so the next call can erase it; it is removed when
@@ -1083,7 +1083,7 @@ namespace App.WinForms.Internal
 				return;
 			}
 			var area = this.ItemBounds;
-			var cursor = this.CursorPosition;
+			var cursor = this.GetCursorPosition();
 			var position = cursor.Y;
 			var rowHeight = this.GetRowHeight(this.CurrentHitTest.RowIndex);
 			var top = this.CurrentHitTest.Bounds.Y;
@@ -1123,7 +1123,7 @@ namespace App.WinForms.Internal
 			}
 			if (A_0 == null)
 			{
-				handle = this.HostControl.Handle;
+				handle = this.GetHostControl().Handle;
 			}
 			PaintHelpers.DrawDitheredRegions(A_0, handle, eraseOld, drawNew, ref oldMarker, ref newMarker);
 			if (drawNew)

@@ -198,7 +198,7 @@ int @and, bdv, bdw;
 	{
 		// With no toggle or menu rectangle there is no header area to anchor to, so the menu opens
 		// at the current cursor in host client coordinates.
-		@add=this.GetMousePosition();
+		@add=this.GetCursorPosition();
 
 		ia.Show(pm,@add);
 		return;
@@ -264,20 +264,20 @@ Rectangle bdx;
 	/// <summary>
 	/// Bit 256 set means filtering is disabled, so this returns true while filtering is enabled.
 	/// </summary>
-	internal bool FilteredCount()
+	internal bool GetFilterEnabled()
 {
 	return((this.Flags&256)==0);
 }
 
 	internal void SetFilterEnabled(bool A_0)
 {
-	if(this.FilteredCount()!=A_0)
+	if(this.GetFilterEnabled()!=A_0)
 	{
 		if(A_0==true)
 		{
 			// Only re-enabling asks the owner for a layout pass. Disabling just sets the bit.
 			this.Flags&=~256;
-			((ThemedControlBase)this.owner).CanLayout();
+			((ThemedControlBase)this.owner).UpdateMetrics();
 		}
 		else
 			this.Flags|=256;
@@ -287,7 +287,7 @@ Rectangle bdx;
 
 	internal Button GetDesignerButton()
 {
-	return this.Properties.GetObject(ComponentKey.y) as Button;
+	return this.Properties.GetObject(ComponentKey.ActionButton) as Button;
 }
 
 private Rectangle GetButtonBounds()
@@ -335,7 +335,7 @@ private void LayoutDesignerButton()
 {
 Button ht;
 
-	ht = this.Properties.GetObject(ComponentKey.y) as Button;
+	ht = this.Properties.GetObject(ComponentKey.ActionButton) as Button;
 
 Rectangle ia;
 
@@ -379,7 +379,7 @@ bool id;
 
 		ht.Text = ImageResources.GetString(ResourceKeys.DesignerVerb);
 
-		this.Properties.SetObject(ComponentKey.y, ht);
+		this.Properties.SetObject(ComponentKey.ActionButton, ht);
 
 		id = true;
 	}
@@ -417,7 +417,7 @@ bool id;
 	return this.owner.BorderStyle;
 }
 
-	internal virtual ScrollMode GetScrollMode()
+	internal virtual ScrollMode GetFocusMode()
 {
 	if(this.owner.Focused==true)
 		return(ScrollMode.Auto);
@@ -430,7 +430,7 @@ bool id;
 	return -1;
 }
 
-	private Point GetMousePosition()
+	private Point GetCursorPosition()
 {
 Control ht;
 	ht = this.GetHostControl();
@@ -446,7 +446,7 @@ Control ht;
 	return this.owner;
 }
 
-protected virtual void CurrentRow2()
+protected virtual void OnBindingMemberChanged()
 {
 	((itList)this.owner).OnAutoFindMemberChanged(EventArgs.Empty);
 	return;
@@ -456,7 +456,7 @@ internal virtual void FocusRectVisible() {}
 
 protected virtual void OnSelectionChanged(ISpanLayout A_0, ISpanLayout A_1) {}
 
-protected virtual void IsRedrawSuspended() {}
+protected virtual void OnRowsReversed() {}
 
 protected virtual void OnColumnResized(int A_0, int A_1) {}
 
@@ -477,7 +477,7 @@ internal virtual void HandleUserAction(ListUserAction A_0)
 	else
 	{
 int ht;
-		ht=this.BoundRow();
+		ht=this.BoundCol;
 
 		if(ht>=0&&ht<this.Columns2.nd)
 			this.owner.OnBoundItemChanged(EventArgs.Empty);
@@ -488,7 +488,7 @@ int ht;
 
 protected virtual void OnColumnChanged(int A_0) {}
 
-	protected virtual bool GetDataMember()
+	protected virtual bool IsListStyle()
 {
 	return true;
 }
@@ -866,7 +866,7 @@ DisplayStyle ht;
 	if((object)ht==(object)A_1)
 		return;
 
-	DisplayStyle.a(ht,A_1,new EventHandler(this.HandleStyleChanged));
+	DisplayStyle.SetEventHandler(ht,A_1,new EventHandler(this.HandleStyleChanged));
 
 	this.Properties.SetObject(A_0,A_1);
 

@@ -41,9 +41,9 @@ namespace App.WinForms.Internal
 
             if ( currencyManager != null )
             {
-                // The currency manager is stored under key t so DetachSource can remove it when
+                // The currency manager is stored under its key so DetachSource can remove it when
                 // asked to unregister.
-                this.Properties.SetObject(ComponentKey.t, currencyManager);
+                this.Properties.SetObject(ComponentKey.CurrencyManager, currencyManager);
                 currencyManager.ListChanged += this.OnListChanged;
                 currencyManager.PositionChanged += this.OnPositionChanged;
 
@@ -89,13 +89,13 @@ namespace App.WinForms.Internal
         private void DetachSource(bool unregisterListIndexProvider)
         {
             // With no stored source nothing was attached, so there is nothing to detach.
-            object dataSource = this.Properties.GetObject(ComponentKey.v);
+            object dataSource = this.Properties.GetObject(ComponentKey.DataSource);
             if (dataSource == null)
             {
                 return;
             }
 
-            CurrencyManager currencyManager = this.Columns();
+            CurrencyManager currencyManager = this.GetCurrencyManager();
 
             // Removing the Initialized handler even when it was never added is harmless, so no
             // IsInitialized check is needed here.
@@ -117,7 +117,7 @@ namespace App.WinForms.Internal
                 // stored.
                 if (unregisterListIndexProvider)
                 {
-                    this.Properties.Remove(ComponentKey.t);
+                    this.Properties.Remove(ComponentKey.CurrencyManager);
                 }
 
                 currencyManager.ListChanged -= this.OnListChanged;
@@ -168,7 +168,7 @@ namespace App.WinForms.Internal
                 bool ownsARow = true; // default value
                 if (e.NewIndex < rowCount)
                 {
-                    CurrencyManager cm = this.Columns();
+                    CurrencyManager cm = this.GetCurrencyManager();
                     if (cm != null)
                     {
                         DataRowView item = cm.List[e.NewIndex] as DataRowView;
@@ -267,7 +267,7 @@ namespace App.WinForms.Internal
 
             // The anchor is already in step, but the control's current row may differ, for example
             // after a rebind, so the focus is corrected without firing an event.
-            if (this.CurrentHitTest2() != cp)
+            if (this.GetFocusedRow() != cp)
             {
                 this.FocusRectVisible();
                 if (cp != -1 && Anchor != -1)
@@ -296,7 +296,7 @@ namespace App.WinForms.Internal
 
         private void OnValidating(object sender, CancelEventArgs e)
         {
-            ((ThemedControlBase)owner).CanRepaint();
+            ((ThemedControlBase)owner).Repaint();
         }
 
         /// <summary>
@@ -513,11 +513,11 @@ namespace App.WinForms.Internal
 
 		internal void ResetIfPending( )
 		{
-			// Key f is only cleared, and sorting only re-enabled, when a pending key e was really
-			// present.
-			if ( this.Properties.TryRemove( ComponentKey.e ) )
+			// The type-ahead text is only cleared, and sorting only re-enabled, when a type-ahead
+			// row was really present.
+			if ( this.Properties.TryRemove( ComponentKey.TypeAheadRow ) )
 			{
-				this.Properties.Remove( ComponentKey.f );
+				this.Properties.Remove( ComponentKey.TypeAheadText );
 				this.AllowUserSort();
 			}
 		}
@@ -539,7 +539,7 @@ namespace App.WinForms.Internal
 			if ( this.ActiveFilters.TryClear( ) )
 				this.owner.a( null, ListRowStateChangedFlags.FilteredRows, true, false );
 			else
-				((ThemedControlBase)owner).CanRepaint();
+				((ThemedControlBase)owner).Repaint();
 
 		}
 
@@ -710,7 +710,7 @@ namespace App.WinForms.Internal
 
 			this.Columns2.c();
 
-			a6 format = this.DefaultFormat;
+			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
 			// When format.a() is 0, display positions equal list positions, so no offset mapping
 			// is needed.
@@ -739,7 +739,7 @@ namespace App.WinForms.Internal
 
 			int count = rowIndexes.Length;
 
-			a6 format = this.DefaultFormat;
+			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
 			if ( 0 == format.a() )
 			{
@@ -829,7 +829,7 @@ namespace App.WinForms.Internal
 					this.owner.a( null, ListRowStateChangedFlags.FilteredRows, action, keyChar, keyData, true, false );
 					return;
 				}
-				((ThemedControlBase)owner).CanRepaint();
+				((ThemedControlBase)owner).Repaint();
 				return;
 			}
 
@@ -1056,7 +1056,7 @@ namespace App.WinForms.Internal
         /// Returns the number of selected items.
         /// </summary>
         /// <returns>The number of selected items</returns>
-        internal int IsRedrawSuspended( )
+        internal int GetSelectedCount( )
         {
             // Returns the number of selected rows for the current selection mode.
             switch ( this.selectionMode )
@@ -1166,7 +1166,7 @@ namespace App.WinForms.Internal
 			
 			bool anyChanged = false;
 
-			a6 format = this.DefaultFormat;
+			ISpanLayout format = this.DefaultFormat;
 			// When format.a() is 0, display and list positions coincide and rows are used
 			// directly.
 			if ( 0 == format.a() )
@@ -1200,7 +1200,7 @@ namespace App.WinForms.Internal
 
 			int count = rowIndexes.Length;
 
-			a6 format = this.DefaultFormat;
+			ISpanLayout format = this.DefaultFormat;
             if (0 == format.a())
             {
 				bool anyChanged = false;
@@ -1417,7 +1417,7 @@ namespace App.WinForms.Internal
 				throw new ArgumentNullException( "selected" );
 			}
 
-			a6 format = this.DefaultFormat;
+			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
 			if ( 0 == format.a() )
 			{

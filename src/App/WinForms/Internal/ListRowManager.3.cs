@@ -105,7 +105,7 @@ namespace App.WinForms.Internal
 			{
 				// (re-)enforce current item to be inside current item view
 
-				this.EnsureCurrentRowInView();
+				this.FocusRectVisible();
 
 				_changes |= ListRowStateChangedFlags.CurrentRow;
 			}
@@ -123,7 +123,7 @@ namespace App.WinForms.Internal
 					ScrollToFocusedRow();
 				}
 
-				owner.OnRowStateChanged( null, _changes, action, keyChar, keyData, false, false );
+				owner.a( null, _changes, action, keyChar, keyData, false, false );
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace App.WinForms.Internal
 			{
 				// Picking the already selected row still collapses a multi-row selection down to
 				// that single row.
-				if ( this.SelectedRowCount() > 1 )
+				if ( this.GetSelectedCount() > 1 )
 				{
 					_changes |= ListRowStateChangedFlags.SelectedRows;
 
@@ -171,7 +171,7 @@ namespace App.WinForms.Internal
 
 			if ( _changes != ListRowStateChangedFlags.None )
 			{
-				owner.OnRowStateChanged( null, _changes, false, false );
+				owner.a( null, _changes, false, false );
 			}
 		}
 
@@ -252,7 +252,7 @@ namespace App.WinForms.Internal
 
 		internal void EnsureReady()
 		{
-			if ( !IsReady() )
+			if ( !BoundRow() )
 			{
 				throw new InvalidOperationException(
 					ImageResources.GetString( ResourceKeys.ControlNotReadyMsg )
@@ -450,7 +450,7 @@ namespace App.WinForms.Internal
 
 			// Pending work is cancelled and the data source detached before the columns are
 			// released, so nothing reaches the released column collection.
-			CancelPendingOperations();
+			ResetScrollState();
 
 			DetachSource( true );
 
@@ -471,8 +471,8 @@ namespace App.WinForms.Internal
 			BoundColumn = null;
 			BindingInfo = new SysWF.BindingMemberInfo( null );
 
-			Properties.Remove( ComponentKey.BoundColumnKey );
-			Properties.Remove( ComponentKey.BoundMemberKey );
+			Properties.Remove( ComponentKey.BoundColumnIndex );
+			Properties.Remove( ComponentKey.ActiveColumnIndex );
 
 			ISpanLayout previous = DefaultFormat;
 
@@ -590,58 +590,49 @@ namespace App.WinForms.Internal
 		/// The index of the row that contains the current item
 		/// in the current row view.
 		/// </summary>
-		internal int CurrentRow2
+		internal int CurrentRow2()
 		{
-			get
-			{
-				return anchorIndex;
-			}
+			return anchorIndex;
 		}
 
 		/// <summary>
 		/// Sets the index of the row that contains the current item
 		/// in the current row view.
 		/// </summary>
-		internal int CurrentRow
+		internal void SetCurrentItemRow( int value )
 		{
-			set
+			if ( value < -1 || ( value != -1 && value >= rowCount ) )
 			{
-				if ( value < -1 || ( value != -1 && value >= rowCount ) )
+				throw new ArgumentOutOfRangeException( "value" );
+			}
+
+			if ( SetCurrentRowCore( value ) )
+			{
+				// (re-)enforce current item to be inside current item view
+
+				this.FocusRectVisible();
+
+				value = anchorIndex;
+				if ( value != -1 && Anchor != -1 )
 				{
-					throw new ArgumentOutOfRangeException( "value" );
+					this.ApplyCurrentRow(
+						this.GetScrollTargetRow( value )
+						);
 				}
 
-				if ( SetCurrentRowCore( value ) )
-				{
-					// (re-)enforce current item to be inside current item view
-
-					this.EnsureCurrentRowInView();
-
-					value = anchorIndex;
-					if ( value != -1 && Anchor != -1 )
-					{
-						this.ApplyCurrentRow(
-							this.GetScrollTargetRow( value )
-							);
-					}
-
-					owner.OnRowStateChanged( null, ListRowStateChangedFlags.CurrentRow, false, false );
-				}
+				owner.a( null, ListRowStateChangedFlags.CurrentRow, false, false );
 			}
 		}
 
-		protected virtual int CurrentHitTest2
+		protected virtual int GetFocusedRow()
 		{
-			get
-			{
-				return anchorIndex;
-			}
+			return anchorIndex;
 		}
 
 		/// <summary>
 		/// Returns the number of rows in the current row view.
 		/// </summary>
-		internal int CanScrollVertically
+		internal int RowCount
 		{
 			get
 			{
@@ -666,6 +657,14 @@ namespace App.WinForms.Internal
 			{
 				return DefaultFormat;
 			}
+		}
+
+		/// <summary>
+		/// Converts a row index from the data store order to the presented order.
+		/// </summary>
+		internal int ToDisplayRow( int dataRow )
+		{
+			return DefaultFormat.IndexOf( dataRow );
 		}
 
 		/// <summary>
@@ -761,12 +760,9 @@ namespace App.WinForms.Internal
 		/// Returns the <see cref="ListColumn"/> at position 'column' in the current 
 		/// column collection.
 		/// </summary>
-		internal ListColumn this[ int column ]
+		internal ListColumn GetColumn( int column )
 		{
-			get
-			{
-				return Columns2[ column ];
-			}
+			return Columns2[ column ];
 		}
 
 		/// <summary>
@@ -1277,12 +1273,9 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// The number of rows in the full, physical row collection.
 		/// </summary>
-		internal int TotalRows
+		internal int TotalRows()
 		{
-			get
-			{
-				return rowCount;
-			}
+			return rowCount;
 		}
 
 		/// <summary>
@@ -1433,7 +1426,7 @@ namespace App.WinForms.Internal
 				{
 					// (re-)enforce current item to be inside current item view
 
-					this.EnsureCurrentRowInView();
+					this.FocusRectVisible();
 
 					row = anchorIndex;
 					if ( row != -1 && Anchor != -1 )
@@ -1443,7 +1436,7 @@ namespace App.WinForms.Internal
 							);
 					}
 
-					owner.OnRowStateChanged( null, ListRowStateChangedFlags.CurrentRow, false, false );
+					owner.a( null, ListRowStateChangedFlags.CurrentRow, false, false );
 				}
 			}
 		}

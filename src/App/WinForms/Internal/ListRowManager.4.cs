@@ -399,7 +399,7 @@ namespace App.WinForms.Internal {
                     buffers[column] = trimmed;
                 }
             }
-            IsPendingSort();
+            ResetScrollState();
             bool countChanged = count != rowCount;
             rowCount = count;
             // The anchor is placed on the first row only when there is data and the control has
@@ -471,7 +471,7 @@ namespace App.WinForms.Internal {
         }
 
         internal string[] GetBrowsableColumnNames() {
-            CurrencyManager manager = Columns();
+            CurrencyManager manager = GetCurrencyManager();
             if (manager == null) {
                 return null;
             }
@@ -506,7 +506,7 @@ namespace App.WinForms.Internal {
             return names;
         }
 
-        private CurrencyManager Columns() {
+        private CurrencyManager GetCurrencyManager() {
             return Properties.GetObject(ComponentKey.CurrencyManager) as CurrencyManager;
         }
 
@@ -570,7 +570,7 @@ namespace App.WinForms.Internal {
                 } else {
                     Columns2.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 }
-                ((ThemedControlBase)owner).CanLayout();
+                ((ThemedControlBase)owner).UpdateMetrics();
                 return;
             }
             ISimpleTabularDataSource tabular = dataSource as ISimpleTabularDataSource;
@@ -579,10 +579,10 @@ namespace App.WinForms.Internal {
                     throw new ArgumentOutOfRangeException("boundIndex");
                 }
                 Columns2.BindColumn(tabular, index, rowCount, DefaultFormat, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
-                ((ThemedControlBase)owner).CanLayout();
+                ((ThemedControlBase)owner).UpdateMetrics();
                 return;
             }
-            CurrencyManager manager = Columns();
+            CurrencyManager manager = GetCurrencyManager();
             // A source that is not itself a list takes its rows from the currency manager's list.
             // Without a manager, no column can be bound.
             if (list == null) {
@@ -605,7 +605,7 @@ namespace App.WinForms.Internal {
                 } else {
                     Columns2.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 }
-                ((ThemedControlBase)owner).CanLayout();
+                ((ThemedControlBase)owner).UpdateMetrics();
                 return;
             }
             if (boundIndex < 0 || boundIndex >= properties.Count) {
@@ -613,7 +613,7 @@ namespace App.WinForms.Internal {
             }
             PropertyDescriptor property = properties[boundIndex];
             Columns2.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
-            ((ThemedControlBase)owner).CanLayout();
+            ((ThemedControlBase)owner).UpdateMetrics();
         }
 
         internal void BindColumnByName(int index, string boundName) {
@@ -629,7 +629,7 @@ namespace App.WinForms.Internal {
             if (dataSource is ISimpleTabularDataSource) {
                 throw new ArgumentOutOfRangeException("boundName", ImageResources.GetString(ResourceKeys.BoundNameNotFoundMsg));
             }
-            CurrencyManager manager = Columns();
+            CurrencyManager manager = GetCurrencyManager();
             if (manager == null) {
                 throw new ArgumentOutOfRangeException("boundName", ImageResources.GetString(ResourceKeys.BoundNameNotFoundMsg));
             }
@@ -649,14 +649,14 @@ namespace App.WinForms.Internal {
             // as RebindColumn would take for this property.
             int boundIndex = properties.IndexOf(property);
             Columns2.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
-            ((ThemedControlBase)owner).CanLayout();
+            ((ThemedControlBase)owner).UpdateMetrics();
         }
 
         internal bool HasPrimaryKeyColumn(string name) {
             if (!ArgumentGuard.HasText(name)) {
                 return false;
             }
-            CurrencyManager manager = Columns();
+            CurrencyManager manager = GetCurrencyManager();
             if (manager == null) {
                 return false;
             }
@@ -708,7 +708,7 @@ namespace App.WinForms.Internal {
             Columns2.UnbindAll();
         }
 
-        internal bool CurrentRow2() {
+        internal bool GetRetainLayout() {
             return (Flags & 0x4000) != 0;
         }
 
@@ -770,7 +770,7 @@ namespace App.WinForms.Internal {
             // Layout and change events follow only a rebind that actually happened. When nothing
             // changed, a repaint is all that is needed.
             if (applied) {
-                ((ThemedControlBase)owner).CanLayout();
+                ((ThemedControlBase)owner).UpdateMetrics();
                 if (memberChanged) {
                     owner.OnDataMemberChanged(EventArgs.Empty);
                 }
@@ -778,10 +778,10 @@ namespace App.WinForms.Internal {
                     owner.OnDataSourceChanged(EventArgs.Empty);
                 }
                 if (anchorIndex != -1) {
-                    owner.RaiseRowStateChanged(null, ListRowStateChangedFlags.CurrentRow, false, false);
+                    owner.a(null, ListRowStateChangedFlags.CurrentRow, false, false);
                 }
             } else {
-                ((ThemedControlBase)owner).CanRepaint();
+                ((ThemedControlBase)owner).Repaint();
             }
         }
 
@@ -836,7 +836,7 @@ namespace App.WinForms.Internal {
                 // The same manager with no forced rebind is only a refresh. At design time that
                 // means nothing to do. At run time it counts as no change only while the row count
                 // is also unchanged.
-                if (!force && !sourceChanged && !memberChanged && manager == Columns()) {
+                if (!force && !sourceChanged && !memberChanged && manager == GetCurrencyManager()) {
                     if (designMode) {
                         return false;
                     }
@@ -852,10 +852,10 @@ namespace App.WinForms.Internal {
                         return false;
                     }
                 }
-                bool autoAlign = GetAutoSizeRowsMinHeight() && !CurrentRow2();
-                bool autoSize = AllowUserSort() && !CurrentRow2();
+                bool autoAlign = owner.AutoAlignColumns && !GetRetainLayout();
+                bool autoSize = owner.AutoSizeColumns && !GetRetainLayout();
                 bool allBindable = true;
-                if (!discardLayout && CurrentRow2()) {
+                if (!discardLayout && GetRetainLayout()) {
                     retainLayout = true;
                     if (prompt) {
                         if (designMode) {
@@ -950,7 +950,7 @@ namespace App.WinForms.Internal {
             }
             // Only from here on is live state changed, after everything that could fail has
             // already succeeded.
-            IsPendingSort();
+            ResetScrollState();
             DetachSource(true);
             oldColumns = Columns2;
             // The new collection is attached before it is published in Columns2, and the old one

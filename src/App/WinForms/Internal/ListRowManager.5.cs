@@ -27,13 +27,13 @@ namespace App.WinForms.Internal {
 			if (ActiveColumn == column) {
 				// Each binding is cleared only when it refers to this column, so clearing one
 				// column leaves the other binding in place.
-				Properties.SetInt(ComponentKey.o, column.Index, -1);
+				Properties.SetInt(ComponentKey.ActiveColumnIndex, column.Index, -1);
 				ActiveColumn = null;
 				BindingInfo2 = new BindingMemberInfo(null);
 			}
 
 			if (BoundColumn == column) {
-				Properties.SetInt(ComponentKey.b, column.Index);
+				Properties.SetInt(ComponentKey.BoundColumnIndex, column.Index);
 				BoundColumn = null;
 				BindingInfo = new BindingMemberInfo(null);
 			}
@@ -407,7 +407,7 @@ namespace App.WinForms.Internal {
 			return buffer;
 		}
 
-		internal int ResetLayout() {
+		internal int GetSharedRowHeight() {
 			int height = RowHeight;
 			// RowHeight 0 means not yet computed; the result is cached in RowHeight.
 			if (height == 0) {
@@ -431,7 +431,7 @@ namespace App.WinForms.Internal {
 			if (rowHeights != null) {
 				rowHeights.Release();
 				rowHeights = null;
-				((ThemedControlBase)owner).CanLayout();
+				((ThemedControlBase)owner).UpdateMetrics();
 			}
 			return;
 		}
@@ -439,7 +439,7 @@ namespace App.WinForms.Internal {
 		internal int GetRowHeight(int row) {
 			this.ValidateRowIndex(row);
 			if (rowHeights == null) {
-				return this.ResetLayout();
+				return this.GetSharedRowHeight();
 			}
 			// Heights are stored by data position, so the display row is mapped through the
 			// current layout first.
@@ -447,7 +447,7 @@ namespace App.WinForms.Internal {
 			// -11 means no height is stored for this row, so it falls back to the shared row
 			// height.
 			if (height == -11) {
-				return this.ResetLayout();
+				return this.GetSharedRowHeight();
 			}
 			// A negative value counts text lines. Height is lines times the font line spacing plus
 			// 4 plus the widest border. For example, -2 with a spacing of 13 and a border of 1
@@ -668,10 +668,10 @@ namespace App.WinForms.Internal {
 						changed |= ListRowStateChangedFlags.CurrentRow;
 					}
 				}
-				row = Properties.GetInt(ComponentKey.e, -1);
+				row = Properties.GetInt(ComponentKey.TypeAheadRow, -1);
 				if (row != -1) {
 					row = ((IOffsetProvider)DefaultFormat).GetOffset(row);
-					Properties.SetInt(ComponentKey.e, row, -1);
+					Properties.SetInt(ComponentKey.TypeAheadRow, row, -1);
 				}
 				this.ResetPendingState();
 				if (selectedIndex != -1) {
@@ -805,7 +805,7 @@ namespace App.WinForms.Internal {
 			if (reversed) {
 				// Mirrors the displayed order without re-mapping through the offset provider:
 				// position p becomes rowCount - 1 - p. With 10 rows, an anchor at 2 becomes 7.
-				this.IsRedrawSuspended();
+				this.OnRowsReversed();
 				row = anchorIndex;
 				if (row != -1) {
 					row = checked(rowCount - 1 - row);
@@ -814,9 +814,9 @@ namespace App.WinForms.Internal {
 						changed |= ListRowStateChangedFlags.CurrentRow;
 					}
 				}
-				row = Properties.GetInt(ComponentKey.e, -1);
+				row = Properties.GetInt(ComponentKey.TypeAheadRow, -1);
 				if (row != -1) {
-					Properties.SetInt(ComponentKey.e, checked(rowCount - 1 - row), -1);
+					Properties.SetInt(ComponentKey.TypeAheadRow, checked(rowCount - 1 - row), -1);
 				}
 				row = selectedIndex;
 				if (row != -1) {
@@ -828,7 +828,7 @@ namespace App.WinForms.Internal {
 				}
 			}
 			else if (sorted != previous) {
-				// The anchor, the row kept in ComponentKey.e and the selected index are each
+				// The anchor, the type-ahead row and the selected index are each
 				// mapped to a data position through the previous layout, then back to a display
 				// position through the sorted one. This keeps the same rows current and selected
 				// after the order changes.
@@ -840,10 +840,10 @@ namespace App.WinForms.Internal {
 						changed |= ListRowStateChangedFlags.CurrentRow;
 					}
 				}
-				row = Properties.GetInt(ComponentKey.e, -1);
+				row = Properties.GetInt(ComponentKey.TypeAheadRow, -1);
 				if (row != -1) {
 					row = sorted.a(((IOffsetProvider)previous).GetOffset(row));
-					Properties.SetInt(ComponentKey.e, row, -1);
+					Properties.SetInt(ComponentKey.TypeAheadRow, row, -1);
 				}
 				row = selectedIndex;
 				if (row != -1) {
@@ -927,7 +927,7 @@ namespace App.WinForms.Internal {
 					Font font;
 					int lineHeight;
 					if (GroupHeaderHeight < 0) {
-						font = this.CurrentHitTest2();
+						font = this.HeaderFont;
 						if (font == null) {
 							lineHeight = DefaultRowHeight;
 						}
@@ -939,7 +939,7 @@ namespace App.WinForms.Internal {
 						GroupHeaderHeight = checked((0 - GroupHeaderHeight) * lineHeight + 4);
 					}
 					if (FooterHeight < 0) {
-						font = this.Columns();
+						font = this.ItemFont;
 						if (font == null) {
 							lineHeight = DefaultRowHeight;
 						}

@@ -281,7 +281,7 @@ namespace App.WinForms.Internal
         /// Runs one full layout pass. Bit 0x1000 guards against re-entry, because owner.SetBounds
         /// can raise a resize that calls back here.
         /// </summary>
-        internal virtual void AlternatingRows()
+        internal virtual void PerformLayout()
         {
             if (IsHeaderVisible() || ((stateFlags & 0x1000) != 0))
                 return ;
@@ -293,7 +293,7 @@ namespace App.WinForms.Internal
                 Size size = owner.ClientRectangle.Size;
                 // The height is fitted to the content only when the control is not docked in a way
                 // that dictates its height.
-                if (FilteredCount())
+                if (GetFilterEnabled())
                 {
                     switch (owner.Dock)
                     {
@@ -308,7 +308,7 @@ namespace App.WinForms.Internal
                 }
                 // Passes 1 visible row when the columns overflow the width, reserving room for a
                 // horizontal scroll bar.
-                ApplyBounds(size, false, fitHeight, GetListRows() ? 1 : 0, -1, 0);
+                ApplyBounds(size, false, fitHeight, LastColLeftIsPartial() ? 1 : 0, -1, 0);
                 // The owner is resized only when the computed size differs, which avoids a
                 // redundant resize event.
                 if (size != HeaderBounds.Size)
@@ -334,7 +334,7 @@ namespace App.WinForms.Internal
         /// </summary>
         protected bool ApplyBounds(Size size, bool layoutFlag, bool fitHeight, int visibleRows, int minWidth, int top)
         {
-            int border = (int)BorderWidth();
+            int border = (int)GetBorderStyle();
             int height;
             if (fitHeight)
             {
@@ -715,7 +715,7 @@ namespace App.WinForms.Internal
             return target;
         }
 
-        internal Rectangle IsEditable()
+        internal Rectangle GetGroupHeaderBounds()
         {
             return ClientBounds;
         }
@@ -795,7 +795,7 @@ namespace App.WinForms.Internal
             bool showButton = false;
             ListColumn listColumn = Columns2.ng[column];
             int lineThickness = 0;
-            if (row == CurrentRow() && listColumn.CellButton != null && owner.Focused)
+            if (row == CurrentRow2() && listColumn.CellButton != null && owner.Focused)
             {
                 showButton = true;
             }
@@ -805,18 +805,18 @@ namespace App.WinForms.Internal
             {
                 if (row < lastVisibleRow || bounds.Bottom < ItemBounds.Bottom)
                 {
-                    Color lineColor = SelectionBackColor();
+                    Color lineColor = SelectionBackColor;
                     if (lineColor.A > 0)
                     {
-                        lineThickness = PaintHelpers.GetLineThickness(CellLineStyle());
+                        lineThickness = PaintHelpers.GetLineThickness(CellLineStyle);
                     }
                 }
             }
-            else if (HighlightColor().A > 0)
+            else if (HighlightColor.A > 0)
             {
-                lineThickness = PaintHelpers.GetLineThickness(HeaderLineStyle());
+                lineThickness = PaintHelpers.GetLineThickness(HeaderLineStyle);
             }
-            LayoutItem(owner.auk(), bounds, ref layout, listColumn.CustomLayoutProvider, column, row, lineThickness, listColumn.avd(), showButton, (HasCurrentIndex() && column == CurrentIndex()));
+            LayoutItem(owner.auk(), bounds, ref layout, listColumn.CustomLayoutProvider, column, row, lineThickness, listColumn.avd(), showButton, (CheckedList && column == CheckedListCol));
             return layout;
         }
 
@@ -1283,7 +1283,7 @@ namespace App.WinForms.Internal
         /// True when the visible columns together are wider than ActiveRow. With a single visible
         /// column this returns false.
         /// </summary>
-        internal bool GetListRows()
+        internal bool LastColLeftIsPartial()
         {
             if (LastGroupIndex == StartRow)
             {
@@ -1361,7 +1361,7 @@ namespace App.WinForms.Internal
             return total;
         }
 
-        internal ListItemCache CurrentHitTest2()
+        internal ListItemCache GetHorizontalScrollBar()
         {
             return GroupHeaderPainter;
         }
@@ -1422,7 +1422,7 @@ namespace App.WinForms.Internal
             return rowCount > available / checked(RowHeight * SelectedCount);
         }
 
-        internal ListItemCache Columns()
+        internal ListItemCache GetVerticalScrollBar()
         {
             return DisplayCache;
         }
@@ -1521,7 +1521,7 @@ namespace App.WinForms.Internal
             {
                 return lastRow;
             }
-            if (GetListRows())
+            if (LastColLeftIsPartial())
             {
                 return Math.Min(lastRow, LastGroupIndex);
             }

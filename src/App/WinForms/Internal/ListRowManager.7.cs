@@ -138,7 +138,7 @@ namespace App.WinForms.Internal
 			IListColumnLayoutProvider provider = column.CustomLayoutProvider;
 			ListHeaderElements elements = ListHeaderElements.None;
 			// The sort indicator is the first flag, so it assigns rather than ORs.
-			if ((column.SortIndicator != ListSortIndicator.None)) elements = ListHeaderElements.SortIndicator;
+			if ((column.SortIndicator != SortIndicator.None)) elements = ListHeaderElements.SortIndicator;
 			if (column.HeaderButton1 != null) elements |= ListHeaderElements.HeaderButton1 | ListHeaderElements.Separator | ListHeaderElements.ToolBar;
 			if (column.HeaderButton2 != null) elements |= ListHeaderElements.HeaderButton2 | ListHeaderElements.Separator | ListHeaderElements.ToolBar;
 			// The filter menu button brings a toggle filter button along with it.
@@ -279,7 +279,7 @@ namespace App.WinForms.Internal
 			// first movable column, shifting later columns right, or taken by the last column.
 			if (columnX < viewportContentEnd)
 			{
-				int firstMovableColumn = AllowUserSort();
+				int firstMovableColumn = GetFrozenColumnCount();
 
 				// The last column is excluded here (the check is < LastGroupIndex), so it never
 				// counts as the firstMovableColumn to widen. That case falls through to simply
@@ -685,7 +685,7 @@ namespace App.WinForms.Internal
 			return new ListHitTest(ListRegion.None);
 		}
 
-		internal ListHitTest CurrentHitTest2()
+		internal ListHitTest GetHitTest()
 		{
 			return HitTest;
 		}
@@ -985,7 +985,7 @@ namespace App.WinForms.Internal
 
 					// Delete is handled as navigation only while type-ahead auto-find is on.
 					case Keys.Delete:
-						return this.GetAutoFindMethod() == ListAutoFindMethod.TypeAhead;
+						return this.AutoFindMethod == ListAutoFindMethod.TypeAhead;
 				}
 			}
 			return false;
@@ -1003,9 +1003,9 @@ namespace App.WinForms.Internal
 			Keys keyCode = keyData & Keys.KeyCode;
 			if (keyCode == System.Windows.Forms.Keys.A)
 			{
-				if (!GetHeaderHeight())
+				if (!ReadOnly)
 				{
-					owner.OnContentChanged((ListContentChangedEventArgs)null, SetRangeSelected(0, -1, true), false, false);
+					owner.a((ListContentChangedEventArgs)null, SetRangeSelected(0, -1, true), false, false);
 				}
 				return true;
 			}
@@ -1044,10 +1044,10 @@ namespace App.WinForms.Internal
 					break;
 
 				case System.Windows.Forms.Keys.Delete:
-					int pendingRow = Properties.GetInt(ComponentKey.PendingRow, -1);
+					int pendingRow = Properties.GetInt(ComponentKey.TypeAheadRow, -1);
 					// Delete only resets the pending row when it is the current row, is visible on
 					// screen and is not hidden.
-					if (pendingRow != GetCurrentIndex() || pendingRow < firstVisibleRow || pendingRow > lastVisibleRow || IsRowHidden(pendingRow))
+					if (pendingRow != GetFocusedRow() || pendingRow < firstVisibleRow || pendingRow > lastVisibleRow || IsRowHidden(pendingRow))
 					{
 						return true;
 					}
@@ -1058,7 +1058,7 @@ namespace App.WinForms.Internal
 			// lastRowIndex is the last row that is not hidden. Paging results are clamped between
 			// Anchor and this row.
 			int lastRowIndex = GetFirstVisibleRow(checked(rowCount - 1), 1);
-			int currentRow = GetCurrentIndex();
+			int currentRow = GetFocusedRow();
 			int newRow = currentRow;
 			int scrollRow = firstVisibleRow;
 			switch (keyCode)
@@ -1105,17 +1105,17 @@ namespace App.WinForms.Internal
 					break;
 			}
 			// The current row is set before scrolling, and selection is updated after it. When
-			// GetHeaderHeight is true, only focus and a current-row notification are sent.
+			// ReadOnly is true, only focus and a current-row notification are sent.
 			bool currentChanged = SetCurrentRowCore(newRow);
 			ApplyCurrentRow(scrollRow);
-			if (!GetHeaderHeight())
+			if (!ReadOnly)
 			{
 				ChangeRowSelection(newRow, false, false, ListUserAction.KeyDown, '\0', keyData, false, currentChanged);
 			}
 			else if (currentChanged)
 			{
 				FocusRectVisible();
-				owner.OnContentChanged((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
+				owner.a((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
 			}
 			return true;
 		}

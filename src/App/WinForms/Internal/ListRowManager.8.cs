@@ -51,11 +51,11 @@ namespace App.WinForms.Internal
 			{
 				// Backspace only trims the type-ahead text. It does nothing when type-ahead is not
 				// the find method.
-				if (this.AutoFindMethod() != ListAutoFindMethod.TypeAhead)
+				if (this.AutoFindMethod != ListAutoFindMethod.TypeAhead)
 					return;
 
 				int rowTag = this.Properties.GetInt(ComponentKey.TypeAheadRow, -1);
-				int num = this.CurrentHitTest2();
+				int num = this.GetFocusedRow();
 
 				// We only want to continue if the current row is the same that the search text was found in,  
 				// and that the existing search text is still in the right place in the current row.
@@ -81,7 +81,7 @@ namespace App.WinForms.Internal
 				return;
 			}
 
-			int actionRow = this.CurrentHitTest2();
+			int actionRow = this.GetFocusedRow();
 			int iRowNewCur = actionRow;	// New row to go to 
 			int firstRowToProc = firstVisibleRow;
 			bool bNormalAutoFind = true;
@@ -93,10 +93,10 @@ namespace App.WinForms.Internal
 			// Special handling for space key.
 			if (keyIn == Keys.Space)
 			{
-				// Space toggles selection only in MultiSimple mode, or when the current index is
-				// enabled and falls within Columns2.Count. In every other case it goes through to
-				// the normal find as a character.
-				bSpaceInMultiExtended = this.IsCurrentIndexEnabled() && this.CurrentIndex() >= 0 && this.CurrentIndex() < this.Columns2.Count;
+				// Space toggles selection only in MultiSimple mode, or when the checked list is on
+				// and its column falls within Columns2.Count. In every other case it goes through
+				// to the normal find as a character.
+				bSpaceInMultiExtended = this.CheckedList && this.CheckedListCol >= 0 && this.CheckedListCol < this.Columns2.Count;
 				if (bMultiMode || bSpaceInMultiExtended)
 				{
 					// If we are not anchored, then user may have been positioned in the middle of a disabled header group.
@@ -121,7 +121,7 @@ namespace App.WinForms.Internal
 			{
 				string previousFindText = null;
 
-				bIsTypeAheadFind = this.AutoFindMethod() == ListAutoFindMethod.TypeAhead;
+				bIsTypeAheadFind = this.AutoFindMethod == ListAutoFindMethod.TypeAhead;
 
 				int rowTag = -1;
 				if (bIsTypeAheadFind)
@@ -163,7 +163,7 @@ namespace App.WinForms.Internal
 			// and cancel selected rows (still current - will remain active).
 			this.ApplyCurrentRow(firstRowToProc);
 
-			if (!this.GetHeaderHeight())
+			if (!this.ReadOnly)
 				this.ChangeRowSelection(iRowNewCur, bMultiMode, !bMultiMode, userAction, keyChar, modifiers, bSpaceInMultiExtended, bRowChanged);
 			else
 			{
@@ -171,7 +171,7 @@ namespace App.WinForms.Internal
 				if (bRowChanged)
 				{
 					this.FocusRectVisible();
-					this.owner.OnRowStateChanged(null, ListRowStateChangedFlags.CurrentRow, false, false);
+					this.owner.a(null, ListRowStateChangedFlags.CurrentRow, false, false);
 				}
 			}
 
@@ -283,13 +283,13 @@ namespace App.WinForms.Internal
 		{
 			if (this.Properties.Count > 0)
 			{
-				this.Properties.Remove(ComponentKey.ColumnSizeMarker);
+				this.Properties.Remove(ComponentKey.ColumnResizeMarker);
 
-				this.Properties.Remove(ComponentKey.RowSizeMarker);
+				this.Properties.Remove(ComponentKey.RowResizeMarker);
 
-				this.Properties.Remove(ComponentKey.ColumnSizeStart);
+				this.Properties.Remove(ComponentKey.ColumnResizeOrigin);
 
-				this.Properties.Remove(ComponentKey.RowSizeStart);
+				this.Properties.Remove(ComponentKey.RowResizeOrigin);
 			}
 		}
 
@@ -356,10 +356,10 @@ namespace App.WinForms.Internal
 			bool bTryToggleDelimsFirst = false;
 			bool bAchievedWraparound = false;
 
-			if (this.AutoFindMethod() == ListAutoFindMethod.TypeAhead)
+			if (this.AutoFindMethod == ListAutoFindMethod.TypeAhead)
 			{
 				bTypeAhead = true;
-				findDelimiters = this.AutoFindFlags();
+				findDelimiters = this.AutoFindFlags;
 				// A second pass that skips delimiters is made only when delimiters are set and the
 				// typed key is not itself a delimiter.
 				bTryDelimsOnParsedString = (findDelimiters != AutoFindOptions.None) 
@@ -388,9 +388,9 @@ namespace App.WinForms.Internal
 					// same row can match again when the typed text grows. After wraparound, the
 					// search starts on the next row so that another row is found.
 					if (bTypeAhead && !bAchievedWraparound)
-						first = this.CurrentHitTest2();
+						first = this.GetFocusedRow();
 					else
-						first = this.CurrentHitTest2() == rowCount - 1 ? 0 : this.CurrentHitTest2() + 1; //Make sure to wrap around.
+						first = this.GetFocusedRow() == rowCount - 1 ? 0 : this.GetFocusedRow() + 1; //Make sure to wrap around.
 
 					int last = rowCount - 1;
 
@@ -804,7 +804,7 @@ namespace App.WinForms.Internal
 						if (((int)System.Windows.Forms.Control.ModifierKeys & (int)Keys.Control) > 0)
 						{
 							bVScrolled = true;
-							int iDelta = this.PageSize();
+							int iDelta = this.PageSize;
 							// PageSize returns -1 when no page size is known.
 							if (iDelta == -1)
 							{
@@ -827,7 +827,7 @@ namespace App.WinForms.Internal
 						if (((int)System.Windows.Forms.Control.ModifierKeys & (int)Keys.Control) > 0)
 						{
 							bVScrolled = true;
-							int iDelta = this.PageSize();
+							int iDelta = this.PageSize;
 							if (iDelta == -1)
 							{
 								iDelta = System.Windows.Forms.SystemInformation.MouseWheelScrollLines;
@@ -896,7 +896,7 @@ namespace App.WinForms.Internal
 					this.SetCurrentRowCore(iNewRow);
 					lStepsTaken |= ListRowStateChangedFlags.CurrentRow;
 
-					if (!this.GetHeaderHeight())
+					if (!this.ReadOnly)
 					{
 						switch (selectionMode)
 						{
@@ -941,7 +941,7 @@ namespace App.WinForms.Internal
 			// This performs the re-positioning of the cell and row based on the above event.
 			if (lStepsTaken != ListRowStateChangedFlags.None)
 			{
-				this.owner.OnRowStateChanged(null, lStepsTaken, ListUserAction.Mouse, '\0', Keys.None, false, false);
+				this.owner.a(null, lStepsTaken, ListUserAction.Mouse, '\0', Keys.None, false, false);
 				return;
 			}
 
@@ -974,7 +974,7 @@ namespace App.WinForms.Internal
 						this.owner.InvalidateRegion(this.AutoScrollRect);
 				}
 				else	// Do region invalidate to make it normal Windows behavior instead.
-					this.owner.CanRepaint();
+					this.owner.Repaint();
 			}
 		}
 
@@ -1077,10 +1077,10 @@ namespace App.WinForms.Internal
 
 		private void AutoResizeColumn()
 		{
-			this.Properties.Remove(ComponentKey.ColumnSizeStart);
+			this.Properties.Remove(ComponentKey.ColumnResizeOrigin);
 
 			int iCol = this.CurrentHitTest.Column;
-			UserAutoResizingColEventArgs resizingArgs = new UserAutoResizingColEventArgs(iCol, this.AutoSizeColumns());
+			UserAutoResizingColEventArgs resizingArgs = new UserAutoResizingColEventArgs(iCol, this.AutoSizeColumns);
 
 			// With Control held, the new width is set to -1 before the owner sees the event. A
 			// nonzero width is applied directly, and zero means auto-size.
@@ -1102,11 +1102,11 @@ namespace App.WinForms.Internal
 
 		private void AutoResizeRow()
 		{
-			this.Properties.Remove(ComponentKey.RowSizeStart);
+			this.Properties.Remove(ComponentKey.RowResizeOrigin);
 
 			int iCol = this.CurrentHitTest.Column;
 			int iRow = this.CurrentHitTest.Row;
-			UserAutoResizingRowEventArgs resizingArgs = new UserAutoResizingRowEventArgs(iCol, iRow, this.AutoSizeRows());
+			UserAutoResizingRowEventArgs resizingArgs = new UserAutoResizingRowEventArgs(iCol, iRow, this.GetAutoSizeRows());
 
 			// With Control held, the new height is preset to -11. A nonzero value is applied
 			// directly, and zero means auto-size.
@@ -1136,7 +1136,7 @@ namespace App.WinForms.Internal
 			{
 				case ListElement.HSizeGrip:
 					{
-						this.Properties.Remove(ComponentKey.ColumnSizeMarker);
+						this.Properties.Remove(ComponentKey.ColumnResizeMarker);
 
 						// Let single click be trapped in MouseUp.
 						if (e.Clicks > 1)
@@ -1145,13 +1145,13 @@ namespace App.WinForms.Internal
 							return;
 						}
 
-						this.Properties.SetInt(ComponentKey.ColumnSizeStart, this.GetCursorPosition().X, -1);
+						this.Properties.SetInt(ComponentKey.ColumnResizeOrigin, this.GetCursorPosition().X, -1);
 						break;
 					}
 
 				case ListElement.VSizeGrip:
 					{
-						this.Properties.Remove(ComponentKey.RowSizeMarker);
+						this.Properties.Remove(ComponentKey.RowResizeMarker);
 
 						// Let single click be trapped in MouseUp.
 						if (e.Clicks > 1)
@@ -1160,7 +1160,7 @@ namespace App.WinForms.Internal
 							return;
 						}
 
-						this.Properties.SetInt(ComponentKey.RowSizeStart, this.GetCursorPosition().Y, -1);
+						this.Properties.SetInt(ComponentKey.RowResizeOrigin, this.GetCursorPosition().Y, -1);
 
 						break;
 					}
@@ -1264,7 +1264,7 @@ namespace App.WinForms.Internal
 
 				// Force update of row info, if changed.
 				bool bRowChanged = this.SetCurrentRowCore(iNewRow);
-				if (!this.GetHeaderHeight())
+				if (!this.ReadOnly)
 				{
 					Keys keyFlags = (System.Windows.Forms.Control.ModifierKeys & (Keys.Shift | Keys.Control));
 					this.ChangeRowSelection(iNewRow, true, true, ListUserAction.Mouse, '\0', keyFlags, false, bRowChanged);
@@ -1275,7 +1275,7 @@ namespace App.WinForms.Internal
 					if (bRowChanged)
 					{
 						this.FocusRectVisible();
-						this.owner.OnRowStateChanged(null, ListRowStateChangedFlags.CurrentRow, false, false);
+						this.owner.a(null, ListRowStateChangedFlags.CurrentRow, false, false);
 					}
 				}
 
@@ -1350,14 +1350,14 @@ namespace App.WinForms.Internal
 		{
 			if (CurrentHitTest.Element == ListElement.HSizeGrip)
 			{
-				int iOld = this.Properties.GetInt(ComponentKey.ColumnSizeMarker, -1);
+				int iOld = this.Properties.GetInt(ComponentKey.ColumnResizeMarker, -1);
 				this.PaintColumnMarker(null, iOld);
 				return;
 			}
 
 			if (CurrentHitTest.Element == ListElement.VSizeGrip)
 			{
-				int rowMarker = this.Properties.GetInt(ComponentKey.RowSizeMarker, -1);
+				int rowMarker = this.Properties.GetInt(ComponentKey.RowResizeMarker, -1);
 				this.PaintRowMarker(null, rowMarker);
 				return;
 			}

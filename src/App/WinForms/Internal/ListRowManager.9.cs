@@ -202,13 +202,13 @@ namespace App.WinForms.Internal
 			Rectangle rect;
 			bool rightToLeft;
 			int start;
-			this.Properties.Remove(ComponentKey.aq);
-			start = this.Properties.GetInt(ComponentKey.a2, -1);
+			this.Properties.Remove(ComponentKey.ColumnResizeMarker);
+			start = this.Properties.GetInt(ComponentKey.ColumnResizeOrigin, -1);
 			if (start == -1)
 			{
 				return;
 			}
-			this.Properties.Remove(ComponentKey.a2);
+			this.Properties.Remove(ComponentKey.ColumnResizeOrigin);
 			rect = this.ContentBounds;
 			// When the item area has a width its height is added, so a drop over that strip still
 			// counts as inside the list.
@@ -217,7 +217,7 @@ namespace App.WinForms.Internal
 				rect.Height += this.ItemBounds.Height;
 			}
 
-			Point p = Columns();
+			Point p = GetCursorPosition();
 			position = p.X;
 			if (position != start)
 			{
@@ -280,16 +280,16 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private void ResizeRowFromDrag()
 		{
-			this.Properties.Remove(ComponentKey.ar);
-			int start = this.Properties.GetInt(ComponentKey.a3, -1);
+			this.Properties.Remove(ComponentKey.RowResizeMarker);
+			int start = this.Properties.GetInt(ComponentKey.RowResizeOrigin, -1);
 			if (start == -1)
 			{
 				return;
 			}
-			this.Properties.Remove(ComponentKey.a3);
+			this.Properties.Remove(ComponentKey.RowResizeOrigin);
 			int index = -1;
 			Rectangle rect = this.ItemBounds;
-			Point p = Columns();
+			Point p = GetCursorPosition();
 			int position = p.Y;
 			if (position != start)
 			{
@@ -371,7 +371,7 @@ namespace App.WinForms.Internal
 					{
 						// A value of -1 means no fixed page size applies, so the step is taken
 						// from the wheel delta instead.
-						int lines = this.PageSize();
+						int lines = this.PageSize;
 						if (lines == -1)
 						{
 							// A standard wheel notch is 120 units of Delta, so one notch with the
@@ -484,7 +484,7 @@ namespace App.WinForms.Internal
 			// With three states the cycle is Unchecked, Checked, Indeterminate, then back to
 			// Unchecked, relying on the CheckState enum values being consecutive; otherwise
 			// anything other than Unchecked becomes Unchecked.
-			if (CheckedRowCount2())
+			if (CheckedListThreeState)
 			{
 				if (current == CheckState.Indeterminate)
 				{
@@ -711,7 +711,7 @@ namespace App.WinForms.Internal
 
 		internal void SetRowCheckState(int row, ListUserAction action, char keyChar, Keys keyData)
 		{
-			if ((this.GetHeaderHeight() == false) && this.ToggleRowCheckState(row, action, keyChar, keyData))
+			if ((this.ReadOnly == false) && this.ToggleRowCheckState(row, action, keyChar, keyData))
 			{
 				owner.a((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CheckState, action, keyChar, keyData, false, false);
 			}
@@ -811,13 +811,13 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Returns lastVisibleRow.
 		/// </summary>
-		internal int IsPendingSort()
+		internal int BottomRow()
 		{
 			return this.lastVisibleRow;
 		}
 
 
-		internal int AlternatingRows()
+		internal int LeftColumn()
 		{
 			return this.StartRow;
 		}
@@ -852,7 +852,7 @@ namespace App.WinForms.Internal
 		}
 
 
-		internal int IsHeaderVisible()
+		internal int RightColumn()
 		{
 			return this.LastGroupIndex;
 		}
@@ -1041,7 +1041,7 @@ namespace App.WinForms.Internal
 				case Visibility.Visible:
 					if (this.SelectedCount == 1)
 					{
-						if ((column == this.LastGroupIndex) && this.GetRetainLayout())
+						if ((column == this.LastGroupIndex) && this.LastColLeftIsPartial())
 						{
 							column = ArgumentGuard.a(this.anchorRow2, this.lastRow, column);
 							this.ApplyLeftColumn(column, 0);
@@ -1049,7 +1049,7 @@ namespace App.WinForms.Internal
 					}
 					else
 					{
-						if ((this.RowIndexes[column] == this.LastGroupIndex) && this.GetRetainLayout())
+						if ((this.RowIndexes[column] == this.LastGroupIndex) && this.LastColLeftIsPartial())
 						{
 							column = ArgumentGuard.a(this.anchorRow2, this.lastRow, column);
 							this.ApplyLeftColumn(column, 0);
@@ -1091,9 +1091,9 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					if ((this.CurrentHitTest2() != -1) && !this.IsRowHidden(this.CurrentHitTest2()))
+					if ((this.GetFocusedRow() != -1) && !this.IsRowHidden(this.GetFocusedRow()))
 					{
-						this.ApplyCurrentRow(this.GetScrollTargetRow(this.CurrentHitTest2()));
+						this.ApplyCurrentRow(this.GetScrollTargetRow(this.GetFocusedRow()));
 					}
 				}
 			}
@@ -1252,7 +1252,7 @@ namespace App.WinForms.Internal
 			// area.
 			if ((this.stateFlags & 0x200) == 0)
 			{
-				image = this.BackgroundImage();
+				image = this.BackgroundImage;
 				bounds = this.ClientArea;
 				if ((bounds.Width > 0) && (bounds.Height > 0))
 				{
@@ -1309,7 +1309,7 @@ namespace App.WinForms.Internal
 						attributes = manager.GetDisabledImageAttributes();
 					}
 				}
-				PaintHelpers.DrawImageWithRenderMethod(graphics, image, bounds, this.RenderMode(), manager.rightToLeftValue, attributes);
+				PaintHelpers.DrawImageWithRenderMethod(graphics, image, bounds, this.RenderMode, manager.rightToLeftValue, attributes);
 			}
 		}
 
@@ -1341,14 +1341,14 @@ namespace App.WinForms.Internal
 						// drawn again and its stored position is removed.
 						if (this.CurrentHitTest.pq == ListElement.HSizeGrip)
 						{
-							this.Properties.Remove(ComponentKey.aq);
+							this.Properties.Remove(ComponentKey.ColumnResizeMarker);
 							this.PaintColumnMarker(graphics, -1);
 						}
 						else
 						{
 							if (this.CurrentHitTest.pq == ListElement.VSizeGrip)
 							{
-								this.Properties.Remove(ComponentKey.ar);
+								this.Properties.Remove(ComponentKey.RowResizeMarker);
 								this.PaintRowMarker(graphics, -1);
 							}
 						}

@@ -9,7 +9,6 @@ namespace App.WinForms.Internal
 	using Almelix.WinForms.Drawing;
 	using Almelix.WinForms.ListControls;
 	
-	[DefaultMember("Item")]
 	internal partial class ListRowManager
 	{
 		protected ListItemCache GroupHeaderPainter;
@@ -82,13 +81,13 @@ namespace App.WinForms.Internal
 			this.Properties = new PropertyStore();
 			SelectedRowStyle = new DisplayStyle(SystemColors.Highlight, SystemColors.HighlightText);
 			this.Columns2 = new ListColumnCollection(owner, 0, DefaultFormat, true);
-			DisplayStyle.Attach(null, SelectedRowStyle, new EventHandler(this.HandleStyleChanged));
+			DisplayStyle.SetEventHandler(null, SelectedRowStyle, new EventHandler(this.HandleStyleChanged));
 		}
 		#endregion
 	
 		private void HandleStyleChanged(object sender, EventArgs e)
 		{
-			((ThemedControlBase)this.owner).CanRepaint();
+			((ThemedControlBase)this.owner).Repaint();
 		}
 	
 		protected void DisposeTimer()
@@ -117,18 +116,18 @@ namespace App.WinForms.Internal
 			this.DisposeTimer();
 
 			EventHandler cfgChangeHandler = new EventHandler(owner.OnStyleConfigChanged);
-			DisplayStyle.Attach(this.BaseStyle, null, cfgChangeHandler);
-			DisplayStyle.Attach(this.SelectedStyle, null, cfgChangeHandler);
-			DisplayStyle.Attach(this.FocusStyle, null, cfgChangeHandler);
-			DisplayStyle.Attach(this.ErrorStyle, null, cfgChangeHandler);
-			DisplayStyle.Attach(this.SelectedRowStyle, null, cfgChangeHandler);
+			DisplayStyle.SetEventHandler(this.BaseStyle, null, cfgChangeHandler);
+			DisplayStyle.SetEventHandler(this.SelectedStyle, null, cfgChangeHandler);
+			DisplayStyle.SetEventHandler(this.FocusStyle, null, cfgChangeHandler);
+			DisplayStyle.SetEventHandler(this.ErrorStyle, null, cfgChangeHandler);
+			DisplayStyle.SetEventHandler(this.SelectedRowStyle, null, cfgChangeHandler);
 			if (this.Properties != null)
 			{
 				Button pushButton = this.Properties.GetObject(ComponentKey.ActionButton) as Button;
 				if (pushButton != null)
 				{
 					this.Properties.Remove(ComponentKey.ActionButton);
-					pushButton.Click -= new EventHandler(this.owner.FocusCellEditClick);
+					pushButton.Click -= new EventHandler(this.owner.a);
 					this.owner.SuspendLayout();
 					this.owner.Controls.Remove(pushButton);
 					pushButton.Dispose();
@@ -203,8 +202,8 @@ namespace App.WinForms.Internal
 		}
 		#endregion
 	
-		#region AllowUserSort Property
-		internal bool AllowUserSort
+		#region UserSortEnabled Property
+		internal bool UserSortEnabled
 		{
 			get { return ((Flags & 2) == 0); }
 			set
@@ -236,7 +235,7 @@ namespace App.WinForms.Internal
 			set
 			{
 				if (this.Properties.SetEnum(ComponentKey.RenderMode, value) && this.BackgroundImage != null)
-					((ThemedControlBase)this.owner).CanRepaint();
+					((ThemedControlBase)this.owner).Repaint();
 			}
 		}
 		#endregion
@@ -250,7 +249,7 @@ namespace App.WinForms.Internal
 				// Re-layout only when the color actually changed and the current state can show
 				// it: more than one selected row, at least one column, and hidden rows.
 				if (Properties.SetColor(ComponentKey.HighlightColor, value, Color.Empty) && this.SelectedCount > 1 && Columns2.count > 0 && this.HasHiddenRows())
-					((ThemedControlBase)this.owner).CanLayout();
+					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
 		#endregion
@@ -262,7 +261,7 @@ namespace App.WinForms.Internal
 			set
 			{
 				if (Properties.SetEnum(ComponentKey.HeaderLineStyle, value, 2) && this.SelectedCount > 1 && Columns2.count > 0 && this.HasHiddenRows())
-					((ThemedControlBase)this.owner).CanLayout();
+					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
 		#endregion
@@ -287,8 +286,8 @@ namespace App.WinForms.Internal
 			get { return this.Properties.GetObject(ComponentKey.HeaderFont) as Font; }
 			set
 			{
-				if (this.Properties.SetObject(ComponentKey.HeaderFont, value) && Columns2.count > 0 && this.IsRedrawSuspended && this.GetIndentLevel() != 0)
-					((ThemedControlBase)this.owner).CanLayout();
+				if (this.Properties.SetObject(ComponentKey.HeaderFont, value) && Columns2.count > 0 && this.IsRedrawSuspended() && this.GetIndentLevel() != 0)
+					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
 		#endregion
@@ -299,8 +298,8 @@ namespace App.WinForms.Internal
 			get { return this.Properties.GetObject(ComponentKey.ItemFont) as Font; }
 			set
 			{
-				if (this.Properties.SetObject(ComponentKey.ItemFont, value) && Columns2.count > 0 && this.IsRedrawSuspended && this.GetItemPadding() != 0)
-					((ThemedControlBase)this.owner).CanLayout();
+				if (this.Properties.SetObject(ComponentKey.ItemFont, value) && Columns2.count > 0 && this.IsRedrawSuspended() && this.GetItemPadding() != 0)
+					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
 		#endregion
@@ -317,7 +316,7 @@ namespace App.WinForms.Internal
 						this.Flags |= 32;
 					else
 						this.Flags &= ~32;
-					((ThemedControlBase)this.owner).CanRepaint();
+					((ThemedControlBase)this.owner).Repaint();
 				}
 			}
 		}
@@ -330,7 +329,7 @@ namespace App.WinForms.Internal
 			set
 			{
 				if (Properties.SetColor(ComponentKey.SelectionBackColor, value, Color.Empty) && Columns2.count > 0 && this.HasHiddenRows())
-					((ThemedControlBase)this.owner).CanLayout();
+					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
 		#endregion
@@ -342,7 +341,7 @@ namespace App.WinForms.Internal
 			set
 			{
 				if (Properties.SetEnum(ComponentKey.CellLineStyle, value, 2) && Columns2.count > 0 && this.HasHiddenRows())
-					((ThemedControlBase)this.owner).CanLayout();
+					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
 		#endregion
@@ -391,11 +390,11 @@ namespace App.WinForms.Internal
 		}
 		#endregion
 
-		#region FocusRectVisible Property
+		#region ShowsFocusRectangle Property
 		/// <summary>
 		/// Bit 1024 set hides the focus rectangle. FocusRectEnabled reads the same bit.
 		/// </summary>
-		internal bool FocusRectVisible
+		internal bool ShowsFocusRectangle
 		{
 			get { return ((this.Flags & 1024) == 0); }
 			set
@@ -407,9 +406,9 @@ namespace App.WinForms.Internal
 			}
 		}
 	
-		protected bool FocusRectEnabled
+		protected bool FocusRectEnabled()
 		{
-			get { return ((this.Flags & 1024) == 0); }
+			return ((this.Flags & 1024) == 0);
 		}
 		#endregion
 		#endregion
@@ -503,7 +502,7 @@ namespace App.WinForms.Internal
 		protected virtual void ListIndexChanged()
 		{
 			this.ClearTypeAhead();
-			this.InvalidateBoundProperty();
+			this.AllowUserSort();
 		}
 		#endregion
 		#endregion
@@ -516,7 +515,7 @@ namespace App.WinForms.Internal
 			set
 			{
 				if (this.Properties.SetEnum(ComponentKey.AutoFindIndicator, value, 1))
-					this.InvalidateBoundProperty();
+					this.AllowUserSort();
 			}
 		}
 		#endregion
@@ -543,7 +542,7 @@ namespace App.WinForms.Internal
 					this.ClearTypeAhead();
 					this.RebindBoundColumns();
 					this.OnBindingMemberChanged();
-					this.InvalidateBoundProperty();
+					this.AllowUserSort();
 				}
 			}
 		}
@@ -650,17 +649,18 @@ namespace App.WinForms.Internal
 			get { return true; }
 		}
 
-		#region HoverEnabled Property
+		#region CheckedList Property
 		/// <summary>
-		/// Hover tracking is on exactly when checkStates exists. Toggling it rebuilds the store at
-		/// the current rowCount or discards it, and triggers a layout only while a row is hot.
+		/// The checked list is on exactly when checkStates exists. Toggling it rebuilds the store at
+		/// the current rowCount or discards it, and triggers a layout only while a checked list column
+		/// is set.
 		/// </summary>
-		internal bool HoverEnabled
+		internal bool CheckedList
 		{
 			get { return this.checkStates != null; }
 			set
 			{
-				if (this.HoverEnabled != value)
+				if (this.CheckedList != value)
 				{
 					if (value)
 					{
@@ -671,25 +671,25 @@ namespace App.WinForms.Internal
 						this.checkStates.Clear();
 						this.checkStates = null;
 					}
-					if (this.HotRow != -1)
-						((ThemedControlBase)this.owner).IsLayoutReadyCore();
+					if (this.CheckedListCol != -1)
+						((ThemedControlBase)this.owner).UpdateLayout();
 				}
 			}
 		}
 		#endregion
 
-		#region HotRow Property
-		internal int HotRow
+		#region CheckedListCol Property
+		internal int CheckedListCol
 		{
 			get { return this.Properties.GetInt(ComponentKey.HotRow, -1); }
 			set
 			{
-				if (this.HotRow != value)
+				if (this.CheckedListCol != value)
 				{
 					ArgumentGuard.EnsureIntInRangeOrDefault(value, "value");
 					this.Properties.SetInt(ComponentKey.HotRow, value, -1);
-					if (this.HoverEnabled)
-						((ThemedControlBase)this.owner).IsLayoutReadyCore();
+					if (this.CheckedList)
+						((ThemedControlBase)this.owner).UpdateLayout();
 				}
 			}
 		}
@@ -816,14 +816,14 @@ namespace App.WinForms.Internal
 					// only, and anything else just repaints.
 					if (selectionCleared)
 					{
-						owner.OnRowStateChanged(null, ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows, false, false);
+						owner.a(null, ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows, false, false);
 					}
 					else if (pluralItemsCleared)
 					{
-						owner.OnRowStateChanged(null, ListRowStateChangedFlags.SelectedRows, false, false);
+						owner.a(null, ListRowStateChangedFlags.SelectedRows, false, false);
 					}
 					else
-						((ThemedControlBase)this.owner).CanRepaint();
+						((ThemedControlBase)this.owner).Repaint();
 				}
 			}
 		}
@@ -899,18 +899,18 @@ namespace App.WinForms.Internal
 					}
 		
 					this.Flags = tempFlags;
-					((ThemedControlBase)this.owner).IsLayoutReadyCore();
+					((ThemedControlBase)this.owner).UpdateLayout();
 				}
 			}
 		}
 		#endregion
 
-		#region BoundRow Property
+		#region BoundCol Property
 		/// <summary>
-		/// Like CurrentIndex, BoundRow reads as -1 while BoundMember is set. Setting it to -1 in
+		/// Like CurrentIndex, BoundCol reads as -1 while BoundMember is set. Setting it to -1 in
 		/// that state is a no-op, and any other value throws.
 		/// </summary>
-		internal int BoundRow
+		internal int BoundCol
 		{
 			get
 			{
@@ -926,7 +926,7 @@ namespace App.WinForms.Internal
 						return;
 					throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.NotWhenBoundMemberMsg));
 				}
-				if (this.BoundRow != value)
+				if (this.BoundCol != value)
 				{
 					ArgumentGuard.EnsureIntInRangeOrDefault(value, "value");
 					Properties.SetInt(ComponentKey.BoundRow, value, -1);
@@ -962,8 +962,8 @@ namespace App.WinForms.Internal
 		#region SelectedValue Property
 		/// <summary>
 		/// The value is read from the selected row of a column chosen in one of two ways:
-		/// ActiveColumn when BoundMember is set, otherwise the column at BoundRow. It is null when
-		/// nothing is selected or BoundRow is outside 0..count-1.
+		/// ActiveColumn when BoundMember is set, otherwise the column at BoundCol. It is null when
+		/// nothing is selected or BoundCol is outside 0..count-1.
 		/// </summary>
 		internal object SelectedValue
 		{
@@ -977,7 +977,7 @@ namespace App.WinForms.Internal
 							return ActiveColumn[this.selectedIndex];
 						return null;
 					}
-					int boundRow = this.BoundRow;
+					int boundRow = this.BoundCol;
 					ListColumnCollection columns = this.Columns2;
 					if (boundRow >= 0 && boundRow < columns.count)
 						return columns.columns[boundRow][this.selectedIndex];
@@ -1003,7 +1003,7 @@ namespace App.WinForms.Internal
 						}
 						return;
 					}
-					int boundRow = this.BoundRow;
+					int boundRow = this.BoundCol;
 					ListColumnCollection columns = this.Columns2;
 					if (boundRow >= 0 && boundRow < columns.count)
 					{
@@ -1063,7 +1063,7 @@ namespace App.WinForms.Internal
 			{
 				if (SelectedRowStyle != value)
 				{
-					DisplayStyle.Attach(this.SelectedRowStyle, value, new EventHandler(this.HandleStyleChanged));
+					DisplayStyle.SetEventHandler(this.SelectedRowStyle, value, new EventHandler(this.HandleStyleChanged));
 					SelectedRowStyle = value;
 					if ((this.ItemBounds.Width > 0) && this.HasHiddenRows())
 						((ThemedControlBase)this.owner).InvalidateRegion(this.ItemBounds);
@@ -1073,21 +1073,21 @@ namespace App.WinForms.Internal
 		#endregion
 		#endregion
 
-		#region ShowBorder
-		internal bool ShowBorder
+		#region CheckedListThreeState
+		internal bool CheckedListThreeState
 		{
 			get { return ((this.Flags & 128) == 0); }
 			set
 			{
-				// Bit 128 means the border is hidden, so the default state with the bit clear
-				// shows a border.
-				if (this.ShowBorder != value)
+				// Bit 128 means three states are off, so the default state with the bit clear
+				// cycles through three states.
+				if (this.CheckedListThreeState != value)
 				{
 					if (value)
 						this.Flags &= ~128;
 					else
 						this.Flags |= 128;
-					if (this.FocusColInternal != -1 && this.ItemBounds.Width > 0 && this.IsHandleCreated)
+					if (this.CheckedListCol != -1 && this.ItemBounds.Width > 0 && this.CheckedList)
 						((ThemedControlBase)this.owner).InvalidateRegion(this.ItemBounds);
 				}
 			}

@@ -88,8 +88,8 @@ namespace App.WinForms.Internal
       {
         // The key includes the ARGB value, so each distinct check color gets its own cached
         // bitmap.
-        string key = ClassicRenderer.BuildKeyWithValue( CacheKeys.CheckMark, 0, argbColor );
-        ClassicRenderer cache = ClassicRenderer.GetInstance();
+        string key = ClassicRenderer.BuildKeyWithValue( ThemePart.CheckMark, 0, argbColor );
+        ClassicRenderer cache = ClassicRenderer.Instance;
         normalCanvasImage = cache.FindCachedImage( key ) as Bitmap;
         // On a cache miss the glyph is recolored once. Whichever image the cache keeps for the key
         // is the one that gets drawn.

@@ -204,7 +204,7 @@ namespace App.WinForms.Internal
 
         TextMetrics CreateMeasurer(Graphics g)
         {
-            return TextFormatSpec.d().CreateMeasurer(g, font, paintManager.rightToLeftValue, paintManager.useCompatibleTextRenderingValue, 1400);
+            return TextFormatSpec.EllipsisLineLimitTextFormat.CreateMeasurer(g, font, paintManager.rightToLeftValue, paintManager.useCompatibleTextRenderingValue, 1400);
         }
 
         void MeasureItem(TextMetrics measurer, OwnerDrawMenuItem item)
@@ -213,13 +213,13 @@ namespace App.WinForms.Internal
 
             string s = item.Text;
             if (s != null && (s = s.Trim()).Length != 0)
-                w = measurer.a(s, s.Length);
+                w = measurer.MeasureWidth(s, s.Length);
 
             if (item.Shortcut != Shortcut.None && item.ShowShortcut)
             {
                 s = DrawingSupport.GetLocalizedString(item.Shortcut);
                 if (s != null && (s = s.Trim()).Length != 0)
-                    w += measurer.a(s, s.Length) + 8;
+                    w += measurer.MeasureWidth(s, s.Length) + 8;
             }
             // gap on the left +
             // width of the menu check mark, icon or empty space + gap between check-icon and text +

@@ -505,7 +505,7 @@ namespace App.WinForms.Internal
 			FormattedTextBuilder formattedTextBuilder = new FormattedTextBuilder();
             formattedTextBuilder.Underline = true;
 			string str = formattedTextBuilder.TagSubstring(text, index, 1);
-			FormattedTextHelper.DrawFormattedText(paintManager, graphics, ref bounds, str, style.TextColor, style.Font, style.Format);
+			FormattedTextHelper.DrawText(paintManager, graphics, ref bounds, str, style.TextColor, style.Font, style.Format);
 		}
 
 		internal static void FillDownArrow(Graphics graphics, ref Rectangle bounds, bool pressed, Brush brush)

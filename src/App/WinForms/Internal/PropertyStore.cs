@@ -471,7 +471,7 @@ namespace App.WinForms.Internal
     /// </summary>
     private bool SetEnumCore(int key, Enum value, int defaultValue)
     {
-      int intValue = value.ToInt32(ArgumentGuard.atn), index = FindIndex(key);
+      int intValue = ((IConvertible)value).ToInt32(ArgumentGuard.atn), index = FindIndex(key);
 
       if (intValue == defaultValue)
       {

@@ -61,12 +61,12 @@ namespace App.WinForms.Internal
 
 			if (indeterminateOnly)
 				{
-				if (checkStates == null || checkStates.c() == 0)
+				if (checkStates == null || checkStates.a() == 0)
 					{
 					return true;
 					}
 				
-				if (checkStates.c() == rowCount)
+				if (checkStates.a() == rowCount)
 					{
 					indeterminateOnly = false;
 					}
@@ -74,12 +74,12 @@ namespace App.WinForms.Internal
 
 			if (uncheckedOnly)
 				{
-				if (checkStates == null || checkStates.a() == 0)
+				if (checkStates == null || checkStates.c() == 0)
 					{
 					return true;
 					}
 				
-				if (checkStates.a() == rowCount)
+				if (checkStates.c() == rowCount)
 					{
 					uncheckedOnly = false;
 					}
@@ -93,45 +93,47 @@ namespace App.WinForms.Internal
 
 			if (ignoreFiltered)
 				{
-				filters[0] = new RowIndexFilter (filtered.Count());
+				filters[0] = new RowIndexFilter (filtered);
 				++filterCount;
 				}
 			
 			if (selectedOnly)
 				{
-				filters[filterCount] = new ParentRowFilter (selected.Count());
+				filters[filterCount] = new ParentRowFilter (selected);
 				++filterCount;
 				}
 
 			if (checkedOnly)
 				{
-				filters[filterCount] = new ParentRowFilter (checkStates.a().Count());
+				filters[filterCount] = new ParentRowFilter (checkStates.CheckedRows);
 				++filterCount;
 				}
 
 			if (indeterminateOnly)
 				{
-				filters[filterCount] = new ParentRowFilter (checkStates.b().Count());
+				filters[filterCount] = new ParentRowFilter (checkStates.IndeterminateRows);
 				++filterCount;
 				}
 
 			if (uncheckedOnly)
 				{
-				if (checkStates.b() == null || checkStates.b().Count() == 0)
+				if (checkStates.IndeterminateRows == null || checkStates.IndeterminateRows.Count() == 0)
 					{
-					filters[filterCount] = new RowIndexFilter (checkStates.a().Count());
+					filters[filterCount] = new RowIndexFilter (checkStates.CheckedRows);
 					++filterCount;
 					}
-				else if (checkStates.a() == null || checkStates.a().Count() == 0)
+				else if (checkStates.CheckedRows == null || checkStates.CheckedRows.Count() == 0)
 					{
-					filters[filterCount] = new RowIndexFilter (checkStates.b().Count());
+					filters[filterCount] = new RowIndexFilter (checkStates.IndeterminateRows);
 					++filterCount;
 					}
 				else
 					{
-					IVisibilityTest[] alternatives = {new RowIndexFilter (checkStates.a().Count()), new RowIndexFilter (checkStates.b().Count())};
+					// A row is unchecked only when it is neither checked nor indeterminate, so both
+					// tests must pass.
+					IVisibilityTest[] alternatives = {new RowIndexFilter (checkStates.CheckedRows), new RowIndexFilter (checkStates.IndeterminateRows)};
 				
-					filters[filterCount] = new AlternativeFilter (2, alternatives);
+					filters[filterCount] = new CompositeRowMatcher (2, alternatives);
 					++filterCount;
 					}
 				}
@@ -292,7 +294,7 @@ namespace App.WinForms.Internal
 				rangeEnd = start - 1 + length;
 				}
 
-			int	best = layout.a (offsets.GetOffset (found));
+			int	best = layout.IndexOf (offsets.GetOffset (found));
 
 			// The first equal row found may lie outside the window; equal neighbours are still
 			// examined.
@@ -307,7 +309,7 @@ namespace App.WinForms.Internal
 				{
 				best = RowSearch.ScanForward (count, rangeStart, rangeEnd, best, layout, offsets, found, comparer, backward);
 
-				if (best != -1 && layout.a() <= 0)
+				if (best != -1 && layout.GetMappedCount() <= 0)
 					{
 					return best;
 					}
@@ -318,7 +320,7 @@ namespace App.WinForms.Internal
 				{
 				best = RowSearch.ScanBackward (rangeStart, rangeEnd, best, layout, offsets, found, comparer, backward);
 
-				if (best != -1 && layout.a() <= 0)
+				if (best != -1 && layout.GetMappedCount() <= 0)
 					{
 					return best;
 					}
@@ -360,11 +362,11 @@ namespace App.WinForms.Internal
 
 				--position;
 
-				int	candidate = layout.a (offsets.GetOffset (position));
+				int	candidate = layout.IndexOf (offsets.GetOffset (position));
 
 				if (candidate < rangeStart)
 					{
-					if (candidate >= layout.a())
+					if (candidate >= layout.GetMappedCount())
 						{
 						return best;
 						}
@@ -433,11 +435,11 @@ namespace App.WinForms.Internal
 
 				++position;
 
-				int	candidate = layout.a (offsets.GetOffset (position));
+				int	candidate = layout.IndexOf (offsets.GetOffset (position));
 
 				if (candidate > rangeEnd)
 					{
-					if (candidate >= layout.a())
+					if (candidate >= layout.GetMappedCount())
 						{
 						return best;
 						}
@@ -512,7 +514,7 @@ namespace App.WinForms.Internal
 
 						if (rowFilter == null || rowFilter.IsVisible (offset))
 							{
-							string	text = columns[columnIndex].a (offset);
+							string	text = columns[columnIndex].GetText (offset);
 
 							if (text != null)
 								{
@@ -547,7 +549,7 @@ namespace App.WinForms.Internal
 
 						if (rowFilter == null || rowFilter.IsVisible (offset))
 							{
-							string	text = columns[columnIndex].a (offset);
+							string	text = columns[columnIndex].GetText (offset);
 
 							if (text != null)
 								{
@@ -601,7 +603,7 @@ namespace App.WinForms.Internal
 
 				// At or beyond the layout bound, start is passed to the comparer directly; below
 				// it, it is first mapped through the layout.
-				if (limit >= layout.a())
+				if (limit >= layout.GetMappedCount())
 					{
 					for (; start > limit; --start)
 						{
@@ -628,7 +630,7 @@ namespace App.WinForms.Internal
 				{
 				int limit = start + length;
 
-				if (start >= layout.a())
+				if (start >= layout.GetMappedCount())
 					{
 					for (; start < limit; ++start)
 						{
@@ -664,7 +666,7 @@ namespace App.WinForms.Internal
 			{
 			if (RowSearch.IsSorted (count, comparer))
 				{
-				return Defaults.yn;
+				return Defaults.IdentityLayout;
 				}
 
 
@@ -812,7 +814,7 @@ namespace App.WinForms.Internal
 				return ButtonStyle.Disabled;
 				}
 
-			if (layout.a() > 0)
+			if (layout.GetMappedCount() > 0)
 				{
 				if (provider != null)
 					{
@@ -1194,6 +1196,7 @@ namespace App.WinForms.Internal
 						ArgumentGuard.a (
 							indices
 							, left
+							, indices
 							, output
 							, middle - left);
 

@@ -67,7 +67,7 @@ namespace App.WinForms.Internal
 
          ThrowIfUnavailable( varChild, ae, param );
 
-         ListRowManager  rows = owner.GetRowManager();
+         ListRowManager  rows = owner.Rows;
          ListItemCache  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
 
          // No scroll bar of this orientation exists, so the call returns S_FALSE and nothing
@@ -101,9 +101,9 @@ namespace App.WinForms.Internal
       {
          // Any failure along the way yields an empty rectangle rather than an error, and GetState
          // reads that as invisible.
-         ListRowManager  rows = owner.GetRowManager();
+         ListRowManager  rows = owner.Rows;
 
-         if ( rows.IsShown() )
+         if ( rows.BoundRow() )
          {
             // Get the hosting control.
 
@@ -175,10 +175,10 @@ namespace App.WinForms.Internal
       //================================================================
       internal override object HitTest ( Point pt )
       {
-         ListRowManager  rows = owner.GetRowManager();
+         ListRowManager  rows = owner.Rows;
 
          // A hidden control hits nothing; null tells the client no object is at the point.
-         if ( !rows.IsShown() )
+         if ( !rows.BoundRow() )
             return null;
 
          // Converts point into a ListRegion.
@@ -187,7 +187,7 @@ namespace App.WinForms.Internal
 
          // Not in this scroll bar?
 
-         if ( hit.Region != ( vertical ? ListRegion.VScrollBar : ListRegion.HScrollBar ) )
+         if ( hit.Region != ( vertical ? ListRegion.VScroll : ListRegion.HScroll ) )
             return null;
 
          // Use index+1 as a child ID.
@@ -238,7 +238,7 @@ namespace App.WinForms.Internal
       {
          // Determine whether scrollbar is relevant.
 
-         ListRowManager  rows = owner.GetRowManager();
+         ListRowManager  rows = owner.Rows;
          ListItemCache  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
          AccessibleStates  states = AccessibleStates.None;
 
@@ -268,7 +268,7 @@ namespace App.WinForms.Internal
          // scroll bar exists.
          if ( varChild == 0 ) // the scroll bar itself
          {
-            ListRowManager  rows = owner.GetRowManager();
+            ListRowManager  rows = owner.Rows;
             ListItemCache  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
 
             if ( scrollBar == null )
@@ -341,7 +341,7 @@ namespace App.WinForms.Internal
          }
 
          // Moves between parts are resolved only while the control is shown.
-         if ( !owner.GetRowManager().IsShown() )
+         if ( !owner.Rows.BoundRow() )
             return null;
 
          return FindNavigationTarget( nav, varChild );
@@ -352,14 +352,13 @@ namespace App.WinForms.Internal
       // Parent accessibility object
       //
       //
-      [System.Runtime.CompilerServices.SpecialName]
-      internal override IAccessible  Parent ()  {  return owner;  }
+      internal override IAccessible  ParentAccessible  {  get  {  return owner;  }  }
 
       //****************************************************************
-      // GetElementType
+      // GetAccessibleElement
 
       //================================================================
-      internal override AccessibleElement GetElementType ( int varChild, ref int param )
+      internal override AccessibleElement GetAccessibleElement ( int varChild, ref int param )
       {
          // IDs above 5 are rejected; the element types follow the bar's own type in sequence, bar
          // first and then parts 1 to 5.
@@ -367,9 +366,9 @@ namespace App.WinForms.Internal
             throw new COMException( null, E_INVALIDARG );
 
          if ( vertical )
-            return (AccessibleElement)( (int)AccessibleElement.VScrollBar + varChild );
+            return (AccessibleElement)( (int)AccessibleElement.VScroll + varChild );
          else
-            return (AccessibleElement)( (int)AccessibleElement.HScrollBar + varChild );
+            return (AccessibleElement)( (int)AccessibleElement.HScroll + varChild );
       }
    }
 

@@ -43,9 +43,9 @@ namespace App.WinForms.Internal
       //================================================================
       internal override IAccessible GetChild ( int varChild, AccessibleElement ae, int param )
       {
-         // param holds the row index that GetElementType resolved from the child ID, not the child
+         // param holds the row index that GetAccessibleElement resolved from the child ID, not the child
          // ID itself.
-         return GetRowManager().GetCachedItem( ownerAccessible, param );
+         return RowManager.GetCachedItem( ParentList, param );
       }
 
       //****************************************************************
@@ -58,7 +58,7 @@ namespace App.WinForms.Internal
       internal override int ChildCount ()
       {
          // Child count is the number of selected rows, so it changes whenever the selection does.
-         return GetRowManager().SelectedCount();
+         return RowManager.GetSelectedCount();
       }
 
       //****************************************************************
@@ -80,7 +80,7 @@ namespace App.WinForms.Internal
          if ( varChild != 0 ) // Param != SELF?
             throw new COMException( null, E_INVALIDARG );
 
-         return ownerAccessible.ProvideName( ae, -1, -1 );
+         return ParentList.ProvideName( ae, -1, -1 );
       }
 
       //****************************************************************
@@ -126,9 +126,9 @@ namespace App.WinForms.Internal
             case AccessibleNavigation.FirstChild:
                if ( ChildCount() > 0 )
                {
-                  // GetElementType fills param with the row index, which GetChild then uses to
+                  // GetAccessibleElement fills param with the row index, which GetChild then uses to
                   // find the row object.
-                  ae = GetElementType( 1, ref param );
+                  ae = GetAccessibleElement( 1, ref param );
                   return GetChild( 1, ae, param );
                }
                break;
@@ -138,7 +138,7 @@ namespace App.WinForms.Internal
 
                if ( count > 0 )
                {
-                  ae = GetElementType( count, ref param );
+                  ae = GetAccessibleElement( count, ref param );
                   return GetChild( count, ae, param );
                }
                break;
@@ -148,23 +148,23 @@ namespace App.WinForms.Internal
       }
 
       //****************************************************************
-      // GetElementType
+      // GetAccessibleElement
 
       //================================================================
-      internal override AccessibleElement GetElementType ( int varChild, ref int param )
+      internal override AccessibleElement GetAccessibleElement ( int varChild, ref int param )
       {
          if ( varChild == 0 )
             return AccessibleElement.SelectedRows;
 
-         ListRowManager  rows = GetRowManager();
+         ListRowManager  rows = RowManager;
 
          // Child IDs run from 1 to the selected count; any higher ID is invalid.
-         if ( varChild > rows.SelectedCount() )
+         if ( varChild > rows.GetSelectedCount() )
             throw new COMException( null, E_INVALIDARG );
 
          // Single selection mode holds one selected index and no indices list, so child 1 maps
          // straight to it.
-         if ( rows.SelectionMode() == SelectionMode.One )
+         if ( rows.SelectionMode == SelectionMode.One )
             param = rows.SelectedIndex();
          else
             param = rows.GetSelectedIndices()[varChild - 1];

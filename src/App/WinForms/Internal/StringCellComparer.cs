@@ -42,7 +42,7 @@ namespace App.WinForms.Internal
 
 		int IRowBuffer.d (int row)
 			{
-			string	value = this.Source.a (row);
+			string	value = this.Source.GetText (row);
 
 
 			return this.CompareStrings (this.Value, value);
@@ -61,7 +61,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedLeftIndex = leftRow;
 
-				left = this.Source.a (leftRow);
+				left = this.Source.GetText (leftRow);
 				this.CachedLeft = left;
 				}
 
@@ -76,7 +76,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedRightIndex = rightRow;
 
-				right = this.Source.a (rightRow);
+				right = this.Source.GetText (rightRow);
 				this.CachedRight = right;
 				}
 

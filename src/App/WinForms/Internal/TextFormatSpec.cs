@@ -49,6 +49,16 @@ namespace App.WinForms.Internal
 			get { return HotkeyPrefix.None; }
 		}
 
+		/// <summary>
+		/// The slot of a shared format in the paint manager's format array: 0 to 8 for the
+		/// alignment pairs, 9 and 10 for the two ellipsis styles, Invalid for a custom spec, which
+		/// is cached by Key instead.
+		/// </summary>
+		internal abstract ColumnKind Kind
+		{
+			get;
+		}
+
 		internal virtual string Key
 		{
 			get { return null; }

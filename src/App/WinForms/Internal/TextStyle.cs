@@ -22,7 +22,7 @@ namespace App.WinForms.Internal
 		}
 		internal StringAlignment GetLineAlignment()
 		{
-			return Format.b();
+			return Format.LineAlignment;
 		}
 		internal void SetLineAlignment(StringAlignment value)
 		{
@@ -31,7 +31,7 @@ namespace App.WinForms.Internal
 		}
 		internal StringFormatFlags GetFormatFlags()
 		{
-			return Format.a();
+			return Format.FormatFlags;
 		}
 		internal void SetFormatFlags(StringFormatFlags value)
 		{
@@ -39,7 +39,7 @@ namespace App.WinForms.Internal
 		}
 		internal StringAlignment GetAlignment()
 		{
-			return Format.a();
+			return Format.Alignment;
 		}
 		internal void SetAlignment(StringAlignment value)
 		{
@@ -49,7 +49,7 @@ namespace App.WinForms.Internal
 		}
 		internal string GetFormatText()
 		{
-			return Format.b();
+			return Format.TabStops;
 		}
 		internal void SetFormatText(string value)
 		{
@@ -57,7 +57,7 @@ namespace App.WinForms.Internal
 		}
 		internal StringTrimming GetTrimming()
 		{
-			return Format.a();
+			return Format.Trimming;
 		}
 		internal void SetTrimming(StringTrimming value)
 		{

@@ -34,7 +34,7 @@ internal sealed class TranslatedImageSource : DefaultItemSource
 
 	internal override Image LoadImage(int index)
 	{
-		return converter.FindImage(values.LoadImage(index));
+		return converter.FindImage(values.GetText(index));
 	}
 
 	// Fields

@@ -1,0 +1,391 @@
+using System;
+using System.Globalization;
+using Almelix.WinForms.Data;
+
+namespace App.WinForms.Internal
+	{
+	/// <summary>
+	/// Puts a column's null mask over a cursor on its values: a set bit marks a DBNull row, which
+	/// sorts before every value, and only rows that hold values reach the inner cursor.
+	/// </summary>
+	internal sealed class NullMaskCursor : IRowBuffer
+		{
+		private readonly IRowBuffer	Inner;
+		private readonly BitSet		Nulls;
+
+		private bool		ValueIsDBNull;
+
+
+		internal NullMaskCursor (IRowBuffer inner, BitSet nulls)
+			{
+			this.Inner = inner;
+			this.Nulls = nulls;
+			}
+
+
+		/// <summary>
+		/// The inner cursor already holds the search value; only whether it is DBNull is noted.
+		/// </summary>
+		internal NullMaskCursor (IRowBuffer inner, BitSet nulls, object value) : this (inner, nulls)
+			{
+			this.ValueIsDBNull = Convert.IsDBNull (value);
+			}
+
+
+		public void Reset()
+			{
+			this.Inner.Reset();
+			}
+
+
+		public int CountRows (int leftRow, int rightRow)
+			{
+			if (this.Nulls.IsSet (leftRow))
+				{
+				return this.Nulls.IsSet (rightRow) ? 0 : -1;
+				}
+
+			if (this.Nulls.IsSet (rightRow))
+				{
+				return 1;
+				}
+
+			return this.Inner.CountRows (leftRow, rightRow);
+			}
+
+
+		public int d (int row)
+			{
+			if (this.ValueIsDBNull)
+				{
+				return this.Nulls.IsSet (row) ? 0 : -1;
+				}
+
+			if (this.Nulls.IsSet (row))
+				{
+				return 1;
+				}
+
+			return this.Inner.d (row);
+			}
+
+
+		public void Add (object value)
+			{
+			this.ValueIsDBNull = Convert.IsDBNull (value);
+
+			if (!this.ValueIsDBNull)
+				{
+				this.Inner.Add (value);
+				}
+			}
+
+
+		public void h (int index)
+			{
+			this.Inner.h (index);
+			}
+		}
+
+
+	/// <summary>
+	/// Searches a column for the values of an array, one value at a time: d compares the current
+	/// value with a row through the column's own cursor, and h moves on to the value after the
+	/// given index. Values of another type than the column's are converted first.
+	/// </summary>
+	internal class ArrayColumnView : IRowBuffer
+		{
+		protected readonly ColumnBase	Column;
+
+		private readonly Array		Values;
+		private readonly bool		SameType;
+		private readonly IRowBuffer	Cursor;
+
+		private int		Current;
+		private int		Loaded = -1;
+
+
+		internal ArrayColumnView (ColumnBase column, Array values, bool sameType)
+			{
+			this.Column = column;
+			this.Values = values;
+			this.SameType = sameType;
+			this.Cursor = column.CreateCursor (HitTestFlags.None);
+			}
+
+
+		protected virtual object GetKey (int index)
+			{
+			object	value = this.Values.GetValue (index);
+
+			if (!this.SameType)
+				{
+				bool	converted = false;
+
+				value = ArgumentGuard.ChangeType (value, this.Column, false, ref converted);
+				}
+
+			return value;
+			}
+
+
+		public void Reset()
+			{
+			this.Cursor.Reset();
+			}
+
+
+		public int CountRows (int leftRow, int rightRow)
+			{
+			return this.Cursor.CountRows (leftRow, rightRow);
+			}
+
+
+		public int d (int row)
+			{
+			// The value is read only when it is first compared, so h never reads past the end.
+			if (this.Loaded != this.Current)
+				{
+				this.Cursor.Add (this.GetKey (this.Current));
+				this.Loaded = this.Current;
+				}
+
+			return this.Cursor.d (row);
+			}
+
+
+		public void Add (object value)
+			{
+			this.Cursor.Add (value);
+			this.Loaded = this.Current;
+			}
+
+
+		public void h (int index)
+			{
+			this.Current = index + 1;
+			}
+		}
+
+
+	/// <summary>
+	/// ArrayColumnView over values read through a typed collection.
+	/// </summary>
+	internal sealed class TypedColumnView : ArrayColumnView
+		{
+		private readonly IIndexedCollection	Items;
+
+
+		internal TypedColumnView (ColumnBase column, IIndexedCollection items) : base (column, null, true)
+			{
+			this.Items = items;
+			}
+
+
+		protected override object GetKey (int index)
+			{
+			return this.Items.GetValue (index);
+			}
+		}
+
+
+	/// <summary>
+	/// NullableStringCellComparer with the culture's rules and options instead of ordinal order.
+	/// </summary>
+	internal sealed class CultureNullableStringCellComparer : NullableStringCellComparer
+		{
+		private readonly CompareInfo		Comparer;
+		private readonly CompareOptions	Options;
+
+
+		internal CultureNullableStringCellComparer (IRowSource source, CompareOptions options, CultureInfo culture) : base (source)
+			{
+			if (culture == null)
+				{
+				culture = ArgumentGuard.atn;
+				}
+
+			this.Comparer = culture.CompareInfo;
+			this.Options = options;
+			}
+
+
+		protected override int CompareStrings (string left, string right)
+			{
+			if (object.ReferenceEquals (left, right))
+				{
+				return 0;
+				}
+
+			return Math.Sign (this.Comparer.Compare (left, right, this.Options));
+			}
+		}
+
+
+	/// <summary>
+	/// Sorts or searches by several keys: the first cursor that does not find two rows equal
+	/// decides.
+	/// </summary>
+	internal sealed class bt : IRowBuffer
+		{
+		private readonly int			Count;
+		private readonly IRowBuffer[]	Cursors;
+
+
+		internal bt (int count, IRowBuffer[] cursors)
+			{
+			this.Count = count;
+			this.Cursors = cursors;
+			}
+
+
+		public void Reset()
+			{
+			for (int index = 0; index < this.Count; ++index)
+				{
+				this.Cursors[index].Reset();
+				}
+			}
+
+
+		public int CountRows (int leftRow, int rightRow)
+			{
+			for (int index = 0; index < this.Count; ++index)
+				{
+				int	result = this.Cursors[index].CountRows (leftRow, rightRow);
+
+				if (result != 0)
+					{
+					return result;
+					}
+				}
+
+			return 0;
+			}
+
+
+		public int d (int row)
+			{
+			for (int index = 0; index < this.Count; ++index)
+				{
+				int	result = this.Cursors[index].d (row);
+
+				if (result != 0)
+					{
+					return result;
+					}
+				}
+
+			return 0;
+			}
+
+
+		/// <summary>
+		/// Each key cursor is given its own search value before the cursors are combined.
+		/// </summary>
+		public void Add (object value)
+			{
+			}
+
+
+		public void h (int index)
+			{
+			for (int cursor = 0; cursor < this.Count; ++cursor)
+				{
+				this.Cursors[cursor].h (index);
+				}
+			}
+		}
+
+
+	/// <summary>
+	/// Sorts rows by a CompareRowsCallback, which is given each data row with its display
+	/// position. It has no search value, so d reports that rows cannot be ordered (-2).
+	/// </summary>
+	internal sealed class cn : IRowBuffer
+		{
+		private readonly CompareRowsCallback	Callback;
+		private readonly ISpanLayout			Layout;
+
+
+		internal cn (CompareRowsCallback callback, ISpanLayout layout)
+			{
+			this.Callback = callback;
+			this.Layout = layout;
+			}
+
+
+		public void Reset()
+			{
+			}
+
+
+		public int CountRows (int leftRow, int rightRow)
+			{
+			return this.Callback (leftRow, this.Layout.IndexOf (leftRow), rightRow, this.Layout.IndexOf (rightRow));
+			}
+
+
+		public int d (int row)
+			{
+			return -2;
+			}
+
+
+		public void Add (object value)
+			{
+			}
+
+
+		public void h (int index)
+			{
+			}
+		}
+
+
+	/// <summary>
+	/// Sorts or searches a column by a CompareItemsCallback over the row values.
+	/// </summary>
+	internal sealed class d1 : IRowBuffer
+		{
+		private readonly IRowSource				Source;
+		private readonly CompareItemsCallback	Callback;
+
+		private object	Value;
+
+
+		internal d1 (IRowSource source, CompareItemsCallback callback)
+			{
+			this.Source = source;
+			this.Callback = callback;
+			}
+
+
+		public void Reset()
+			{
+			}
+
+
+		public int CountRows (int leftRow, int rightRow)
+			{
+			return this.Callback (this.Source.a (leftRow), this.Source.a (rightRow));
+			}
+
+
+		public int d (int row)
+			{
+			return this.Callback (this.Value, this.Source.a (row));
+			}
+
+
+		public void Add (object value)
+			{
+			this.Value = value;
+			}
+
+
+		public void h (int index)
+			{
+			}
+		}
+	}
