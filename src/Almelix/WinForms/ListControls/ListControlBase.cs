@@ -220,6 +220,19 @@ namespace Almelix.WinForms.ListControls
 
 		/// <exclude/>
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
+		protected override CreateParams CreateParams
+		{
+			get
+			{
+				// The lists' Text may be null; their window gets an empty caption then.
+				CreateParams cp = base.CreateParams;
+				cp.Caption = cp.Caption ?? string.Empty;
+				return cp;
+			}
+		}
+
+		/// <exclude/>
+		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected override void OnPaintBackground(PaintEventArgs pevent)
 		{
 			if (rowManager != null && IsLayoutReadyCore())

@@ -306,9 +306,8 @@ namespace App.WinForms.Internal
                             break;
                     }
                 }
-                // Passes 1 visible row when the columns overflow the width, reserving room for a
-                // horizontal scroll bar.
-                ApplyBounds(size, false, fitHeight, LastColLeftIsPartial() ? 1 : 0, -1, 0);
+                // A fitted height shows ListRows rows.
+                ApplyBounds(size, false, fitHeight, GetListRows(), -1, 0);
                 // The owner is resized only when the computed size differs, which avoids a
                 // redundant resize event.
                 if (size != HeaderBounds.Size)
