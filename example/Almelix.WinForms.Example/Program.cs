@@ -44,6 +44,7 @@ namespace Almelix.WinForms.Example
 			itList list = new itList();
 			list.Location = new Point(10, 45);
 			list.Size = new Size(500, 245);
+			list.ColumnHeaders = true;
 			list.DataSource = table;
 
 			form.Controls.Add(combo);

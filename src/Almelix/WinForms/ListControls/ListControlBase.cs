@@ -161,6 +161,15 @@ namespace Almelix.WinForms.ListControls
 			return IsDesignTimeInitialized();
 		}
 
+		/// <exclude/>
+		[EditorBrowsable(EditorBrowsableState.Advanced)]
+		protected override void OnBindingContextChanged(EventArgs e)
+		{
+			// A source set before the control had a BindingContext is only stored: bind it now.
+			rowManager.RefreshBinding();
+			base.OnBindingContextChanged(e);
+		}
+
 		#endregion
 		#region Layout and painting
 
