@@ -255,7 +255,12 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void BindColumn(ISimpleTabularDataSource source, int index, int rowCount, ISpanLayout layout, int boundIndex, bool autoAlign, bool autoSize, bool live)
 		{
+			bool added = index == nd;
 			SetColumn(index, new BoundItemColumn(source, boundIndex, rowCount), layout, autoAlign, autoSize, live);
+			if (added)
+			{
+				ng[index].InternalSetHeaderText(source.GetHeaderText(boundIndex));
+			}
 		}
 
 		/// <summary>
@@ -611,7 +616,7 @@ namespace Almelix.WinForms.ListControls
 			readonly PropertyDescriptor property;
 
 			internal BoundItemColumn(ISimpleTabularDataSource tabular, int col, int rowCount)
-				: base(typeof(object), rowCount, col, null)
+				: base(tabular.GetDataType(col), rowCount, col, null)
 			{
 				this.tabular = tabular;
 			}
