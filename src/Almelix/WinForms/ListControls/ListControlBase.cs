@@ -900,7 +900,7 @@ namespace Almelix.WinForms.ListControls
 
 		internal void SetRowHeight(int row, int height)
 		{
-			if (rowManager.SetRowHeight(row, 1, height))
+			if (rowManager.SetRowHeight(row, row, height))
 			{
 				UpdateMetrics();
 			}
@@ -932,9 +932,9 @@ namespace Almelix.WinForms.ListControls
 		/// <summary>
 		/// Sorts by one column, as a click on its header does.
 		/// </summary>
-		internal void Sort(int col, bool descending, bool sortUIText)
+		internal void Sort(int col, bool ascending, bool sortUIText)
 		{
-			SortByColumns(new SortInfo(col, !descending, sortUIText));
+			SortByColumns(new SortInfo(col, ascending, sortUIText));
 		}
 
 		/// <summary>

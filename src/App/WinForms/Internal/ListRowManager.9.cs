@@ -720,18 +720,18 @@ namespace App.WinForms.Internal
 
 		internal void SortColumn(ListColumn column)
 		{
-			// Any state other than Ascending, including no sort yet, sorts descending on this
+			// Any state other than Ascending, including no sort yet, sorts ascending on this
 			// click.
-			bool descending = !(column.SortIndicator == SortIndicator.Ascending);
+			bool ascending = !(column.SortIndicator == SortIndicator.Ascending);
 			int index = column.Index;
 
-			HeaderSortEventArgs args = new HeaderSortEventArgs(index, descending, column.HeaderSortUIText);
+			HeaderSortEventArgs args = new HeaderSortEventArgs(index, ascending, column.HeaderSortUIText);
 			owner.OnHeaderSort(args);
 
 			if (args.Cancel == false)
 			{
 				// The sort uses the UI text from the args, which the handler may have replaced.
-				owner.Sort(index, descending, args.sortUiText);
+				owner.Sort(index, ascending, args.sortUiText);
 			}
 		}
 
