@@ -161,6 +161,15 @@ namespace Almelix.WinForms.ListControls
 			return IsDesignTimeInitialized();
 		}
 
+		/// <exclude/>
+		[EditorBrowsable(EditorBrowsableState.Advanced)]
+		protected override void OnBindingContextChanged(EventArgs e)
+		{
+			// A source set before the control had a BindingContext is only stored: bind it now.
+			rowManager.RefreshBinding();
+			base.OnBindingContextChanged(e);
+		}
+
 		#endregion
 		#region Layout and painting
 
@@ -891,7 +900,7 @@ namespace Almelix.WinForms.ListControls
 
 		internal void SetRowHeight(int row, int height)
 		{
-			if (rowManager.SetRowHeight(row, 1, height))
+			if (rowManager.SetRowHeight(row, row, height))
 			{
 				UpdateMetrics();
 			}
@@ -923,9 +932,9 @@ namespace Almelix.WinForms.ListControls
 		/// <summary>
 		/// Sorts by one column, as a click on its header does.
 		/// </summary>
-		internal void Sort(int col, bool descending, bool sortUIText)
+		internal void Sort(int col, bool ascending, bool sortUIText)
 		{
-			SortByColumns(new SortInfo(col, !descending, sortUIText));
+			SortByColumns(new SortInfo(col, ascending, sortUIText));
 		}
 
 		/// <summary>
