@@ -614,6 +614,10 @@ namespace Almelix.WinForms.ListControls
 				: base(typeof(object), rowCount, col, null)
 			{
 				this.tabular = tabular;
+				if (tabular.AllowDBNull(col))
+				{
+					flags |= 1;
+				}
 			}
 
 			internal BoundItemColumn(IList list, PropertyDescriptor property, int boundIndex, int rowCount)
@@ -621,6 +625,9 @@ namespace Almelix.WinForms.ListControls
 			{
 				this.list = list;
 				this.property = property;
+				// The items may answer DBNull whatever the property type (a DataRowView does), so
+				// the column is nullable.
+				flags |= 1;
 			}
 
 			public override object GetValue(int row)
