@@ -2198,7 +2198,7 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void SetData(int count, Array values, Type type) {
 			SetRowCount(count);
-			SetRows(0, values, type);
+			SetRows(count, values, type);
 		}
 
 		/// <summary>
