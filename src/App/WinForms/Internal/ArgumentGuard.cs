@@ -266,13 +266,14 @@ namespace App.WinForms.Internal
 		internal static bool a(object value, ColumnBase column) => IsInstanceOf(value, column);
 
 		/// <summary>
-		/// Converts value to the column's type with the invariant culture and sets converted. A
-		/// value that cannot be converted throws when throwOnError is set, and otherwise comes
-		/// back unchanged with converted left as it was.
+		/// Converts value to the column's type with the invariant culture and sets converted.
+		/// DBNull, the value of an empty cell, stays as it is. A value that cannot be converted
+		/// throws when throwOnError is set, and otherwise comes back unchanged with converted left
+		/// as it was.
 		/// </summary>
 		internal static object ChangeType(object value, ColumnBase column, bool throwOnError, ref bool converted)
 		{
-			if (IsInstanceOf(value, column))
+			if (IsInstanceOf(value, column) || Convert.IsDBNull(value))
 			{
 				converted = true;
 				return value;
