@@ -568,8 +568,9 @@ namespace App.WinForms.Internal
 		private void OnFilterButtonClick(FilterButtonClickEventArgs A_0)
 		{
 			// The selected text is escaped and anchored so the filter matches the whole value
-			// exactly, not as a pattern or substring.
-			this.ApplyColumnFilter(A_0.ColumnIndex, "^" + Regex.Escape(A_0.SelectedText) + "$", ListUserAction.FilterBySelectionButton, '\0', Keys.None);
+			// exactly, not as a pattern or substring; an empty cell has no text and filters by
+			// empty text.
+			this.ApplyColumnFilter(A_0.ColumnIndex, "^" + Regex.Escape(A_0.SelectedText ?? string.Empty) + "$", ListUserAction.FilterBySelectionButton, '\0', Keys.None);
 		}
 
 		/// <summary>

@@ -128,8 +128,9 @@ namespace App.WinForms.Internal
 
 
 	/// <summary>
-	/// Passes rows whose text the regular expression matches; a row without text never matches.
-	/// A pattern string is parsed here, so an invalid one throws when the predicate is built.
+	/// Passes rows whose text the regular expression matches; a row without text is matched as
+	/// empty text. A pattern string is parsed here, so an invalid one throws when the predicate is
+	/// built.
 	/// </summary>
 	internal sealed class NegatablePredicate : IVisibilityTest
 		{
@@ -150,7 +151,7 @@ namespace App.WinForms.Internal
 			{
 			string	text = this.Source.GetText (row);
 
-			return text != null && this.Expression.IsMatch (text);
+			return this.Expression.IsMatch (text ?? string.Empty);
 			}
 		}
 
