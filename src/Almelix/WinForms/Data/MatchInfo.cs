@@ -26,6 +26,13 @@ namespace Almelix.WinForms.Data {
 		}
 
 		/// <summary>
+		///  Initializes a new instance of the <see cref='MatchInfo'/> class to match data items in this column whose
+		///  text <b>regex</b> matches; the column filters are matched with it.
+		/// </summary>
+		internal MatchInfo(int col, System.Text.RegularExpressions.Regex regex, bool compareUIText) : base(col, regex, compareUIText) {
+		}
+
+		/// <summary>
 		///  Initializes a new instance of the <see cref='MatchInfo'/> class to use the specified callback to match data
 		///  items in this column.
 		/// </summary>

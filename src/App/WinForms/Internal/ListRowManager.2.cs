@@ -810,6 +810,9 @@ namespace App.WinForms.Internal
 						case FindMatchInfoType.CompareString:
 							matches[matchCount] = new MatchInfo( columnIndex, filter.CompareToString, filter.CompareMethod, filter.CompareUIText );
 							break;
+						case FindMatchInfoType.Regex:
+							matches[matchCount] = new MatchInfo( columnIndex, filter.Regex, filter.CompareUIText );
+							break;
 						case FindMatchInfoType.RegularExpression:
 							matches[matchCount] = new MatchInfo( columnIndex, filter.RegularExpression, filter.CompareUIText );
 							break;
