@@ -957,13 +957,13 @@ namespace Almelix.WinForms.ListControls
 		/// Finds the first row that matches all of the specified conditions.
 		/// </summary>
 		/// <param name="options">A combination of <see cref="T:FindOptions" /> values.</param>
-		/// <param name="startIndex">The zero-based index of the row to start at.</param>
-		/// <param name="count">The number of rows to search.</param>
+		/// <param name="row1">The first row to search.</param>
+		/// <param name="row2">The last row to search, or -1 for the last row.</param>
 		/// <param name="findInfos">The conditions a row has to match.</param>
 		/// <returns>The matching row, or -1 if no match is found.</returns>
-		public int FindRow(FindOptions options, int startIndex, int count, params FindInfo[] findInfos)
+		public int FindRow(FindOptions options, int row1, int row2, params FindInfo[] findInfos)
 		{
-			return rowManager.FindRow(options, startIndex, count, findInfos);
+			return rowManager.FindRow(options, row1, row2, findInfos);
 		}
 
 		/// <summary>
@@ -981,7 +981,7 @@ namespace Almelix.WinForms.ListControls
 		/// Finds the next cell whose text matches a regular expression.
 		/// </summary>
 		/// <param name="regex">The regular expression to match.</param>
-		/// <param name="text">The text to match against, when it is not the cell text.</param>
+		/// <param name="text">The pattern of the regular expression, used when <i>regex</i> is null.</param>
 		/// <param name="displayText">True to match the text the list shows; false to match the value.</param>
 		/// <param name="options">A combination of <see cref="T:FindOptions" /> values.</param>
 		/// <param name="col">The column to start at; updated with the column of the match.</param>
@@ -1040,6 +1040,29 @@ namespace Almelix.WinForms.ListControls
 		public void FilterByMatches(FilterOptions options, params MatchInfo[] infos)
 		{
 			rowManager.FilterByMatches(options, infos);
+		}
+
+		/// <summary>
+		/// Filters the rows by the column filters in use, or shows all rows again when no column
+		/// filter is in use.
+		/// </summary>
+		/// <seealso cref="P:ListColumn.ColumnFilters" />
+		/// <seealso cref="P:ListColumn.ColumnFiltersInUse" />
+		public void ApplyColumnFilters()
+		{
+			rowManager.ApplyColumnFilters(ListUserAction.None, '\0', Keys.None);
+		}
+
+		/// <summary>
+		/// Gets the number of rows that are filtered out.
+		/// </summary>
+		/// <value>
+		/// The number of filtered rows.
+		/// </value>
+		[Browsable(false)]
+		public int FilteredCount
+		{
+			get { return rowManager.FilteredCount(); }
 		}
 
 		/// <summary>
@@ -1107,10 +1130,10 @@ namespace Almelix.WinForms.ListControls
 		/// <param name="row2">The last row to export, or -1 for the last row.</param>
 		/// <param name="options">A combination of <see cref="T:ExportOptions" /> values.</param>
 		/// <param name="export">The object that writes the headers and rows.</param>
-		/// <param name="newLine">The text that ends a row.</param>
-		public void ExportRows(TextWriter writer, int col1, int row1, int col2, int row2, ExportOptions options, IListExport export, string newLine)
+		/// <param name="nullText">The text written for an empty cell, or null for the NullText of its column.</param>
+		public void ExportRows(TextWriter writer, int col1, int row1, int col2, int row2, ExportOptions options, IListExport export, string nullText)
 		{
-			rowManager.ExportRows(writer, col1, row1, col2, row2, options, export, newLine);
+			rowManager.ExportRows(writer, col1, row1, col2, row2, options, export, nullText);
 		}
 
 		/// <summary>
@@ -1126,14 +1149,14 @@ namespace Almelix.WinForms.ListControls
 		/// <param name="columnFormat">The format of a header field.</param>
 		/// <param name="rowFormat">The format of a row.</param>
 		/// <param name="footerFormat">The format of the footer line.</param>
-		/// <param name="newLine">The text that ends a row.</param>
+		/// <param name="nullText">The text written for an empty cell, or null for the NullText of its column.</param>
 		/// <param name="autoBuildRowFormat">True to build the row format from the exported columns.</param>
 		/// <param name="textQualifier">The text that encloses a field.</param>
 		/// <param name="separator">The text between two fields.</param>
 		public void ExportText(TextWriter writer, int col1, int row1, int col2, int row2, ExportOptions options, string headerFormat, string columnFormat, string rowFormat,
-			string footerFormat, string newLine, bool autoBuildRowFormat, string textQualifier, string separator)
+			string footerFormat, string nullText, bool autoBuildRowFormat, string textQualifier, string separator)
 		{
-			rowManager.ExportText(writer, col1, row1, col2, row2, options, headerFormat, columnFormat, rowFormat, footerFormat, newLine, autoBuildRowFormat, textQualifier, separator);
+			rowManager.ExportText(writer, col1, row1, col2, row2, options, headerFormat, columnFormat, rowFormat, footerFormat, nullText, autoBuildRowFormat, textQualifier, separator);
 		}
 
 		/// <summary>

@@ -1561,7 +1561,7 @@ namespace App.WinForms.Internal
 			string columnFormat,
 			string rowFormat,
 			string footerFormat,
-			string newLine,
+			string nullText,
 			bool autoBuildRowFormat,
 			string textQualifier,
 			string separator
@@ -1667,7 +1667,7 @@ namespace App.WinForms.Internal
 				endColumn,
 				endRow,
 				options,
-				newLine,
+				nullText,
 				export
 				);
 		}
@@ -1683,7 +1683,7 @@ namespace App.WinForms.Internal
 			int endRow,
 			ExportOptions options,
 			IListExport export,
-			string newLine
+			string nullText
 			)
 		{
 			// endColumn is the index of the *last* exported column.
@@ -1703,7 +1703,7 @@ namespace App.WinForms.Internal
 				endColumn,
 				endRow,
 				options,
-				newLine,
+				nullText,
 				export
 				);
 		}
