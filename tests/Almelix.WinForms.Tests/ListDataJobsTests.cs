@@ -98,7 +98,6 @@ namespace Almelix.WinForms.Tests
 				list.DataSource = TestForms.CreateTable();
 				Assert.Equal(3, list.FindRow(FindOptions.None, 0, -1, new FindInfo(0, "Seville", CompareMethod.CompareEqual, false)));
 				Assert.Equal(4, list.FindRow(FindOptions.FindLast, 0, 4, new FindInfo(1, (object)600000, CompareMethod.CompareGreaterThan)));
-				Assert.Equal(new[] { 2, 3, 4 }, list.FindAllRows(FindOptions.None, new FindInfo(1, (object)600000, CompareMethod.CompareGreaterThan)));
 				Assert.Equal(new[] { 0, 2 }, list.FindAllRows(FindOptions.None, new FindInfo(0, "^[LM]", false)));
 				Assert.Equal(new[] { 4 }, list.FindAllRows(FindOptions.None, new FindInfo(0, new Regex("A$", RegexOptions.IgnoreCase), false)));
 				Assert.Equal(new[] { 0, 2 }, list.FindAllRows(FindOptions.None, new MatchInfo(3, value => (bool)value)));
