@@ -619,6 +619,10 @@ namespace Almelix.WinForms.ListControls
 				: base(tabular.GetDataType(col), rowCount, col, null)
 			{
 				this.tabular = tabular;
+				if (tabular.AllowDBNull(col))
+				{
+					flags |= 1;
+				}
 			}
 
 			internal BoundItemColumn(IList list, PropertyDescriptor property, int boundIndex, int rowCount)
@@ -626,6 +630,9 @@ namespace Almelix.WinForms.ListControls
 			{
 				this.list = list;
 				this.property = property;
+				// The items may answer DBNull whatever the property type (a DataRowView does), so
+				// the column is nullable.
+				flags |= 1;
 			}
 
 			public override object GetValue(int row)
