@@ -64,9 +64,6 @@ namespace Almelix.WinForms.Tests
 				// values: no city is left.
 				list.Columns[0].HeaderFilterBySelectionButton = new HeaderFilterBySelectionButton();
 				list.Columns[3].HeaderFilterButton = new HeaderFilterButton();
-				// The menu measures its items with GDI+: the test host's copy of the library
-				// can't reach the Win32 stand-in that GDI text needs here.
-				list.UseCompatibleTextRendering = true;
 				list.SelectedIndex = 2;
 				Application.DoEvents();
 				Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
