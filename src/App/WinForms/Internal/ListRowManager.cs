@@ -612,8 +612,8 @@ namespace App.WinForms.Internal
 
 		#region GetItemEditor [virtual] Method
 		/// <summary>
-		/// Returns null when there are no rows or no columns, or when CurrentIndex is -1 or not
-		/// below the column count. With useCache set, text columns first try the string cache,
+		/// Returns null when there are no rows or no columns, or when CurrentIndex is -1 with no
+		/// AutoFindMember column, or not below the column count. With useCache set, text columns first try the string cache,
 		/// starting at ItemIndexes[listIndex], or 0 when there is no index map.
 		/// </summary>
 		protected virtual IDumpWriter GetItemEditor(bool useCache)
@@ -622,6 +622,9 @@ namespace App.WinForms.Internal
 			if (rowCount == 0 || columns.count == 0)
 				return null;
 			int listIndex = this.CurrentIndex;
+			// While AutoFindMember is set, CurrentIndex is -1 and the text comes from its column.
+			if (listIndex == -1 && BoundColumn != null)
+				listIndex = BoundColumn.Index;
 			if (listIndex == -1 || listIndex >= columns.count)
 				return null;
 		
