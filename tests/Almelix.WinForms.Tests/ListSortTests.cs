@@ -1,0 +1,96 @@
+using System;
+using Almelix.WinForms.Data;
+using Almelix.WinForms.Drawing;
+using Almelix.WinForms.ListControls;
+using Xunit;
+
+namespace Almelix.WinForms.Tests
+{
+	public class ListSortTests
+	{
+		private static itList CreateList()
+		{
+			itList list = new itList();
+			list.ColumnHeaders = true;
+			list.HeaderHeight = 28;
+			list.DataSource = TestForms.CreateTable();
+			return list;
+		}
+
+		private static string Names(itList list)
+		{
+			string[] names = new string[list.Rows];
+			for (int row = 0; row < names.Length; row++)
+				names[row] = list.GetString(0, row);
+			return string.Join(",", names);
+		}
+
+		[Fact]
+		public void AHeaderClickSortsAscendingThenDescendingWithItsIndicator()
+		{
+			itList list = CreateList();
+			using (TestForms.Show(list))
+			{
+				bool? ascending = null;
+				list.HeaderSort += (s, e) => ascending = e.Ascending;
+				ListInput.Click(list, 30, 15);
+				Assert.Equal(true, ascending);
+				Assert.Equal("Lisbon,Madrid,Porto,Seville,Valencia", Names(list));
+				Assert.Equal(SortIndicator.Ascending, list.Columns[0].SortIndicator);
+				ListInput.Click(list, 30, 15);
+				Assert.Equal(false, ascending);
+				Assert.Equal("Valencia,Seville,Porto,Madrid,Lisbon", Names(list));
+				Assert.Equal(SortIndicator.Descending, list.Columns[0].SortIndicator);
+			}
+		}
+
+		[Fact]
+		public void ACancelledHeaderSortLeavesTheOrder()
+		{
+			itList list = CreateList();
+			using (TestForms.Show(list))
+			{
+				list.HeaderSort += (s, e) => e.Cancel = true;
+				ListInput.Click(list, 30, 15);
+				Assert.Equal("Lisbon,Porto,Madrid,Seville,Valencia", Names(list));
+				Assert.Equal(SortIndicator.None, list.Columns[0].SortIndicator);
+			}
+		}
+
+		[Fact]
+		public void SortingByColumnsIndexesAndACallback()
+		{
+			itList list = CreateList();
+			using (TestForms.Show(list))
+			{
+				// Capital first (false before true), then population.
+				list.SortByColumns(new SortInfo(3, true), new SortInfo(1, true));
+				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", Names(list));
+
+				// The data rows in order of founding date, without sorting the rows.
+				Assert.Equal(new[] { 2, 1, 0, 4, 3 }, list.SortByIndexes(new IndexInfo(2)));
+				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", Names(list));
+
+				// By name length, then the data row; the callback gets data rows.
+				DataTableRows names = new DataTableRows(list);
+				list.SortByCallback((r1, d1, r2, d2) => names.Length(r1) != names.Length(r2) ? names.Length(r1).CompareTo(names.Length(r2)) : r1.CompareTo(r2), true);
+				Assert.Equal("Porto,Lisbon,Madrid,Seville,Valencia", Names(list));
+			}
+		}
+
+		private sealed class DataTableRows
+		{
+			private readonly System.Data.DataTable table;
+
+			internal DataTableRows(itList list)
+			{
+				table = (System.Data.DataTable)list.DataSource;
+			}
+
+			internal int Length(int dataRow)
+			{
+				return ((string)table.Rows[dataRow][0]).Length;
+			}
+		}
+	}
+}
