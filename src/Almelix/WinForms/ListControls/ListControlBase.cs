@@ -17,6 +17,7 @@ namespace Almelix.WinForms.ListControls
 	/// each control creates for itself.
 	/// </summary>
 	[ToolboxItem(false)]
+	[Designer(typeof(Almelix.WinForms.Design.ListControlDesigner))]
 	public abstract class ListControlBase : ThemedControlBase
 	{
 		private ListRowManager rowManager;
