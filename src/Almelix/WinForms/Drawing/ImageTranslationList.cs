@@ -10,6 +10,7 @@ namespace Almelix.WinForms.Drawing {
 	using System.Drawing.Design;
 	using System.Globalization;
 	using System.IO;
+	using System.Runtime.Serialization;
 	using System.Text;
 
 	/// <summary>
@@ -17,7 +18,7 @@ namespace Almelix.WinForms.Drawing {
 	/// </summary>
 	[Serializable]
 	[Editor(typeof(ImageTranslationEditor), typeof(UITypeEditor))]
-	public sealed class ImageTranslationList : TranslationList, ICloneable, IEnumerable<Image> {
+	public sealed class ImageTranslationList : TranslationList, ICloneable, IEnumerable<Image>, ISerializable {
 		/// <summary>
 		/// Creates a new instance of the <see cref="ImageTranslationList"/> class.
 		/// </summary>
@@ -182,6 +183,14 @@ namespace Almelix.WinForms.Drawing {
 				}
 				this.items = items;
 			}
+		}
+		private ImageTranslationList(SerializationInfo info, StreamingContext context)
+			: this((byte[])info.GetValue("Data", typeof(byte[]))) {
+		}
+		/// <exclude/>
+		[EditorBrowsable(EditorBrowsableState.Advanced)]
+		void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context) {
+			info.AddValue("Data", this.ToBytes());
 		}
 
 		#endregion

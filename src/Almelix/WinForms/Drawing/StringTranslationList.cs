@@ -8,6 +8,7 @@ namespace Almelix.WinForms.Drawing {
 	using System.Drawing.Design;
 	using System.Globalization;
 	using System.IO;
+	using System.Runtime.Serialization;
 	using System.Text;
 
 	/// <summary>
@@ -15,7 +16,7 @@ namespace Almelix.WinForms.Drawing {
 	/// </summary>
 	[Serializable]
 	[Editor(typeof(StringTranslationEditor), typeof(UITypeEditor))]
-	public sealed class StringTranslationList : TranslationList, ICloneable, IEnumerable<string> {
+	public sealed class StringTranslationList : TranslationList, ICloneable, IEnumerable<string>, ISerializable {
 		#region Constructors
 
 		/// <summary>
@@ -152,6 +153,14 @@ namespace Almelix.WinForms.Drawing {
 				}
 				this.items = items;
 			}
+		}
+		private StringTranslationList(SerializationInfo info, StreamingContext context)
+			: this((byte[])info.GetValue("Data", typeof(byte[]))) {
+		}
+		/// <exclude/>
+		[EditorBrowsable(EditorBrowsableState.Advanced)]
+		void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context) {
+			info.AddValue("Data", this.ToBytes());
 		}
 		#endregion
 
