@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
@@ -48,6 +50,21 @@ namespace Almelix.WinForms.Example
 
 			form.Controls.Add(combo);
 			form.Controls.Add(list);
+
+			// The designer's part: a property window on the list's first column, where the type
+			// editors open, and the list designer's verb, which opens the settings dialog.
+			PropertyGrid grid = new PropertyGrid();
+			grid.SetBounds(520, 10, 260, 280);
+			form.Shown += delegate { grid.SelectedObject = list.Columns[0]; };
+			Button settings = new Button();
+			settings.SetBounds(260, 8, 110, 26);
+			IDesigner designer = TypeDescriptor.CreateDesigner(list, typeof(IDesigner));
+			designer.Initialize(list);
+			settings.Text = designer.Verbs[0].Text;
+			settings.Click += delegate { designer.Verbs[0].Invoke(); };
+			form.ClientSize = new Size(790, 300);
+			form.Controls.Add(grid);
+			form.Controls.Add(settings);
 			return form;
 		}
 	}
