@@ -259,6 +259,8 @@ namespace Almelix.WinForms.ListControls
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected override void OnPaint(PaintEventArgs e)
 		{
+			// The pending invalidation is being painted: the next Repaint invalidates again.
+			ClearDeferredInvalidate();
 			if (rowManager != null && IsLayoutReadyCore())
 			{
 				rowManager.PaintListRows(e);
