@@ -671,18 +671,25 @@ namespace Almelix.WinForms.Common
 			{
 				string[] acc = _acc;
 				Accessibility.IAccessible ac = b.AccessibilityObject;
-				if(ac != null)
+				try
 				{
-					string ds;
-					if(((int)AccessibleRole.PushButton).Equals(ac.get_accRole(0)))
+					if(ac != null)
 					{
-						ds = ac.get_accDefaultAction(0);
-						if(ds != null)
+						string ds;
+						if(((int)AccessibleRole.PushButton).Equals(ac.get_accRole(0)))
 						{
-							acc[Cell.DefaultAction_Press] = ds;
-							return;
+							ds = ac.get_accDefaultAction(0);
+							if(ds != null)
+							{
+								acc[Cell.DefaultAction_Press] = ds;
+								return;
+							}
 						}
 					}
+				}
+				catch(NotImplementedException)
+				{
+					// Mono's AccessibleObject does not implement IAccessible: the localized text is used.
 				}
 				acc[Cell.DefaultAction_Press] = ImageResources.GetString(ResourceKeys.accDefaultAction_Press);
 			}
@@ -698,14 +705,21 @@ namespace Almelix.WinForms.Common
 			{
 				string[] acc = _acc;
 				Accessibility.IAccessible a = cb.AccessibilityObject;
-				if(a != null)
+				try
 				{
-					if(((int)AccessibleRole.CheckButton).Equals(a.get_accRole(0)))
+					if(a != null)
 					{
-						acc[Cell.DefaultAction_Check] = a.get_accDefaultAction(0);
-						cb.Checked = true;
-						acc[Cell.DefaultAction_Uncheck] = a.get_accDefaultAction(0);
+						if(((int)AccessibleRole.CheckButton).Equals(a.get_accRole(0)))
+						{
+							acc[Cell.DefaultAction_Check] = a.get_accDefaultAction(0);
+							cb.Checked = true;
+							acc[Cell.DefaultAction_Uncheck] = a.get_accDefaultAction(0);
+						}
 					}
+				}
+				catch(NotImplementedException)
+				{
+					// Mono's AccessibleObject does not implement IAccessible: the localized text is used.
 				}
 				if(acc[Cell.DefaultAction_Check] == null)
 					acc[Cell.DefaultAction_Check] = ImageResources.GetString(ResourceKeys.accDefaultAction_Check);
@@ -733,20 +747,27 @@ namespace Almelix.WinForms.Common
 		{
 			string[] acc = _acc;
 			Accessibility.IAccessible a = scrollBar.AccessibilityObject;
-			if(a != null)
+			try
 			{
-				if(((int)AccessibleRole.ScrollBar).Equals(a.get_accRole(0)))
+				if(a != null)
 				{
-					for(int i=0; i<=5; ++i)
+					if(((int)AccessibleRole.ScrollBar).Equals(a.get_accRole(0)))
 					{
-						acc[descrInd + i] = a.get_accDescription(i);
-						acc[nameInd + i] = a.get_accName(i);
+						for(int i=0; i<=5; ++i)
+						{
+							acc[descrInd + i] = a.get_accDescription(i);
+							acc[nameInd + i] = a.get_accName(i);
+						}
+						// The press action is taken from child 1, the first arrow, only when a Button
+						// has not already supplied it.
+						if(acc[Cell.DefaultAction_Press] == null)
+							acc[Cell.DefaultAction_Press] = a.get_accDefaultAction(1);
 					}
-					// The press action is taken from child 1, the first arrow, only when a Button
-					// has not already supplied it.
-					if(acc[Cell.DefaultAction_Press] == null)
-						acc[Cell.DefaultAction_Press] = a.get_accDefaultAction(1);
 				}
+			}
+			catch(NotImplementedException)
+			{
+				// Mono's AccessibleObject does not implement IAccessible: the localized text is used.
 			}
 			for(int i=0; i<=5; ++i)
 			{
