@@ -105,3 +105,15 @@ int DrawText(void *hdc, const uint16_t *text, int count, RECT *rect, unsigned fo
 	rect->bottom = rect->top + (int)(box.height + 0.999f);
 	return rect->bottom - rect->top;
 }
+
+/* user32: there is no Windows keyboard layout here; no key maps to a scan code or has a name
+ * (the accessible keyboard shortcut of a list then reads "+" and the mnemonic). */
+unsigned MapVirtualKey(unsigned code, unsigned map_type)
+{
+	return 0;
+}
+
+int GetKeyNameText(int lparam, uint16_t *name, int size)
+{
+	return 0;
+}
