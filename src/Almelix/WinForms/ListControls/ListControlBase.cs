@@ -258,6 +258,8 @@ namespace Almelix.WinForms.ListControls
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected override void OnPaint(PaintEventArgs e)
 		{
+			// The pending invalidation is painted now: the next Repaint invalidates again.
+			ClearDeferredInvalidate();
 			if (rowManager != null && IsLayoutReadyCore())
 			{
 				rowManager.PaintListRows(e);
@@ -1169,6 +1171,19 @@ namespace Almelix.WinForms.ListControls
 		{
 			rowManager.ImportFromReader(reader, fieldSeparator, rowSeparator, settings);
 			UpdateMetrics();
+		}
+
+		/// <summary>
+		/// Sets the heights of a range of rows to fit the contents of their cells.
+		/// </summary>
+		/// <param name="options">A combination of <see cref="T:AutoSizeRowsOptions" /> values.</param>
+		/// <param name="col1">The first column to measure.</param>
+		/// <param name="col2">The last column to measure, or -1 for the last column.</param>
+		/// <param name="row1">The first row to size.</param>
+		/// <param name="row2">The last row to size, or -1 for the last row.</param>
+		public void AutoSizeRows(AutoSizeRowsOptions options, int col1, int col2, int row1, int row2)
+		{
+			rowManager.AutoSizeRows(options, col1, col2, row1, row2);
 		}
 
 		#endregion
