@@ -570,8 +570,10 @@ namespace App.WinForms.Internal
                 case 's':
                 case 'u':
                     // These specifiers describe fixed round-trip or sortable layouts, so they use
-                    // the invariant culture whatever the supplied provider.
+                    // the invariant culture whatever the supplied provider, and its calendar.
                     dateTimeFormatInfo = DateTimeFormatInfo.InvariantInfo;
+                    calendar = dateTimeFormatInfo.Calendar;
+                    mode = GetCalendarKind(calendar);
                     break;
                 case 'U':
                     // The info is cloned before its calendar is changed, so the caller's culture
