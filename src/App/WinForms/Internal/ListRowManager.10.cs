@@ -122,7 +122,7 @@ namespace App.WinForms.Internal
 					{
 						listSubItemRectangles = this.RowLayouts[this.RowIndexes[num6]];
 					}
-					var listDisplayInfo = new ColumnLayout(listColumnCollection.ItemArray[num6], listColumnCollection, num7, selectThisRow && num6 == this.CheckedListCol, color3, lineStyle3, flag2, flag3, listSubItemRectangles);
+					var listDisplayInfo = new ColumnLayout(listColumnCollection.ItemArray[num6], listColumnCollection, num7, listColumnCollection.ItemArray[num6].CellButton != null, color3, lineStyle3, flag2, flag3, listSubItemRectangles);
 					array4[num6 - num3] = listDisplayInfo;
 				}
 				checked { ++num6; }
