@@ -353,7 +353,7 @@ namespace App.WinForms.Internal
 					break;
 
 				case ListElement.CheckedListCheckBox:
-					SetRowCheckState(hitTest.b, ListUserAction.Mouse, '0', Keys.None);
+					SetRowCheckState(hitTest.b, ListUserAction.Mouse, '\0', Keys.None);
 					break;
 			}
 		}

@@ -1076,17 +1076,17 @@ namespace App.WinForms.Internal
 		#region CheckedListThreeState
 		internal bool CheckedListThreeState
 		{
-			get { return ((this.Flags & 128) == 0); }
+			get { return ((this.Flags & 128) != 0); }
 			set
 			{
-				// Bit 128 means three states are off, so the default state with the bit clear
-				// cycles through three states.
+				// Bit 128 means three states are on, so the default state with the bit clear
+				// cycles through two states.
 				if (this.CheckedListThreeState != value)
 				{
 					if (value)
-						this.Flags &= ~128;
-					else
 						this.Flags |= 128;
+					else
+						this.Flags &= ~128;
 					if (this.CheckedListCol != -1 && this.ItemBounds.Width > 0 && this.CheckedList)
 						((ThemedControlBase)this.owner).InvalidateRegion(this.ItemBounds);
 				}
