@@ -658,6 +658,26 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
+		/// Gets or sets whether the list raises its drawing events.
+		/// </summary>
+		/// <value>
+		/// True to raise <see cref="E:ListControlBase.DrawItem" />, <see cref="E:ListControlBase.DrawHeader" />,
+		/// <see cref="E:ListControlBase.DrawGroupHeader" /> and <see cref="E:ListControlBase.RowPaintComplete" />.
+		/// The default value is false.
+		/// </value>
+		[BehaviorCategory]
+		[DefaultValue(false)]
+		public bool OwnerDraw
+		{
+			get { return rowManager.OwnerDraw; }
+			set
+			{
+				rowManager.OwnerDraw = value;
+				Repaint();
+			}
+		}
+
+		/// <summary>
 		/// Gets or sets the font of the column headers.
 		/// </summary>
 		/// <value>
@@ -683,6 +703,22 @@ namespace Almelix.WinForms.ListControls
 		{
 			get { return rowManager.HeaderFont; }
 			set { rowManager.HeaderFont = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets the height of the group headers, shown above the column headers of the
+		/// columns that have <see cref="P:ListColumn.GroupHeaderSettings" />.
+		/// </summary>
+		/// <value>
+		/// The height in pixels, a negative number of text lines, or 0 for no group headers. The
+		/// default value is 0.
+		/// </value>
+		[LayoutCategory]
+		[DefaultValue(0)]
+		public int GroupHeaderHeight
+		{
+			get { return rowManager.GetIndentLevel(); }
+			set { rowManager.SetIndentLevel(value); }
 		}
 
 		/// <summary>
@@ -832,7 +868,12 @@ namespace Almelix.WinForms.ListControls
 			return this[col].GetString(row);
 		}
 
-		internal ListRow GetListRow(int row)
+		/// <summary>
+		/// Gets a row of the list, with its values and its check, selection and filter state.
+		/// </summary>
+		/// <param name="row">The zero-based index of the row.</param>
+		/// <returns>The <see cref="T:ListRow" /> of the row.</returns>
+		public ListRow GetListRow(int row)
 		{
 			return rowManager.GetRow(row);
 		}
