@@ -80,7 +80,7 @@ namespace Almelix.WinForms.ListControls
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
       }
 
-      return internalLayout.GetColumnVisibility(col);
+      return internalLayout.GetRowVisibility(col);
     }
 
     /// <summary>
@@ -118,7 +118,7 @@ namespace Almelix.WinForms.ListControls
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
       }
 
-      Visibility vis = internalLayout.GetGroupVisibility(anyColInGroup);
+      Visibility vis = internalLayout.GetColumnVisibility(anyColInGroup);
 
       // Layouts exist only for visible headers. Hidden and OffScreen each throw with their own
       // message, and any other visibility continues.
@@ -153,7 +153,7 @@ namespace Almelix.WinForms.ListControls
         throw new InvalidOperationException(
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
       }
-      return internalLayout.GetGroupVisibility(anyColInGroup);
+      return internalLayout.GetColumnVisibility(anyColInGroup);
     }
 
     /// <summary>
@@ -283,7 +283,7 @@ namespace Almelix.WinForms.ListControls
           ImageResources.GetString(ResourceKeys.DropDownNotVisibleMsg));
       }
 
-      return internalLayout.GetRowVisibility(row);
+      return internalLayout.GetGroupVisibility(row);
     }
 
     /// <summary>
