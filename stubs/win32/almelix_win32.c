@@ -9,6 +9,8 @@
  */
 #include <dlfcn.h>
 #include <stdint.h>
+#include <sys/syscall.h>
+#include <unistd.h>
 
 typedef struct { int left, top, right, bottom; } RECT;
 typedef struct { float x, y, width, height; } RECTF;
@@ -104,4 +106,34 @@ int DrawText(void *hdc, const uint16_t *text, int count, RECT *rect, unsigned fo
 	rect->right = rect->left + (int)(box.width + 0.999f);
 	rect->bottom = rect->top + (int)(box.height + 0.999f);
 	return rect->bottom - rect->top;
+}
+
+/* user32: messages to a window are Mono's own business; the ones the library sends
+ * (EM_EMPTYUNDOBUFFER to the combo's edit box) are not delivered and give 0. */
+intptr_t SendMessage(void *hwnd, int msg, intptr_t wparam, intptr_t lparam)
+{
+	return 0;
+}
+
+/* user32: window styles belong to Mono; the drop-down's style changes are not applied. */
+int GetWindowLong(void *hwnd, int index)
+{
+	return 0;
+}
+
+int SetWindowLong(void *hwnd, int index, int value)
+{
+	return 0;
+}
+
+/* user32 and kernel32: Mono has no Windows hooks, so no hook is installed (the null handle
+ * of a failed SetWindowsHookEx) and the drop-down's mouse hook is never called. */
+void *SetWindowsHookEx(int type, void *proc, void *module, int thread)
+{
+	return 0;
+}
+
+int GetCurrentThreadId(void)
+{
+	return (int)syscall(SYS_gettid);
 }
