@@ -2800,6 +2800,9 @@ namespace App.WinForms.Internal {
                 this.combo = combo;
                 this.BackColor = combo.BackColor;
                 this.BorderStyle = BorderStyle.None;
+                // The window is made without WS_VISIBLE (CreateParams), so the flag starts false too:
+                // PerformLayout's Visible = true then shows it.
+                this.Visible = false;
                 this.ReadOnly = combo.ReadOnly;
                 if (state == null) {
                     cueTextColor = combo.CueTextForeColor;
