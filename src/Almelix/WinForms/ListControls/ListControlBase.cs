@@ -189,6 +189,8 @@ namespace Almelix.WinForms.ListControls
 			{
 				rowManager.PerformLayout();
 				Repaint();
+				// itCombo's Repaint repaints only its drop-down list; this repaints the control.
+				base.Repaint();
 			}
 		}
 
@@ -258,6 +260,8 @@ namespace Almelix.WinForms.ListControls
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected override void OnPaint(PaintEventArgs e)
 		{
+			// The pending invalidation is painted now, so Repaint may invalidate again.
+			ClearDeferredInvalidate();
 			if (rowManager != null && IsLayoutReadyCore())
 			{
 				rowManager.PaintListRows(e);
