@@ -106,6 +106,8 @@ namespace App.WinForms.Internal {
                     pendingIndex = -1;
                     this.CloseDropDown(true, true);
                 }
+                // Each style has its own layout (edit box, list, height).
+                owner.UpdateMetrics();
             }
         }
 
