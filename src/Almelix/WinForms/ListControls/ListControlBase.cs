@@ -558,6 +558,36 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
+		/// Gets or sets how typed characters find rows.
+		/// </summary>
+		/// <value>
+		/// One of the <see cref="T:ListAutoFindMethod" /> values.
+		/// The default value is <see cref="F:ListAutoFindMethod.Standard" />.
+		/// </value>
+		[BehaviorCategory]
+		[DefaultValue(ListAutoFindMethod.Standard)]
+		public ListAutoFindMethod AutoFindMethod
+		{
+			get { return rowManager.AutoFindMethod; }
+			set { rowManager.AutoFindMethod = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets whether the drawing events (DrawItem, DrawHeader, DrawGroupHeader and
+		/// itCombo's DrawComboEdit) are raised.
+		/// </summary>
+		/// <value>
+		/// True to raise the drawing events. The default value is false.
+		/// </value>
+		[AppearanceCategory]
+		[DefaultValue(false)]
+		public bool OwnerDraw
+		{
+			get { return rowManager.OwnerDraw; }
+			set { rowManager.OwnerDraw = value; }
+		}
+
+		/// <summary>
 		/// Gets or sets whether the column headers are shown.
 		/// </summary>
 		/// <value>

@@ -266,8 +266,8 @@ namespace App.WinForms.Internal
 		}
 		#endregion
 	
-		#region Sortable
-		internal bool Sortable
+		#region OwnerDraw
+		internal bool OwnerDraw
 		{
 			get { return (this.Flags & 64) != 0; }
 			set
