@@ -40,6 +40,7 @@ namespace Almelix.WinForms.Example
 			combo.Width = 240;
 			combo.DataSource = table;
 			combo.EditMember = "Name";
+			combo.AutoFindMethod = ListAutoFindMethod.TypeAhead;
 
 			itList list = new itList();
 			list.Location = new Point(10, 45);
