@@ -9,6 +9,8 @@
  */
 #include <dlfcn.h>
 #include <stdint.h>
+#include <sys/syscall.h>
+#include <unistd.h>
 
 typedef struct { int left, top, right, bottom; } RECT;
 typedef struct { float x, y, width, height; } RECTF;
@@ -116,4 +118,34 @@ unsigned MapVirtualKey(unsigned code, unsigned map_type)
 int GetKeyNameText(int lparam, uint16_t *name, int size)
 {
 	return 0;
+}
+
+/* user32: messages to a window are Mono's own business; the ones the library sends
+ * (EM_EMPTYUNDOBUFFER to the combo's edit box) are not delivered and give 0. */
+intptr_t SendMessage(void *hwnd, int msg, intptr_t wparam, intptr_t lparam)
+{
+	return 0;
+}
+
+/* user32: window styles belong to Mono; the drop-down's style changes are not applied. */
+int GetWindowLong(void *hwnd, int index)
+{
+	return 0;
+}
+
+int SetWindowLong(void *hwnd, int index, int value)
+{
+	return 0;
+}
+
+/* user32 and kernel32: Mono has no Windows hooks, so no hook is installed (the null handle
+ * of a failed SetWindowsHookEx) and the drop-down's mouse hook is never called. */
+void *SetWindowsHookEx(int type, void *proc, void *module, int thread)
+{
+	return 0;
+}
+
+int GetCurrentThreadId(void)
+{
+	return (int)syscall(SYS_gettid);
 }

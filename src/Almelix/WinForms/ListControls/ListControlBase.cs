@@ -190,6 +190,8 @@ namespace Almelix.WinForms.ListControls
 			{
 				rowManager.PerformLayout();
 				Repaint();
+				// itCombo's Repaint repaints only its drop-down list; this repaints the control.
+				base.Repaint();
 			}
 		}
 
@@ -557,6 +559,21 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
+		/// Gets or sets how typed characters find rows.
+		/// </summary>
+		/// <value>
+		/// One of the <see cref="T:ListAutoFindMethod" /> values.
+		/// The default value is <see cref="F:ListAutoFindMethod.Standard" />.
+		/// </value>
+		[BehaviorCategory]
+		[DefaultValue(ListAutoFindMethod.Standard)]
+		public ListAutoFindMethod AutoFindMethod
+		{
+			get { return rowManager.AutoFindMethod; }
+			set { rowManager.AutoFindMethod = value; }
+		}
+
+		/// <summary>
 		/// Gets or sets whether the column headers are shown.
 		/// </summary>
 		/// <value>
@@ -665,8 +682,8 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		/// <value>
 		/// True to raise <see cref="E:ListControlBase.DrawItem" />, <see cref="E:ListControlBase.DrawHeader" />,
-		/// <see cref="E:ListControlBase.DrawGroupHeader" /> and <see cref="E:ListControlBase.RowPaintComplete" />.
-		/// The default value is false.
+		/// <see cref="E:ListControlBase.DrawGroupHeader" />, <see cref="E:ListControlBase.RowPaintComplete" />
+		/// and itCombo's DrawComboEdit. The default value is false.
 		/// </value>
 		[BehaviorCategory]
 		[DefaultValue(false)]

@@ -106,6 +106,8 @@ namespace App.WinForms.Internal {
                     pendingIndex = -1;
                     this.CloseDropDown(true, true);
                 }
+                // Each style has its own layout (edit box, list, height).
+                owner.UpdateMetrics();
             }
         }
 
@@ -2800,6 +2802,9 @@ namespace App.WinForms.Internal {
                 this.combo = combo;
                 this.BackColor = combo.BackColor;
                 this.BorderStyle = BorderStyle.None;
+                // The window is made without WS_VISIBLE (CreateParams), so the flag starts false too:
+                // PerformLayout's Visible = true then shows it.
+                this.Visible = false;
                 this.ReadOnly = combo.ReadOnly;
                 if (state == null) {
                     cueTextColor = combo.CueTextForeColor;
