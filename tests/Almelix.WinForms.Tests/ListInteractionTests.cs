@@ -152,7 +152,15 @@ namespace Almelix.WinForms.Tests
 				list.Columns[0].GroupHeaderSettings = new ListGroupHeaderSettings("Cities");
 				list.Columns[0].ItemTextRenderMethod = TextRenderMethod.FormattedText;
 				int headers = 0, groupHeaders = 0;
-				list.DrawHeader += (s, e) => headers++;
+				list.DrawHeader += (s, e) =>
+				{
+					headers++;
+					if (e.Layout.Col == 2)
+					{
+						e.Graphics.FillRectangle(Brushes.Lime, e.Layout.Bounds);
+						e.Handled = true;
+					}
+				};
 				list.DrawGroupHeader += (s, e) => groupHeaders++;
 				list.DrawItem += (s, e) =>
 				{
@@ -174,6 +182,8 @@ namespace Almelix.WinForms.Tests
 					Assert.Equal(4, headers);
 					Assert.Equal(1, groupHeaders);
 					Rectangle handled = list.LayoutInfo.GetItemLayout(1, 0).Bounds;
+					Assert.Equal(handled.Width * handled.Height, CountPixels(bitmap, handled, Color.Lime));
+					handled = list.LayoutInfo.GetHeaderLayout(2).Bounds;
 					Assert.Equal(handled.Width * handled.Height, CountPixels(bitmap, handled, Color.Lime));
 					Assert.True(CountPixels(bitmap, list.LayoutInfo.GetItemLayout(0, 1).Bounds, Color.Red) > 0);
 				}

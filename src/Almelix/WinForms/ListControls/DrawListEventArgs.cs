@@ -253,6 +253,22 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
+		/// Gets the graphics object to draw with.
+		/// </summary>
+		public Graphics Graphics
+		{
+			get { return graphics; }
+		}
+
+		/// <summary>
+		/// Gets the layout of the header's elements.
+		/// </summary>
+		public ListHeaderLayout Layout
+		{
+			get { return layout; }
+		}
+
+		/// <summary>
 		/// Gets or sets whether the header has been drawn, so the default drawing is skipped.
 		/// </summary>
 		public bool Handled
@@ -354,6 +370,22 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
+		/// Gets the graphics object to draw with.
+		/// </summary>
+		public Graphics Graphics
+		{
+			get { return graphics; }
+		}
+
+		/// <summary>
+		/// Gets the layout of the group header's elements.
+		/// </summary>
+		public ListGroupHeaderLayout Layout
+		{
+			get { return layout; }
+		}
+
+		/// <summary>
 		/// Gets or sets whether the group header has been drawn, so the default drawing is skipped.
 		/// </summary>
 		public bool Handled
@@ -434,6 +466,22 @@ namespace Almelix.WinForms.ListControls
 			this.text = text;
 			this.autoFindIndicator = autoFindIndicator;
 			this.matchOffset = matchOffset;
+		}
+
+		/// <summary>
+		/// Gets the graphics object to draw with.
+		/// </summary>
+		public Graphics Graphics
+		{
+			get { return graphics; }
+		}
+
+		/// <summary>
+		/// Gets the bounds of the edit area's text.
+		/// </summary>
+		public Rectangle Bounds
+		{
+			get { return textBounds; }
 		}
 
 		/// <summary>
