@@ -4,12 +4,10 @@ namespace Almelix.WinForms.Common
 {
 	/// <summary>
 	/// These values are numbered explicitly, so inserting a member in the middle would shift every
-	/// later value. None names the cell itself as the cell accessible sees it, so it equals Cell;
-	/// HScrollBar and VScrollBar name the scroll bars, whose parts follow them in order.
+	/// later value.
 	/// </summary>
 	public enum AccessibleElement
 	{
-		None = 0,
 		Cell = 0,
 		CellButton = 1,
 		CellCheckedListCheckBox = 2,
@@ -52,7 +50,5 @@ namespace Almelix.WinForms.Common
 		VScrollThumb = 39,
 		VScrollTrack2 = 40,
 		VScrollArrow2 = 41,
-		HScrollBar = HScroll,
-		VScrollBar = VScroll,
 	}
 }

@@ -2165,7 +2165,6 @@ namespace Almelix.WinForms.ListControls
 		internal string avi() {return InternalGetText();}
 		internal ColumnBase GetColumnData() {return dataSource;}
 		internal ColumnBase GetData() {return dataSource;}
-		internal ColumnFilterCollection Filters {get {return ColumnFilters;}}
 		internal IDumpWriter CreateDumpWriter(bool uiText, string nullText) {return GetStringSource(uiText, nullText);}
 		internal IDumpWriter ResolveItemContent(bool uiText) {return GetStringSource(uiText);}
 		internal DefaultItemSource FindStringCachedItem(int specificViewDisplayIndex, ListColumnCollection columns) {return InternalCreateDisplayElementTextEvaluator(specificViewDisplayIndex, columns);}
@@ -2178,7 +2177,6 @@ namespace Almelix.WinForms.ListControls
 		internal TextFormatSpec GetItemTextFormat() {return itemFormatSettings;}
 		internal UserResizing GetUserResizing() {return InternalUserResizing;}
 		internal bool HasHeaderShortcuts() {return InternalHasButtons;}
-		internal bool HeaderVisibility() {return InternalHasButtons;}
 		internal void SetAutoSizedWidth(int width) {InternalSetWidth(width);}
 
 		/// <summary>

@@ -63,8 +63,6 @@ namespace Almelix.WinForms.ListControls
 		Combo = 8,
 		ComboUnused = 9,
 		ComboBorder = 10,
-		HScrollBar = HScroll,
-		VScrollBar = VScroll,
 	}
 
 	[Flags]

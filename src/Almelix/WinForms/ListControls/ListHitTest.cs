@@ -55,17 +55,13 @@ namespace Almelix.WinForms.ListControls
 
 		// The same fields under the names the row manager, the combo and the accessibles use.
 		internal ListElement pq { get { return this.ElementKind; } }
-		internal ListElement element { get { return this.ElementKind; } }
-		internal ListElement ElementIndex { get { return this.ElementKind; } }
 		internal ListRegion pt { get { return this.HitRegion; } }
 		internal ListRegion region { get { return this.HitRegion; } }
 		internal int pp { get { return this.MouseColumn; } }
 		internal int col { get { return this.MouseColumn; } }
-		internal int column { get { return this.MouseColumn; } }
 		internal int Column { get { return this.MouseColumn; } }
 		internal int ColumnIndex { get { return this.MouseColumn; } }
 		internal int b { get { return this.MouseRowIndex; } }
-		internal int row { get { return this.MouseRowIndex; } }
 		internal int index { get { return this.MouseRowIndex; } }
 		internal int Row { get { return this.MouseRowIndex; } }
 		internal int RowIndex { get { return this.MouseRowIndex; } }
