@@ -349,18 +349,7 @@ namespace App.WinForms.Internal
 
 		private void Move (int source, int target)
 			{
-			int	row = this.Order[source];
-
-			if (source < target)
-				{
-				Array.Copy (this.Order, source + 1, this.Order, source, target - source);
-				}
-			else
-				{
-				Array.Copy (this.Order, target, this.Order, target + 1, source - target);
-				}
-
-			this.Order[target] = row;
+			ArrayHelper.MoveItem (this.Order, target, source);
 			this.Positions = null;
 			}
 		}
