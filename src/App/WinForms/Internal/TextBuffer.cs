@@ -26,6 +26,15 @@ namespace App.WinForms.Internal
 			this.builder.Append(value);
 		}
 
+		/// <summary>
+		/// Appends the whole string at once; TextWriter would copy it into a new array and write
+		/// it character by character.
+		/// </summary>
+		public override void Write(string value)
+		{
+			this.builder.Append(value);
+		}
+
 		public override string ToString()
 		{
 			string text = this.builder.ToString();
