@@ -35,7 +35,7 @@ namespace Almelix.WinForms.Example
 
 			Form form = new Form();
 			form.Text = "Almelix.WinForms example";
-			form.ClientSize = new Size(520, 300);
+			form.ClientSize = new Size(790, 300);
 
 			itCombo combo = new itCombo();
 			combo.Location = new Point(10, 10);
@@ -64,7 +64,6 @@ namespace Almelix.WinForms.Example
 			designer.Initialize(list);
 			settings.Text = designer.Verbs[0].Text;
 			settings.Click += delegate { designer.Verbs[0].Invoke(); };
-			form.ClientSize = new Size(790, 300);
 			form.Controls.Add(grid);
 			form.Controls.Add(settings);
 			return form;
