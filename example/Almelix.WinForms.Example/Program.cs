@@ -20,7 +20,10 @@ namespace Almelix.WinForms.Example
 			Application.Run(CreateForm());
 		}
 
-		internal static Form CreateForm()
+		/// <summary>
+		/// The example's data: a small table of cities.
+		/// </summary>
+		internal static DataTable CreateTable()
 		{
 			DataTable table = new DataTable("Cities");
 			table.Columns.Add("Name", typeof(string));
@@ -32,7 +35,12 @@ namespace Almelix.WinForms.Example
 			table.Rows.Add("Madrid", 3300000, new DateTime(1083, 1, 1), true);
 			table.Rows.Add("Seville", 684000, new DateTime(1248, 1, 1), false);
 			table.Rows.Add("Valencia", 792000, new DateTime(1238, 1, 1), false);
+			return table;
+		}
 
+		internal static Form CreateForm()
+		{
+			DataTable table = CreateTable();
 			Form form = new Form();
 			form.Text = "Almelix.WinForms example";
 			form.ClientSize = new Size(790, 300);

@@ -22,7 +22,7 @@ namespace Almelix.WinForms.Tests
 		{
 			itList list = new itList();
 			list.ColumnHeaders = true;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				AccessibleObject acc = list.AccessibilityObject;
@@ -61,7 +61,7 @@ namespace Almelix.WinForms.Tests
 		{
 			itList list = new itList();
 			list.ColumnHeaders = true;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				AccessibleObject acc = list.AccessibilityObject;
@@ -82,7 +82,7 @@ namespace Almelix.WinForms.Tests
 			Label label = new Label();
 			label.Text = "&Cities";
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				form.Controls.Add(label);

@@ -16,7 +16,7 @@ namespace Almelix.WinForms.Tests
 		private static itCombo CreateCombo()
 		{
 			itCombo combo = new itCombo();
-			combo.DataSource = TestForms.CreateTable();
+			combo.DataSource = Example.Program.CreateTable();
 			combo.EditMember = "Name";
 			return combo;
 		}

@@ -28,7 +28,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void SortingPutsEmptyCellsBeforeEveryValue()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows.Add(DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value);
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
@@ -76,7 +76,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				Func<object, CompareMethod, int[]> population = (value, method) => list.FindAllRows(FindOptions.None, new FindInfo(1, value, method));
 				Assert.Equal(new[] { 3 }, population(684000, CompareMethod.CompareEqual));
 				Assert.Equal(new[] { 2, 4 }, population(684000, CompareMethod.CompareGreaterThan));
@@ -100,7 +100,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				list.SortByColumns(new SortInfo(1, false, false));
 				Assert.Equal(2, list.LayoutInfo.ToDataRow(0));
 				Assert.Equal(3, list.LayoutInfo.ToDisplayRow(0));

@@ -67,7 +67,7 @@ namespace Almelix.WinForms.Tests
 		private static ListColumn FirstColumn(out Form form)
 		{
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			form = TestForms.Show(list);
 			return list.Columns[0];
 		}
@@ -288,7 +288,7 @@ namespace Almelix.WinForms.Tests
 		public void DesignerVerbOpensTheSettingsDialogOfTheList()
 		{
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				object edited = null;
@@ -301,7 +301,7 @@ namespace Almelix.WinForms.Tests
 		public void SettingsDialogResetRebuildsTheColumnsFromTheSource()
 		{
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			list.RetainLayout = true;
 			using (Form form = TestForms.Show(list))
 			{

@@ -23,7 +23,7 @@ namespace Almelix.WinForms.Tests
 		public void CellsShowNumbersAndDatesByTheColumnFormatAndCulture()
 		{
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				CultureInfo german = new CultureInfo("de-DE");
@@ -40,7 +40,7 @@ namespace Almelix.WinForms.Tests
 		public void DatePatternsKeepTheirLiteralTextAndStandardLayoutsTheGregorianYear()
 		{
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();

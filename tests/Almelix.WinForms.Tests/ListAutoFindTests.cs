@@ -15,7 +15,7 @@ namespace Almelix.WinForms.Tests
 		public void TypingSelectsTheRowThatStartsWithTheKey()
 		{
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (TestForms.Show(list))
 			{
 				Type(list, 'm');

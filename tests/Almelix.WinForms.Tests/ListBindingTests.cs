@@ -40,7 +40,7 @@ namespace Almelix.WinForms.Tests
 		{
 			itList list = new itList();
 			list.ColumnHeaders = true;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (TestForms.Show(list))
 			{
 				Assert.Equal(5, list.Rows);
@@ -73,7 +73,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (TestForms.Show(list))
 			{
-				DataTable table = TestForms.CreateTable();
+				DataTable table = Example.Program.CreateTable();
 				list.DataSource = new DataView(table, "Capital = false", "Name DESC", DataViewRowState.CurrentRows);
 				Assert.Equal(3, list.Rows);
 				Assert.Equal("Valencia", list.GetString(0, 0));

@@ -14,7 +14,7 @@ namespace Almelix.WinForms.Tests
 			list.HeaderHeight = 28;
 			list.PreferredRowHeight = 20;
 			list.UserResizing = UserResizing.Both;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			return list;
 		}
 

@@ -51,7 +51,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				list.ColumnHeaders = true;
 				list.Columns[1].ColumnFilters.Add(new ColumnFilter((object)600000, CompareMethod.CompareGreaterThan));
 				list.Columns[1].ColumnFiltersInUse = true;
@@ -92,7 +92,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				Assert.Equal(3, list.FindRow(FindOptions.None, 0, -1, new FindInfo(0, "Seville", CompareMethod.CompareEqual, false)));
 				Assert.Equal(4, list.FindRow(FindOptions.FindLast, 0, 4, new FindInfo(1, (object)600000, CompareMethod.CompareGreaterThan)));
 				Assert.Equal(new[] { 0, 2 }, list.FindAllRows(FindOptions.None, new FindInfo(0, "^[LM]", false)));
@@ -109,7 +109,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void ExportRowsToTextAndAnExportThenImportTextAgain()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows.Add("Faro", DBNull.Value, DBNull.Value, DBNull.Value);
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
@@ -153,7 +153,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void CalculateScalarsOverTheRowsAndACalculatedColumn()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows.Add("Faro", DBNull.Value, DBNull.Value, DBNull.Value);
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
@@ -185,7 +185,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void AFilterOnAnEmptyValueFindsTheEmptyCells()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows.Add(DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value);
 			table.Rows.Add("", 1000, DBNull.Value, DBNull.Value);
 			itList list = new itList();
@@ -213,7 +213,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				FindInfo paris = new FindInfo(0, "Paris", CompareMethod.CompareEqual, false);
 				Assert.Equal(-1, list.FindRow(FindOptions.None, 0, -1, paris));
 				Assert.Empty(list.FindAllRows(FindOptions.None, paris));

@@ -18,7 +18,7 @@ namespace Almelix.WinForms.Tests
 		{
 			itList list = new itList();
 			list.ColumnHeaders = true;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			return list;
 		}
 
@@ -144,7 +144,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			list.ColumnHeaders = true;
 			list.GroupHeaderHeight = 20;
-			System.Data.DataTable table = TestForms.CreateTable();
+			System.Data.DataTable table = Example.Program.CreateTable();
 			table.Rows[1][0] = "<forecolor value=\"Red\">Porto</forecolor>";
 			list.DataSource = table;
 			using (Form form = TestForms.Show(list))

@@ -11,7 +11,7 @@ namespace Almelix.WinForms.Tests
 		public void EachChangeAfterAPaintRepaintsTheList()
 		{
 			itList list = new itList();
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				int paints = 0;

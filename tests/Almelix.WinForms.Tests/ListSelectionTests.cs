@@ -16,7 +16,7 @@ namespace Almelix.WinForms.Tests
 			list.HeaderHeight = 28;
 			list.PreferredRowHeight = 20;
 			list.SelectionMode = mode;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			return list;
 		}
 

@@ -13,7 +13,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			list.ColumnHeaders = true;
 			list.HeaderHeight = 28;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			return list;
 		}
 

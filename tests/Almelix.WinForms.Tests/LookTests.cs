@@ -26,7 +26,7 @@ namespace Almelix.WinForms.Tests
 		{
 			itList list = new itList();
 			list.ColumnHeaders = true;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				CountingTheme theme = new CountingTheme();
@@ -55,7 +55,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void RowsTakeThePreferredHeightOrFitTheirText()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows[1]["Name"] = "Porto\nby the sea";
 			itList list = new itList();
 			list.DataSource = table;
@@ -78,7 +78,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			list.ColumnHeaders = true;
 			list.IntegralHeight = false;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list, 160, 80))
 			{
 				ListLayoutInfo layout = list.LayoutInfo;

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -7,26 +6,11 @@ using System.Windows.Forms;
 namespace Almelix.WinForms.Tests
 {
 	/// <summary>
-	/// The example's data and form, for the tests: a small table of cities and a shown form that
-	/// holds the control under test.
+	/// The shown form that holds the control under test, and its input. The data is the example's
+	/// table of cities (Example.Program.CreateTable).
 	/// </summary>
 	internal static class TestForms
 	{
-		internal static DataTable CreateTable()
-		{
-			DataTable table = new DataTable("Cities");
-			table.Columns.Add("Name", typeof(string));
-			table.Columns.Add("Population", typeof(int));
-			table.Columns.Add("Founded", typeof(DateTime));
-			table.Columns.Add("Capital", typeof(bool));
-			table.Rows.Add("Lisbon", 545000, new DateTime(1179, 1, 1), true);
-			table.Rows.Add("Porto", 232000, new DateTime(1123, 1, 1), false);
-			table.Rows.Add("Madrid", 3300000, new DateTime(1083, 1, 1), true);
-			table.Rows.Add("Seville", 684000, new DateTime(1248, 1, 1), false);
-			table.Rows.Add("Valencia", 792000, new DateTime(1238, 1, 1), false);
-			return table;
-		}
-
 		/// <summary>
 		/// Puts the control on a new form, shows it and lets the pending messages run. The caller
 		/// disposes the form.
