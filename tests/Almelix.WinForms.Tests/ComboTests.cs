@@ -21,21 +21,6 @@ namespace Almelix.WinForms.Tests
 			return combo;
 		}
 
-		private static KeyEventArgs Key(itCombo combo, Keys keys)
-		{
-			KeyEventArgs e = new KeyEventArgs(keys);
-			TestForms.Raise(combo, "OnKeyDown", e);
-			return e;
-		}
-
-		private static void Click(itCombo combo, Point point)
-		{
-			Cursor.Position = combo.PointToScreen(point);
-			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
-			TestForms.Raise(combo, "OnMouseDown", e);
-			TestForms.Raise(combo, "OnMouseUp", e);
-		}
-
 		[Fact]
 		public void TheDropDownOpensBelowTheComboAndItsRowSetsTheText()
 		{
@@ -54,9 +39,9 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal(1, dropped);
 				Assert.Equal(new Rectangle(combo.PointToScreen(new Point(combo.Width - 300, combo.Height)), new Size(300, list.Height)), list.Bounds);
 
-				Key(combo, Keys.Down);
-				Key(combo, Keys.Down);
-				Key(combo, Keys.Return);
+				ListInput.Key(combo, Keys.Down);
+				ListInput.Key(combo, Keys.Down);
+				ListInput.Key(combo, Keys.Return);
 				Assert.False(combo.DroppedDown);
 				Assert.Equal(1, hidden);
 				Assert.Equal("Madrid", combo.Text);
@@ -113,28 +98,28 @@ namespace Almelix.WinForms.Tests
 			using (Form form = TestForms.Show(combo, 200, 21))
 			{
 				combo.Text = "Lisbon";
-				Key(combo, Keys.Down);
+				ListInput.Key(combo, Keys.Down);
 				Assert.Equal("Porto", combo.Text);
 				Assert.False(combo.DroppedDown);
-				Assert.False(Key(combo, Keys.Escape).Handled);
-				Assert.False(Key(combo, Keys.Return).Handled);
+				Assert.False(ListInput.Key(combo, Keys.Escape).Handled);
+				Assert.False(ListInput.Key(combo, Keys.Return).Handled);
 
-				Key(combo, Keys.Alt | Keys.Down);
+				ListInput.Key(combo, Keys.Alt | Keys.Down);
 				Assert.True(combo.DroppedDown);
-				Key(combo, Keys.Escape);
+				ListInput.Key(combo, Keys.Escape);
 				Assert.False(combo.DroppedDown);
 				// Under Mono the shown drop-down took the focus; a click in the edit box gives it back.
 				combo.Controls[0].Focus();
-				Key(combo, Keys.F4);
+				ListInput.Key(combo, Keys.F4);
 				Assert.True(combo.DroppedDown);
-				Key(combo, Keys.F4);
+				ListInput.Key(combo, Keys.F4);
 				Assert.False(combo.DroppedDown);
 				Assert.Equal("Porto", combo.Text);
 
 				Assert.Throws<InvalidOperationException>(() => combo.DropDownWidth = 300);
 				combo.UpDown = true;
 				Assert.Throws<InvalidOperationException>(() => combo.DroppedDown = true);
-				Key(combo, Keys.F4);
+				ListInput.Key(combo, Keys.F4);
 				Assert.False(combo.DroppedDown);
 				combo.UpDown = false;
 				combo.DropDownStyle = ComboBoxStyle.Simple;
@@ -214,10 +199,10 @@ namespace Almelix.WinForms.Tests
 				Assert.NotEqual(0, draws);
 
 				Point down = new Point(combo.Width - 5, combo.Height - 4), up = new Point(combo.Width - 5, 4);
-				Click(combo, down);
-				Click(combo, down);
+				ListInput.Click(combo, down.X, down.Y);
+				ListInput.Click(combo, down.X, down.Y);
 				Assert.Equal("Porto", combo.Text);
-				Click(combo, up);
+				ListInput.Click(combo, up.X, up.Y);
 				Assert.Equal(0, combo.SelectedIndex);
 
 				combo.DropDownStyle = ComboBoxStyle.DropDown;

@@ -25,19 +25,6 @@ namespace Almelix.WinForms.Tests
 			public void WriteRow(TextWriter writer, int row, string[] values) { writer.Write(row + ":" + string.Join(";", values) + "|"); }
 		}
 
-		/// <summary>
-		/// Clicks a header element with the mouse, where the list looks for it.
-		/// </summary>
-		internal static void Click(Control list, Rectangle bounds)
-		{
-			Point point = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
-			Cursor.Position = list.PointToScreen(point);
-			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
-			TestForms.Raise(list, "OnMouseMove", e);
-			TestForms.Raise(list, "OnMouseDown", e);
-			TestForms.Raise(list, "OnMouseUp", e);
-		}
-
 		private static string Export(itList list, ExportOptions options, string nullText)
 		{
 			StringWriter writer = new StringWriter();
@@ -66,7 +53,7 @@ namespace Almelix.WinForms.Tests
 				list.Columns[3].HeaderFilterButton = new HeaderFilterButton();
 				list.SelectedIndex = 2;
 				Application.DoEvents();
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
 				Assert.Equal("^Madrid$", list.Columns[0].ColumnFilters[0].RegularExpression);
 				Assert.Equal(4, list.FilteredCount);
 				list.FilterButtonClick += (sender, e) => list.BeginInvoke(new Action(() =>
@@ -77,7 +64,7 @@ namespace Almelix.WinForms.Tests
 						list.PreProcessMessage(ref m);
 					}
 				}));
-				Click(list, list.LayoutInfo.GetHeaderLayout(3).FilterMenuButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(3).FilterMenuButtonRectangle);
 				Assert.Equal(5, list.FilteredCount);
 
 				list.Columns.GetRange().ClearColumnFilters();
@@ -202,7 +189,7 @@ namespace Almelix.WinForms.Tests
 				list.Columns[0].HeaderFilterBySelectionButton = new HeaderFilterBySelectionButton();
 				list.SelectedIndex = 5;
 				Application.DoEvents();
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
 				Assert.Equal(new[] { 5, 6 }, list.FindAllRows(FindOptions.IgnoreFilteredRows, new MatchInfo(0, value => true)));
 			}
 		}

@@ -4,9 +4,10 @@ using System.Windows.Forms;
 namespace Almelix.WinForms.Tests
 {
 	/// <summary>
-	/// Mouse input for the list tests: the lists hit-test the cursor position, so the cursor is
-	/// put on the point before the control gets its mouse events. A move ends a press that the
-	/// X server does not see held, so the cursor moves between down and up only for a drag.
+	/// Mouse and key input for the list and combo tests. The controls hit-test the cursor position,
+	/// so the cursor is put on the point before the control gets its mouse events. A move ends a
+	/// press that the X server does not see held, so the cursor moves between down and up only for
+	/// a drag.
 	/// </summary>
 	internal static class ListInput
 	{
@@ -33,6 +34,21 @@ namespace Almelix.WinForms.Tests
 		{
 			Press(control, x, y);
 			Release(control, x, y);
+		}
+
+		/// <summary>
+		/// Clicks the middle of an element's bounds.
+		/// </summary>
+		internal static void Click(Control control, Rectangle bounds)
+		{
+			Click(control, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
+		}
+
+		internal static KeyEventArgs Key(Control control, Keys keys)
+		{
+			KeyEventArgs e = new KeyEventArgs(keys);
+			TestForms.Raise(control, "OnKeyDown", e);
+			return e;
 		}
 	}
 }

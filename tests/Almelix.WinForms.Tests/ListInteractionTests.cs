@@ -22,18 +22,6 @@ namespace Almelix.WinForms.Tests
 			return list;
 		}
 
-		/// <summary>
-		/// Clicks the middle of r: the list hit-tests the cursor, so the cursor goes there first.
-		/// </summary>
-		private static void Click(Control control, Rectangle r)
-		{
-			Point p = new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-			Cursor.Position = control.PointToScreen(p);
-			Application.DoEvents();
-			TestForms.Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-			TestForms.Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-		}
-
 		private static Bitmap Paint(Control control)
 		{
 			Bitmap bitmap = new Bitmap(control.Width, control.Height);
@@ -73,9 +61,9 @@ namespace Almelix.WinForms.Tests
 				list.HeaderButtonClick += (s, e) => clicked = e;
 
 				Assert.Equal(Visibility.Visible, list.LayoutInfo.GetGroupHeaderVisibility(3));
-				Click(list, list.LayoutInfo.GetGroupHeaderLayout(0).HeaderButton1Rectangle);
+				ListInput.Click(list, list.LayoutInfo.GetGroupHeaderLayout(0).HeaderButton1Rectangle);
 				Assert.Equal(HeaderButtonId.GroupHeader1, clicked.Id);
-				Click(list, list.LayoutInfo.GetGroupHeaderLayout(2).ShowHideButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetGroupHeaderLayout(2).ShowHideButtonRectangle);
 				Assert.True(facts.ShowHideButton.Hide);
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetGroupHeaderVisibility(3));
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetColumnVisibility(3));
@@ -95,13 +83,13 @@ namespace Almelix.WinForms.Tests
 				list.RowCheckStateChanging += (s, e) => changing = e;
 				Rectangle box = list.LayoutInfo.GetItemLayout(0, 1).CheckedListCheckBoxRectangle;
 
-				Click(list, box);
+				ListInput.Click(list, box);
 				Assert.Equal(1, changing.Row);
 				Assert.Equal(CheckState.Checked, changing.NewState);
 				Assert.Equal(ListUserAction.Mouse, changing.UserAction);
 				Assert.Equal('\0', changing.UserKeyChar);
 				Assert.True(list.GetListRow(1).IsChecked);
-				Click(list, box);
+				ListInput.Click(list, box);
 				Assert.True(list.GetListRow(1).IsUnchecked);
 			}
 		}
@@ -117,17 +105,17 @@ namespace Almelix.WinForms.Tests
 				int changed = 0;
 				list.RowStateChanged += (s, e) => { if (e.CheckStateChanged) changed++; };
 				list.RowCheckStateChanging += (s, e) => e.Cancel = e.Row == 2;
-				Click(list, list.LayoutInfo.GetItemLayout(0, 2).CheckedListCheckBoxRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetItemLayout(0, 2).CheckedListCheckBoxRectangle);
 				Assert.Equal(CheckState.Unchecked, list.GetListRow(2).CheckState);
 				Assert.Equal(0, changed);
 
 				Assert.False(list.CheckedListThreeState);
 				list.CheckedListThreeState = true;
 				Rectangle box = list.LayoutInfo.GetItemLayout(0, 3).CheckedListCheckBoxRectangle;
-				Click(list, box);
-				Click(list, box);
+				ListInput.Click(list, box);
+				ListInput.Click(list, box);
 				Assert.True(list.GetListRow(3).IsIndeterminate);
-				Click(list, box);
+				ListInput.Click(list, box);
 				Assert.True(list.GetListRow(3).IsUnchecked);
 				Assert.Equal(3, changed);
 
@@ -242,13 +230,13 @@ namespace Almelix.WinForms.Tests
 				Rectangle button = list.LayoutInfo.GetItemLayout(0, 0).CellButtonRectangle;
 				using (Bitmap bitmap = Paint(list))
 					Assert.True(CountPixels(bitmap, button, SystemColors.Window) < button.Width * button.Height / 2);
-				Click(list, button);
+				ListInput.Click(list, button);
 				Assert.Equal(0, cell.Col);
 				Assert.Equal(0, cell.Row);
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).HeaderButton1Rectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).HeaderButton1Rectangle);
 				Assert.Equal(HeaderButtonId.Header1, header.Id);
 				Assert.Equal(0, header.Col);
-				Click(list, list.LayoutInfo.GetHeaderLayout(1).ShowHideButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(1).ShowHideButtonRectangle);
 				Assert.Equal(ShowHideButtonLocation.Header, showHide.Location);
 				Assert.True(showHide.Hide);
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetColumnVisibility(3));
@@ -265,7 +253,7 @@ namespace Almelix.WinForms.Tests
 				list.Columns[0].ShowHideButton = button;
 				list.ShowHideButtonClick += (s, e) => e.Cancel = true;
 				Application.DoEvents();
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).ShowHideButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).ShowHideButtonRectangle);
 				Assert.False(button.Hide);
 				Assert.Equal(Visibility.Visible, list.LayoutInfo.GetColumnVisibility(1));
 			}

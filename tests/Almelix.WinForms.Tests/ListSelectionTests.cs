@@ -20,11 +20,6 @@ namespace Almelix.WinForms.Tests
 			return list;
 		}
 
-		private static void Key(itList list, Keys key)
-		{
-			TestForms.Raise(list, "OnKeyDown", new KeyEventArgs(key));
-		}
-
 		[Fact]
 		public void ClicksAndKeysMoveTheSelectionWithItsEvents()
 		{
@@ -39,17 +34,17 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal(2, list.SelectedIndex);
 				Assert.Equal(new[] { "-1>2 Mouse", "True Mouse" }, events);
 
-				Key(list, Keys.Down);
+				ListInput.Key(list, Keys.Down);
 				Assert.Equal(3, list.SelectedIndex);
-				Key(list, Keys.Home);
+				ListInput.Key(list, Keys.Home);
 				Assert.Equal(0, list.SelectedIndex);
-				Key(list, Keys.Next);
+				ListInput.Key(list, Keys.Next);
 				Assert.Equal(4, list.SelectedIndex);
-				Key(list, Keys.Up);
+				ListInput.Key(list, Keys.Up);
 				Assert.Equal(3, list.SelectedIndex);
 
 				list.SelectedIndexChanging += (s, e) => e.Cancel = true;
-				Key(list, Keys.Up);
+				ListInput.Key(list, Keys.Up);
 				Assert.Equal(3, list.SelectedIndex);
 
 				list.SelectedIndex = 1;
@@ -91,7 +86,7 @@ namespace Almelix.WinForms.Tests
 
 				// Shift extends from the clicked row; the rows are 20 pixels below the header.
 				ListInput.Click(list, 20, 2 + 28 + 5);
-				TestForms.Raise(list, "OnKeyDown", new KeyEventArgs(Keys.Down | Keys.Shift));
+				ListInput.Key(list, Keys.Down | Keys.Shift);
 				Assert.Equal(new[] { 0, 1 }, list.GetSelectedRows());
 			}
 		}
