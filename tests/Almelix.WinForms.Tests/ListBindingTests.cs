@@ -47,24 +47,14 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal(4, list.Columns.Count);
 				Assert.Equal("Population", list.Columns[1].HeaderText);
 				Assert.Equal("Valencia", list.GetString(0, 4));
-				using (Bitmap bitmap = new Bitmap(list.Width, list.Height))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
-					list.DrawToBitmap(bitmap, new Rectangle(Point.Empty, list.Size));
 					// The header text and the first row's text are drawn in dark pixels.
-					Assert.True(CountDark(bitmap, new Rectangle(4, 4, 60, 24)) > 10);
-					Assert.True(CountDark(bitmap, new Rectangle(4, 32, 60, 14)) > 10);
+					Func<Color, bool> dark = c => c.GetBrightness() < 0.3f;
+					Assert.True(TestForms.CountPixels(bitmap, new Rectangle(4, 4, 60, 24), dark) > 10);
+					Assert.True(TestForms.CountPixels(bitmap, new Rectangle(4, 32, 60, 14), dark) > 10);
 				}
 			}
-		}
-
-		private static int CountDark(Bitmap bitmap, Rectangle area)
-		{
-			int dark = 0;
-			for (int x = area.Left; x < area.Right; x++)
-				for (int y = area.Top; y < area.Bottom; y++)
-					if (bitmap.GetPixel(x, y).GetBrightness() < 0.3f)
-						dark++;
-			return dark;
 		}
 
 		[Fact]

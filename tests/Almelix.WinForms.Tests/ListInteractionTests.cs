@@ -22,27 +22,6 @@ namespace Almelix.WinForms.Tests
 			return list;
 		}
 
-		private static Bitmap Paint(Control control)
-		{
-			Bitmap bitmap = new Bitmap(control.Width, control.Height);
-			using (Graphics g = Graphics.FromImage(bitmap))
-			{
-				TestForms.Raise(control, "OnPaintBackground", new PaintEventArgs(g, control.ClientRectangle));
-				TestForms.Raise(control, "OnPaint", new PaintEventArgs(g, control.ClientRectangle));
-			}
-			return bitmap;
-		}
-
-		private static int CountPixels(Bitmap bitmap, Rectangle r, Color color)
-		{
-			int count = 0;
-			for (int x = r.Left; x < r.Right; x++)
-				for (int y = r.Top; y < r.Bottom; y++)
-					if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
-						count++;
-			return count;
-		}
-
 		[Fact]
 		public void GroupHeadersShowTheirButtonsAndHideTheNextGroup()
 		{
@@ -160,20 +139,20 @@ namespace Almelix.WinForms.Tests
 				};
 				Application.DoEvents();
 
-				Paint(list).Dispose();
+				TestForms.Paint(list).Dispose();
 				Assert.Equal(0, headers + groupHeaders);
 				list.OwnerDraw = true;
 				Application.DoEvents();
 				headers = groupHeaders = 0;
-				using (Bitmap bitmap = Paint(list))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
 					Assert.Equal(4, headers);
 					Assert.Equal(1, groupHeaders);
 					Rectangle handled = list.LayoutInfo.GetItemLayout(1, 0).Bounds;
-					Assert.Equal(handled.Width * handled.Height, CountPixels(bitmap, handled, Color.Lime));
+					Assert.Equal(handled.Width * handled.Height, TestForms.CountPixels(bitmap, handled, Color.Lime));
 					handled = list.LayoutInfo.GetHeaderLayout(2).Bounds;
-					Assert.Equal(handled.Width * handled.Height, CountPixels(bitmap, handled, Color.Lime));
-					Assert.True(CountPixels(bitmap, list.LayoutInfo.GetItemLayout(0, 1).Bounds, Color.Red) > 0);
+					Assert.Equal(handled.Width * handled.Height, TestForms.CountPixels(bitmap, handled, Color.Lime));
+					Assert.True(TestForms.CountPixels(bitmap, list.LayoutInfo.GetItemLayout(0, 1).Bounds, Color.Red) > 0);
 				}
 			}
 		}
@@ -188,11 +167,11 @@ namespace Almelix.WinForms.Tests
 			{
 				// Population: Lisbon 545000, Porto 232000, Madrid 3300000. A bar stops at Max, a
 				// position outside the range is not drawn.
-				Func<Bitmap, int, int> blue = (bitmap, row) => CountPixels(bitmap, list.LayoutInfo.GetItemLayout(1, row).AnalysisRectangle, Color.Blue);
+				Func<Bitmap, int, int> blue = (bitmap, row) => TestForms.CountPixels(bitmap, list.LayoutInfo.GetItemLayout(1, row).AnalysisRectangle, Color.Blue);
 				list.Columns[1].SetAnalysisPainter(new BarPainter(-1, 300000, 700000, Color.Blue));
 				Application.DoEvents();
 				Rectangle bar = list.LayoutInfo.GetItemLayout(1, 2).AnalysisRectangle;
-				using (Bitmap bitmap = Paint(list))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
 					Assert.Equal(bar.Width * bar.Height, blue(bitmap, 2));
 					Assert.InRange(blue(bitmap, 0), 1, bar.Width * bar.Height - 1);
@@ -200,7 +179,7 @@ namespace Almelix.WinForms.Tests
 				}
 				list.Columns[1].SetAnalysisPainter(new PositionPainter(-1, 6, 300000, 700000, Color.Blue));
 				Application.DoEvents();
-				using (Bitmap bitmap = Paint(list))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
 					Assert.True(blue(bitmap, 0) > 0);
 					Assert.Equal(0, blue(bitmap, 1));
@@ -228,8 +207,8 @@ namespace Almelix.WinForms.Tests
 
 				// The focused row shows the button of the column that has one.
 				Rectangle button = list.LayoutInfo.GetItemLayout(0, 0).CellButtonRectangle;
-				using (Bitmap bitmap = Paint(list))
-					Assert.True(CountPixels(bitmap, button, SystemColors.Window) < button.Width * button.Height / 2);
+				using (Bitmap bitmap = TestForms.Paint(list))
+					Assert.True(TestForms.CountPixels(bitmap, button, SystemColors.Window) < button.Width * button.Height / 2);
 				ListInput.Click(list, button);
 				Assert.Equal(0, cell.Col);
 				Assert.Equal(0, cell.Row);

@@ -40,9 +40,8 @@ namespace Almelix.WinForms.Tests
 				Application.DoEvents();
 				Assert.True(paints > 0);
 
-				using (Bitmap bitmap = new Bitmap(list.Width, list.Height))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
-					list.DrawToBitmap(bitmap, new Rectangle(Point.Empty, list.Size));
 					Rectangle row0 = list.LayoutInfo.GetItemLayout(0, 0).Bounds;
 					Rectangle row1 = list.LayoutInfo.GetItemLayout(0, 1).Bounds;
 					Assert.Equal(Color.Black.ToArgb(), bitmap.GetPixel(0, row0.Y).ToArgb());

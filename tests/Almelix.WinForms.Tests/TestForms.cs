@@ -6,8 +6,8 @@ using System.Windows.Forms;
 namespace Almelix.WinForms.Tests
 {
 	/// <summary>
-	/// The shown form that holds the control under test, and its input. The data is the example's
-	/// table of cities (Example.Program.CreateTable).
+	/// The shown form that holds the control under test, its input and its paint. The data is the
+	/// example's table of cities (Example.Program.CreateTable).
 	/// </summary>
 	internal static class TestForms
 	{
@@ -45,6 +45,34 @@ namespace Almelix.WinForms.Tests
 				}
 			}
 			throw new MissingMethodException(control.GetType().Name, method);
+		}
+
+		/// <summary>
+		/// Paints the whole control into a new bitmap. The caller disposes the bitmap.
+		/// </summary>
+		internal static Bitmap Paint(Control control)
+		{
+			Bitmap bitmap = new Bitmap(control.Width, control.Height);
+			control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
+			return bitmap;
+		}
+
+		/// <summary>
+		/// Counts the pixels of the area that match.
+		/// </summary>
+		internal static int CountPixels(Bitmap bitmap, Rectangle area, Func<Color, bool> match)
+		{
+			int count = 0;
+			for (int x = area.Left; x < area.Right; x++)
+				for (int y = area.Top; y < area.Bottom; y++)
+					if (match(bitmap.GetPixel(x, y)))
+						count++;
+			return count;
+		}
+
+		internal static int CountPixels(Bitmap bitmap, Rectangle area, Color color)
+		{
+			return CountPixels(bitmap, area, c => c.ToArgb() == color.ToArgb());
 		}
 	}
 }
