@@ -15,16 +15,6 @@ namespace Almelix.WinForms.Tests
 	/// </summary>
 	public class DataEngineRulesTests
 	{
-		private static string Column(itList list, int col)
-		{
-			string[] texts = new string[list.Rows];
-			for (int row = 0; row < list.Rows; row++)
-			{
-				texts[row] = list.GetString(col, row) ?? "-";
-			}
-			return string.Join(",", texts);
-		}
-
 		[Fact]
 		public void SortingPutsEmptyCellsBeforeEveryValue()
 		{
@@ -35,9 +25,9 @@ namespace Almelix.WinForms.Tests
 			{
 				list.DataSource = table;
 				list.SortByColumns(new SortInfo(1, true, false));
-				Assert.Equal("-,232000,545000,684000,792000,3300000", Column(list, 1));
+				Assert.Equal("-,232000,545000,684000,792000,3300000", TestForms.Column(list, 1));
 				list.SortByColumns(new SortInfo(0, false, false));
-				Assert.Equal("Valencia,Seville,Porto,Madrid,Lisbon,-", Column(list, 0));
+				Assert.Equal("Valencia,Seville,Porto,Madrid,Lisbon,-", TestForms.Column(list, 0));
 				Assert.Equal(new[] { 5, 0, 2, 1, 3, 4 }, list.SortByIndexes(new IndexInfo(0)));
 			}
 		}
@@ -58,13 +48,13 @@ namespace Almelix.WinForms.Tests
 				ListColumn names = list.Columns[0];
 				names.StringCompareCultureInfo = CultureInfo.InvariantCulture;
 				list.SortByColumns(new SortInfo(0, true, false));
-				Assert.Equal("o,O,ö,z,Z", Column(list, 0));
+				Assert.Equal("o,O,ö,z,Z", TestForms.Column(list, 0));
 				names.StringCompareCultureInfo = new CultureInfo("sv-SE");
 				list.SortByColumns(new SortInfo(0, true, false));
-				Assert.Equal("o,O,z,Z,ö", Column(list, 0));
+				Assert.Equal("o,O,z,Z,ö", TestForms.Column(list, 0));
 				names.StringCompareOptions = CompareOptions.Ordinal;
 				list.SortByColumns(new SortInfo(0, true, false));
-				Assert.Equal("O,Z,o,z,ö", Column(list, 0));
+				Assert.Equal("O,Z,o,z,ö", TestForms.Column(list, 0));
 				names.StringCompareOptions = CompareOptions.IgnoreCase;
 				Assert.Equal(new[] { 0, 2 }, list.FindAllRows(FindOptions.None, new FindInfo(0, "o", CompareMethod.CompareEqual, false)));
 			}

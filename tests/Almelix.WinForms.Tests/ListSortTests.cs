@@ -17,14 +17,6 @@ namespace Almelix.WinForms.Tests
 			return list;
 		}
 
-		private static string Names(itList list)
-		{
-			string[] names = new string[list.Rows];
-			for (int row = 0; row < names.Length; row++)
-				names[row] = list.GetString(0, row);
-			return string.Join(",", names);
-		}
-
 		[Fact]
 		public void AHeaderClickSortsAscendingThenDescendingWithItsIndicator()
 		{
@@ -35,11 +27,11 @@ namespace Almelix.WinForms.Tests
 				list.HeaderSort += (s, e) => ascending = e.Ascending;
 				ListInput.Click(list, 30, 15);
 				Assert.Equal(true, ascending);
-				Assert.Equal("Lisbon,Madrid,Porto,Seville,Valencia", Names(list));
+				Assert.Equal("Lisbon,Madrid,Porto,Seville,Valencia", TestForms.Column(list, 0));
 				Assert.Equal(SortIndicator.Ascending, list.Columns[0].SortIndicator);
 				ListInput.Click(list, 30, 15);
 				Assert.Equal(false, ascending);
-				Assert.Equal("Valencia,Seville,Porto,Madrid,Lisbon", Names(list));
+				Assert.Equal("Valencia,Seville,Porto,Madrid,Lisbon", TestForms.Column(list, 0));
 				Assert.Equal(SortIndicator.Descending, list.Columns[0].SortIndicator);
 			}
 		}
@@ -52,7 +44,7 @@ namespace Almelix.WinForms.Tests
 			{
 				list.HeaderSort += (s, e) => e.Cancel = true;
 				ListInput.Click(list, 30, 15);
-				Assert.Equal("Lisbon,Porto,Madrid,Seville,Valencia", Names(list));
+				Assert.Equal("Lisbon,Porto,Madrid,Seville,Valencia", TestForms.Column(list, 0));
 				Assert.Equal(SortIndicator.None, list.Columns[0].SortIndicator);
 			}
 		}
@@ -65,16 +57,16 @@ namespace Almelix.WinForms.Tests
 			{
 				// Capital first (false before true), then population.
 				list.SortByColumns(new SortInfo(3, true), new SortInfo(1, true));
-				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", Names(list));
+				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", TestForms.Column(list, 0));
 
 				// The data rows in order of founding date, without sorting the rows.
 				Assert.Equal(new[] { 2, 1, 0, 4, 3 }, list.SortByIndexes(new IndexInfo(2)));
-				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", Names(list));
+				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", TestForms.Column(list, 0));
 
 				// By name length, then the data row; the callback gets data rows.
 				DataTableRows names = new DataTableRows(list);
 				list.SortByCallback((r1, d1, r2, d2) => names.Length(r1) != names.Length(r2) ? names.Length(r1).CompareTo(names.Length(r2)) : r1.CompareTo(r2), true);
-				Assert.Equal("Porto,Lisbon,Madrid,Seville,Valencia", Names(list));
+				Assert.Equal("Porto,Lisbon,Madrid,Seville,Valencia", TestForms.Column(list, 0));
 			}
 		}
 

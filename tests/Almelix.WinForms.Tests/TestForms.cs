@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
+using Almelix.WinForms.ListControls;
 
 namespace Almelix.WinForms.Tests
 {
@@ -45,6 +46,20 @@ namespace Almelix.WinForms.Tests
 				}
 			}
 			throw new MissingMethodException(control.GetType().Name, method);
+		}
+
+		/// <summary>
+		/// The texts of a column, row by row in display order, joined by commas; an empty cell
+		/// reads -.
+		/// </summary>
+		internal static string Column(itList list, int col)
+		{
+			string[] texts = new string[list.Rows];
+			for (int row = 0; row < list.Rows; row++)
+			{
+				texts[row] = list.GetString(col, row) ?? "-";
+			}
+			return string.Join(",", texts);
 		}
 
 		/// <summary>
