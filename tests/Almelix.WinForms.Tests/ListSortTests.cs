@@ -64,24 +64,10 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", TestForms.Column(list, 0));
 
 				// By name length, then the data row; the callback gets data rows.
-				DataTableRows names = new DataTableRows(list);
-				list.SortByCallback((r1, d1, r2, d2) => names.Length(r1) != names.Length(r2) ? names.Length(r1).CompareTo(names.Length(r2)) : r1.CompareTo(r2), true);
+				System.Data.DataTable table = (System.Data.DataTable)list.DataSource;
+				Func<int, int> length = dataRow => ((string)table.Rows[dataRow][0]).Length;
+				list.SortByCallback((r1, d1, r2, d2) => length(r1) != length(r2) ? length(r1).CompareTo(length(r2)) : r1.CompareTo(r2), true);
 				Assert.Equal("Porto,Lisbon,Madrid,Seville,Valencia", TestForms.Column(list, 0));
-			}
-		}
-
-		private sealed class DataTableRows
-		{
-			private readonly System.Data.DataTable table;
-
-			internal DataTableRows(itList list)
-			{
-				table = (System.Data.DataTable)list.DataSource;
-			}
-
-			internal int Length(int dataRow)
-			{
-				return ((string)table.Rows[dataRow][0]).Length;
 			}
 		}
 	}
