@@ -20,7 +20,10 @@ namespace Almelix.WinForms.Example
 			Application.Run(CreateForm());
 		}
 
-		internal static Form CreateForm()
+		/// <summary>
+		/// The example's data: a small table of cities.
+		/// </summary>
+		internal static DataTable CreateTable()
 		{
 			DataTable table = new DataTable("Cities");
 			table.Columns.Add("Name", typeof(string));
@@ -32,10 +35,15 @@ namespace Almelix.WinForms.Example
 			table.Rows.Add("Madrid", 3300000, new DateTime(1083, 1, 1), true);
 			table.Rows.Add("Seville", 684000, new DateTime(1248, 1, 1), false);
 			table.Rows.Add("Valencia", 792000, new DateTime(1238, 1, 1), false);
+			return table;
+		}
 
+		internal static Form CreateForm()
+		{
+			DataTable table = CreateTable();
 			Form form = new Form();
 			form.Text = "Almelix.WinForms example";
-			form.ClientSize = new Size(520, 300);
+			form.ClientSize = new Size(790, 300);
 
 			itCombo combo = new itCombo();
 			combo.Location = new Point(10, 10);
@@ -64,7 +72,6 @@ namespace Almelix.WinForms.Example
 			designer.Initialize(list);
 			settings.Text = designer.Verbs[0].Text;
 			settings.Click += delegate { designer.Verbs[0].Invoke(); };
-			form.ClientSize = new Size(790, 300);
 			form.Controls.Add(grid);
 			form.Controls.Add(settings);
 			return form;

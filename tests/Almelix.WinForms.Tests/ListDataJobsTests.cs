@@ -25,19 +25,6 @@ namespace Almelix.WinForms.Tests
 			public void WriteRow(TextWriter writer, int row, string[] values) { writer.Write(row + ":" + string.Join(";", values) + "|"); }
 		}
 
-		/// <summary>
-		/// Clicks a header element with the mouse, where the list looks for it.
-		/// </summary>
-		internal static void Click(Control list, Rectangle bounds)
-		{
-			Point point = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
-			Cursor.Position = list.PointToScreen(point);
-			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
-			TestForms.Raise(list, "OnMouseMove", e);
-			TestForms.Raise(list, "OnMouseDown", e);
-			TestForms.Raise(list, "OnMouseUp", e);
-		}
-
 		private static string Export(itList list, ExportOptions options, string nullText)
 		{
 			StringWriter writer = new StringWriter();
@@ -51,7 +38,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				list.ColumnHeaders = true;
 				list.Columns[1].ColumnFilters.Add(new ColumnFilter((object)600000, CompareMethod.CompareGreaterThan));
 				list.Columns[1].ColumnFiltersInUse = true;
@@ -66,7 +53,7 @@ namespace Almelix.WinForms.Tests
 				list.Columns[3].HeaderFilterButton = new HeaderFilterButton();
 				list.SelectedIndex = 2;
 				Application.DoEvents();
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
 				Assert.Equal("^Madrid$", list.Columns[0].ColumnFilters[0].RegularExpression);
 				Assert.Equal(4, list.FilteredCount);
 				list.FilterButtonClick += (sender, e) => list.BeginInvoke(new Action(() =>
@@ -77,7 +64,7 @@ namespace Almelix.WinForms.Tests
 						list.PreProcessMessage(ref m);
 					}
 				}));
-				Click(list, list.LayoutInfo.GetHeaderLayout(3).FilterMenuButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(3).FilterMenuButtonRectangle);
 				Assert.Equal(5, list.FilteredCount);
 
 				list.Columns.GetRange().ClearColumnFilters();
@@ -92,7 +79,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				Assert.Equal(3, list.FindRow(FindOptions.None, 0, -1, new FindInfo(0, "Seville", CompareMethod.CompareEqual, false)));
 				Assert.Equal(4, list.FindRow(FindOptions.FindLast, 0, 4, new FindInfo(1, (object)600000, CompareMethod.CompareGreaterThan)));
 				Assert.Equal(new[] { 0, 2 }, list.FindAllRows(FindOptions.None, new FindInfo(0, "^[LM]", false)));
@@ -109,7 +96,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void ExportRowsToTextAndAnExportThenImportTextAgain()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows.Add("Faro", DBNull.Value, DBNull.Value, DBNull.Value);
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
@@ -153,7 +140,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void CalculateScalarsOverTheRowsAndACalculatedColumn()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows.Add("Faro", DBNull.Value, DBNull.Value, DBNull.Value);
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
@@ -185,7 +172,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void AFilterOnAnEmptyValueFindsTheEmptyCells()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows.Add(DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value);
 			table.Rows.Add("", 1000, DBNull.Value, DBNull.Value);
 			itList list = new itList();
@@ -202,7 +189,7 @@ namespace Almelix.WinForms.Tests
 				list.Columns[0].HeaderFilterBySelectionButton = new HeaderFilterBySelectionButton();
 				list.SelectedIndex = 5;
 				Application.DoEvents();
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);
 				Assert.Equal(new[] { 5, 6 }, list.FindAllRows(FindOptions.IgnoreFilteredRows, new MatchInfo(0, value => true)));
 			}
 		}
@@ -213,7 +200,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			using (Form form = TestForms.Show(list))
 			{
-				list.DataSource = TestForms.CreateTable();
+				list.DataSource = Example.Program.CreateTable();
 				FindInfo paris = new FindInfo(0, "Paris", CompareMethod.CompareEqual, false);
 				Assert.Equal(-1, list.FindRow(FindOptions.None, 0, -1, paris));
 				Assert.Empty(list.FindAllRows(FindOptions.None, paris));

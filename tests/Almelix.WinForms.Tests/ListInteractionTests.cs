@@ -18,41 +18,8 @@ namespace Almelix.WinForms.Tests
 		{
 			itList list = new itList();
 			list.ColumnHeaders = true;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			return list;
-		}
-
-		/// <summary>
-		/// Clicks the middle of r: the list hit-tests the cursor, so the cursor goes there first.
-		/// </summary>
-		private static void Click(Control control, Rectangle r)
-		{
-			Point p = new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-			Cursor.Position = control.PointToScreen(p);
-			Application.DoEvents();
-			TestForms.Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-			TestForms.Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-		}
-
-		private static Bitmap Paint(Control control)
-		{
-			Bitmap bitmap = new Bitmap(control.Width, control.Height);
-			using (Graphics g = Graphics.FromImage(bitmap))
-			{
-				TestForms.Raise(control, "OnPaintBackground", new PaintEventArgs(g, control.ClientRectangle));
-				TestForms.Raise(control, "OnPaint", new PaintEventArgs(g, control.ClientRectangle));
-			}
-			return bitmap;
-		}
-
-		private static int CountPixels(Bitmap bitmap, Rectangle r, Color color)
-		{
-			int count = 0;
-			for (int x = r.Left; x < r.Right; x++)
-				for (int y = r.Top; y < r.Bottom; y++)
-					if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
-						count++;
-			return count;
 		}
 
 		[Fact]
@@ -73,9 +40,9 @@ namespace Almelix.WinForms.Tests
 				list.HeaderButtonClick += (s, e) => clicked = e;
 
 				Assert.Equal(Visibility.Visible, list.LayoutInfo.GetGroupHeaderVisibility(3));
-				Click(list, list.LayoutInfo.GetGroupHeaderLayout(0).HeaderButton1Rectangle);
+				ListInput.Click(list, list.LayoutInfo.GetGroupHeaderLayout(0).HeaderButton1Rectangle);
 				Assert.Equal(HeaderButtonId.GroupHeader1, clicked.Id);
-				Click(list, list.LayoutInfo.GetGroupHeaderLayout(2).ShowHideButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetGroupHeaderLayout(2).ShowHideButtonRectangle);
 				Assert.True(facts.ShowHideButton.Hide);
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetGroupHeaderVisibility(3));
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetColumnVisibility(3));
@@ -95,13 +62,13 @@ namespace Almelix.WinForms.Tests
 				list.RowCheckStateChanging += (s, e) => changing = e;
 				Rectangle box = list.LayoutInfo.GetItemLayout(0, 1).CheckedListCheckBoxRectangle;
 
-				Click(list, box);
+				ListInput.Click(list, box);
 				Assert.Equal(1, changing.Row);
 				Assert.Equal(CheckState.Checked, changing.NewState);
 				Assert.Equal(ListUserAction.Mouse, changing.UserAction);
 				Assert.Equal('\0', changing.UserKeyChar);
 				Assert.True(list.GetListRow(1).IsChecked);
-				Click(list, box);
+				ListInput.Click(list, box);
 				Assert.True(list.GetListRow(1).IsUnchecked);
 			}
 		}
@@ -117,17 +84,17 @@ namespace Almelix.WinForms.Tests
 				int changed = 0;
 				list.RowStateChanged += (s, e) => { if (e.CheckStateChanged) changed++; };
 				list.RowCheckStateChanging += (s, e) => e.Cancel = e.Row == 2;
-				Click(list, list.LayoutInfo.GetItemLayout(0, 2).CheckedListCheckBoxRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetItemLayout(0, 2).CheckedListCheckBoxRectangle);
 				Assert.Equal(CheckState.Unchecked, list.GetListRow(2).CheckState);
 				Assert.Equal(0, changed);
 
 				Assert.False(list.CheckedListThreeState);
 				list.CheckedListThreeState = true;
 				Rectangle box = list.LayoutInfo.GetItemLayout(0, 3).CheckedListCheckBoxRectangle;
-				Click(list, box);
-				Click(list, box);
+				ListInput.Click(list, box);
+				ListInput.Click(list, box);
 				Assert.True(list.GetListRow(3).IsIndeterminate);
-				Click(list, box);
+				ListInput.Click(list, box);
 				Assert.True(list.GetListRow(3).IsUnchecked);
 				Assert.Equal(3, changed);
 
@@ -144,7 +111,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			list.ColumnHeaders = true;
 			list.GroupHeaderHeight = 20;
-			System.Data.DataTable table = TestForms.CreateTable();
+			System.Data.DataTable table = Example.Program.CreateTable();
 			table.Rows[1][0] = "<forecolor value=\"Red\">Porto</forecolor>";
 			list.DataSource = table;
 			using (Form form = TestForms.Show(list))
@@ -172,20 +139,20 @@ namespace Almelix.WinForms.Tests
 				};
 				Application.DoEvents();
 
-				Paint(list).Dispose();
+				TestForms.Paint(list).Dispose();
 				Assert.Equal(0, headers + groupHeaders);
 				list.OwnerDraw = true;
 				Application.DoEvents();
 				headers = groupHeaders = 0;
-				using (Bitmap bitmap = Paint(list))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
 					Assert.Equal(4, headers);
 					Assert.Equal(1, groupHeaders);
 					Rectangle handled = list.LayoutInfo.GetItemLayout(1, 0).Bounds;
-					Assert.Equal(handled.Width * handled.Height, CountPixels(bitmap, handled, Color.Lime));
+					Assert.Equal(handled.Width * handled.Height, TestForms.CountPixels(bitmap, handled, Color.Lime));
 					handled = list.LayoutInfo.GetHeaderLayout(2).Bounds;
-					Assert.Equal(handled.Width * handled.Height, CountPixels(bitmap, handled, Color.Lime));
-					Assert.True(CountPixels(bitmap, list.LayoutInfo.GetItemLayout(0, 1).Bounds, Color.Red) > 0);
+					Assert.Equal(handled.Width * handled.Height, TestForms.CountPixels(bitmap, handled, Color.Lime));
+					Assert.True(TestForms.CountPixels(bitmap, list.LayoutInfo.GetItemLayout(0, 1).Bounds, Color.Red) > 0);
 				}
 			}
 		}
@@ -200,11 +167,11 @@ namespace Almelix.WinForms.Tests
 			{
 				// Population: Lisbon 545000, Porto 232000, Madrid 3300000. A bar stops at Max, a
 				// position outside the range is not drawn.
-				Func<Bitmap, int, int> blue = (bitmap, row) => CountPixels(bitmap, list.LayoutInfo.GetItemLayout(1, row).AnalysisRectangle, Color.Blue);
+				Func<Bitmap, int, int> blue = (bitmap, row) => TestForms.CountPixels(bitmap, list.LayoutInfo.GetItemLayout(1, row).AnalysisRectangle, Color.Blue);
 				list.Columns[1].SetAnalysisPainter(new BarPainter(-1, 300000, 700000, Color.Blue));
 				Application.DoEvents();
 				Rectangle bar = list.LayoutInfo.GetItemLayout(1, 2).AnalysisRectangle;
-				using (Bitmap bitmap = Paint(list))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
 					Assert.Equal(bar.Width * bar.Height, blue(bitmap, 2));
 					Assert.InRange(blue(bitmap, 0), 1, bar.Width * bar.Height - 1);
@@ -212,7 +179,7 @@ namespace Almelix.WinForms.Tests
 				}
 				list.Columns[1].SetAnalysisPainter(new PositionPainter(-1, 6, 300000, 700000, Color.Blue));
 				Application.DoEvents();
-				using (Bitmap bitmap = Paint(list))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
 					Assert.True(blue(bitmap, 0) > 0);
 					Assert.Equal(0, blue(bitmap, 1));
@@ -240,15 +207,15 @@ namespace Almelix.WinForms.Tests
 
 				// The focused row shows the button of the column that has one.
 				Rectangle button = list.LayoutInfo.GetItemLayout(0, 0).CellButtonRectangle;
-				using (Bitmap bitmap = Paint(list))
-					Assert.True(CountPixels(bitmap, button, SystemColors.Window) < button.Width * button.Height / 2);
-				Click(list, button);
+				using (Bitmap bitmap = TestForms.Paint(list))
+					Assert.True(TestForms.CountPixels(bitmap, button, SystemColors.Window) < button.Width * button.Height / 2);
+				ListInput.Click(list, button);
 				Assert.Equal(0, cell.Col);
 				Assert.Equal(0, cell.Row);
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).HeaderButton1Rectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).HeaderButton1Rectangle);
 				Assert.Equal(HeaderButtonId.Header1, header.Id);
 				Assert.Equal(0, header.Col);
-				Click(list, list.LayoutInfo.GetHeaderLayout(1).ShowHideButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(1).ShowHideButtonRectangle);
 				Assert.Equal(ShowHideButtonLocation.Header, showHide.Location);
 				Assert.True(showHide.Hide);
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetColumnVisibility(3));
@@ -265,7 +232,7 @@ namespace Almelix.WinForms.Tests
 				list.Columns[0].ShowHideButton = button;
 				list.ShowHideButtonClick += (s, e) => e.Cancel = true;
 				Application.DoEvents();
-				Click(list, list.LayoutInfo.GetHeaderLayout(0).ShowHideButtonRectangle);
+				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).ShowHideButtonRectangle);
 				Assert.False(button.Hide);
 				Assert.Equal(Visibility.Visible, list.LayoutInfo.GetColumnVisibility(1));
 			}

@@ -26,7 +26,7 @@ namespace Almelix.WinForms.Tests
 		{
 			itList list = new itList();
 			list.ColumnHeaders = true;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list))
 			{
 				CountingTheme theme = new CountingTheme();
@@ -40,9 +40,8 @@ namespace Almelix.WinForms.Tests
 				Application.DoEvents();
 				Assert.True(paints > 0);
 
-				using (Bitmap bitmap = new Bitmap(list.Width, list.Height))
+				using (Bitmap bitmap = TestForms.Paint(list))
 				{
-					list.DrawToBitmap(bitmap, new Rectangle(Point.Empty, list.Size));
 					Rectangle row0 = list.LayoutInfo.GetItemLayout(0, 0).Bounds;
 					Rectangle row1 = list.LayoutInfo.GetItemLayout(0, 1).Bounds;
 					Assert.Equal(Color.Black.ToArgb(), bitmap.GetPixel(0, row0.Y).ToArgb());
@@ -55,7 +54,7 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void RowsTakeThePreferredHeightOrFitTheirText()
 		{
-			DataTable table = TestForms.CreateTable();
+			DataTable table = Example.Program.CreateTable();
 			table.Rows[1]["Name"] = "Porto\nby the sea";
 			itList list = new itList();
 			list.DataSource = table;
@@ -78,7 +77,7 @@ namespace Almelix.WinForms.Tests
 			itList list = new itList();
 			list.ColumnHeaders = true;
 			list.IntegralHeight = false;
-			list.DataSource = TestForms.CreateTable();
+			list.DataSource = Example.Program.CreateTable();
 			using (Form form = TestForms.Show(list, 160, 80))
 			{
 				ListLayoutInfo layout = list.LayoutInfo;

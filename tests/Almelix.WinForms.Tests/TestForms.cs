@@ -1,32 +1,17 @@
 using System;
-using System.Data;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
+using Almelix.WinForms.ListControls;
 
 namespace Almelix.WinForms.Tests
 {
 	/// <summary>
-	/// The example's data and form, for the tests: a small table of cities and a shown form that
-	/// holds the control under test.
+	/// The shown form that holds the control under test, its input and its paint. The data is the
+	/// example's table of cities (Example.Program.CreateTable).
 	/// </summary>
 	internal static class TestForms
 	{
-		internal static DataTable CreateTable()
-		{
-			DataTable table = new DataTable("Cities");
-			table.Columns.Add("Name", typeof(string));
-			table.Columns.Add("Population", typeof(int));
-			table.Columns.Add("Founded", typeof(DateTime));
-			table.Columns.Add("Capital", typeof(bool));
-			table.Rows.Add("Lisbon", 545000, new DateTime(1179, 1, 1), true);
-			table.Rows.Add("Porto", 232000, new DateTime(1123, 1, 1), false);
-			table.Rows.Add("Madrid", 3300000, new DateTime(1083, 1, 1), true);
-			table.Rows.Add("Seville", 684000, new DateTime(1248, 1, 1), false);
-			table.Rows.Add("Valencia", 792000, new DateTime(1238, 1, 1), false);
-			return table;
-		}
-
 		/// <summary>
 		/// Puts the control on a new form, shows it and lets the pending messages run. The caller
 		/// disposes the form.
@@ -61,6 +46,48 @@ namespace Almelix.WinForms.Tests
 				}
 			}
 			throw new MissingMethodException(control.GetType().Name, method);
+		}
+
+		/// <summary>
+		/// The texts of a column, row by row in display order, joined by commas; an empty cell
+		/// reads -.
+		/// </summary>
+		internal static string Column(itList list, int col)
+		{
+			string[] texts = new string[list.Rows];
+			for (int row = 0; row < list.Rows; row++)
+			{
+				texts[row] = list.GetString(col, row) ?? "-";
+			}
+			return string.Join(",", texts);
+		}
+
+		/// <summary>
+		/// Paints the whole control into a new bitmap. The caller disposes the bitmap.
+		/// </summary>
+		internal static Bitmap Paint(Control control)
+		{
+			Bitmap bitmap = new Bitmap(control.Width, control.Height);
+			control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
+			return bitmap;
+		}
+
+		/// <summary>
+		/// Counts the pixels of the area that match.
+		/// </summary>
+		internal static int CountPixels(Bitmap bitmap, Rectangle area, Func<Color, bool> match)
+		{
+			int count = 0;
+			for (int x = area.Left; x < area.Right; x++)
+				for (int y = area.Top; y < area.Bottom; y++)
+					if (match(bitmap.GetPixel(x, y)))
+						count++;
+			return count;
+		}
+
+		internal static int CountPixels(Bitmap bitmap, Rectangle area, Color color)
+		{
+			return CountPixels(bitmap, area, c => c.ToArgb() == color.ToArgb());
 		}
 	}
 }
