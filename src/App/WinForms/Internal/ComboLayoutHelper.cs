@@ -1111,7 +1111,7 @@ namespace App.WinForms.Internal {
                         textBounds.Inflate(-2, 0);
                     }
                     DrawComboEditEventArgs drawArgs = new DrawComboEditEventArgs(paintManager, graphics, textStyle, bounds, textBounds, cueVisible, this.GetIndentLevel(), highlighted, backColor, state, text, indicator, matchLength);
-                    if ((Flags & 64) != 0) {
+                    if (this.OwnerDraw) {
                         owner.OnDrawComboEdit(drawArgs);
                         if (!drawArgs.Handled) {
                             drawArgs.Draw();

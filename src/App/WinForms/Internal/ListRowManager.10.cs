@@ -842,7 +842,7 @@ namespace App.WinForms.Internal
 			{
 				customPaintProvider.DrawGroupHeader(paintItem);
 			}
-			if ((this.Flags & 64) != 0)
+			if (this.OwnerDraw)
 			{
 				this.owner.OnDrawGroupHeader(paintItem);
 			}
@@ -967,7 +967,7 @@ namespace App.WinForms.Internal
 					{
 						customPaintProvider.DrawHeader(paintItem);
 					}
-					if ((this.Flags & 64) != 0)
+					if (this.OwnerDraw)
 					{
 						this.owner.OnDrawHeader(paintItem);
 					}
