@@ -136,14 +136,6 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
-		/// A display style of the list changed.
-		/// </summary>
-		internal void OnStyleConfigChanged(object sender, EventArgs e)
-		{
-			Repaint();
-		}
-
-		/// <summary>
 		/// True while the list is filled from its data source; the row manager holds painting
 		/// suspended for exactly that time.
 		/// </summary>

@@ -115,7 +115,8 @@ namespace App.WinForms.Internal
 		{
 			this.DisposeTimer();
 
-			EventHandler cfgChangeHandler = new EventHandler(owner.OnStyleConfigChanged);
+			// The handler the styles were given when they were set.
+			EventHandler cfgChangeHandler = new EventHandler(this.HandleStyleChanged);
 			DisplayStyle.SetEventHandler(this.BaseStyle, null, cfgChangeHandler);
 			DisplayStyle.SetEventHandler(this.SelectedStyle, null, cfgChangeHandler);
 			DisplayStyle.SetEventHandler(this.FocusStyle, null, cfgChangeHandler);
