@@ -437,19 +437,18 @@ namespace Almelix.WinForms.ListControls
 		internal readonly PaintManager paintManager;
 		internal readonly Graphics graphics;
 		internal readonly TextStyle textStyle;
-		internal readonly Rectangle bounds;
 		internal readonly Rectangle textBounds;
 		internal readonly bool cueVisible;
 		internal readonly bool highlighted;
 		internal readonly Color backColor;
-		internal readonly ElementState state;
 		internal readonly string text;
 		internal readonly AutoFindIndicator autoFindIndicator;
 		internal readonly int matchOffset;
 		internal bool handled;
 
 		/// <summary>
-		/// The indent level the combo passes is not used for drawing the edit area.
+		/// The whole edit bounds, the indent level and the state the combo passes are not used: the
+		/// edit area is drawn in its text bounds, and the text style already has the disabled colour.
 		/// </summary>
 		internal DrawComboEditEventArgs(PaintManager pm, Graphics g, TextStyle textStyle, Rectangle bounds, Rectangle textBounds, bool cueVisible, int indentLevel, bool highlighted, Color backColor,
 			ElementState state, string text, AutoFindIndicator autoFindIndicator, int matchOffset)
@@ -457,12 +456,10 @@ namespace Almelix.WinForms.ListControls
 			this.paintManager = pm;
 			this.graphics = g;
 			this.textStyle = textStyle;
-			this.bounds = bounds;
 			this.textBounds = textBounds;
 			this.cueVisible = cueVisible;
 			this.highlighted = highlighted;
 			this.backColor = backColor;
-			this.state = state;
 			this.text = text;
 			this.autoFindIndicator = autoFindIndicator;
 			this.matchOffset = matchOffset;
