@@ -47,8 +47,7 @@ namespace Almelix.WinForms.ListControls
 	}
 
 	/// <summary>
-	/// The areas of a list or combo. HScrollBar and VScrollBar are the scroll areas under the
-	/// names the scroll bar accessibles use.
+	/// The areas of a list or combo.
 	/// </summary>
 	public enum ListRegion
 	{
