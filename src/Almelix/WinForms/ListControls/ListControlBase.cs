@@ -1144,12 +1144,12 @@ namespace Almelix.WinForms.ListControls
 		/// <summary>
 		/// Sets the check state of a range of rows.
 		/// </summary>
-		/// <param name="row">The zero-based index of the first row.</param>
-		/// <param name="count">The number of rows.</param>
+		/// <param name="row1">The zero-based index of the first row.</param>
+		/// <param name="row2">The last row, or -1 for the last row.</param>
 		/// <param name="state">The check state to set.</param>
-		public void SetCheckStateRange(int row, int count, CheckState state)
+		public void SetCheckStateRange(int row1, int row2, CheckState state)
 		{
-			if (rowManager.SetCheckStateRange(row, count, state))
+			if (rowManager.SetCheckStateRange(row1, row2, state))
 			{
 				a(null, ListRowStateChangedFlags.CheckState, false, false);
 			}
