@@ -88,6 +88,7 @@ namespace Almelix.WinForms.Tests
 				int col = 0, row = 1;
 				Assert.True(list.FindByRegex(new Regex("^V"), null, true, FindOptions.None, ref col, ref row));
 				Assert.Equal(4, row);
+				Assert.Equal("info", Assert.Throws<ArgumentNullException>(() => list.FindAllRows(FindOptions.None, (FindInfo[])null)).ParamName);
 				list.Filter(FilterOptions.None, (dataRow, displayRow) => dataRow != 2);
 				Assert.Equal(-1, list.FindRow(FindOptions.IgnoreFilteredRows, 0, -1, new FindInfo(0, "Madrid", CompareMethod.CompareEqual, false)));
 			}
@@ -107,6 +108,9 @@ namespace Almelix.WinForms.Tests
 				list.ExportText(text, 0, 0, 1, 1, ExportOptions.IncludeHeaders, null, null, null, null, null, true, "'", ",");
 				list.ExportText(text, 0, 0, 1, 0, ExportOptions.QualifyNumericFields, null, null, null, null, null, true, "'", ",");
 				Assert.Equal("'Name',Population|'Lisbon',545000|'Porto',232000|'Lisbon','545000'|", text.ToString());
+				text.GetStringBuilder().Clear();
+				list.ExportText(text, 0, 3, 1, 4, ExportOptions.IncludeHeaders, "# {0} / {1}", "[{0}]", "{0} x{1}", "END", null, false, null, null);
+				Assert.Equal("# [Name] / [Population]|Seville x684000|Valencia x792000|END|", text.ToString());
 
 				Assert.Equal("#Name;Population|0:Lisbon;545000|1:Porto;232000|2:Madrid;3300000|3:Seville;684000|4:Valencia;792000|5:Faro;-|",
 					Export(list, ExportOptions.IncludeHeaders, "-"));

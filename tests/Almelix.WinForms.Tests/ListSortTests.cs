@@ -59,6 +59,11 @@ namespace Almelix.WinForms.Tests
 				list.SortByColumns(new SortInfo(3, true), new SortInfo(1, true));
 				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", TestForms.Column(list, 0));
 
+				// Each key sorts in its own direction: capital ascending, then population descending.
+				list.SortByColumns(new SortInfo(3, true), new SortInfo(1, false));
+				Assert.Equal("Valencia,Seville,Porto,Madrid,Lisbon", TestForms.Column(list, 0));
+				list.SortByColumns(new SortInfo(3, true), new SortInfo(1, true));
+
 				// The data rows in order of founding date, without sorting the rows.
 				Assert.Equal(new[] { 2, 1, 0, 4, 3 }, list.SortByIndexes(new IndexInfo(2)));
 				Assert.Equal("Porto,Seville,Valencia,Lisbon,Madrid", TestForms.Column(list, 0));

@@ -224,18 +224,20 @@ namespace App.WinForms.Internal
 
 	/// <summary>
 	/// Sorts or searches by several keys: the first cursor that does not find two rows equal
-	/// decides.
+	/// decides. A key marked in Reversed compares two rows the other way round.
 	/// </summary>
 	internal sealed class bt : IRowBuffer
 		{
 		private readonly int			Count;
 		private readonly IRowBuffer[]	Cursors;
+		private readonly bool[]			Reversed;
 
 
-		internal bt (int count, IRowBuffer[] cursors)
+		internal bt (int count, IRowBuffer[] cursors, bool[] reversed = null)
 			{
 			this.Count = count;
 			this.Cursors = cursors;
+			this.Reversed = reversed;
 			}
 
 
@@ -256,7 +258,7 @@ namespace App.WinForms.Internal
 
 				if (result != 0)
 					{
-					return result;
+					return this.Reversed != null && this.Reversed[index] ? -result : result;
 					}
 				}
 

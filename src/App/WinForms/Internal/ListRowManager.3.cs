@@ -220,7 +220,7 @@ namespace App.WinForms.Internal
 						);
 				}
 			}
-			catch ( ArgumentNullException )
+			catch ( NullReferenceException )
 			{
 				throw new ArgumentNullException( "info" );
 			}
@@ -321,7 +321,7 @@ namespace App.WinForms.Internal
 						);
 				}
 			}
-			catch ( ArgumentNullException )
+			catch ( NullReferenceException )
 			{
 				throw new ArgumentNullException( "rows" );
 			}
@@ -1651,7 +1651,7 @@ namespace App.WinForms.Internal
 			// The column range is inclusive, so columns 2..4 give 3.
 			int columnCount = endColumn - startColumn + 1;
 
-			IListExport export =
+			RowWriter export =
 				new RowWriter(
 					columnCount,
 					headerFormat,
@@ -1670,6 +1670,7 @@ namespace App.WinForms.Internal
 				nullText,
 				export
 				);
+			export.WriteFooter( writer );
 		}
 
 		/// <summary>

@@ -746,8 +746,10 @@ namespace App.WinForms.Internal {
 			ListColumnCollection columns = Columns2;
 			if (rowCount > 1) {
 				IRowBuffer[] buffers = null;
+				bool[] reversed = null;
 				if (count > 1) {
 					buffers = new IRowBuffer[count];
+					reversed = new bool[count];
 				}
 				for (int i = 0; i < count; i++) {
 					ListColumn column = columns.ng[sortInfos[i].colIndex];
@@ -760,10 +762,12 @@ namespace App.WinForms.Internal {
 					}
 					if (count > 1) {
 						buffers[i] = buffer;
+						// A key whose direction differs from the first key's compares the other way round.
+						reversed[i] = sortInfos[i].Ascending != sortInfos[0].Ascending;
 					}
 				}
 				if (count > 1) {
-					buffer = new bt(count, buffers);
+					buffer = new bt(count, buffers, reversed);
 				}
 			}
 			// ApplySort runs even with zero or one row, so the state reset and SortCompleted still
