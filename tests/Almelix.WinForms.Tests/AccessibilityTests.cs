@@ -37,6 +37,8 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal(AccessibleRole.Row, row.Role);
 				Assert.StartsWith("Lisbon;545000;", row.Value);
 				Assert.Equal("Lisbon", row.GetChild(0).Value);
+				// The content element of a cell has no children of its own.
+				Assert.Equal(0, row.GetChild(0).GetChild(0).GetChildCount());
 				Assert.Same(row, row.Navigate(AccessibleNavigation.Next).Navigate(AccessibleNavigation.Previous));
 				AccessibleObject hScroll = acc.Navigate(AccessibleNavigation.LastChild);
 				Assert.Equal(AccessibleRole.ScrollBar, hScroll.Role);

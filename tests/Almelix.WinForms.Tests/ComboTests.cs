@@ -46,6 +46,9 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal(1, hidden);
 				Assert.Equal("Madrid", combo.Text);
 				Assert.Equal(2, combo.SelectedIndex);
+				combo.EditMember = "Capital";
+				Assert.Equal("True", combo.Text);
+				combo.EditMember = "Name";
 
 				combo.EditFormat = "{0} ({3})";
 				Assert.Equal("Madrid (True)", combo.Text);

@@ -88,6 +88,12 @@ namespace Almelix.WinForms.Tests
 				layout.ScrollColIntoView(3);
 				Assert.Equal(Visibility.Visible, layout.GetColumnVisibility(3));
 				Assert.Equal(Visibility.OffScreen, layout.GetColumnVisibility(0));
+				Assert.True(layout.HScrollVisible);
+				Assert.True(layout.VScrollVisible);
+				list.Size = new Size(500, 245);
+				Application.DoEvents();
+				Assert.False(layout.HScrollVisible);
+				Assert.False(layout.VScrollVisible);
 			}
 		}
 	}

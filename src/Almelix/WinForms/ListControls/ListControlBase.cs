@@ -870,11 +870,11 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
-		/// Gets the text of a cell as the list shows it.
+		/// Gets the text of a cell before the column's format is applied.
 		/// </summary>
 		/// <param name="col">The zero-based index of the column.</param>
 		/// <param name="row">The zero-based index of the row.</param>
-		/// <returns>The text of the cell.</returns>
+		/// <returns>The text of the cell's value, unformatted.</returns>
 		public string GetString(int col, int row)
 		{
 			return this[col].GetString(row);

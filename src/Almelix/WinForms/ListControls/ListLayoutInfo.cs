@@ -297,9 +297,7 @@ namespace Almelix.WinForms.ListControls
       {
         ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
-        // This checks the same GetHostControl result as VScrollVisible, so both properties
-        // always return the same value.
-        return (internalLayout.GetHostControl() != null);
+        return (internalLayout.GetHorizontalScrollBar() != null);
       }
     }
 
@@ -480,7 +478,7 @@ namespace Almelix.WinForms.ListControls
       {
         ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
-        return (internalLayout.GetHostControl() != null);
+        return (internalLayout.GetVerticalScrollBar() != null);
       }
     }
   }

@@ -1751,6 +1751,7 @@ namespace App.WinForms.Internal {
         }
 
         protected override void OnBindingMemberChanged() {
+            this.SyncTextFromSelection();
             owner.OnEditMemberChanged(EventArgs.Empty);
         }
 

@@ -145,8 +145,8 @@ namespace App.WinForms.Internal
 		}
 
 		public override int GetChildCount() {
-			// Reports the owner's child count even when this object stands for a single element.
-			return aru.ChildCount();
+			// An object that stands for a single element has no children of its own.
+			return this.id != 0 ? 0 : aru.ChildCount();
 		}
 
 		public override AccessibleObject GetFocused() {
