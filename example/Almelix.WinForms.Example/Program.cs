@@ -71,7 +71,14 @@ namespace Almelix.WinForms.Example
 			IDesigner designer = TypeDescriptor.CreateDesigner(list, typeof(IDesigner));
 			designer.Initialize(list);
 			settings.Text = designer.Verbs[0].Text;
-			settings.Click += delegate { designer.Verbs[0].Invoke(); };
+			// A designer shows the new selection after the dialog: its Remove or Reset may have
+			// disposed the column the window showed.
+			settings.Click += delegate
+			{
+				grid.SelectedObject = null;
+				designer.Verbs[0].Invoke();
+				grid.SelectedObject = list.Columns.Count > 0 ? list.Columns[0] : null;
+			};
 			form.Controls.Add(grid);
 			form.Controls.Add(settings);
 			return form;

@@ -221,6 +221,12 @@ namespace Almelix.WinForms.Tests
 				Assert.Same(texts, strings.Edit());
 				Assert.Equal(2, texts.Count);
 
+				// Shown as a string translation list, a cell gives its translated text.
+				texts.Add("Porto", "Oporto");
+				column.ItemContentType = ContentType.StringTranslationList;
+				Assert.Equal("Oporto", column.GetString(1, true));
+				Assert.Equal("Oporto", column.GetMergedItemText(1));
+
 				using (Bitmap red = new Bitmap(3, 2))
 				{
 					red.Save(file);
@@ -287,13 +293,32 @@ namespace Almelix.WinForms.Tests
 		[Fact]
 		public void DesignerVerbOpensTheSettingsDialogOfTheList()
 		{
-			itList list = new itList();
-			list.DataSource = Example.Program.CreateTable();
-			using (Form form = TestForms.Show(list))
+			// The example plays the designer: its button runs the list designer's verb.
+			using (Form form = Example.Program.CreateForm())
 			{
+				form.Show();
+				Application.DoEvents();
+				itList list = form.Controls.OfType<itList>().Single();
+				PropertyGrid grid = form.Controls.OfType<PropertyGrid>().Single();
+				list.RetainLayout = true;
 				object edited = null;
-				OpenSettings(list, d => edited = d.Controls.OfType<PropertyGrid>().Select(g => g.SelectedObject).FirstOrDefault(o => o != null));
+				string[] texts = null;
+				WhenShown<ListControlSettingsForm>(d =>
+				{
+					edited = d.Controls.OfType<PropertyGrid>().Select(g => g.SelectedObject).FirstOrDefault(o => o != null);
+					// The Columns page lists each column with its position, header text and key;
+					// Remove takes away the selected first column.
+					TestForms.Raise(d, "LinkLabel_LinkClicked", d.Controls.OfType<PictureBox>().Single().Controls[1], null);
+					itList columns = d.Controls.OfType<Panel>().SelectMany(p => p.Controls.OfType<itList>()).Single();
+					texts = Enumerable.Range(1, 3).Select(c => columns.Columns[c].GetMergedItemText(1)).ToArray();
+					TestForms.Raise(d, "LayoutResetButton_Click", null, EventArgs.Empty);
+				}, () => form.Controls.OfType<Button>().Single().PerformClick());
 				Assert.Same(list, edited);
+				Assert.Equal(new[] { "1", "Population", list.Columns[0].Key }, texts);
+				// The property window shows the list's new first column.
+				Assert.Equal("Population", list.Columns[0].HeaderText);
+				Assert.Same(list.Columns[0], grid.SelectedObject);
+				grid.Refresh();
 			}
 		}
 

@@ -640,6 +640,14 @@ namespace Almelix.WinForms.ListControls
 				return property == null ? tabular.GetItem(sourceIndex, row) : property.GetValue(list[row]);
 			}
 
+			/// <summary>
+			/// A tabular source gives the text of its cells itself.
+			/// </summary>
+			public override string GetString(int row, string nullText)
+			{
+				return property == null ? tabular.GetString(sourceIndex, row, nullText) : base.GetString(row, nullText);
+			}
+
 			internal override void SetValue(int row, object value)
 			{
 				if (property == null)

@@ -290,13 +290,18 @@ namespace App.WinForms.Internal
 		}
 
 		/// <summary>
-		/// A content type is kept in four bits of flags from unit on, as its value plus one;
-		/// Text is kept as no bits at all.
+		/// A content type is kept in four bits of flags from unit on, one bit a type: the bit
+		/// unit shifted left by its value; Text is kept as no bits at all.
 		/// </summary>
 		internal static ContentType GetContentType(int flags, int unit)
 		{
 			int stored = flags / unit & 15;
-			return stored == 0 ? ContentType.Text : (ContentType)(stored - 1);
+			for (int value = 0; value < 4; value++)
+			{
+				if (stored == 1 << value)
+					return (ContentType)value;
+			}
+			return ContentType.Text;
 		}
 
 		/// <summary>
@@ -307,7 +312,7 @@ namespace App.WinForms.Internal
 		internal static bool SetContentType(ref int flags, ContentType value, int unit)
 		{
 			CheckEnum(value, "value");
-			int stored = value == ContentType.Text ? 0 : (int)value + 1;
+			int stored = value == ContentType.Text ? 0 : 1 << (int)value;
 			int result = flags & ~(15 * unit) | stored * unit;
 			if (result == flags)
 				return false;
