@@ -13,11 +13,13 @@ namespace Almelix.WinForms.Tests
 	internal static class TestForms
 	{
 		/// <summary>
-		/// Puts the control on a new form, shows it and lets the pending messages run. The caller
-		/// disposes the form.
+		/// Puts the control on a new form, shows it and lets the pending messages run. The pointer
+		/// is first put in the screen's far corner, so no row starts hot wherever the form lands.
+		/// The caller disposes the form.
 		/// </summary>
 		internal static Form Show(Control control, int width = 500, int height = 245)
 		{
+			Cursor.Position = new Point(Screen.PrimaryScreen.Bounds.Right - 1, Screen.PrimaryScreen.Bounds.Bottom - 1);
 			Form form = new Form();
 			form.ClientSize = new Size(width + 20, height + 20);
 			control.Bounds = new Rectangle(10, 10, width, height);
