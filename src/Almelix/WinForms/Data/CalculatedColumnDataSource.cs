@@ -75,6 +75,10 @@ namespace Almelix.WinForms.Data {
 		/// value is computed. A negative increment reverses the order.
 		/// </summary>
 		public int CompareItems(int dataRow1, int dataRow2) {
+			if (dataRow1 == dataRow2) {
+				return 0;
+			}
+
 			if (_increment > 0) {
 				return (dataRow1 < dataRow2) ? -1 : 1;
 			} else {
