@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Almelix.WinForms.Common;
 using App.WinForms.Internal;
 
@@ -267,7 +268,7 @@ namespace Almelix.WinForms.Data {
 		private static void WriteEscapedText(TextWriter textWriter, string text, int count, int pos, char val, bool escapeQuotes, char attributeQualifier) {
 			// The buffer is taken out of the cache while in use, so a nested or concurrent call
 			// allocates its own buffer instead of sharing it.
-			char[] chBuf = _charBuf;
+			char[] chBuf = Interlocked.Exchange(ref _charBuf, null);
 			if (chBuf == null) {
 				chBuf = new char[256];
 			} else {
