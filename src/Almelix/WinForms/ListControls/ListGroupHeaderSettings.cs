@@ -110,6 +110,13 @@ namespace Almelix.WinForms.ListControls
       m_isSimple = copyFrom.m_isSimple;
       m_sf = copyFrom.m_sf;
       m_text = copyFrom.m_text;
+
+      // The cloned buttons report their changes to this copy.
+      HeaderButton.TransferChangedHandler(null, m_button1, new ResizeEdgeHandler(this.OnChangedEvent));
+      HeaderButton.TransferChangedHandler(null, m_button2, new ResizeEdgeHandler(this.OnChangedEvent));
+      HeaderButton.TransferChangedHandler(null, m_button3, new ResizeEdgeHandler(this.OnChangedEvent));
+      HeaderButton.TransferChangedHandler(null, m_button4, new ResizeEdgeHandler(this.OnChangedEvent));
+      ShowHideButton.MoveChangeHandler(null, m_showHideButton, new ResizeEdgeHandler(this.OnChangedEvent));
     }
     /// <summary>
     /// Keeps m_haveButtons in step with the five button fields. It is true while at least one of
