@@ -85,7 +85,8 @@ namespace Almelix.WinForms.ListControls
 				case ListElement.CustomRectangle2: return customRectangle2;
 				case ListElement.CustomRectangle3: return customRectangle3;
 				case ListElement.CustomRectangle4: return customRectangle4;
-				// Unknown elements and Content fall back to the full layout bounds.
+				case ListElement.Content: return contentRectangle;
+				// Unknown elements fall back to the full layout bounds.
 				default: return bounds;
 			}
 		}
