@@ -203,7 +203,7 @@ namespace App.WinForms.Internal
 			int[] bits = this.words;
 			// The word-skipping scan is used only when this holds; otherwise each position goes
 			// through the layout's offset map.
-			if (layout.GetMappedCount() >= first)
+			if (first >= layout.GetMappedCount())
 			{
 				while (first <= last)
 				{
@@ -211,7 +211,7 @@ namespace App.WinForms.Internal
 					{
 						break;
 					}
-					first = checked(first + 32);
+					first = checked(first + (32 - first % 32));
 				}
 				while (first <= last)
 				{
@@ -243,7 +243,7 @@ namespace App.WinForms.Internal
 				return -1;
 			}
 			int[] bits = this.words;
-			if (layout.GetMappedCount() >= first)
+			if (first >= layout.GetMappedCount())
 			{
 				while (last >= first)
 				{
@@ -251,7 +251,7 @@ namespace App.WinForms.Internal
 					{
 						break;
 					}
-					last = checked(last - 32);
+					last = checked(last - (last % 32 + 1));
 				}
 				while (last >= first)
 				{
@@ -1085,7 +1085,7 @@ namespace App.WinForms.Internal
 			this.words[index / 32] = this.words[index / 32] & ~(1 << index);
 		}
 		/// <summary>
-		/// Fills whole words with -1, which also sets bits past length in the last word.
+		/// Fills whole words with -1, then clears bits past length in the last word.
 		/// </summary>
 		private void SetAll(bool value)
 		{
@@ -1103,6 +1103,11 @@ namespace App.WinForms.Internal
 					for (int i = 0; i < wordCount; i++)
 					{
 						bits[i] = -1;
+					}
+					int tailBits = this.length % 32;
+					if (tailBits != 0)
+					{
+						bits[wordCount - 1] = bits[wordCount - 1] & ((1 << tailBits) - 1);
 					}
 					this.count = this.length;
 					return;
