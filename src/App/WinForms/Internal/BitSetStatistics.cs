@@ -352,6 +352,10 @@ namespace App.WinForms.Internal
 			}
 			if (firstRow == -1)
 			{
+				if (offsets == null)
+				{
+					map.Release();
+				}
 				return 0.0;
 			}
 			// The backward scan stops above the first match, so a single matching row leaves
@@ -371,6 +375,10 @@ namespace App.WinForms.Internal
 			}
 			if (lastRow == -1)
 			{
+				if (offsets == null)
+				{
+					map.Release();
+				}
 				return 0.0;
 			}
 			double spread = values.GetValue(lastRow);
