@@ -1037,7 +1037,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       result[0] = this.GetValue(order.GetOffset(0));
       int found = 1;
       int previous = 0;
-      for (int row = 0; row < this.length; row++)
+      for (int row = 0; row < this.length && found != maxCount; row++)
       {
          // A nonzero result means this row differs from the last distinct one.
          if (cursor.CountRows(order.GetOffset(row), order.GetOffset(previous)) != 0)
