@@ -204,7 +204,7 @@ namespace App.WinForms.Internal
             {
                 // Splits the screen point into low and high 16-bit words. Example: 0x00C80064
                 // gives (100, 200).
-                p = new Point(lParam & (int)ushort.MaxValue, lParam >> 16 & (int)ushort.MaxValue);
+                p = new Point(unchecked((short)(lParam & (int)ushort.MaxValue)), unchecked((short)(lParam >> 16 & (int)ushort.MaxValue)));
                 lht = ((ListRowManager)this.combo.GetOrCreateComboHelper()).HitTestAtPoint(p);
                 switch (lht.pt)
                 {
