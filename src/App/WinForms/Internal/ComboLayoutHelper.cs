@@ -3187,7 +3187,11 @@ namespace App.WinForms.Internal {
             }
 
             private void HandleCut(ref Message m) {
-                if (!combo.GetOrCreateComboHelper().TryDeleteSelection(ListUserAction.EditText, '\0', Keys.None)) {
+                ComboLayoutHelper helper = combo.GetOrCreateComboHelper();
+                if (helper.LimitToList && !helper.ReadOnly && this.SelectionLength > 0) {
+                    this.Copy();
+                }
+                if (!helper.TryDeleteSelection(ListUserAction.EditText, '\0', Keys.None)) {
                     base.WndProc(ref m);
                 }
             }
