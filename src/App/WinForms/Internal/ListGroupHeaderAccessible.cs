@@ -170,6 +170,9 @@ namespace App.WinForms.Internal
 				{
 					count = checked(count + 1);
 				}
+			}
+			if (settings != null)
+			{
 				ShowHideButton showHideButton = settings.ShowHideButton;
 				if (showHideButton != null && !showHideButton.SettingsOnly)
 				{
