@@ -327,6 +327,16 @@ namespace App.WinForms.Internal
             else
                rows.SetRangeSelected( first, last, rows.IsRowSelected( rows.CurrentRow2() ) );
          }
+         else if ( rows.SelectionMode == SelectionMode.MultiSimple || rows.SelectionMode == SelectionMode.MultiExtended )
+         {
+            // Without ExtendSelection, Add or Remove applies to this row alone.
+            AccessibleSelection  change = selection & ( AccessibleSelection.AddSelection | AccessibleSelection.RemoveSelection );
+
+            if ( change == AccessibleSelection.AddSelection )
+               rows.SetRangeSelected( rowIndex, rowIndex, true );
+            else if ( change == AccessibleSelection.RemoveSelection )
+               rows.SetRangeSelected( rowIndex, rowIndex, false );
+         }
       }
 
       //****************************************************************
