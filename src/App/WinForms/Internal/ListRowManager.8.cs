@@ -736,6 +736,19 @@ namespace App.WinForms.Internal
 				// The first tick comes after the initial delay. After that the interval drops to
 				// 50 ms, and the timer stops once the scroll reaches its limit.
 				case ListElement.ScrollArrow1:
+					if (scrollBar == this.GroupHeaderPainter && this.IsRightToLeft())
+					{
+						this.ScrollByEvent(scrollBar, ScrollEventType.SmallIncrement, 1);
+
+						// Delay slightly (about 1/2 a second) and then begin to scroll faster.
+						if (scrollBar.GetPosition() < scrollBar.MaxPosition)
+							this.RefreshTimer.Interval = 50;
+						else
+							this.RefreshTimer.Enabled = false;
+
+						return;
+					}
+
 					this.ScrollByEvent(scrollBar, ScrollEventType.SmallDecrement, 1);
 
 					// Delay slightly (about 1/2 a second) and then begin to scroll faster.
@@ -747,6 +760,19 @@ namespace App.WinForms.Internal
 					return;
 
 				case ListElement.ScrollArrow2:
+					if (scrollBar == this.GroupHeaderPainter && this.IsRightToLeft())
+					{
+						this.ScrollByEvent(scrollBar, ScrollEventType.SmallDecrement, 1);
+
+						// Delay slightly (about 1/2 a second) and then begin to scroll faster.
+						if (scrollBar.GetPosition() > 0)
+							this.RefreshTimer.Interval = 50;
+						else
+							this.RefreshTimer.Enabled = false;
+
+						return;
+					}
+
 					this.ScrollByEvent(scrollBar, ScrollEventType.SmallIncrement, 1);
 
 					// Delay slightly (about 1/2 a second) and then begin to scroll faster.
