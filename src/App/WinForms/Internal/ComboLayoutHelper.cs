@@ -928,7 +928,7 @@ namespace App.WinForms.Internal {
             else {
                 // Mouse requests carry screen coordinates in the low and high words. They are
                 // converted to client coordinates only after hit testing.
-                point = new Point(lParam & 65535, lParam >> 16 & 65535);
+                point = new Point(unchecked((short)(lParam & 65535)), unchecked((short)(lParam >> 16 & 65535)));
                 hitTest = this.HitTestAtPoint(point);
                 fromKeyboard = false;
                 switch (hitTest.pt) {
@@ -3163,7 +3163,7 @@ namespace App.WinForms.Internal {
                     hitTest = new ListHitTest(ListRegion.None);
                 }
                 else {
-                    point = new Point(lParam & 65535, lParam >> 16 & 65535);
+                    point = new Point(unchecked((short)(lParam & 65535)), unchecked((short)(lParam >> 16 & 65535)));
                     hitTest = combo.GetOrCreateComboHelper().HitTestAtPoint(point);
                     // A mouse menu request counts only over the text area. Elsewhere it is
                     // dropped.
