@@ -55,6 +55,11 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal("First 1", row.GetChild(1).Name);
 				list.AccessibilityProvider = new RowNames();
 				Assert.Equal("City 2", acc.GetChild(3).Name);
+
+				// Add alone selects just this row in a multi-select list.
+				list.SelectionMode = SelectionMode.MultiSimple;
+				acc.GetChild(2).Select(AccessibleSelection.AddSelection);
+				Assert.Equal(new[] { 1 }, list.GetSelectedRows());
 			}
 		}
 

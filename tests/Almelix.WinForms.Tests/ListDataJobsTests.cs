@@ -51,6 +51,7 @@ namespace Almelix.WinForms.Tests
 				// values: no city is left.
 				list.Columns[0].HeaderFilterBySelectionButton = new HeaderFilterBySelectionButton();
 				list.Columns[3].HeaderFilterButton = new HeaderFilterButton();
+				Assert.Equal(new object[] { false }, list.Columns[3].GetUniqueItems(1));
 				list.SelectedIndex = 2;
 				Application.DoEvents();
 				ListInput.Click(list, list.LayoutInfo.GetHeaderLayout(0).FilterBySelectionButtonRectangle);

@@ -47,6 +47,13 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetGroupHeaderVisibility(3));
 				Assert.Equal(Visibility.Hidden, list.LayoutInfo.GetColumnVisibility(3));
 				Assert.Equal(Visibility.Visible, list.LayoutInfo.GetColumnVisibility(2));
+
+				// A copy's own button shows the group again.
+				ListGroupHeaderSettings copy = facts.Clone();
+				list.Columns[1].GroupHeaderSettings = copy;
+				ListInput.Click(list, list.LayoutInfo.GetGroupHeaderLayout(2).ShowHideButtonRectangle);
+				Assert.False(copy.ShowHideButton.Hide);
+				Assert.Equal(Visibility.Visible, list.LayoutInfo.GetColumnVisibility(3));
 			}
 		}
 
