@@ -54,20 +54,14 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		// The same fields under the names the row manager, the combo and the accessibles use.
-		internal ListElement pq { get { return this.ElementKind; } }
-		internal ListRegion pt { get { return this.HitRegion; } }
 		internal ListRegion region { get { return this.HitRegion; } }
-		internal int pp { get { return this.MouseColumn; } }
 		internal int col { get { return this.MouseColumn; } }
 		internal int Column { get { return this.MouseColumn; } }
 		internal int ColumnIndex { get { return this.MouseColumn; } }
-		internal int b { get { return this.MouseRowIndex; } }
 		internal int index { get { return this.MouseRowIndex; } }
 		internal int Row { get { return this.MouseRowIndex; } }
 		internal int RowIndex { get { return this.MouseRowIndex; } }
-		internal Rectangle pr { get { return this.ElementBounds; } }
 		internal Rectangle Bounds { get { return this.ElementBounds; } }
-		internal Rectangle ps { get { return this.ElementRectangle; } }
 
 		/// <summary>
 		/// No extra hit information is recorded, so a hit never carries extra flags.
@@ -127,11 +121,6 @@ namespace Almelix.WinForms.ListControls
 			get {
 				return this.HitRegion;
 			}
-		}
-
-		internal bool a ()
-		{
-			return this.IsRowOrScrollbarRegion ();
 		}
 
 		internal bool IsValid ()

@@ -206,7 +206,7 @@ namespace App.WinForms.Internal
                 // gives (100, 200).
                 p = new Point(unchecked((short)(lParam & (int)ushort.MaxValue)), unchecked((short)(lParam >> 16 & (int)ushort.MaxValue)));
                 lht = ((ListRowManager)this.combo.GetOrCreateComboHelper()).HitTestAtPoint(p);
-                switch (lht.pt)
+                switch (lht.Region)
                 {
                     case ListRegion.GroupHeaderRow:
                     case ListRegion.HeaderRow:

@@ -731,10 +731,10 @@ namespace App.WinForms.Internal {
             // The pressed element is recorded before dispatch. Painting and the repeat timer read
             // it from CurrentHitTest.
             this.UpdateHotTracking(SortOrder.Second);
-            if (CurrentHitTest.pt == ListRegion.Combo) {
+            if (CurrentHitTest.Region == ListRegion.Combo) {
                 bool repeat = false;
                 int interval = 0;
-                switch (CurrentHitTest.pq) {
+                switch (CurrentHitTest.Element) {
                     case ListElement.DropDownButton:
                         this.ToggleDropDown();
                         break;
@@ -765,7 +765,7 @@ namespace App.WinForms.Internal {
                     return;
                 }
             }
-            else if (CurrentHitTest.a()) {
+            else if (CurrentHitTest.IsValid()) {
                 this.HandleMousePressRegion(e);
             }
         }
@@ -931,7 +931,7 @@ namespace App.WinForms.Internal {
                 point = new Point(unchecked((short)(lParam & 65535)), unchecked((short)(lParam >> 16 & 65535)));
                 hitTest = this.HitTestAtPoint(point);
                 fromKeyboard = false;
-                switch (hitTest.pt) {
+                switch (hitTest.Region) {
                     case ListRegion.GroupHeaderRow:
                     case ListRegion.HeaderRow:
                     case ListRegion.HScroll:
@@ -942,7 +942,7 @@ namespace App.WinForms.Internal {
                     // In the combo area only the edit text shows a menu, and it uses the edit
                     // state's menus. Other combo parts and other regions show none.
                     case ListRegion.Combo:
-                        if (hitTest.pq != ListElement.EditText) {
+                        if (hitTest.Element != ListElement.EditText) {
                             return;
                         }
                         IEditState editState = this.EditState;
@@ -1026,10 +1026,10 @@ namespace App.WinForms.Internal {
             bounds = editImageBounds;
             if (bounds.Width > 0 && clip.IntersectsWith(bounds)) {
                 if (!designMode && state != ElementState.Disabled) {
-                    if (hot.pq == ListElement.EditImage && hot == CurrentHitTest) {
+                    if (hot.Element == ListElement.EditImage && hot == CurrentHitTest) {
                         state = ElementState.Pressed;
                     }
-                    else if (hot.pq == ListElement.EditImage) {
+                    else if (hot.Element == ListElement.EditImage) {
                         state = ElementState.Hot;
                     }
                     else {
@@ -1057,10 +1057,10 @@ namespace App.WinForms.Internal {
                         if (paintManager.elementStateValue == ElementState.Disabled) {
                             state = ElementState.Disabled;
                         }
-                        else if ((hot.pq == ListElement.EditContent || hot.pq == ListElement.EditText) && hot == CurrentHitTest) {
+                        else if ((hot.Element == ListElement.EditContent || hot.Element == ListElement.EditText) && hot == CurrentHitTest) {
                             state = ElementState.Pressed;
                         }
-                        else if (hot.pq == ListElement.EditContent || hot.pq == ListElement.EditText) {
+                        else if (hot.Element == ListElement.EditContent || hot.Element == ListElement.EditText) {
                             state = ElementState.Hot;
                         }
                         else {
@@ -1131,19 +1131,19 @@ namespace App.WinForms.Internal {
                     if (clip.IntersectsWith(bounds) || clip.IntersectsWith(downButtonBounds)) {
                         ElementState downState = ElementState.Normal;
                         if (!designMode && state != ElementState.Disabled) {
-                            if (hot.pq == ListElement.UpButton && hot == CurrentHitTest) {
+                            if (hot.Element == ListElement.UpButton && hot == CurrentHitTest) {
                                 upState = ElementState.Pressed;
                             }
-                            else if (hot.pq == ListElement.UpButton) {
+                            else if (hot.Element == ListElement.UpButton) {
                                 upState = ElementState.Hot;
                             }
                             else {
                                 upState = ElementState.Normal;
                             }
-                            if (hot.pq == ListElement.DownButton && hot == CurrentHitTest) {
+                            if (hot.Element == ListElement.DownButton && hot == CurrentHitTest) {
                                 downState = ElementState.Pressed;
                             }
-                            else if (hot.pq == ListElement.DownButton) {
+                            else if (hot.Element == ListElement.DownButton) {
                                 downState = ElementState.Hot;
                             }
                             else {
@@ -1156,10 +1156,10 @@ namespace App.WinForms.Internal {
                 }
                 else if (clip.IntersectsWith(bounds)) {
                     if (!designMode && state != ElementState.Disabled) {
-                        if (hot.pq == ListElement.DropDownButton && hot == CurrentHitTest) {
+                        if (hot.Element == ListElement.DropDownButton && hot == CurrentHitTest) {
                             upState = ElementState.Pressed;
                         }
-                        else if (hot.pq == ListElement.DropDownButton) {
+                        else if (hot.Element == ListElement.DropDownButton) {
                             upState = ElementState.Hot;
                         }
                         else {
@@ -1737,7 +1737,7 @@ namespace App.WinForms.Internal {
         protected override void OnScrollTimerTick(object sender, EventArgs e) {
             bool repeat = false;
             int interval = -1;
-            switch (CurrentHitTest.pq) {
+            switch (CurrentHitTest.Element) {
                 case ListElement.DownButton:
                     this.PressDownButton(ref repeat, ref interval);
                     return;
@@ -1879,14 +1879,14 @@ namespace App.WinForms.Internal {
         protected override void SetTooltip(string text) {
             ComboDropDown dropDown = this.DropDown;
             if (dropDown == null) {
-                if (HitTest.pq == ListElement.EditText && editBox != null) {
+                if (HitTest.Element == ListElement.EditText && editBox != null) {
                     owner.SetToolTipText(editBox, text);
                     return;
                 }
                 owner.SetToolTipText(owner, text);
                 return;
             }
-            switch (HitTest.pt) {
+            switch (HitTest.Region) {
                 case ListRegion.None:
                 case ListRegion.ComboBorder:
                     dropDown.SetTooltipText(dropDown, null);
@@ -1894,7 +1894,7 @@ namespace App.WinForms.Internal {
                     return;
                 case ListRegion.Combo:
                     dropDown.SetTooltipText(dropDown, null);
-                    if (HitTest.pq == ListElement.EditText && editBox != null) {
+                    if (HitTest.Element == ListElement.EditText && editBox != null) {
                         owner.SetToolTipText(editBox, text);
                         return;
                     }
@@ -1950,15 +1950,15 @@ namespace App.WinForms.Internal {
             // Hovering a list row in the drop-down, with no element pressed, makes that row
             // pending. If the previous hot row was the pending one, only the two rows are
             // repainted. Otherwise the whole list is.
-            if (order == SortOrder.None && dropDownStyle != ComboBoxStyle.Simple && CurrentHitTest.pq == ListElement.None && current.pt == ListRegion.ListRows && pendingIndex != current.b) {
-                if (previous.pt == ListRegion.ListRows && previous.b == pendingIndex) {
+            if (order == SortOrder.None && dropDownStyle != ComboBoxStyle.Simple && CurrentHitTest.Element == ListElement.None && current.Region == ListRegion.ListRows && pendingIndex != current.MouseRow) {
+                if (previous.Region == ListRegion.ListRows && previous.MouseRow == pendingIndex) {
                     oldRow = true;
                     newRow = true;
                 }
                 else {
                     order = SortOrder.Third;
                 }
-                pendingIndex = current.b;
+                pendingIndex = current.MouseRow;
             }
             if (previous != current) {
                 HitTest = current;
@@ -1979,7 +1979,7 @@ namespace App.WinForms.Internal {
                 CurrentHitTest = current;
                 order = SortOrder.Third;
             }
-            else if (CurrentHitTest.pt != ListRegion.None && Control.MouseButtons != MouseButtons.Left) {
+            else if (CurrentHitTest.Region != ListRegion.None && Control.MouseButtons != MouseButtons.Left) {
                 stateFlags &= -2;
                 if (RefreshTimer != null && RefreshTimer.Enabled) {
                     RefreshTimer.Enabled = false;
@@ -1989,10 +1989,10 @@ namespace App.WinForms.Internal {
                 CurrentHitTest = new ListHitTest(ListRegion.None);
                 order = SortOrder.Third;
             }
-            if (CurrentHitTest.pq == ListElement.HSizeGrip || current.pq == ListElement.HSizeGrip && CurrentHitTest.pt == ListRegion.None) {
+            if (CurrentHitTest.Element == ListElement.HSizeGrip || current.Element == ListElement.HSizeGrip && CurrentHitTest.Region == ListRegion.None) {
                 Cursor.Current = Cursors.SizeWE;
             }
-            else if (CurrentHitTest.pq == ListElement.VSizeGrip || current.pq == ListElement.VSizeGrip && CurrentHitTest.pt == ListRegion.None) {
+            else if (CurrentHitTest.Element == ListElement.VSizeGrip || current.Element == ListElement.VSizeGrip && CurrentHitTest.Region == ListRegion.None) {
                 Cursor.Current = Cursors.SizeNS;
             }
             if ((stateFlags & 512) != 0) {
@@ -2024,51 +2024,51 @@ namespace App.WinForms.Internal {
             else if (order == SortOrder.Fourth) {
                 Rectangle oldBounds;
                 if (oldRow) {
-                    oldBounds = this.GetRowBounds(previous.b);
+                    oldBounds = this.GetRowBounds(previous.MouseRow);
                 }
                 else if (oldNone) {
                     oldBounds = Rectangle.Empty;
                 }
                 else if (oldItem) {
-                    oldBounds = this.GetItemLayout(previous.pp, previous.b).Bounds;
+                    oldBounds = this.GetItemLayout(previous.MouseCol, previous.MouseRow).Bounds;
                 }
                 else {
-                    oldBounds = previous.pr;
+                    oldBounds = previous.ElementBounds;
                 }
                 Rectangle newBounds;
                 if (newRow) {
-                    if (oldRow && current.b == previous.b) {
+                    if (oldRow && current.MouseRow == previous.MouseRow) {
                         newBounds = oldBounds;
                     }
                     else {
-                        newBounds = this.GetRowBounds(current.b);
+                        newBounds = this.GetRowBounds(current.MouseRow);
                     }
                 }
                 else if (newNone) {
                     newBounds = Rectangle.Empty;
                 }
                 else if (newItem) {
-                    if (oldItem && current.pp == previous.pp && current.b == previous.b) {
+                    if (oldItem && current.MouseCol == previous.MouseCol && current.MouseRow == previous.MouseRow) {
                         newBounds = oldBounds;
                     }
                     else {
-                        newBounds = this.GetItemLayout(current.pp, current.b).Bounds;
+                        newBounds = this.GetItemLayout(current.MouseCol, current.MouseRow).Bounds;
                     }
                 }
                 else {
-                    newBounds = current.pr;
+                    newBounds = current.ElementBounds;
                 }
                 bool oldInList = true;
                 bool newInList = true;
                 if (dropDownStyle != ComboBoxStyle.Simple) {
-                    switch (previous.pt) {
+                    switch (previous.Region) {
                         case ListRegion.Combo:
                         case ListRegion.ComboBorder:
                         case ListRegion.ComboUnused:
                             oldInList = false;
                             break;
                     }
-                    switch (current.pt) {
+                    switch (current.Region) {
                         case ListRegion.Combo:
                         case ListRegion.ComboBorder:
                         case ListRegion.ComboUnused:
@@ -3167,7 +3167,7 @@ namespace App.WinForms.Internal {
                     hitTest = combo.GetOrCreateComboHelper().HitTestAtPoint(point);
                     // A mouse menu request counts only over the text area. Elsewhere it is
                     // dropped.
-                    if (hitTest.pt != ListRegion.Combo || hitTest.pq != ListElement.EditText) {
+                    if (hitTest.Region != ListRegion.Combo || hitTest.Element != ListElement.EditText) {
                         return;
                     }
                     fromKeyboard = false;

@@ -608,20 +608,20 @@ ListColumn @if;
 ShowHideButton @in;
 SortState @is;
 
-	switch(this.HitTest.pt)
+	switch(this.HitTest.Region)
 	{
 		case ListRegion.GroupHeaderRow:
 			// Without group column indexes, group header settings come from column 0.
 			if(this.GroupColumnIndexes==null)
 				ia=ht.ng[0].GroupHeaderSettings;
 			else
-				ia=ht.ng[this.GroupColumnIndexes[this.HitTest.pp]].GroupHeaderSettings;
+				ia=ht.ng[this.GroupColumnIndexes[this.HitTest.MouseCol]].GroupHeaderSettings;
 
 			if(ia==null)
 				return null;
 
 ListElement @or;
-			@or=this.HitTest.pq;
+			@or=this.HitTest.Element;
 
 			switch(@or)
 			{
@@ -650,9 +650,9 @@ ListElement @or;
 
 
 		case ListRegion.HeaderRow:
-			@if=ht.ng[this.HitTest.pp];
+			@if=ht.ng[this.HitTest.MouseCol];
 
-			switch(this.HitTest.pq)
+			switch(this.HitTest.Element)
 			{
 				case ListElement.Analysis:
 					break;
@@ -699,8 +699,8 @@ ListElement @or;
 			break;
 
 		case ListRegion.ListRows:
-			if(this.HitTest.pq==ListElement.CellButton)
-				return ht.ng[this.HitTest.pp].CellButton.TooltipText;
+			if(this.HitTest.Element==ListElement.CellButton)
+				return ht.ng[this.HitTest.MouseCol].CellButton.TooltipText;
 
 			break;
 	}

@@ -19,7 +19,7 @@ namespace App.WinForms.Internal
 		protected void DispatchHitTest(ListHitTest hitTest)
 		{
 
-			switch (hitTest.pt)
+			switch (hitTest.Region)
 			{
 				case ListRegion.GroupHeaderRow:
 					HandleGroupHeaderClick(hitTest);
@@ -38,7 +38,7 @@ namespace App.WinForms.Internal
 
 		private void HandleGroupHeaderClick(ListHitTest hitTest)
 		{
-			int col = hitTest.pp;
+			int col = hitTest.MouseCol;
 			ListColumn column = Columns2.ng[col];
 			ListGroupHeaderSettings gloptions = column.GroupHeaderSettings;
 			if (gloptions == null)
@@ -47,7 +47,7 @@ namespace App.WinForms.Internal
 			}
 			HeaderButton button;
 
-			switch (hitTest.pq)
+			switch (hitTest.Element)
 			{
 				case ListElement.HeaderButton1:
 					button = gloptions.Button1;
@@ -55,7 +55,7 @@ namespace App.WinForms.Internal
 					{
 						if (button.state != HeaderButtonState.Disabled)
 						{
-							RaiseHeaderButtonClick(col, hitTest.ps, HeaderButtonId.GroupHeader1);
+							RaiseHeaderButtonClick(col, hitTest.ElementRectangle, HeaderButtonId.GroupHeader1);
 						}
 					}
 					break;
@@ -66,7 +66,7 @@ namespace App.WinForms.Internal
 					{
 						if (button.state != HeaderButtonState.Disabled)
 						{
-							RaiseHeaderButtonClick(col, hitTest.ps, HeaderButtonId.GroupHeader2);
+							RaiseHeaderButtonClick(col, hitTest.ElementRectangle, HeaderButtonId.GroupHeader2);
 						}
 					}
 					break;
@@ -77,7 +77,7 @@ namespace App.WinForms.Internal
 					{
 						if (button.state != HeaderButtonState.Disabled)
 						{
-							RaiseHeaderButtonClick(col, hitTest.ps, HeaderButtonId.GroupHeader3);
+							RaiseHeaderButtonClick(col, hitTest.ElementRectangle, HeaderButtonId.GroupHeader3);
 						}
 					}
 					break;
@@ -88,7 +88,7 @@ namespace App.WinForms.Internal
 					{
 						if (button.state != HeaderButtonState.Disabled)
 						{
-							RaiseHeaderButtonClick(col, hitTest.ps, HeaderButtonId.GroupHeader4);
+							RaiseHeaderButtonClick(col, hitTest.ElementRectangle, HeaderButtonId.GroupHeader4);
 						}
 					}
 					break;
@@ -106,11 +106,11 @@ namespace App.WinForms.Internal
 
 		private void HandleHeaderClick(ListHitTest hitTest)
 		{
-			int col = hitTest.pp;
+			int col = hitTest.MouseCol;
 			ListColumn column = Columns2.ng[col];
 			HeaderButton button;
 
-			switch (hitTest.pq)
+			switch (hitTest.Element)
 			{
 
 				case ListElement.None:
@@ -130,7 +130,7 @@ namespace App.WinForms.Internal
 					{
 						if (column.HeaderFilterBySelectionButton != null)
 						{
-							RaiseFilterBySelectionClick(column, hitTest.ps);
+							RaiseFilterBySelectionClick(column, hitTest.ElementRectangle);
 						}
 					}
 					break;
@@ -151,7 +151,7 @@ namespace App.WinForms.Internal
 					{
 						if (button.state != HeaderButtonState.Disabled)
 						{
-							RaiseHeaderButtonClick(col, hitTest.ps, HeaderButtonId.Header1);
+							RaiseHeaderButtonClick(col, hitTest.ElementRectangle, HeaderButtonId.Header1);
 						}
 					}
 					break;
@@ -162,7 +162,7 @@ namespace App.WinForms.Internal
 					{
 						if (button.state != HeaderButtonState.Disabled)
 						{
-							RaiseHeaderButtonClick(col, hitTest.ps, HeaderButtonId.Header2);
+							RaiseHeaderButtonClick(col, hitTest.ElementRectangle, HeaderButtonId.Header2);
 						}
 					}
 					break;
@@ -180,7 +180,7 @@ namespace App.WinForms.Internal
 					{
 						if (column.HeaderFilterButton != null)
 						{
-							ToggleColumnFilter(column, hitTest.ps);
+							ToggleColumnFilter(column, hitTest.ElementRectangle);
 						}
 					}
 					break;
@@ -225,10 +225,10 @@ namespace App.WinForms.Internal
 				{
 					if (p.Y < rect.Bottom)
 					{
-						col = Columns2.ng[CurrentHitTest.pp];
+						col = Columns2.ng[CurrentHitTest.MouseCol];
 						rightToLeft = IsRightToLeft();
-						left = CurrentHitTest.pr.X;
-						right = CurrentHitTest.pr.Right - 1;
+						left = CurrentHitTest.ElementBounds.X;
+						right = CurrentHitTest.ElementBounds.Right - 1;
 						// In right-to-left layout the column grows to the left, so the new edge is
 						// measured from the right border. For example, with left = 100, width 80
 						// and a drag of +20, the edge moves to 200 and the width becomes 100.
@@ -298,13 +298,13 @@ namespace App.WinForms.Internal
 				{
 					if (p.X < rect.Right)
 					{
-						index = this.CurrentHitTest.b;
+						index = this.CurrentHitTest.MouseRow;
 						int rowHeight = this.GetRowHeight(index);
-						int top = this.CurrentHitTest.pr.Y;
+						int top = this.CurrentHitTest.ElementBounds.Y;
 						int span = this.SelectedCount;
 						if (span > 1)
 						{
-							span = this.RowSpans[this.CurrentHitTest.pp];
+							span = this.RowSpans[this.CurrentHitTest.MouseCol];
 						}
 						// The drag delta is added to the full height of the spanned rows and then
 						// divided back by the span. For example, a height of 20 with span 2 and a
@@ -345,15 +345,15 @@ namespace App.WinForms.Internal
 		private void HandleCellClick(ListHitTest hitTest)
 		{
 
-			switch (hitTest.pq)
+			switch (hitTest.Element)
 			{
 
 				case ListElement.CellButton:
-					RaiseCellButtonClick(hitTest.pp, hitTest.b, hitTest.ps);
+					RaiseCellButtonClick(hitTest.MouseCol, hitTest.MouseRow, hitTest.ElementRectangle);
 					break;
 
 				case ListElement.CheckedListCheckBox:
-					SetRowCheckState(hitTest.b, ListUserAction.Mouse, '\0', Keys.None);
+					SetRowCheckState(hitTest.MouseRow, ListUserAction.Mouse, '\0', Keys.None);
 					break;
 			}
 		}
@@ -442,7 +442,7 @@ namespace App.WinForms.Internal
 
 				// Only these regions may show the context menu; a right click anywhere else does
 				// nothing.
-				switch (hitTest.pt)
+				switch (hitTest.Region)
 				{
 					case ListRegion.GroupHeaderRow:
 					case ListRegion.HeaderRow:
@@ -1210,13 +1210,13 @@ namespace App.WinForms.Internal
 			else
 			{
 				// Pressed takes priority over Hot, and a disabled control overrides both.
-				if (this.CurrentHitTest.pt != 0)
+				if (this.CurrentHitTest.Region != 0)
 				{
 					state = ElementState.Pressed;
 				}
 				else
 				{
-					if (this.HitTest.pt != 0)
+					if (this.HitTest.Region != 0)
 					{
 						state = ElementState.Hot;
 					}
@@ -1339,14 +1339,14 @@ namespace App.WinForms.Internal
 						}
 						// After the header repaints, a size-grip drag marker still being shown is
 						// drawn again and its stored position is removed.
-						if (this.CurrentHitTest.pq == ListElement.HSizeGrip)
+						if (this.CurrentHitTest.Element == ListElement.HSizeGrip)
 						{
 							this.Properties.Remove(ComponentKey.ColumnResizeMarker);
 							this.PaintColumnMarker(graphics, -1);
 						}
 						else
 						{
-							if (this.CurrentHitTest.pq == ListElement.VSizeGrip)
+							if (this.CurrentHitTest.Element == ListElement.VSizeGrip)
 							{
 								this.Properties.Remove(ComponentKey.RowResizeMarker);
 								this.PaintRowMarker(graphics, -1);
