@@ -575,8 +575,8 @@ namespace Almelix.WinForms.ListControls
 		[DefaultValue(false)]
 		public bool ColumnHeaders
 		{
-			get { return rowManager.IsRedrawSuspended(); }
-			set { rowManager.SetRedrawSuspended(value); }
+			get { return rowManager.GetColumnHeaders(); }
+			set { rowManager.SetColumnHeaders(value); }
 		}
 
 		/// <summary>
@@ -589,8 +589,8 @@ namespace Almelix.WinForms.ListControls
 		[DefaultValue(28)]
 		public int HeaderHeight
 		{
-			get { return rowManager.GetItemPadding(); }
-			set { rowManager.SetItemPadding(value); }
+			get { return rowManager.GetHeaderHeight(); }
+			set { rowManager.SetHeaderHeight(value); }
 		}
 
 		/// <summary>
@@ -603,8 +603,8 @@ namespace Almelix.WinForms.ListControls
 		[DefaultValue(-1)]
 		public int PreferredRowHeight
 		{
-			get { return rowManager.GetScrollOffset(); }
-			set { rowManager.SetScrollOffset(value); }
+			get { return rowManager.GetPreferredRowHeight(); }
+			set { rowManager.SetPreferredRowHeight(value); }
 		}
 
 		/// <summary>
@@ -729,8 +729,8 @@ namespace Almelix.WinForms.ListControls
 		[DefaultValue(0)]
 		public int GroupHeaderHeight
 		{
-			get { return rowManager.GetIndentLevel(); }
-			set { rowManager.SetIndentLevel(value); }
+			get { return rowManager.GetGroupHeaderHeight(); }
+			set { rowManager.SetGroupHeaderHeight(value); }
 		}
 
 		/// <summary>
@@ -800,8 +800,8 @@ namespace Almelix.WinForms.ListControls
 		[ResourceDescription(ResourceKeys.ColumnSetRows)]
 		public int ColumnSetRows
 		{
-			get { return rowManager.GetColumnSetWidthRatio(); }
-			set { rowManager.SetColumnSetWidthRatio(value); }
+			get { return rowManager.GetColumnSetRows(); }
+			set { rowManager.SetColumnSetRows(value); }
 		}
 
 		/// <summary>
@@ -814,8 +814,8 @@ namespace Almelix.WinForms.ListControls
 		[DefaultValue(75)]
 		public int PreferredColumnWidth
 		{
-			get { return rowManager.GetHeaderHeight(); }
-			set { rowManager.SetHeaderHeight(value); }
+			get { return rowManager.GetPreferredColumnWidth(); }
+			set { rowManager.SetPreferredColumnWidth(value); }
 		}
 
 		/// <summary>

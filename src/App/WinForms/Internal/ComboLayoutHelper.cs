@@ -1110,7 +1110,7 @@ namespace App.WinForms.Internal {
                     if (!paintManager.useCompatibleTextRenderingValue) {
                         textBounds.Inflate(-2, 0);
                     }
-                    DrawComboEditEventArgs drawArgs = new DrawComboEditEventArgs(paintManager, graphics, textStyle, bounds, textBounds, cueVisible, this.GetIndentLevel(), highlighted, backColor, state, text, indicator, matchLength);
+                    DrawComboEditEventArgs drawArgs = new DrawComboEditEventArgs(paintManager, graphics, textStyle, bounds, textBounds, cueVisible, this.GetGroupHeaderHeight(), highlighted, backColor, state, text, indicator, matchLength);
                     if (this.OwnerDraw) {
                         owner.OnDrawComboEdit(drawArgs);
                         if (!drawArgs.Handled) {

@@ -26,10 +26,11 @@ namespace App.WinForms.Internal
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
 
 			ListRowManager ht = base.RowManager;
-			// Bounds are only given for a bound row with a nonzero indent level. At least one
+			// Bounds are only given for a bound row with the column headers shown and a nonzero
+			// group header height. At least one
 			// column and a hosting control are also needed. Otherwise the row is treated as
 			// off-screen.
-			if (ht.BoundRow() && ht.IsRedrawSuspended() && ht.GetIndentLevel() != 0)
+			if (ht.BoundRow() && ht.GetColumnHeaders() && ht.GetGroupHeaderHeight() != 0)
 			{
 				Control ia;
 				if ((ia = ht.GetHostControl()) != null && ht.Columns.GetCount() > 0)

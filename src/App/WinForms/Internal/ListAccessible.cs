@@ -121,15 +121,15 @@ namespace App.WinForms.Internal
 			// leaving only the two scroll bars.
 			if (columns.VisibleColumnCount() > 0)
 			{
-				if (rows.IsRedrawSuspended())
+				if (rows.GetColumnHeaders())
 				{
 					// This condition must match GetElement and GetPreviousChild exactly, or child
 					// ids will point at the wrong elements.
-					if (columns.GroupColumnCount() > 0 && rows.GetIndentLevel() != 0)
+					if (columns.GroupColumnCount() > 0 && rows.GetGroupHeaderHeight() != 0)
 					{
 						count = checked(count + 1);
 					}
-					if (rows.GetItemPadding() != 0)
+					if (rows.GetHeaderHeight() != 0)
 					{
 						count = checked(count + 1);
 					}
@@ -392,9 +392,9 @@ namespace App.WinForms.Internal
 			Almelix.WinForms.ListControls.ListColumnCollection columns = rows.Columns;
 			if (columns.VisibleColumnCount() > 0)
 			{
-				if (rows.IsRedrawSuspended())
+				if (rows.GetColumnHeaders())
 				{
-					if (columns.GroupColumnCount() > 0 && rows.GetIndentLevel() != 0)
+					if (columns.GroupColumnCount() > 0 && rows.GetGroupHeaderHeight() != 0)
 					{
 						if (childId == 0)
 						{
@@ -402,7 +402,7 @@ namespace App.WinForms.Internal
 						}
 						childId = checked(childId - 1);
 					}
-					if (rows.GetItemPadding() != 0)
+					if (rows.GetHeaderHeight() != 0)
 					{
 						if (childId == 0)
 						{
@@ -465,7 +465,7 @@ namespace App.WinForms.Internal
 			ListRowManager rows = this.Rows;
 			if (rows.Columns.VisibleColumnCount() > 0)
 			{
-				if ((int)part < 1 && rows.IsRedrawSuspended() && rows.GetItemPadding() != 0)
+				if ((int)part < 1 && rows.GetColumnHeaders() && rows.GetHeaderHeight() != 0)
 				{
 					return this.HeaderAccessible;
 				}
@@ -535,11 +535,11 @@ namespace App.WinForms.Internal
 					return rows.GetCachedItem(this, row);
 				}
 			}
-			if ((int)part > 1 && rows.IsRedrawSuspended() && rows.GetItemPadding() != 0)
+			if ((int)part > 1 && rows.GetColumnHeaders() && rows.GetHeaderHeight() != 0)
 			{
 				return this.HeaderAccessible;
 			}
-			if ((int)part > 0 && columns.GroupColumnCount() > 0 && rows.IsRedrawSuspended() && rows.GetIndentLevel() != 0)
+			if ((int)part > 0 && columns.GroupColumnCount() > 0 && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
 			{
 				return this.GroupHeaderAccessible;
 			}

@@ -67,10 +67,10 @@ namespace App.WinForms.Internal
 		{
 			ListRowManager rowManager = ((ListAccessibleBase) owner).RowManager;
 
-			// Bounds are only computed when a row is bound, redraw is suspended and item padding
-			// is non-zero; in every other state the header reports an empty rectangle.
-			if (rowManager.BoundRow() && rowManager.IsRedrawSuspended() &&
-				rowManager.GetItemPadding() != 0)
+			// Bounds are only computed when a row is bound, the column headers are shown and the
+			// header height is non-zero; in every other state the header reports an empty rectangle.
+			if (rowManager.BoundRow() && rowManager.GetColumnHeaders() &&
+				rowManager.GetHeaderHeight() != 0)
 			{
 				Control control = rowManager.GetHostControl();
 
@@ -210,7 +210,7 @@ namespace App.WinForms.Internal
 			// If any precondition for layout fails the header is reported invisible, matching
 			// GetLocation returning an empty rectangle in the same cases.
 			if (rowManager.BoundRow() && rowManager.GetHostControl() != null && rowManager.Columns.Count > 0 &&
-				rowManager.IsRedrawSuspended() && rowManager.GetItemPadding() != 0)
+				rowManager.GetColumnHeaders() && rowManager.GetHeaderHeight() != 0)
 			{
 				switch (rowManager.GetCellVisibility(column.Index))
 				{

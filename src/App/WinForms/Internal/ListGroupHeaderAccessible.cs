@@ -85,7 +85,7 @@ namespace App.WinForms.Internal
 		internal override Rectangle GetLocation(int childId, AccessibleElement element, int index)
 		{
 			ListRowManager rows = this.List.RowManager;
-			if (rows.BoundRow() && rows.IsRedrawSuspended() && rows.GetIndentLevel() != 0)
+			if (rows.BoundRow() && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
 			{
 				Control control = rows.GetHostControl();
 				if (control != null && rows.Columns.VisibleCount > 0 && rows.GetColumnVisibility(this.ListColumn.Index) == Visibility.Visible)
@@ -255,7 +255,7 @@ namespace App.WinForms.Internal
 			AccessibleStates states = AccessibleStates.None;
 			// Outside this row state the whole header reports Invisible, matching GetLocation, which
 			// then returns empty.
-			if (rows.BoundRow() && rows.GetHostControl() != null && rows.Columns.VisibleCount > 0 && rows.IsRedrawSuspended() && rows.GetIndentLevel() != 0)
+			if (rows.BoundRow() && rows.GetHostControl() != null && rows.Columns.VisibleCount > 0 && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
 			{
 				switch (rows.GetColumnVisibility(this.ListColumn.Index))
 				{

@@ -60,10 +60,10 @@ namespace App.WinForms.Internal
 
          ListRowManager  rows = RowManager;
 
-         // The header has a location only when the control is shown, redraw is suspended and item
-         // padding is not zero; in every other case it reports an empty rectangle, which GetState
+         // The header has a location only when the control is shown, the column headers are shown
+         // and the header height is not zero; in every other case it reports an empty rectangle, which GetState
          // reads as invisible.
-         if ( rows.BoundRow() && rows.IsRedrawSuspended() && rows.GetItemPadding() != 0 )
+         if ( rows.BoundRow() && rows.GetColumnHeaders() && rows.GetHeaderHeight() != 0 )
          {
             // Get the hosting control.
 

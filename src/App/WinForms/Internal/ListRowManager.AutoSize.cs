@@ -77,44 +77,44 @@ namespace App.WinForms.Internal
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal bool IsRedrawSuspended()
+		internal bool GetColumnHeaders()
 		{
 			return ((Flags & 16) != 0);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetRedrawSuspended( bool value )
+		internal void SetColumnHeaders( bool value )
 		{
-			if ( this.IsRedrawSuspended() != value )
+			if ( this.GetColumnHeaders() != value )
 			{
 				if ( value )
 					Flags |= 16;
 				else 
 					Flags &= ~16;
 
-				// The suspended flag affects layout only when item padding or indent is non-zero,
-				// so layout is requested only in that case.
-				if ( this.GetItemPadding() != 0 || this.GetIndentLevel() != 0 )
+				// Showing the headers affects layout only when the header or group header height is
+				// non-zero, so layout is requested only in that case.
+				if ( this.GetHeaderHeight() != 0 || this.GetGroupHeaderHeight() != 0 )
 					owner.UpdateMetrics();
 			}
 		}
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal int GetColumnSetWidthRatio()
+		internal int GetColumnSetRows()
 		{
-			return SelectedCount;
+			return ColumnSetRows;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetColumnSetWidthRatio( int value )
+		internal void SetColumnSetRows( int value )
 		{
 			// The value is validated only when it differs from the stored one. Layout is requested
 			// only when columns exist.
-			if ( SelectedCount != value )
+			if ( ColumnSetRows != value )
 			{
 				ArgumentGuard.CheckPositive( value, "value" );
-				SelectedCount = value;
+				ColumnSetRows = value;
 
 				if ( Columns2.count > 0 )
 					owner.UpdateMetrics();
@@ -132,20 +132,20 @@ namespace App.WinForms.Internal
 		internal void SetColumnSetWidth( Almelix.WinForms.Drawing.ColumnSetWidth value )
 		{
 			// SetEnum returns true only when the value changed. Layout is requested only when it
-			// changed, SelectedCount is greater than 1 and columns exist.
-			if ( Properties.SetEnum( ComponentKey.ColumnSetWidth, value, 1 ) && SelectedCount > 1 && Columns2.count > 0 )
+			// changed, ColumnSetRows is greater than 1 and columns exist.
+			if ( Properties.SetEnum( ComponentKey.ColumnSetWidth, value, 1 ) && ColumnSetRows > 1 && Columns2.count > 0 )
 				owner.UpdateMetrics();
 		}
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal int GetHeaderHeight()
+		internal int GetPreferredColumnWidth()
 		{
 			return Properties.GetInt( ComponentKey.HeaderHeight, 75 );
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetHeaderHeight( int value )
+		internal void SetPreferredColumnWidth( int value )
 		{
 			if ( value < 0 )
 				throw new System.ArgumentOutOfRangeException( "value", value, ImageResources.GetString( ResourceKeys.ArgGreaterThanOrEqual0Msg ) );
@@ -156,13 +156,13 @@ namespace App.WinForms.Internal
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal int GetScrollOffset()
+		internal int GetPreferredRowHeight()
 		{
 			return Properties.GetInt( ComponentKey.ScrollOffset, -1 );
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetScrollOffset( int value )
+		internal void SetPreferredRowHeight( int value )
 		{
 			// Values down to -10 are allowed.
 			if ( value < -10 )
@@ -196,37 +196,37 @@ namespace App.WinForms.Internal
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal int GetIndentLevel()
+		internal int GetGroupHeaderHeight()
 		{
 			return Properties.GetInt( ComponentKey.IndentLevel, 0 );
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetIndentLevel( int value )
+		internal void SetGroupHeaderHeight( int value )
 		{
 			if ( value < -10 )
 				throw new System.ArgumentOutOfRangeException( "value", value, ImageResources.GetString( ResourceKeys.ArgGreaterThanOrEqualMinus10Msg ) );
 
-			// Indent changes layout only while the flag read by IsRedrawSuspended is set.
-			if ( Properties.SetInt( ComponentKey.IndentLevel, value, 0 ) && this.IsRedrawSuspended() )
+			// The group header height changes layout only while the column headers are shown.
+			if ( Properties.SetInt( ComponentKey.IndentLevel, value, 0 ) && this.GetColumnHeaders() )
 				owner.UpdateMetrics();
 		}
 
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal int GetItemPadding()
+		internal int GetHeaderHeight()
 		{
 			return Properties.GetInt( ComponentKey.ItemPadding, 28 );
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetItemPadding( int value )
+		internal void SetHeaderHeight( int value )
 		{
 			if ( value < -10 )
 				throw new System.ArgumentOutOfRangeException( "value", value, ImageResources.GetString( ResourceKeys.ArgGreaterThanOrEqualMinus10Msg ) );
 
-			// Padding changes layout only while the flag read by IsRedrawSuspended is set.
-			if ( Properties.SetInt( ComponentKey.ItemPadding, value, 28 ) && this.IsRedrawSuspended() )
+			// The header height changes layout only while the column headers are shown.
+			if ( Properties.SetInt( ComponentKey.ItemPadding, value, 28 ) && this.GetColumnHeaders() )
 				owner.UpdateMetrics();
 		}
 

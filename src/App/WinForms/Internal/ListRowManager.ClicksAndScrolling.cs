@@ -301,7 +301,7 @@ namespace App.WinForms.Internal
 						index = this.CurrentHitTest.MouseRow;
 						int rowHeight = this.GetRowHeight(index);
 						int top = this.CurrentHitTest.ElementBounds.Y;
-						int span = this.SelectedCount;
+						int span = this.ColumnSetRows;
 						if (span > 1)
 						{
 							span = this.RowSpans[this.CurrentHitTest.MouseCol];
@@ -312,9 +312,9 @@ namespace App.WinForms.Internal
 						position = top + (rowHeight * span) + (position - start);
 						position = Math.Max(position, top);
 						newHeight = checked(position - top) / span;
-						// The smallest allowed height depends on SelectedCount: 3 pixels for one,
+						// The smallest allowed height depends on ColumnSetRows: 3 pixels for one,
 						// 2 for two, and 1 for more.
-						switch (this.SelectedCount)
+						switch (this.ColumnSetRows)
 						{
 							case 1:
 								newHeight = Math.Max(newHeight, 3);
@@ -1039,7 +1039,7 @@ namespace App.WinForms.Internal
 					break;
 
 				case Visibility.Visible:
-					if (this.SelectedCount == 1)
+					if (this.ColumnSetRows == 1)
 					{
 						if ((column == this.LastGroupIndex) && this.LastColLeftIsPartial())
 						{

@@ -119,7 +119,7 @@ namespace App.WinForms.Internal
 
 				// With a single header row the cell is one FooterHeight tall whatever its span.
 				// Otherwise it is FooterHeight times RowSpans, for example 20 * 2 = 40.
-				if (SelectedCount == 1)
+				if (ColumnSetRows == 1)
 				{
 					layoutBounds.Height = FooterHeight;
 				}
@@ -351,7 +351,7 @@ namespace App.WinForms.Internal
 				{
 					header = availablespace;
 					// The header height is FooterHeight per header row, for example 20 * 3 = 60.
-					header.Height = Math.Min(checked(FooterHeight * SelectedCount), availablespace.Height);
+					header.Height = Math.Min(checked(FooterHeight * ColumnSetRows), availablespace.Height);
 					availablespace.Y = checked(availablespace.Y + header.Height);
 					availablespace.Height = checked(availablespace.Height - header.Height);
 				}

@@ -13,7 +13,7 @@ namespace App.WinForms.Internal
     internal partial class ListRowManager
     {
         /// <summary>
-        /// Groups columns 0..lastColumn into stacked sets of SelectedCount rows each. A set starts
+        /// Groups columns 0..lastColumn into stacked sets of ColumnSetRows rows each. A set starts
         /// at a visible column when the previous set is full or the column has BeginNewColumnSet.
         /// On return, RowIndexes holds each column's set-start column (-1 if hidden), RowOffsets
         /// its first row inside the set, and RowSpans how many rows it covers. ColumnIndexes is
@@ -48,15 +48,15 @@ namespace App.WinForms.Internal
             {
                 listColumn = columns.ng[column];
                 // remaining counts the rows still free in the current set. When it is zero the set
-                // is full, and a new set begins with SelectedCount free rows.
+                // is full, and a new set begins with ColumnSetRows free rows.
                 if (remaining == 0 || listColumn.BeginNewColumnSet)
                 {
-                    remaining = SelectedCount;
+                    remaining = ColumnSetRows;
                 }
                 // Only a visible column at the top of a fresh set becomes the set start. A hidden
                 // column at that position leaves setStart unchanged, so the next visible column
                 // takes the role.
-                if (remaining == SelectedCount && ColumnIndexes[column] != -1)
+                if (remaining == ColumnSetRows && ColumnIndexes[column] != -1)
                 {
                     setStart = column;
                 }
@@ -75,12 +75,12 @@ namespace App.WinForms.Internal
                 RowIndexes[column] = setStart;
                 // This column was stacked under an earlier set start. Marking it -1 makes later
                 // scans treat it as not occupying its own horizontal slot. Its row offset is how
-                // many rows the set has already used. Example: SelectedCount 3, remaining 1 gives
+                // many rows the set has already used. Example: ColumnSetRows 3, remaining 1 gives
                 // offset 2.
-                if (remaining != SelectedCount)
+                if (remaining != ColumnSetRows)
                 {
                     ColumnIndexes[column] = -1;
-                    RowOffsets[column] = SelectedCount - remaining;
+                    RowOffsets[column] = ColumnSetRows - remaining;
                 }
                 rows = listColumn.ColumnSetRows;
                 bool extendsSet;
@@ -147,14 +147,14 @@ namespace App.WinForms.Internal
                 if (RowSpans[column] > 0)
                 {
                     // The gap is the rows between this column's end and the rows taken by later
-                    // columns in its set. Example: SelectedCount 3, offset 0, span 1, with nothing
+                    // columns in its set. Example: ColumnSetRows 3, offset 0, span 1, with nothing
                     // after it, gives a gap of 2, so the span becomes 3.
-                    setStart = checked(SelectedCount - RowOffsets[column] - RowSpans[column] - remaining);
+                    setStart = checked(ColumnSetRows - RowOffsets[column] - RowSpans[column] - remaining);
                     checked { RowSpans[column] += setStart; }
                     checked { remaining += RowSpans[column]; }
                     // A full set resets the count, because the next column seen going backward
                     // belongs to the previous set.
-                    if (remaining == SelectedCount)
+                    if (remaining == ColumnSetRows)
                     {
                         remaining = 0;
                     }
@@ -338,8 +338,8 @@ namespace App.WinForms.Internal
             if (fitHeight)
             {
                 height = GroupHeaderHeight;
-                checked { height += FooterHeight * SelectedCount; }
-                checked { height += RowHeight * SelectedCount * visibleRows; }
+                checked { height += FooterHeight * ColumnSetRows; }
+                checked { height += RowHeight * ColumnSetRows * visibleRows; }
                 height = Math.Max(height, checked(DefaultRowHeight + 4));
                 checked { height += border * 2; }
                 size.Height = height;
@@ -517,7 +517,7 @@ namespace App.WinForms.Internal
             {
                 // Ceiling division keeps a partial row. Example: height 100, row band 30 gives 4
                 // rows.
-                rows = checked((height - 1) / (RowHeight * SelectedCount) + 1);
+                rows = checked((height - 1) / (RowHeight * ColumnSetRows) + 1);
                 if (HasNoRows())
                 {
                     return GetLastVisibleRow(startRow, rows);
@@ -537,7 +537,7 @@ namespace App.WinForms.Internal
                         return lastFound;
                     }
                 }
-                checked { height -= GetRowHeight(row) * SelectedCount; }
+                checked { height -= GetRowHeight(row) * ColumnSetRows; }
                 if (height <= 0)
                 {
                     return row;
@@ -615,7 +615,7 @@ namespace App.WinForms.Internal
             {
                 // Floor division with a minimum of 1, so that a tall row still gives one row per
                 // page.
-                rows = Math.Max(height / checked(RowHeight * SelectedCount), 1);
+                rows = Math.Max(height / checked(RowHeight * ColumnSetRows), 1);
                 if (HasNoRows())
                 {
                     return GetFirstVisibleRow(checked(rowCount - 1), rows);
@@ -631,7 +631,7 @@ namespace App.WinForms.Internal
                 {
                     return candidate;
                 }
-                checked { height -= GetRowHeight(row) * SelectedCount; }
+                checked { height -= GetRowHeight(row) * ColumnSetRows; }
                 if (height == 0)
                 {
                     return row;
@@ -768,18 +768,18 @@ namespace App.WinForms.Internal
                             break;
                         }
                     }
-                    bounds.Y += GetRowHeight(current) * SelectedCount;
+                    bounds.Y += GetRowHeight(current) * ColumnSetRows;
                 }
                 bounds.Height = GetRowHeight(row);
             }
             else
             {
-                checked { bounds.Y = bounds.Y + (row - firstVisibleRow) * (RowHeight * SelectedCount); }
+                checked { bounds.Y = bounds.Y + (row - firstVisibleRow) * (RowHeight * ColumnSetRows); }
                 bounds.Height = RowHeight;
             }
             // In stacked sets, each cell moves down by its row offset and grows by its span,
             // within one row band.
-            if (SelectedCount > 1)
+            if (ColumnSetRows > 1)
             {
                 checked { bounds.Y += bounds.Height * RowOffsets[column]; }
                 checked { bounds.Height *= RowSpans[column]; }
@@ -800,7 +800,7 @@ namespace App.WinForms.Internal
             }
             // A grid line is drawn only under the bottom cell of a set, and not at the clipped
             // bottom edge. Inner set lines use the header line style instead.
-            if (SelectedCount == 1 || checked(SelectedCount - RowSpans[column] - RowOffsets[column]) == 0)
+            if (ColumnSetRows == 1 || checked(ColumnSetRows - RowSpans[column] - RowOffsets[column]) == 0)
             {
                 if (row < lastVisibleRow || bounds.Bottom < ItemBounds.Bottom)
                 {
@@ -820,7 +820,7 @@ namespace App.WinForms.Internal
         }
 
         /// <summary>
-        /// Row band rectangle covering all SelectedCount sub-rows, clipped to the item area.
+        /// Row band rectangle covering all ColumnSetRows sub-rows, clipped to the item area.
         /// </summary>
         internal Rectangle GetRowBounds(int row)
         {
@@ -838,18 +838,18 @@ namespace App.WinForms.Internal
                             break;
                         }
                     }
-                    bounds.Y += GetRowHeight(current) * SelectedCount;
+                    bounds.Y += GetRowHeight(current) * ColumnSetRows;
                 }
                 bounds.Height = GetRowHeight(row);
             }
             else
             {
-                checked { bounds.Y = bounds.Y + (row - firstVisibleRow) * (RowHeight * SelectedCount); }
+                checked { bounds.Y = bounds.Y + (row - firstVisibleRow) * (RowHeight * ColumnSetRows); }
                 bounds.Height = RowHeight;
             }
-            if (SelectedCount > 1)
+            if (ColumnSetRows > 1)
             {
-                checked { bounds.Height *= SelectedCount; }
+                checked { bounds.Height *= ColumnSetRows; }
             }
             if (bounds.Bottom > ItemBounds.Bottom)
             {
@@ -870,7 +870,7 @@ namespace App.WinForms.Internal
         {
             if (ColumnIndexes[column] == -1)
             {
-                if (SelectedCount == 1 || RowSpans[column] == 0)
+                if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
                     return false;
                 }
@@ -916,7 +916,7 @@ namespace App.WinForms.Internal
             }
             if (ColumnIndexes[column] == -1)
             {
-                if (SelectedCount == 1 || RowSpans[column] == 0)
+                if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
                     return false;
                 }
@@ -936,7 +936,7 @@ namespace App.WinForms.Internal
             }
             if (ColumnIndexes[column] == -1)
             {
-                if (SelectedCount == 1 || RowSpans[column] == 0)
+                if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
                     return Visibility.Hidden;
                 }
@@ -994,7 +994,7 @@ namespace App.WinForms.Internal
             }
             if (ColumnIndexes[column] == -1)
             {
-                if (SelectedCount == 1 || RowSpans[column] == 0)
+                if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
                     return Visibility.Hidden;
                 }
@@ -1022,7 +1022,7 @@ namespace App.WinForms.Internal
             }
             if (ColumnIndexes[column] == -1)
             {
-                if (SelectedCount == 1 || RowSpans[column] == 0)
+                if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
                     return Visibility.Hidden;
                 }
@@ -1129,7 +1129,7 @@ namespace App.WinForms.Internal
                 {
                     if (RowLayouts[column].Contains(point.X))
                     {
-                        if (SelectedCount == 1)
+                        if (ColumnSetRows == 1)
                         {
                             return column;
                         }
@@ -1155,7 +1155,7 @@ namespace App.WinForms.Internal
             {
                 if (RowLayouts[column].Contains(point.X))
                 {
-                    if (SelectedCount == 1)
+                    if (ColumnSetRows == 1)
                     {
                         return column;
                     }
@@ -1164,7 +1164,7 @@ namespace App.WinForms.Internal
                         rowHeight = RowHeight;
                         // The modulo gives the offset within the point's row band when all rows
                         // share one height.
-                        offset = checked((point.Y - ItemBounds.Y) % (rowHeight * SelectedCount));
+                        offset = checked((point.Y - ItemBounds.Y) % (rowHeight * ColumnSetRows));
                     }
                     else
                     {
@@ -1175,7 +1175,7 @@ namespace App.WinForms.Internal
                             index = GetLastVisibleRow(index, 1);
                             if (index < row)
                             {
-                                checked { offset -= GetRowHeight(index) * SelectedCount; }
+                                checked { offset -= GetRowHeight(index) * ColumnSetRows; }
                             }
                         }
                     }
@@ -1213,7 +1213,7 @@ namespace App.WinForms.Internal
                         {
                             return -1;
                         }
-                        int height = checked(GetRowHeight(row) * SelectedCount);
+                        int height = checked(GetRowHeight(row) * ColumnSetRows);
                         if (point.Y >= top && point.Y < checked(top + height))
                         {
                             return row;
@@ -1223,11 +1223,11 @@ namespace App.WinForms.Internal
                     return -1;
                 }
                 // A band at least as tall as the area means only the top row can be hit.
-                if (checked(RowHeight * SelectedCount) >= ItemBounds.Height)
+                if (checked(RowHeight * ColumnSetRows) >= ItemBounds.Height)
                 {
                     return firstVisibleRow;
                 }
-                row = checked((point.Y - ItemBounds.Y) / (RowHeight * SelectedCount));
+                row = checked((point.Y - ItemBounds.Y) / (RowHeight * ColumnSetRows));
                 if (row == 0)
                 {
                     return firstVisibleRow;
@@ -1240,11 +1240,11 @@ namespace App.WinForms.Internal
                 }
                 return GetLastVisibleRow(firstVisibleRow, checked(row + 1));
             }
-            if (checked(RowHeight * SelectedCount) >= ItemBounds.Height)
+            if (checked(RowHeight * ColumnSetRows) >= ItemBounds.Height)
             {
                 return firstVisibleRow;
             }
-            row = checked(firstVisibleRow + (point.Y - ItemBounds.Y) / (RowHeight * SelectedCount));
+            row = checked(firstVisibleRow + (point.Y - ItemBounds.Y) / (RowHeight * ColumnSetRows));
             if (row > lastVisibleRow)
             {
                 return -1;
@@ -1271,11 +1271,11 @@ namespace App.WinForms.Internal
                     {
                         row = GetLastVisibleRow(row, 1);
                     }
-                    height -= GetRowHeight(row) * SelectedCount;
+                    height -= GetRowHeight(row) * ColumnSetRows;
                 }
                 return height < 0;
             }
-            return height < checked((lastVisibleRow - firstVisibleRow + 1) * (RowHeight * SelectedCount));
+            return height < checked((lastVisibleRow - firstVisibleRow + 1) * (RowHeight * ColumnSetRows));
         }
 
         /// <summary>
@@ -1406,7 +1406,7 @@ namespace App.WinForms.Internal
                         return false;
                     }
                     counted++;
-                    checked { available -= GetRowHeight(row) * SelectedCount; }
+                    checked { available -= GetRowHeight(row) * ColumnSetRows; }
                     if (counted > 1 && available < 0)
                     {
                         return true;
@@ -1418,7 +1418,7 @@ namespace App.WinForms.Internal
             {
                 return false;
             }
-            return rowCount > available / checked(RowHeight * SelectedCount);
+            return rowCount > available / checked(RowHeight * ColumnSetRows);
         }
 
         internal ListItemCache GetVerticalScrollBar()
@@ -1446,7 +1446,7 @@ namespace App.WinForms.Internal
                         {
                             return rowCount - 1;
                         }
-                        checked { height -= GetRowHeight(row) * SelectedCount; }
+                        checked { height -= GetRowHeight(row) * ColumnSetRows; }
                         if (height == 0)
                         {
                             return row;
@@ -1463,7 +1463,7 @@ namespace App.WinForms.Internal
                     }
                     return rowCount - 1;
                 }
-                pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * SelectedCount), 1);
+                pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * ColumnSetRows), 1);
                 row = GetLastVisibleRow(checked(row + 1), pageRows);
                 if (row == -1)
                 {
@@ -1471,7 +1471,7 @@ namespace App.WinForms.Internal
                 }
                 return row;
             }
-            pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * SelectedCount), 1);
+            pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * ColumnSetRows), 1);
             return checked(Math.Min(rowCount - 1, row + pageRows));
         }
 
@@ -1548,7 +1548,7 @@ namespace App.WinForms.Internal
                         {
                             return 0;
                         }
-                        height -= GetRowHeight(row) * SelectedCount;
+                        height -= GetRowHeight(row) * ColumnSetRows;
                         if (height == 0)
                         {
                             return row;
@@ -1565,7 +1565,7 @@ namespace App.WinForms.Internal
                     }
                     return 0;
                 }
-                pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * SelectedCount), 1);
+                pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * ColumnSetRows), 1);
                 row = GetFirstVisibleRow(checked(row - 1), pageRows);
                 if (row == -1)
                 {
@@ -1573,7 +1573,7 @@ namespace App.WinForms.Internal
                 }
                 return row;
             }
-            pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * SelectedCount), 1);
+            pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * ColumnSetRows), 1);
             return Math.Max(0, checked(row - pageRows));
         }
     }

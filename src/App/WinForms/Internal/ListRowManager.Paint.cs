@@ -23,8 +23,8 @@ namespace App.WinForms.Internal
 		{
 			var listColumnCollection = this.Columns2;
 			A_0 = listColumnCollection.ItemCount;
-			var num = this.SelectedCount;
-			// num2 is 1 only when more than one row band is stacked per data row (SelectedCount
+			var num = this.ColumnSetRows;
+			// num2 is 1 only when more than one row band is stacked per data row (ColumnSetRows
 			// above 1); that switches how visibility is decided below.
 			var num2 = num > 1 ? 1 : 0;
 			var num3 = this.StartRow;
@@ -96,7 +96,7 @@ namespace App.WinForms.Internal
 					}
 					var flag2 = array2[num6] != -1;
 					// A slot takes the header colour and line style only in stacked mode when
-					// bands remain below it; for example SelectedCount 3, span 1, offset 1 leaves
+					// bands remain below it; for example ColumnSetRows 3, span 1, offset 1 leaves
 					// 1 band, so it qualifies.
 					var flag3 = flag && num - this.RowSpans[num6] - this.RowOffsets[num6] > 0;
 					PixelSpan listSubItemRectangles;
@@ -138,7 +138,7 @@ namespace App.WinForms.Internal
 		private void PaintRows(PaintManager A_0, Graphics A_1, Rectangle A_2)
 		{
 			var listControl = this.owner;
-			var num = this.SelectedCount;
+			var num = this.ColumnSetRows;
 			var oneRow = num > 1;
 			var num2 = this.StartRow;
 			var firstRow = this.firstVisibleRow;
@@ -894,7 +894,7 @@ namespace App.WinForms.Internal
 				{
 					// Slots with no column index are skipped in single-band mode or when they span
 					// no bands; a slot with an index past LastGroupIndex ends the loop.
-					if (this.SelectedCount == 1 || this.RowSpans[i] == 0)
+					if (this.ColumnSetRows == 1 || this.RowSpans[i] == 0)
 					{
 						continue;
 					}
@@ -1090,7 +1090,7 @@ namespace App.WinForms.Internal
 			var top = this.CurrentHitTest.Bounds.Y;
 			var eraseOld = false;
 			var drawNew = false;
-			var span = this.SelectedCount;
+			var span = this.ColumnSetRows;
 			// In stacked mode the marker uses the hit column's band count; for example height 20,
 			// span 2, top 40, no drag gives 77.
 			if (span > 1)

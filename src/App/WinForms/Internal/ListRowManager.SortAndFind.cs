@@ -411,7 +411,7 @@ namespace App.WinForms.Internal {
 			int height = RowHeight;
 			// RowHeight 0 means not yet computed; the result is cached in RowHeight.
 			if (height == 0) {
-				height = this.GetScrollOffset();
+				height = this.GetPreferredRowHeight();
 				if (height < 0) {
 					int lineHeight = DefaultRowHeight;
 					if (lineHeight == 0) {
@@ -925,9 +925,9 @@ namespace App.WinForms.Internal {
 			}
 			try {
 				DefaultRowHeight = FontMeasure.a(owner.Font, graphics);
-				if (this.IsRedrawSuspended()) {
-					GroupHeaderHeight = this.GetIndentLevel();
-					FooterHeight = this.GetItemPadding();
+				if (this.GetColumnHeaders()) {
+					GroupHeaderHeight = this.GetGroupHeaderHeight();
+					FooterHeight = this.GetHeaderHeight();
 					Font font;
 					int lineHeight;
 					if (GroupHeaderHeight < 0) {
@@ -963,7 +963,7 @@ namespace App.WinForms.Internal {
 			}
 			// RowHeight is recomputed after DefaultRowHeight is measured, so a line count uses the
 			// new font metric.
-			RowHeight = this.GetScrollOffset();
+			RowHeight = this.GetPreferredRowHeight();
 			if (RowHeight < 0) {
 				RowHeight = checked((0 - RowHeight) * DefaultRowHeight + 4 + this.GetMaxBorderWidth());
 			}
@@ -976,7 +976,7 @@ namespace App.WinForms.Internal {
 			int last = checked(count - 1);
 			ColumnIndexes = ArgumentGuard.a(count);
 			int groupStart = 0;
-			bool grouped = this.IsRedrawSuspended() && this.GetIndentLevel() != 0;
+			bool grouped = this.GetColumnHeaders() && this.GetGroupHeaderHeight() != 0;
 			for (int i = 0; i <= last; i++) {
 				ListColumn column = columns.ng[i];
 				ColumnIndexes[i] = column.ActualWidth;
@@ -1050,7 +1050,7 @@ namespace App.WinForms.Internal {
 				}
 			}
 
-			if (SelectedCount > 1) {
+			if (ColumnSetRows > 1) {
 				this.AssignColumnSets(count, last, spans);
 			}
 			ArgumentGuard.a((Array)spans);

@@ -55,7 +55,7 @@ namespace App.WinForms.Internal
 		private bool[] VerticalColumns;
 		private int anchorRow;
 		private int anchorIndex2;
-		private int SelectedCount = 1;
+		private int ColumnSetRows = 1;
 		private int anchorIndex = -1;
 		protected int selectedIndex = -1;
 		private SelectionMode selectionMode = SelectionMode.One;
@@ -249,7 +249,7 @@ namespace App.WinForms.Internal
 			{
 				// Re-layout only when the color actually changed and the current state can show
 				// it: more than one selected row, at least one column, and hidden rows.
-				if (Properties.SetColor(ComponentKey.HighlightColor, value, Color.Empty) && this.SelectedCount > 1 && Columns2.count > 0 && this.HasHiddenRows())
+				if (Properties.SetColor(ComponentKey.HighlightColor, value, Color.Empty) && this.ColumnSetRows > 1 && Columns2.count > 0 && this.HasHiddenRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -261,7 +261,7 @@ namespace App.WinForms.Internal
 			get { return (LineStyle)this.Properties.GetInt(ComponentKey.HeaderLineStyle, 2); }
 			set
 			{
-				if (Properties.SetEnum(ComponentKey.HeaderLineStyle, value, 2) && this.SelectedCount > 1 && Columns2.count > 0 && this.HasHiddenRows())
+				if (Properties.SetEnum(ComponentKey.HeaderLineStyle, value, 2) && this.ColumnSetRows > 1 && Columns2.count > 0 && this.HasHiddenRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -287,7 +287,7 @@ namespace App.WinForms.Internal
 			get { return this.Properties.GetObject(ComponentKey.HeaderFont) as Font; }
 			set
 			{
-				if (this.Properties.SetObject(ComponentKey.HeaderFont, value) && Columns2.count > 0 && this.IsRedrawSuspended() && this.GetIndentLevel() != 0)
+				if (this.Properties.SetObject(ComponentKey.HeaderFont, value) && Columns2.count > 0 && this.GetColumnHeaders() && this.GetGroupHeaderHeight() != 0)
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -299,7 +299,7 @@ namespace App.WinForms.Internal
 			get { return this.Properties.GetObject(ComponentKey.ItemFont) as Font; }
 			set
 			{
-				if (this.Properties.SetObject(ComponentKey.ItemFont, value) && Columns2.count > 0 && this.IsRedrawSuspended() && this.GetItemPadding() != 0)
+				if (this.Properties.SetObject(ComponentKey.ItemFont, value) && Columns2.count > 0 && this.GetColumnHeaders() && this.GetHeaderHeight() != 0)
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
