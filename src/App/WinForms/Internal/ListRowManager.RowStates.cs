@@ -1346,23 +1346,23 @@ namespace App.WinForms.Internal
 		}
 
 		/// <summary>
-		/// Set the count rows in the public list starting from index as 
+		/// Set the rows first to last in the public list as 
 		/// selected or unselected.
 		/// </summary>
-		/// <param name="index">Index of first row to be set as selected or 
+		/// <param name="first">Index of first row to be set as selected or 
 		/// unselected.</param>
-		/// <param name="count">Number of rows in the public list to set 
-		/// selection state.</param>
+		/// <param name="last">Index of last row to be set as selected or 
+		/// unselected, or -1 for the last row of the list.</param>
 		/// <param name="selected">Global flag to set values to true or false.</param>
 		/// <returns>The mask of the events to fire.</returns>
-		internal Almelix.WinForms.ListControls.ListRowStateChangedFlags SetRangeSelected( int index, int count, bool selected)
+		internal Almelix.WinForms.ListControls.ListRowStateChangedFlags SetRangeSelected( int first, int last, bool selected)
 		{
 			this.EnsureMultiSelect();
-			this.ValidateRowRange( index, ref count );
+			this.ValidateRowRange( first, ref last );
 
 			Almelix.WinForms.ListControls.ListRowStateChangedFlags cf = Almelix.WinForms.ListControls.ListRowStateChangedFlags.None;
 
-            if (this.Selection.SetRange(index, count, this.DefaultFormat, selected))
+            if (this.Selection.SetRange(first, last, this.DefaultFormat, selected))
 			{
 				cf |= Almelix.WinForms.ListControls.ListRowStateChangedFlags.SelectedRows;
 
@@ -1373,10 +1373,10 @@ namespace App.WinForms.Internal
 				if ( selected )
 				{
 					if ( this.selectedIndex == -1 )
-						nc = index;
+						nc = first;
 						// we want the lowest index.
 					else
-						nc = Math.Min( this.selectedIndex, index );
+						nc = Math.Min( this.selectedIndex, first );
 				}
 				else
 					nc = this.Selection.FindFirst( this.DefaultFormat );
