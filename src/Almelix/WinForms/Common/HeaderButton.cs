@@ -67,7 +67,7 @@ namespace Almelix.WinForms.Common
 		{
 			// Checks the state before any field is assigned, so a rejected value leaves the fields
 			// at their defaults.
-			ArgumentGuard.a(state,"state");
+			ArgumentGuard.CheckEnum(state,"state");
 			this.image=image;
 			this.state=state;
 		}
@@ -81,7 +81,7 @@ namespace Almelix.WinForms.Common
 			HeaderButtonState state,
 			string tooltipText):base()
 		{
-			ArgumentGuard.a(state,"state");
+			ArgumentGuard.CheckEnum(state,"state");
 			this.image=image;
 			this.state=state;
 			this.tooltipText=tooltipText;
@@ -94,7 +94,7 @@ namespace Almelix.WinForms.Common
 		public HeaderButton(
 			HeaderButtonState state):base()
 		{
-			ArgumentGuard.a(state,"state");
+			ArgumentGuard.CheckEnum(state,"state");
 			this.state=state;
 		}
 
@@ -106,7 +106,7 @@ namespace Almelix.WinForms.Common
 			HeaderButtonState state,
 			string tooltipText):base()
 		{
-			ArgumentGuard.a(state,"state");
+			ArgumentGuard.CheckEnum(state,"state");
 			this.state=state;
 			this.tooltipText=tooltipText;
 		}
@@ -246,7 +246,7 @@ namespace Almelix.WinForms.Common
 				// no-op even when it would fail the guard.
 				if(this.state!=value)
 				{
-					ArgumentGuard.a(value,"value");
+					ArgumentGuard.CheckEnum(value,"value");
 					this.state=value;
 					if(this.changed!=null)
 					{

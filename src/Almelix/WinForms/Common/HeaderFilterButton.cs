@@ -52,7 +52,7 @@ namespace Almelix.WinForms.Common
         /// </summary>
         public HeaderFilterButton(CustomMenu customMenu)
         {
-            ArgumentGuard.a(customMenu, "customMenu");
+            ArgumentGuard.NotNull(customMenu, "customMenu");
             
             // The menu is stored by reference, not cloned, so later changes made by the caller
             // show up in this button.
@@ -66,7 +66,7 @@ namespace Almelix.WinForms.Common
         /// </summary>
         public HeaderFilterButton(string[] stringArray)
         {
-            ArgumentGuard.a(stringArray, "stringArray");
+            ArgumentGuard.NotNull(stringArray, "stringArray");
 
             this.staticStrings = stringArray;
             this.menuSourceValue = FilterButtonMenuSource.StaticStringArray;
@@ -172,7 +172,7 @@ namespace Almelix.WinForms.Common
                 // The guard runs only on a change, so assigning the current value always succeeds.
                 if (value != this.menuSourceValue)
                 {
-                    ArgumentGuard.a(value, "value");
+                    ArgumentGuard.CheckEnum(value, "value");
 
                     this.menuSourceValue = value;
                 }

@@ -76,13 +76,13 @@ namespace Almelix.WinForms.Common
         public ShowHideButton(int count)
         {
             // The count is checked by ArgumentGuard.d, the same check the Count setter uses.
-            ArgumentGuard.d(count, "count");
+            ArgumentGuard.CheckNotNegative(count, "count");
             this.itemCount = count;
         }
 
         public ShowHideButton(int count, bool hide)
         {
-            ArgumentGuard.d(count, "count");
+            ArgumentGuard.CheckNotNegative(count, "count");
             this.itemCount = count;
             this.hiddenFlag = hide;
         }
@@ -90,7 +90,7 @@ namespace Almelix.WinForms.Common
         public ShowHideButton(int count, bool hide,
             string showTooltipText, string hideTooltipText)
         {
-            ArgumentGuard.d(count, "count");
+            ArgumentGuard.CheckNotNegative(count, "count");
             this.itemCount = count;
             this.hiddenFlag = hide;
             this.hideTooltipText = hideTooltipText;
@@ -166,7 +166,7 @@ namespace Almelix.WinForms.Common
                 // always succeeds and raises nothing.
                 if (this.itemCount != value)
                 {
-                    ArgumentGuard.d(value, "value");
+                    ArgumentGuard.CheckNotNegative(value, "value");
 
                     this.itemCount = value;
 

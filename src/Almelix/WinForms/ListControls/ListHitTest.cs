@@ -200,14 +200,14 @@ namespace Almelix.WinForms.ListControls
 			if (this.MouseRowIndex == -1) {
 				if (this.MouseColumn == -1) {
 					object[] values = new object[] { this.HitRegion, this.ElementKind };
-					return string.Format(ArgumentGuard.atn, "Region={0}, Element={1}", values);
+					return string.Format(ArgumentGuard.InvariantCulture, "Region={0}, Element={1}", values);
 				} else {
-					object[] values = new object[] { this.HitRegion, this.ElementKind, ArgumentGuard.bdn(this.MouseColumn) };
-					return string.Format(ArgumentGuard.atn, "Region={0}, Element={1}, Col={2}", values);
+					object[] values = new object[] { this.HitRegion, this.ElementKind, ArgumentGuard.FormatInt32(this.MouseColumn) };
+					return string.Format(ArgumentGuard.InvariantCulture, "Region={0}, Element={1}, Col={2}", values);
 				}
 			} else {
-				object[] values = new object[] { this.HitRegion, this.ElementKind, ArgumentGuard.bdn(this.MouseColumn), ArgumentGuard.bdn(this.MouseRowIndex) };
-				return string.Format(ArgumentGuard.atn, "Region={0}, Element={1}, Col={2}, Row={3}", values);
+				object[] values = new object[] { this.HitRegion, this.ElementKind, ArgumentGuard.FormatInt32(this.MouseColumn), ArgumentGuard.FormatInt32(this.MouseRowIndex) };
+				return string.Format(ArgumentGuard.InvariantCulture, "Region={0}, Element={1}, Col={2}, Row={3}", values);
 			}
 		}
 	}

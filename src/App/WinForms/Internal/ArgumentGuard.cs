@@ -22,16 +22,10 @@ namespace App.WinForms.Internal
 	{
 		#region Fields
 
-		internal static readonly CultureInfo atn = CultureInfo.InvariantCulture;
-
-		internal static readonly Type ats = typeof(string);
-
-		internal static readonly Type atp = typeof(FlagsAttribute);
-
 		/// <summary>
 		/// Windows NT 5 or later, where a window can be shown with AnimateWindow.
 		/// </summary>
-		internal static readonly bool atr = Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 5;
+		internal static readonly bool IsAnimateWindowSupported = Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 5;
 
 		#endregion
 
@@ -68,7 +62,6 @@ namespace App.WinForms.Internal
 				throw new ArgumentNullException(name);
 		}
 
-		internal static void a(object value, string name) => NotNull(value, name);
 		internal static void Check(object value, string name) => NotNull(value, name);
 		internal static void CheckArg(object value, string name) => NotNull(value, name);
 		internal static void ThrowIfNull(object value, string name) => NotNull(value, name);
@@ -97,11 +90,10 @@ namespace App.WinForms.Internal
 		{
 			Type type = value.GetType();
 			string text = value.ToString();
-			if (type.IsDefined(atp, false) ? b(text) && text != "0" : !Enum.IsDefined(type, value))
-				throw new InvalidEnumArgumentException(name, ((IConvertible)value).ToInt32(atn), type);
+			if (type.IsDefined(FlagsAttributeType, false) ? IsNumericText(text) && text != "0" : !Enum.IsDefined(type, value))
+				throw new InvalidEnumArgumentException(name, ((IConvertible)value).ToInt32(InvariantCulture), type);
 		}
 
-		internal static void a(Enum value, string name) => CheckEnum(value, name);
 		internal static void Check(Enum value, string name) => CheckEnum(value, name);
 		internal static void CheckArg(Enum value, string name) => CheckEnum(value, name);
 		internal static void CheckEnumValidity(Enum value, string name) => CheckEnum(value, name);
@@ -113,7 +105,7 @@ namespace App.WinForms.Internal
 		/// Whether an enum's text is a number, which ToString gives for a value that is no
 		/// combination of named values.
 		/// </summary>
-		internal static bool b(string text) => text.Length > 0 && (char.IsDigit(text[0]) || text[0] == '-');
+		internal static bool IsNumericText(string text) => text.Length > 0 && (char.IsDigit(text[0]) || text[0] == '-');
 
 		#endregion
 
@@ -127,7 +119,6 @@ namespace App.WinForms.Internal
 		}
 
 		internal static void NotNegative(int value, string name) => CheckNotNegative(value, name);
-		internal static void d(int value, string name) => CheckNotNegative(value, name);
 		internal static void CheckArgIndex(int value, string name) => CheckNotNegative(value, name);
 
 		/// <summary>
@@ -156,7 +147,6 @@ namespace App.WinForms.Internal
 		/// Limits value to min..max; when max is below min, min wins.
 		/// </summary>
 		internal static int Clamp(int min, int max, int value) => Math.Max(min, Math.Min(max, value));
-		internal static int a(int min, int max, int value) => Clamp(min, max, value);
 		internal static int MinMax(int min, int max, int value) => Clamp(min, max, value);
 		internal static int Within(int min, int max, int value) => Clamp(min, max, value);
 
@@ -165,7 +155,6 @@ namespace App.WinForms.Internal
 		#region Text
 
 		internal static bool HasText(string text) => !string.IsNullOrEmpty(text);
-		internal static bool bdr(string text) => !string.IsNullOrEmpty(text);
 		internal static bool IsEffective(string text) => !string.IsNullOrEmpty(text);
 		internal static bool IsNotEmpty(string text) => !string.IsNullOrEmpty(text);
 		internal static bool IsSpecified(string text) => !string.IsNullOrEmpty(text);
@@ -186,13 +175,12 @@ namespace App.WinForms.Internal
 				|| (options & AutoFindOptions.SkipWhitespace) != 0 && (c == ' ' || c == '\t');
 		}
 
-		internal static bool a(char c, AutoFindOptions options) => IsDelimiter(c, options);
 		internal static bool IsNonSignificant(char c, AutoFindOptions options) => IsDelimiter(c, options);
 
 		/// <summary>
 		/// Reads the number written in text from start for length characters.
 		/// </summary>
-		internal static int a(string text, int start, int length) => int.Parse(text.Substring(start, length), NumberStyles.Integer, atn);
+		internal static int ParseInt32(string text, int start, int length) => int.Parse(text.Substring(start, length), NumberStyles.Integer, InvariantCulture);
 
 		#endregion
 
@@ -202,7 +190,6 @@ namespace App.WinForms.Internal
 		internal static string IntToString(int value) => FormatInt32(value);
 		internal static string FormatIndex(int value) => FormatInt32(value);
 		internal static string Format(int value) => FormatInt32(value);
-		internal static string bdn(int value) => FormatInt32(value);
 		internal static string ToInvariantString(int value) => FormatInt32(value);
 		internal static string GetScrollPositionText(int position) => FormatInt32(position);
 		internal static void WriteInt32(TextWriter writer, int value) => ArrayHelper.WriteInt32(writer, value);
@@ -215,39 +202,34 @@ namespace App.WinForms.Internal
 		internal static Array CreateArray(Type type, int length) => ArrayHelper.CreateArray(type, length);
 		internal static Array CreateArray(Type type, int length, bool clear) => ArrayHelper.CreateArray(type, length);
 		internal static Array RentArray(Type type, int length) => ArrayHelper.CreateArray(type, length);
-		internal static Array a(Type type, int length) => ArrayHelper.CreateArray(type, length);
-		internal static int[] a(int length) => ArrayHelper.RentArray(length);
-		internal static int[] a(int length, bool clear) => ArrayHelper.RentArray(length, clear);
 		internal static int[] RentIntArray(int length) => ArrayHelper.RentArray(length);
 		internal static int[] RentIntArray(int length, bool clear) => ArrayHelper.RentArray(length, clear);
 		internal static int[] RentBuffer(int length, bool clear) => ArrayHelper.RentArray(length, clear);
-		internal static void a(Array array) => ArrayHelper.ReturnArray(array);
 		internal static void ReturnArray(Array array) => ArrayHelper.ReturnArray(array);
 		internal static void ReturnBuffer(int[] array) => ArrayHelper.ReturnArray(array);
 		internal static void ReleaseArray(Array array) => ArrayHelper.ReturnArray(array);
 		internal static Array ResizeArray(Array array, int length) => ArrayHelper.Resize(array, length);
-		internal static Array a(Array array, int length) => ArrayHelper.Resize(array, length);
 
 		/// <summary>
 		/// See <see cref="ArrayHelper.Insert"/>.
 		/// </summary>
-		internal static Array a(Array array, int length, int index, int count) => ArrayHelper.Insert(array, length, index, count);
+		internal static Array Insert(Array array, int length, int index, int count) => ArrayHelper.Insert(array, length, index, count);
 
 		/// <summary>
 		/// See <see cref="ArrayHelper.MoveItem"/>.
 		/// </summary>
-		internal static void a(Array array, int target, int source) => ArrayHelper.MoveItem(array, target, source);
+		internal static void MoveItem(Array array, int target, int source) => ArrayHelper.MoveItem(array, target, source);
 
 		/// <summary>
 		/// See <see cref="ArrayHelper.MoveRange"/>.
 		/// </summary>
-		internal static void bdm(Array array, int length, int start, int count) => ArrayHelper.MoveRange(array, length, start, count);
+		internal static void MoveRange(Array array, int length, int start, int count) => ArrayHelper.MoveRange(array, length, start, count);
 
 		/// <summary>
 		/// See <see cref="ArrayHelper.Reorder"/>.
 		/// </summary>
-		internal static void a(Array array, int length, int[] indices, int count) => ArrayHelper.Reorder(array, length, indices, count);
-		internal static void a(Array source, int sourceIndex, Array destination, int destinationIndex, int length) => ArrayHelper.CopyArray(source, sourceIndex, destination, destinationIndex, length);
+		internal static void Reorder(Array array, int length, int[] indices, int count) => ArrayHelper.Reorder(array, length, indices, count);
+		internal static void CopyArray(Array source, int sourceIndex, Array destination, int destinationIndex, int length) => ArrayHelper.CopyArray(source, sourceIndex, destination, destinationIndex, length);
 		internal static IIndexedCollection Wrap(Array array, Type type) => ArrayHelper.CreateIndexedCollection(array, type);
 		internal static IIndexedCollection Wrap(Array array, TypeCode typeCode) => ArrayHelper.CreateIndexedCollection(array, array.GetType().GetElementType());
 		internal static IIndexedCollection CreateCollection(Array array, Type type, ImportSettings settings) => ArrayHelper.CreateIndexedCollection(array, type, settings);
@@ -263,7 +245,6 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal static bool IsCompatibleType(Type elementType, Type itemType) => elementType.IsAssignableFrom(itemType);
 		internal static bool IsInstanceOf(object value, ColumnBase column) => column.elementType.IsInstanceOfType(value);
-		internal static bool a(object value, ColumnBase column) => IsInstanceOf(value, column);
 
 		/// <summary>
 		/// Converts value to the column's type with the invariant culture and sets converted.
@@ -280,10 +261,10 @@ namespace App.WinForms.Internal
 			}
 			try
 			{
-				value = Convert.ChangeType(value, column.elementType, atn);
+				value = Convert.ChangeType(value, column.elementType, InvariantCulture);
 				converted = true;
 			}
-			catch (Exception exception) when (!throwOnError && !a(exception))
+			catch (Exception exception) when (!throwOnError && !IsCritical(exception))
 			{
 			}
 			return value;
@@ -328,15 +309,14 @@ namespace App.WinForms.Internal
 		/// Whether an exception must be rethrown rather than handled: one that leaves the process
 		/// or the runtime in doubt, or that shows a programming error.
 		/// </summary>
-		internal static bool a(Exception exception)
+		internal static bool IsCritical(Exception exception)
 		{
 			return exception is NullReferenceException || exception is StackOverflowException
 				|| exception is OutOfMemoryException || exception is ThreadAbortException
 				|| exception is IndexOutOfRangeException || exception is AccessViolationException;
 		}
 
-		internal static bool IsCritical(Exception exception) => a(exception);
-		internal static bool IsCriticalException(Exception exception) => a(exception);
+		internal static bool IsCriticalException(Exception exception) => IsCritical(exception);
 		internal static SecurityPermission UnmanagedCodePermission() => ArrayHelper.GetUnmanagedCodePermission();
 		internal static SecurityPermission GetUnmanagedCodePermission() => ArrayHelper.GetUnmanagedCodePermission();
 

@@ -204,7 +204,7 @@ namespace App.WinForms.Internal
 			// With no culture supplied, the same default as CultureStringCellComparer is used.
 			if (culture == null)
 				{
-				culture = ArgumentGuard.atn;
+				culture = ArgumentGuard.InvariantCulture;
 				}
 
 			this.Comparer = culture.CompareInfo;

@@ -9,7 +9,7 @@ namespace App.WinForms.Internal
 
 		internal CellStateSet( int capacity)
 		{
-			int[] states = ArgumentGuard.a( capacity, false);
+			int[] states = ArgumentGuard.RentIntArray( capacity, false);
 			for (int i = 0; i < capacity; i ++)
 			{
 				// -11 marks a row whose state was never set. Methods called with ignoreUnset true
@@ -27,7 +27,7 @@ namespace App.WinForms.Internal
 			// The field is cleared before the array is handed off, so any later call on this set
 			// fails rather than touching the released storage.
 			this.values = null;
-			ArgumentGuard.a( states);
+			ArgumentGuard.ReturnArray( states);
 		}
 
 		internal int GetState( int index)
@@ -251,7 +251,7 @@ namespace App.WinForms.Internal
 		{
 			// The array is replaced before count grows, so the fill below writes into the enlarged
 			// storage. The new rows at position..position+length-1 start unset.
-			this.values = ArgumentGuard.a(  this.values,  this.count, position, length) as int[];
+			this.values = ArgumentGuard.Insert(  this.values,  this.count, position, length) as int[];
 			this.count = this.count + length;
 			for (int end = position+ length; position < end; position ++)
 			{
@@ -262,7 +262,7 @@ namespace App.WinForms.Internal
 		internal void Delete( int position, int length)
 		{
 			// Only the storage changes here, and count is left as it was.
-			ArgumentGuard.a( this.values, position, length);
+			ArgumentGuard.MoveItem( this.values, position, length);
 		}
 
 		internal int FindUsed( int start, int nth, bool ignoreUnset, ISpanLayout layout)
@@ -582,17 +582,17 @@ namespace App.WinForms.Internal
 
 		internal void Fill( int start, int length, int value)
 		{
-			ArgumentGuard.bdm( this.values, start, length, value);
+			ArgumentGuard.MoveRange( this.values, start, length, value);
 		}
 
 		internal void CopyFrom( int start, int[] source, int length)
 		{
-			ArgumentGuard.a( this.values, start, source, length);
+			ArgumentGuard.Reorder( this.values, start, source, length);
 		}
 
 		internal void Resize( int newCount)
 		{
-			this.values = ArgumentGuard.a(  this.values, newCount) as int[];
+			this.values = ArgumentGuard.ResizeArray(  this.values, newCount) as int[];
 			// Only slots past the old count are reset, up to the array's actual length. Rows that
 			// survive the resize keep their state.
 			for (int i = Math.Min( newCount, count); i < this.values.Length; i ++)
@@ -632,7 +632,7 @@ namespace App.WinForms.Internal
 			// written to the mapped position of start+i.
 			if (layout.GetMappedCount() == 0)
 			{
-				ArgumentGuard.a( source, 0, this.values, start, length);
+				ArgumentGuard.CopyArray( source, 0, this.values, start, length);
 			}
 			else
 			{

@@ -20,7 +20,7 @@ namespace App.WinForms.Internal
 		{
 			string text = source.GetText(row);
 			// Only text that passes the guard is compared; anything else is Indeterminate.
-			if (ArgumentGuard.bdr(text))
+			if (ArgumentGuard.HasText(text))
 			{
 				// The checked text is tested first, so if both texts are equal a match gives
 				// Checked.

@@ -202,7 +202,7 @@ namespace App.WinForms.Internal
 			{
 			if (culture == null)
 				{
-				culture = ArgumentGuard.atn;
+				culture = ArgumentGuard.InvariantCulture;
 				}
 
 			this.Comparer = culture.CompareInfo;

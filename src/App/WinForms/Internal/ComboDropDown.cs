@@ -37,7 +37,7 @@ namespace App.WinForms.Internal
         {
             // Animation is used only when this guard holds and the system combo-box animation
             // setting is on; otherwise a plain Show.
-            if (ArgumentGuard.atr)
+            if (ArgumentGuard.IsAnimateWindowSupported)
             {
                 bool enabled;
                 NativeMethods.a(
@@ -94,7 +94,7 @@ namespace App.WinForms.Internal
                 hasToolTip = false;
             }
             // When the guard fails the tooltip stays cleared and hasToolTip stays false.
-            if (ArgumentGuard.bdr(text))
+            if (ArgumentGuard.HasText(text))
             {
                 if (toolTip == null)
                 {

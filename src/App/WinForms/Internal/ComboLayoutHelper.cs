@@ -100,7 +100,7 @@ namespace App.WinForms.Internal {
             // Switching to Simple drops the hovered row and closes any open drop-down, because
             // Simple has none.
             set {
-                ArgumentGuard.a(value, "value");
+                ArgumentGuard.CheckEnum(value, "value");
                 dropDownStyle = value;
                 if (value == ComboBoxStyle.Simple) {
                     pendingIndex = -1;
@@ -290,7 +290,7 @@ namespace App.WinForms.Internal {
                     throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.DropDownAutoResizeMethodMustBeNoneMsg));
                 }
                 if (dropDownWidth != value) {
-                    ArgumentGuard.d(value, "value");
+                    ArgumentGuard.CheckNotNegative(value, "value");
                     dropDownWidth = value;
                     owner.UpdateMetrics();
                     owner.OnDropDownWidthChanged(EventArgs.Empty);
@@ -1173,10 +1173,10 @@ namespace App.WinForms.Internal {
 
         /// <summary>
         /// The placeholder shows only in DropDownList outside design mode, while the owner is
-        /// unfocused and ArgumentGuard.bdr(value text) is false.
+        /// unfocused and ArgumentGuard.HasText(value text) is false.
         /// </summary>
         private bool IsCueTextVisible() {
-            if (dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized() || ArgumentGuard.bdr(this.EditState.CueText) || owner.Focused) {
+            if (dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized() || ArgumentGuard.HasText(this.EditState.CueText) || owner.Focused) {
                 return false;
             }
             return true;
@@ -1328,7 +1328,7 @@ namespace App.WinForms.Internal {
                     listSize = new Size(dropDownWidth, 0);
                     listTop = 0;
                     // A drop-down list shows at least one row.
-                    listRows = ArgumentGuard.a(1, this.GetListRows(), this.GetHiddenRowCount());
+                    listRows = ArgumentGuard.Clamp(1, this.GetListRows(), this.GetHiddenRowCount());
                 }
                 this.ApplyBounds(listSize, autoSize, fixedWidth, listRows, minWidth, listTop);
                 if (autoSize) {
@@ -1651,7 +1651,7 @@ namespace App.WinForms.Internal {
             }
             string format = this.EditFormat;
             int index;
-            if (ArgumentGuard.bdr(format)) {
+            if (ArgumentGuard.HasText(format)) {
                 string pattern = null;
                 int[] columnIndexes = null;
                 // Bit 16 marks the format as already parsed. The cached pattern and indexes may
@@ -1681,7 +1681,7 @@ namespace App.WinForms.Internal {
                     }
                 }
             }
-            if (ArgumentGuard.bdr(BindingInfo.BindingMember)) {
+            if (ArgumentGuard.HasText(BindingInfo.BindingMember)) {
                 if (BoundColumn != null) {
                     return BoundColumn.a(uiText);
                 }
@@ -1913,7 +1913,7 @@ namespace App.WinForms.Internal {
         protected override bool IsEditable {
             get {
                 if (this.EditFormat == null) {
-                    if (ArgumentGuard.bdr(BindingInfo.BindingMember)) {
+                    if (ArgumentGuard.HasText(BindingInfo.BindingMember)) {
                         if (BoundColumn != null) {
                             if (ItemIndexes == null || ItemIndexes[BoundColumn.Index] == 0) {
                                 return true;
@@ -2156,7 +2156,7 @@ namespace App.WinForms.Internal {
             bool retrySkipping = false;
             if (this.AutoFindMethod == ListAutoFindMethod.TypeAhead) {
                 findOptions = this.AutoFindFlags;
-                retrySkipping = (int)findOptions != 0 && !ArgumentGuard.a(keyChar, findOptions);
+                retrySkipping = (int)findOptions != 0 && !ArgumentGuard.IsDelimiter(keyChar, findOptions);
             }
             else {
                 // Without TypeAhead each key starts a fresh search, so the earlier prefix is
@@ -2203,7 +2203,7 @@ namespace App.WinForms.Internal {
                                 // keyChar is compared. A row made only of such characters after
                                 // the prefix is skipped.
                                 if (skipSeparators) {
-                                    for (; position < length && ArgumentGuard.a(text[position], findOptions); position++) {
+                                    for (; position < length && ArgumentGuard.IsDelimiter(text[position], findOptions); position++) {
                                     }
                                     if (position == length) {
                                         continue;
@@ -2312,7 +2312,7 @@ namespace App.WinForms.Internal {
             }
             // No rows, no columns, or no column to read text from: nothing can match, so the edit
             // is refused as not in the list.
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 owner.OnNotInList(EventArgs.Empty);
                 return true;
             }
@@ -2350,13 +2350,13 @@ namespace App.WinForms.Internal {
 
         /// <summary>
         /// Returns true when the insert was handled here, whether it was applied or refused. An
-        /// insert for which ArgumentGuard.bdr is false is handled with no change.
+        /// insert for which ArgumentGuard.HasText is false is handled with no change.
         /// </summary>
         private bool InsertText(string insert, ListUserAction action, char keyChar, Keys keys) {
-            if (!ArgumentGuard.bdr(insert)) {
+            if (!ArgumentGuard.HasText(insert)) {
                 return true;
             }
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 owner.OnNotInList(EventArgs.Empty);
                 return true;
             }
@@ -2416,7 +2416,7 @@ namespace App.WinForms.Internal {
         /// clears the selection.
         /// </summary>
         private bool RejectEditText(string text) {
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 return true;
             }
             int row = owner.RowFromEditText(text, AutoFindRowOptions.Default);
@@ -2458,7 +2458,7 @@ namespace App.WinForms.Internal {
                 if (data == null) {
                     return true;
                 }
-                string text = data.GetData(ArgumentGuard.ats) as string;
+                string text = data.GetData(ArgumentGuard.StringType) as string;
                 if (this.InsertText(text, action, keyChar, keys)) {
                     return true;
                 }
@@ -2467,7 +2467,7 @@ namespace App.WinForms.Internal {
         }
 
         private void AutoCompleteKeyPress(KeyPressEventArgs e, char keyChar, Keys keys) {
-            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
+            if (rowCount == 0 || Columns2.nd == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 if (this.LimitToList) {
                     e.Handled = true;
                     owner.OnNotInList(EventArgs.Empty);
@@ -2526,7 +2526,7 @@ namespace App.WinForms.Internal {
 
         private void SyncSelectionFromText(ListUserAction action, char keyChar, Keys keys) {
             // With no column to read text from, text and selection are not linked.
-            if (this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
+            if (this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 return;
             }
             int row = -1;
@@ -2548,7 +2548,7 @@ namespace App.WinForms.Internal {
         }
 
         private void SyncTextFromSelection() {
-            if (this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.bdr(this.EditFormat)) {
+            if (this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 return;
             }
             string text = null;
@@ -2585,7 +2585,7 @@ namespace App.WinForms.Internal {
         internal int RowFromEditText(string text, AutoFindRowOptions options) {
             // Without a matcher only an exact ordinal match counts. Filtered rows are skipped when
             // requested, and the first matching row wins.
-            if (rowCount == 0 || Columns2.nd == 0 || !ArgumentGuard.bdr(text)) {
+            if (rowCount == 0 || Columns2.nd == 0 || !ArgumentGuard.HasText(text)) {
                 return -1;
             }
             bool skipFiltered = false;
@@ -2644,7 +2644,7 @@ namespace App.WinForms.Internal {
             columnIndexes = null;
             StringBuilder builder = null;
             for (match = regex.Match(format); match.Success; match = match.NextMatch()) {
-                column = ArgumentGuard.a(format, checked(match.Index + 1), checked(match.Length - 2));
+                column = ArgumentGuard.ParseInt32(format, checked(match.Index + 1), checked(match.Length - 2));
                 if (builder == null) {
                     builder = new StringBuilder(128);
                 }
@@ -2652,7 +2652,7 @@ namespace App.WinForms.Internal {
                     builder.Append(format, position, checked(match.Index - position));
                 }
                 builder.Append('{');
-                builder.Append(ArgumentGuard.bdn(count));
+                builder.Append(ArgumentGuard.FormatInt32(count));
                 builder.Append('}');
                 position = checked(match.Index + match.Length);
                 if (count == 0) {
@@ -2660,7 +2660,7 @@ namespace App.WinForms.Internal {
                 }
                 else {
                     int[] grown = new int[checked(count + 1)];
-                    ArgumentGuard.a(columnIndexes, 0, grown, 0, count);
+                    ArgumentGuard.CopyArray(columnIndexes, 0, grown, 0, count);
                     columnIndexes = grown;
                 }
                 columnIndexes[count] = column;
@@ -3084,7 +3084,7 @@ namespace App.WinForms.Internal {
             }
 
             private bool IsShowingText() {
-                if (ArgumentGuard.bdr(text) || combo.IsDesignTimeInitialized() || this.Focused) {
+                if (ArgumentGuard.HasText(text) || combo.IsDesignTimeInitialized() || this.Focused) {
                     return true;
                 }
                 return false;
@@ -3100,7 +3100,7 @@ namespace App.WinForms.Internal {
 
             /// <summary>
             /// The value text is shown (normal colour, all selected) when focused, in design mode,
-            /// or when ArgumentGuard.bdr(text) is true. Otherwise the placeholder is shown in the
+            /// or when ArgumentGuard.HasText(text) is true. Otherwise the placeholder is shown in the
             /// cue colour.
             /// </summary>
             private void RefreshDisplay() {

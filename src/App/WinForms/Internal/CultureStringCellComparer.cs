@@ -19,7 +19,7 @@ namespace App.WinForms.Internal
 			// With no culture supplied, a default held by ArgumentGuard is used.
 			if (culture == null)
 				{
-				culture = ArgumentGuard.atn;
+				culture = ArgumentGuard.InvariantCulture;
 				}
 
 

@@ -390,7 +390,7 @@ namespace App.WinForms.Internal
 
 		public void Release()
 			{
-			ArgumentGuard.a (this.Order);
+			ArgumentGuard.ReturnArray (this.Order);
 			this.Order = null;
 			}
 

@@ -55,7 +55,7 @@ namespace App.WinForms.Internal
 						}
 						else { return false; }
 					}
-					finally { ArgumentGuard.a(tokens); }
+					finally { ArgumentGuard.ReturnArray(tokens); }
 					break;
 			}
 			return result;
@@ -178,9 +178,9 @@ namespace App.WinForms.Internal
 							{
 								CharacterRange[] oldRanges = ranges;
 								ranges = null;
-								ArgumentGuard.a(oldRanges);
+								ArgumentGuard.ReturnArray(oldRanges);
 							}
-							ranges = ArgumentGuard.a(typeof(CharacterRange), batchSize) as CharacterRange[];
+							ranges = ArgumentGuard.CreateArray(typeof(CharacterRange), batchSize) as CharacterRange[];
 						}
 						rangeIndex = 0;
 						for (int next = index; next < tokenCount; next++)
@@ -332,7 +332,7 @@ namespace App.WinForms.Internal
 
 			// Reached only on normal completion; if an exception is thrown, the ranges array is
 			// not passed on.
-			ArgumentGuard.a(ranges);
+			ArgumentGuard.ReturnArray(ranges);
 
 			return true;
 		}
@@ -346,7 +346,7 @@ namespace App.WinForms.Internal
 			MatchCollection matches = TagRegex.Matches(text);
 			tokenCount = matches.Count;
 			if (tokenCount == 0) { return; }
-			tokens = ArgumentGuard.a(typeof(Token), tokenCount) as Token[];
+			tokens = ArgumentGuard.CreateArray(typeof(Token), tokenCount) as Token[];
 			for (int index = 0; index < tokenCount; index++)
 			{
 				tokens[index] = new Token(matches[index]);
@@ -764,8 +764,8 @@ namespace App.WinForms.Internal
 				if (visible && lineLimit && available < height) { visible = false; }
 				if (visible && bounds.IntersectsWith(measured))
 				{
-					if (runs == null) { runs = ArgumentGuard.a(typeof(TextRun), 4) as TextRun[]; }
-					else if (runCount % 4 == 0) { runs = ArgumentGuard.a(runs, checked(runCount + 4)) as TextRun[]; }
+					if (runs == null) { runs = ArgumentGuard.CreateArray(typeof(TextRun), 4) as TextRun[]; }
+					else if (runCount % 4 == 0) { runs = ArgumentGuard.ResizeArray(runs, checked(runCount + 4)) as TextRun[]; }
 					runs[runCount] = new TextRun(font, ForeColor, HighlightColor, measured, layoutRectangle, segment, ascent, lineIndex, Script);
 					runCount = checked(runCount + 1);
 				}
@@ -825,7 +825,7 @@ namespace App.WinForms.Internal
 					batchSize = Math.Min(remaining, 32);
 					if (batchSize < 32 || ranges == null)
 					{
-						ranges = ArgumentGuard.a(typeof(CharacterRange), batchSize) as CharacterRange[];
+						ranges = ArgumentGuard.CreateArray(typeof(CharacterRange), batchSize) as CharacterRange[];
 						for (int index = 0; index < batchSize; index++)
 						{
 							ranges[index].First = checked(offset + index);
@@ -893,7 +893,7 @@ namespace App.WinForms.Internal
 						// remaining then becomes zero or negative, which ends the loop.
 						remaining = checked(remaining - 32);
 						offset = checked(offset + 32);
-						if (remaining < 32) { ArgumentGuard.a(ranges); }
+						if (remaining < 32) { ArgumentGuard.ReturnArray(ranges); }
 					}
 				}
 				return false;
@@ -952,7 +952,7 @@ namespace App.WinForms.Internal
 				}
 				Array runArray = runs;
 				runs = null;
-				ArgumentGuard.a(runArray);
+				ArgumentGuard.ReturnArray(runArray);
 			}
 
 			private bool HasRoom()

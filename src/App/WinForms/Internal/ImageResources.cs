@@ -166,12 +166,12 @@ namespace App.WinForms.Internal
       }
       catch (Exception exception)
       {
-        if (ArgumentGuard.a(exception))
+        if (ArgumentGuard.IsCritical(exception))
           throw;
       }
 
       // Escape sequences stored in the resource text, such as \n, are turned into real characters.
-      if (ArgumentGuard.bdr(text))
+      if (ArgumentGuard.HasText(text))
         text = Regex.Unescape(text);
 
       return text;
@@ -187,7 +187,7 @@ namespace App.WinForms.Internal
 
       try
       {
-        string text = resourceManager.GetString(name, ArgumentGuard.atn);
+        string text = resourceManager.GetString(name, ArgumentGuard.InvariantCulture);
 
         if (text == null)
           return defaultText;

@@ -378,7 +378,7 @@ namespace App.WinForms.Internal
 							// system setting of 3 lines gives 120 * 3 / 120 = 3 rows; the result
 							// is then kept between 1 and the row count.
 							lines = checked(Math.Abs(e.Delta) * (SystemInformation.MouseWheelScrollLines)) / 120;
-							lines = ArgumentGuard.a(1, this.GetListRows(), lines);
+							lines = ArgumentGuard.Clamp(1, this.GetListRows(), lines);
 						}
 						if (e.Delta > 0)
 						{
@@ -902,14 +902,14 @@ namespace App.WinForms.Internal
 						case ScrollEventType.LargeDecrement:
 							if (this.firstVisibleRow > this.Anchor)
 							{
-								row = ArgumentGuard.a(this.Anchor, this.lastCol, this.FindPreviousRowFromTop(this.firstVisibleRow));
+								row = ArgumentGuard.Clamp(this.Anchor, this.lastCol, this.FindPreviousRowFromTop(this.firstVisibleRow));
 							}
 							break;
 
 						case ScrollEventType.LargeIncrement:
 							if (this.firstVisibleRow < this.lastCol)
 							{
-								row = ArgumentGuard.a(this.Anchor, this.lastCol, this.FindNextRow(this.firstVisibleRow));
+								row = ArgumentGuard.Clamp(this.Anchor, this.lastCol, this.FindNextRow(this.firstVisibleRow));
 							}
 							break;
 
@@ -1034,7 +1034,7 @@ namespace App.WinForms.Internal
 					throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ColHiddenMsg));
 
 				case Visibility.OffScreen:
-					column = ArgumentGuard.a(this.anchorRow2, this.lastRow, column);
+					column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
 					this.ApplyLeftColumn(column, 0);
 					break;
 
@@ -1043,7 +1043,7 @@ namespace App.WinForms.Internal
 					{
 						if ((column == this.LastGroupIndex) && this.LastColLeftIsPartial())
 						{
-							column = ArgumentGuard.a(this.anchorRow2, this.lastRow, column);
+							column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
 							this.ApplyLeftColumn(column, 0);
 						}
 					}
@@ -1051,7 +1051,7 @@ namespace App.WinForms.Internal
 					{
 						if ((this.RowIndexes[column] == this.LastGroupIndex) && this.LastColLeftIsPartial())
 						{
-							column = ArgumentGuard.a(this.anchorRow2, this.lastRow, column);
+							column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
 							this.ApplyLeftColumn(column, 0);
 						}
 					}
@@ -1125,7 +1125,7 @@ namespace App.WinForms.Internal
 			this.pivotRow = column;
 			if (this.anchorRow2 != -1)
 			{
-				column = ArgumentGuard.a(this.anchorRow2, this.lastRow, column);
+				column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
 				// An entry of -1 means the column can't be used as a start, so the next one found
 				// by FindNthRowFrom is used.
 				if (this.ColumnIndexes[column] == -1)
@@ -1168,7 +1168,7 @@ namespace App.WinForms.Internal
 				{
 					row = this.GetLastVisibleRow(row, 1);
 				}
-				row = ArgumentGuard.a(this.Anchor, this.lastCol, row);
+				row = ArgumentGuard.Clamp(this.Anchor, this.lastCol, row);
 				if (this.firstVisibleRow != row)
 				{
 					int position;

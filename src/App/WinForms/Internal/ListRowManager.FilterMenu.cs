@@ -133,7 +133,7 @@ string[] on;
 				{
 					ia=new OwnerDrawContextMenu(id,A_0,on,new EventHandler(this.OnUniqueFilterMenuItemClick));
 
-					ArgumentGuard.a(on);
+					ArgumentGuard.ReturnArray(on);
 					on=null;
 				}
 			}
@@ -469,7 +469,7 @@ internal virtual void HandleUserAction(ListUserAction A_0)
 	if(A_0!=ListUserAction.AutoFindKeyPress)
 		this.ClearTypeAhead();
 
-	if(ArgumentGuard.bdr(this.BindingInfo2.BindingMember))
+	if(ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
 	{
 		if(this.ActiveColumn!=null)
 			this.owner.OnBoundItemChanged(EventArgs.Empty);
@@ -783,7 +783,7 @@ string ht;
 
 	ht=A_1.ShowHideButton.HeaderMergeFormat;
 
-	if(!ArgumentGuard.bdr(ht))
+	if(!ArgumentGuard.HasText(ht))
 	{
 		if(A_1.HeaderContentType==ContentType.Text)
 			return A_1.HeaderText;
@@ -818,7 +818,7 @@ ListColumn @in;
 			id[@if]=@in.avi();
 	}
 
-	return Regex.Unescape(string.Format(ArgumentGuard.atn,ht,(object[])id));
+	return Regex.Unescape(string.Format(ArgumentGuard.InvariantCulture,ht,(object[])id));
 }
 
 	internal string GetItemText(int A_0, ListColumn A_1, int A_2)
@@ -833,7 +833,7 @@ string ht;
 
 	ht=A_1.ShowHideButton.ItemMergeFormat;
 
-	if(!ArgumentGuard.bdr(ht))
+	if(!ArgumentGuard.HasText(ht))
 	{
 		if(A_1.ItemContentType==ContentType.Text||A_1.ItemContentType==ContentType.StringTranslationList)
 			return A_1.GetString(A_2,true);
@@ -854,7 +854,7 @@ string[] id;
 			id[@if]=A_1.GetString(A_2,true);
 	}
 
-	return Regex.Unescape(string.Format(ArgumentGuard.atn,ht,(object[])id));
+	return Regex.Unescape(string.Format(ArgumentGuard.InvariantCulture,ht,(object[])id));
 }
 
 private void SetDisplayStyle(ComponentKey A_0, DisplayStyle A_1)

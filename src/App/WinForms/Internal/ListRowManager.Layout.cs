@@ -28,9 +28,9 @@ namespace App.WinForms.Internal
             ListColumnCollection columns = Columns2;
             // The three per-column arrays are replaced on every call. Earlier arrays are not
             // released here; ResetLayout releases them.
-            RowIndexes = ArgumentGuard.a(capacity);
-            RowSpans = ArgumentGuard.a(capacity);
-            RowOffsets = ArgumentGuard.a(capacity);
+            RowIndexes = ArgumentGuard.RentIntArray(capacity);
+            RowSpans = ArgumentGuard.RentIntArray(capacity);
+            RowOffsets = ArgumentGuard.RentIntArray(capacity);
             ListColumn listColumn;
             ColumnSetWidth setWidth = GetColumnSetWidth();
             int[] setStarts = null;
@@ -38,8 +38,8 @@ namespace App.WinForms.Internal
             // The scratch arrays are needed only when set widths are merged after the main pass.
             if (setWidth != 0)
             {
-                setStarts = ArgumentGuard.a(capacity);
-                widths = ArgumentGuard.a(capacity);
+                setStarts = ArgumentGuard.RentIntArray(capacity);
+                widths = ArgumentGuard.RentIntArray(capacity);
             }
             // setStart stays -1 until the first visible column opens a set. So an all-hidden
             // prefix records -1 in setStarts.
@@ -131,7 +131,7 @@ namespace App.WinForms.Internal
                     {
                         if (VerticalColumns == null)
                         {
-                            VerticalColumns = ArgumentGuard.a(typeof(bool), capacity) as bool[];
+                            VerticalColumns = ArgumentGuard.CreateArray(typeof(bool), capacity) as bool[];
                         }
                         VerticalColumns[column] = true;
                         break;
@@ -182,8 +182,8 @@ namespace App.WinForms.Internal
                     }
                 }
                 // The scratch arrays are released only after the merge has finished reading them.
-                ArgumentGuard.a(setStarts);
-                ArgumentGuard.a(widths);
+                ArgumentGuard.ReturnArray(setStarts);
+                ArgumentGuard.ReturnArray(widths);
             }
         }
 
@@ -204,49 +204,49 @@ namespace App.WinForms.Internal
             if (array != null)
             {
                 RowIndexes = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             array = RowSpans;
             if (array != null)
             {
                 RowSpans = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             array = RowOffsets;
             if (array != null)
             {
                 RowOffsets = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             array = ColumnIndexes;
             if (array != null)
             {
                 ColumnIndexes = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             array = GroupColumnIndexes;
             if (array != null)
             {
                 GroupColumnIndexes = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             array = ItemIndexes;
             if (array != null)
             {
                 ItemIndexes = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             array = VerticalColumns;
             if (array != null)
             {
                 VerticalColumns = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             array = RowLayouts;
             if (array != null)
             {
                 RowLayouts = null;
-                ArgumentGuard.a(array);
+                ArgumentGuard.ReturnArray(array);
             }
             // -1 is the "no selection / no layout" value that the visibility and bounds code tests
             // for.
@@ -394,8 +394,8 @@ namespace App.WinForms.Internal
                     // The stored horizontal position is clamped into the current column range. It
                     // is then clamped into the scrollable range, and moved forward if it lands on
                     // a stacked column.
-                    pivotRow = ArgumentGuard.a(0, checked(columnCount - 1), pivotRow);
-                    StartRow = ArgumentGuard.a(anchorRow2, lastRow, pivotRow);
+                    pivotRow = ArgumentGuard.Clamp(0, checked(columnCount - 1), pivotRow);
+                    StartRow = ArgumentGuard.Clamp(anchorRow2, lastRow, pivotRow);
                     if (ColumnIndexes[StartRow] == -1)
                     {
                         StartRow = FindNthRowFrom(StartRow, 1);
@@ -421,7 +421,7 @@ namespace App.WinForms.Internal
                 }
                 LastGroupIndex = FindVisibleEndRow(StartRow);
                 // RowLayouts is rebuilt at full column count each pass. ArrangeColumns fills it.
-                RowLayouts = ArgumentGuard.a(typeof(PixelSpan), columnCount) as PixelSpan[];
+                RowLayouts = ArgumentGuard.CreateArray(typeof(PixelSpan), columnCount) as PixelSpan[];
                 ArrangeColumns();
             }
             // Without vertical room, or in design mode, no row is treated as visible. Both indexes
@@ -437,8 +437,8 @@ namespace App.WinForms.Internal
                 // The saved top row is clamped between them, and a hidden row is skipped forward.
                 Anchor = GetLastVisibleRow(0, 1);
                 lastCol = FindLastRowFromEnd();
-                bottomRowSeed = ArgumentGuard.a(0, checked(rowCount - 1), bottomRowSeed);
-                firstVisibleRow = ArgumentGuard.a(Anchor, lastCol, bottomRowSeed);
+                bottomRowSeed = ArgumentGuard.Clamp(0, checked(rowCount - 1), bottomRowSeed);
+                firstVisibleRow = ArgumentGuard.Clamp(Anchor, lastCol, bottomRowSeed);
                 if (IsRowHidden(firstVisibleRow))
                 {
                     firstVisibleRow = GetLastVisibleRow(firstVisibleRow, 1);

@@ -375,11 +375,11 @@ namespace App.WinForms.Internal
             // ValidateRowRange may adjust count through the ref argument, so the adjusted value is
             // what gets aggregated.
             this.ValidateRowRange(rowIndex, ref count);
-            ArgumentGuard.a(function, "function");
+            ArgumentGuard.CheckEnum(function, "function");
 
             if ( options != CalculateScalarOptions.None )
             {
-                ArgumentGuard.a(options, "options");
+                ArgumentGuard.CheckEnum(options, "options");
 
                 // Selected-only totals need the multi-select bit set, so selection support must be
                 // ensured first.
@@ -600,8 +600,8 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureRows( );
 
-			ArgumentGuard.a( options, "options" );
-			ArgumentGuard.a( callback, "callback" );
+			ArgumentGuard.CheckEnum( options, "options" );
+			ArgumentGuard.NotNull( callback, "callback" );
 
 			// The adapter is given DefaultFormat so the callback sees rows by their display
 			// position.
@@ -643,7 +643,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureRows();
 
-			ArgumentGuard.a(options, "options");
+			ArgumentGuard.CheckEnum(options, "options");
 
 			// Do a basic validity check of the passed in match infos.
 			//
@@ -1096,7 +1096,7 @@ namespace App.WinForms.Internal
 			this.EnsureCheckStates();
 			this.EnsureRows();
 			this.ValidateColumnInfos( infos );
-            ArgumentGuard.a(state, "state");
+            ArgumentGuard.CheckEnum(state, "state");
             IVisibilityTest filterer = this.BuildFindMatchers(infos);
 			// The filtered argument decides whether rows that are filtered out are changed as
 			// well.
@@ -1113,7 +1113,7 @@ namespace App.WinForms.Internal
 			this.EnsureCheckStates();
 
 			this.ValidateRowIndex( rowIndex );
-			ArgumentGuard.a( state, "state" );
+			ArgumentGuard.CheckEnum( state, "state" );
 
 			// The row is mapped to its list position before its check state is stored.
 			return this.checkStates.a( ((IOffsetProvider)this.DefaultFormat).GetOffset( rowIndex ), state );
@@ -1134,7 +1134,7 @@ namespace App.WinForms.Internal
 
 			this.ValidateRowRange( rowIndex, ref count );
 
-			ArgumentGuard.a( state, "state" );
+			ArgumentGuard.CheckEnum( state, "state" );
 
 			return this.checkStates.a( rowIndex, count, this.DefaultFormat, state );
 		}
@@ -1199,7 +1199,7 @@ namespace App.WinForms.Internal
 
 			this.ValidateRows( rowIndexes );
 
-			ArgumentGuard.a( state, "state" );
+			ArgumentGuard.CheckEnum( state, "state" );
 
 			int count = rowIndexes.Length;
 

@@ -54,12 +54,12 @@ namespace App.WinForms.Internal {
 				string path;
 
 				field = BindingInfo2.BindingField;
-				if (ArgumentGuard.bdr(field) && this.CurrentHitTest2() != null) {
+				if (ArgumentGuard.HasText(field) && this.CurrentHitTest2() != null) {
 					path = BindingInfo2.BindingPath;
-					if (!ArgumentGuard.bdr(dataMember)) {
+					if (!ArgumentGuard.HasText(dataMember)) {
 						dataMember = null;
 					}
-					if (!ArgumentGuard.bdr(path)) {
+					if (!ArgumentGuard.HasText(path)) {
 						path = null;
 					}
 					// A column is matched only when the binding path equals the control's data
@@ -76,12 +76,12 @@ namespace App.WinForms.Internal {
 				}
 
 				field = BindingInfo.BindingField;
-				if (ArgumentGuard.bdr(field) && this.CurrentHitTest2() != null) {
+				if (ArgumentGuard.HasText(field) && this.CurrentHitTest2() != null) {
 					path = BindingInfo.BindingPath;
-					if (!ArgumentGuard.bdr(dataMember)) {
+					if (!ArgumentGuard.HasText(dataMember)) {
 						dataMember = null;
 					}
-					if (!ArgumentGuard.bdr(path)) {
+					if (!ArgumentGuard.HasText(path)) {
 						path = null;
 					}
 					if (dataMember == path) {
@@ -146,7 +146,7 @@ namespace App.WinForms.Internal {
 		private void ValidateFindOptions(FindOptions options) {
 			// Any bit outside the low six option bits is rejected.
 			if ((options & (FindOptions)(-64)) != 0) {
-				ArgumentGuard.a(options, "options");
+				ArgumentGuard.CheckEnum(options, "options");
 			}
 
 			if ((options & FindOptions.SelectedRowsOnly) != 0) {
@@ -251,7 +251,7 @@ namespace App.WinForms.Internal {
 			for (i = 0; i < count; i++) {
 				if (colIndexes[i] >= columns.nd) {
 					string message = ImageResources.GetString(ResourceKeys.ColIndexesElementOutOfRangeMsg);
-					message = message.Replace("#", ArgumentGuard.bdn(i));
+					message = message.Replace("#", ArgumentGuard.FormatInt32(i));
 
 					throw new ArgumentOutOfRangeException("colIndexes", colIndexes[i], message);
 				}
@@ -276,7 +276,7 @@ namespace App.WinForms.Internal {
 				ColumnBase column = columns.ng[colIndexes[i]].avb();
 
 				// Returns -1 without searching when a value does not fit its column's type.
-				if (!ArgumentGuard.a(values[i], column)) {
+				if (!ArgumentGuard.IsInstanceOf(values[i], column)) {
 					return -1;
 				}
 
@@ -368,7 +368,7 @@ namespace App.WinForms.Internal {
 			for (int i = 0; i < count; i++) {
 				if (colIndexes[i] >= Columns2.nd) {
 					string message = ImageResources.GetString(ResourceKeys.ColIndexesElementOutOfRangeMsg);
-					message = message.Replace("#", ArgumentGuard.bdn(i));
+					message = message.Replace("#", ArgumentGuard.FormatInt32(i));
 
 					throw new ArgumentOutOfRangeException("colIndexes", colIndexes[i], message);
 				}
@@ -380,7 +380,7 @@ namespace App.WinForms.Internal {
 				}
 
 				if (i > 0 && values[i].Length != valueCount) {
-					throw new ArgumentOutOfRangeException("values(" + ArgumentGuard.bdn(i) + ")", ImageResources.GetString(ResourceKeys.ArrayLengthMsg));
+					throw new ArgumentOutOfRangeException("values(" + ArgumentGuard.FormatInt32(i) + ")", ImageResources.GetString(ResourceKeys.ArrayLengthMsg));
 				}
 			}
 
@@ -630,7 +630,7 @@ namespace App.WinForms.Internal {
 				// other negative values count lines.
 				if (heights[i] < -11) {
 					string message = ImageResources.GetString(ResourceKeys.RowHeightsElementOutOfRangeMsg);
-					message = message.Replace("#", ArgumentGuard.bdn(i));
+					message = message.Replace("#", ArgumentGuard.FormatInt32(i));
 					throw new ArgumentOutOfRangeException("rowHeights", heights[i], message);
 				}
 			}
@@ -730,7 +730,7 @@ namespace App.WinForms.Internal {
 
 		internal ListRowStateChangedFlags SortByCallback(CompareRowsCallback callback, bool ascending) {
 			EnsureRows();
-			ArgumentGuard.a((object)callback, "callback");
+			ArgumentGuard.NotNull((object)callback, "callback");
 			IRowBuffer buffer = null;
 			if (rowCount > 1) {
 				buffer = new cn(callback, DefaultFormat);
@@ -882,7 +882,7 @@ namespace App.WinForms.Internal {
 				return true;
 			}
 			if (Columns2.nd == 1) {
-				if (Columns2.ng[0].BoundIndex != -1 || Columns2.ng[0].DataType != ArgumentGuard.ats) {
+				if (Columns2.ng[0].BoundIndex != -1 || Columns2.ng[0].DataType != ArgumentGuard.StringType) {
 					return true;
 				}
 			}
@@ -974,7 +974,7 @@ namespace App.WinForms.Internal {
 			ListColumnCollection columns = Columns2;
 			int count = columns.nd;
 			int last = checked(count - 1);
-			ColumnIndexes = ArgumentGuard.a(count);
+			ColumnIndexes = ArgumentGuard.RentIntArray(count);
 			int groupStart = 0;
 			bool grouped = this.GetColumnHeaders() && this.GetGroupHeaderHeight() != 0;
 			for (int i = 0; i <= last; i++) {
@@ -993,7 +993,7 @@ namespace App.WinForms.Internal {
 					// leading columns get no group entry.
 					if (groupStart > 0) {
 						if (GroupColumnIndexes == null) {
-							GroupColumnIndexes = ArgumentGuard.a(count);
+							GroupColumnIndexes = ArgumentGuard.RentIntArray(count);
 						}
 						GroupColumnIndexes[i] = groupStart;
 					}
@@ -1033,14 +1033,14 @@ namespace App.WinForms.Internal {
 				ShowHideButton button = columns.ng[i].ShowHideButton;
 				if (button != null) {
 					if (spans == null) {
-						spans = ArgumentGuard.a(count);
+						spans = ArgumentGuard.RentIntArray(count);
 					}
 					// The span is clamped so it never runs past the last column. For example,
 					// itemCount 5 at column 8 of 10 gives 1.
 					spans[i] = Math.Min(button.itemCount, last - i);
 					if (spans[i] != 0 && button.hiddenFlag) {
 						if (ItemIndexes == null) {
-							ItemIndexes = ArgumentGuard.a(count);
+							ItemIndexes = ArgumentGuard.RentIntArray(count);
 						}
 						ItemIndexes[i] = spans[i];
 						for (int j = i + 1; j <= i + spans[i]; j++) {
@@ -1053,7 +1053,7 @@ namespace App.WinForms.Internal {
 			if (ColumnSetRows > 1) {
 				this.AssignColumnSets(count, last, spans);
 			}
-			ArgumentGuard.a((Array)spans);
+			ArgumentGuard.ReturnArray((Array)spans);
 			return;
 		}
 	}

@@ -471,7 +471,7 @@ namespace App.WinForms.Internal
     /// </summary>
     private bool SetEnumCore(int key, Enum value, int defaultValue)
     {
-      int intValue = ((IConvertible)value).ToInt32(ArgumentGuard.atn), index = FindIndex(key);
+      int intValue = ((IConvertible)value).ToInt32(ArgumentGuard.InvariantCulture), index = FindIndex(key);
 
       if (intValue == defaultValue)
       {
@@ -488,11 +488,11 @@ namespace App.WinForms.Internal
 
         Type enumType = value.GetType();
 
-        // Enums with the attribute referenced by atp are validated through their string form.
+        // Enums with the attribute referenced by FlagsAttributeType are validated through their string form.
         // Other enums must be a defined member, or the method throws.
-        if (enumType.IsDefined(ArgumentGuard.atp, true))
+        if (enumType.IsDefined(ArgumentGuard.FlagsAttributeType, true))
         {
-          if (ArgumentGuard.b(value.ToString()))
+          if (ArgumentGuard.IsNumericText(value.ToString()))
             throw new InvalidEnumArgumentException("value", intValue, enumType);
         }
         else if (!Enum.IsDefined(enumType, value))

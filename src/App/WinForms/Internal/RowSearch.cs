@@ -670,8 +670,8 @@ namespace App.WinForms.Internal
 				}
 
 
-			int[]		order = ArgumentGuard.a (count, false);
-			int[]		buffer = ArgumentGuard.a (count, false);
+			int[]		order = ArgumentGuard.RentIntArray (count, false);
+			int[]		buffer = ArgumentGuard.RentIntArray (count, false);
 
 			for (int index = 0; index < count; ++index)
 				{
@@ -690,7 +690,7 @@ namespace App.WinForms.Internal
 
 			// The scratch buffer is handed back once sorting is done; order is kept by the
 			// permutation.
-			ArgumentGuard.a (buffer);
+			ArgumentGuard.ReturnArray (buffer);
 
 
 			return new RowPermutation (count, order);
@@ -702,7 +702,7 @@ namespace App.WinForms.Internal
 			bool	sorted = RowSearch.IsSorted (count, comparer);
 
 
-			int[] order = ArgumentGuard.a (count, false);
+			int[] order = ArgumentGuard.RentIntArray (count, false);
 
 			for (int index = 0; index < count; ++index)
 				{
@@ -717,7 +717,7 @@ namespace App.WinForms.Internal
 				}
 
 
-			int[]		buffer = ArgumentGuard.a (count, false);
+			int[]		buffer = ArgumentGuard.RentIntArray (count, false);
 
 			RowSearch.MergeSortRange (
 				0
@@ -728,7 +728,7 @@ namespace App.WinForms.Internal
 				, buffer);
 
 
-			ArgumentGuard.a (buffer);
+			ArgumentGuard.ReturnArray (buffer);
 
 
 			return order;
@@ -1121,7 +1121,7 @@ namespace App.WinForms.Internal
 					{
 					if (firstMoved != -1)
 						{
-						ArgumentGuard.a (
+						ArgumentGuard.CopyArray (
 							indices
 							, left - run
 							, buffer
@@ -1180,7 +1180,7 @@ namespace App.WinForms.Internal
 
 				if (run > 0)
 					{
-					ArgumentGuard.a (
+					ArgumentGuard.CopyArray (
 						indices
 						, right - run
 						, buffer
@@ -1193,7 +1193,7 @@ namespace App.WinForms.Internal
 					// after the output.
 					if (right == end)
 						{
-						ArgumentGuard.a (
+						ArgumentGuard.CopyArray (
 							indices
 							, left
 							, indices
@@ -1207,7 +1207,7 @@ namespace App.WinForms.Internal
 					}
 				}
 			
-			ArgumentGuard.a (
+			ArgumentGuard.CopyArray (
 				buffer
 				, firstMoved
 				, indices
