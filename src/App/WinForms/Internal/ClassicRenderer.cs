@@ -66,7 +66,7 @@ namespace App.WinForms.Internal {
 
 		private MenuItemRendererBase FallbackPainter { get {
 			if (fallbackPainter == null) {
-				fallbackPainter = new ThemedMenuItemRenderer2();
+				fallbackPainter = new GradientMarginMenuItemRenderer();
 			}
 			return fallbackPainter;
 		} }

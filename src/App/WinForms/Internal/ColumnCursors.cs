@@ -226,14 +226,14 @@ namespace App.WinForms.Internal
 	/// Sorts or searches by several keys: the first cursor that does not find two rows equal
 	/// decides. A key marked in Reversed compares two rows the other way round.
 	/// </summary>
-	internal sealed class bt : IRowBuffer
+	internal sealed class MultiKeyCursor : IRowBuffer
 		{
 		private readonly int			Count;
 		private readonly IRowBuffer[]	Cursors;
 		private readonly bool[]			Reversed;
 
 
-		internal bt (int count, IRowBuffer[] cursors, bool[] reversed = null)
+		internal MultiKeyCursor (int count, IRowBuffer[] cursors, bool[] reversed = null)
 			{
 			this.Count = count;
 			this.Cursors = cursors;
@@ -304,13 +304,13 @@ namespace App.WinForms.Internal
 	/// Sorts rows by a CompareRowsCallback, which is given each data row with its display
 	/// position. It has no search value, so d reports that rows cannot be ordered (-2).
 	/// </summary>
-	internal sealed class cn : IRowBuffer
+	internal sealed class RowCallbackCursor : IRowBuffer
 		{
 		private readonly CompareRowsCallback	Callback;
 		private readonly ISpanLayout			Layout;
 
 
-		internal cn (CompareRowsCallback callback, ISpanLayout layout)
+		internal RowCallbackCursor (CompareRowsCallback callback, ISpanLayout layout)
 			{
 			this.Callback = callback;
 			this.Layout = layout;
@@ -348,7 +348,7 @@ namespace App.WinForms.Internal
 	/// <summary>
 	/// Sorts or searches a column by a CompareItemsCallback over the row values.
 	/// </summary>
-	internal sealed class d1 : IRowBuffer
+	internal sealed class ItemCallbackCursor : IRowBuffer
 		{
 		private readonly IRowSource				Source;
 		private readonly CompareItemsCallback	Callback;
@@ -356,7 +356,7 @@ namespace App.WinForms.Internal
 		private object	Value;
 
 
-		internal d1 (IRowSource source, CompareItemsCallback callback)
+		internal ItemCallbackCursor (IRowSource source, CompareItemsCallback callback)
 			{
 			this.Source = source;
 			this.Callback = callback;

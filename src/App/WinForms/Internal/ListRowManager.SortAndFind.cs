@@ -288,7 +288,7 @@ namespace App.WinForms.Internal {
 			}
 
 			if (count > 1) {
-				buffer = new bt(count, buffers);
+				buffer = new MultiKeyCursor(count, buffers);
 			}
 
 			IOffsetProvider offsets = new RowPermutation(rowCount, index);
@@ -401,7 +401,7 @@ namespace App.WinForms.Internal {
 			}
 
 			if (count > 1) {
-				return new bt(count, buffers);
+				return new MultiKeyCursor(count, buffers);
 			}
 
 			return buffer;
@@ -714,14 +714,14 @@ namespace App.WinForms.Internal {
 					buffer = column.a(indexInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
 				}
 				else {
-					buffer = new d1(column.avb(), indexInfos[i].CompareItemsCallback);
+					buffer = new ItemCallbackCursor(column.avb(), indexInfos[i].CompareItemsCallback);
 				}
 				if (count > 1) {
 					buffers[i] = buffer;
 				}
 			}
 			if (count > 1) {
-				buffer = new bt(count, buffers);
+				buffer = new MultiKeyCursor(count, buffers);
 			}
 			int[] order = RowSearch.GetSortedOrder(rowCount, buffer);
 			buffer.Reset();
@@ -733,7 +733,7 @@ namespace App.WinForms.Internal {
 			ArgumentGuard.NotNull((object)callback, "callback");
 			IRowBuffer buffer = null;
 			if (rowCount > 1) {
-				buffer = new cn(callback, DefaultFormat);
+				buffer = new RowCallbackCursor(callback, DefaultFormat);
 			}
 			return this.ApplySort(buffer, ascending);
 		}
@@ -758,7 +758,7 @@ namespace App.WinForms.Internal {
 						buffer = column.a(sortInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
 					}
 					else {
-						buffer = new d1(column.avb(), sortInfos[i].CompareItemsCallback);
+						buffer = new ItemCallbackCursor(column.avb(), sortInfos[i].CompareItemsCallback);
 					}
 					if (count > 1) {
 						buffers[i] = buffer;
@@ -767,7 +767,7 @@ namespace App.WinForms.Internal {
 					}
 				}
 				if (count > 1) {
-					buffer = new bt(count, buffers, reversed);
+					buffer = new MultiKeyCursor(count, buffers, reversed);
 				}
 			}
 			// ApplySort runs even with zero or one row, so the state reset and SortCompleted still
@@ -868,13 +868,13 @@ namespace App.WinForms.Internal {
 		}
 
 		internal string GetColumnsXml() {
-			bm serializer = new bm();
-			return serializer.a(Columns2);
+			ColumnsXmlWriter serializer = new ColumnsXmlWriter();
+			return serializer.Write(Columns2);
 		}
 
 		internal bool HasCustomColumns(ref string xml) {
-			bm serializer = new bm();
-			xml = serializer.a(Columns2);
+			ColumnsXmlWriter serializer = new ColumnsXmlWriter();
+			xml = serializer.Write(Columns2);
 			// Any column count other than one counts as custom, and so does one column with a
 			// binding or a non-default type. Otherwise the serialized XML is compared with the
 			// default single string column.

@@ -12,7 +12,7 @@ namespace App.WinForms.Internal
   /// Variant of the classic renderer for visual styles. It fills the image margin with a horizontal
   /// gradient and picks its palette from the active theme region.
   /// </summary>
-  internal sealed class ThemedMenuItemRenderer2 : ClassicMenuItemRenderer
+  internal sealed class GradientMarginMenuItemRenderer : ClassicMenuItemRenderer
   {
     #region Private Fields
 
@@ -28,7 +28,7 @@ namespace App.WinForms.Internal
     /// colors here. ApplyColorScheme leaves some fields unassigned, so they stay at default(Color)
     /// unless its branch sets them.
     /// </summary>
-    internal ThemedMenuItemRenderer2()
+    internal GradientMarginMenuItemRenderer()
       : base( false )
     {
       GridRegion region = FontMeasure.GetThemeRegion();

@@ -11,13 +11,13 @@ namespace App.WinForms.Internal
 	/// A list with one unbound string column gives
 	/// &lt;Columns&gt;&lt;Column Index="0" DataType="System.String" /&gt;&lt;/Columns&gt;.
 	/// </summary>
-	internal sealed class bm
+	internal sealed class ColumnsXmlWriter
 	{
-		internal bm()
+		internal ColumnsXmlWriter()
 		{
 		}
 
-		internal string a(ListColumnCollection columns)
+		internal string Write(ListColumnCollection columns)
 		{
 			StringWriter text = new StringWriter(CultureInfo.InvariantCulture);
 			XmlWriterSettings settings = new XmlWriterSettings();
