@@ -13,10 +13,10 @@ namespace Almelix.WinForms.ListControls
 	{
 		/// <summary>
 		/// The columns, in index order. The array can be longer than the number of columns; only
-		/// the first <see cref="nd"/> entries are used.
+		/// the first <see cref="count"/> entries are used.
 		/// </summary>
-		internal ListColumn[] ng;
-		internal int nd;
+		internal ListColumn[] items;
+		internal int count;
 		readonly ListControlBase owner;
 
 		/// <summary>
@@ -25,7 +25,7 @@ namespace Almelix.WinForms.ListControls
 		internal ListColumnCollection(ListControlBase owner)
 		{
 			this.owner = owner;
-			ng = new ListColumn[0];
+			items = new ListColumn[0];
 		}
 
 		/// <summary>
@@ -60,27 +60,25 @@ namespace Almelix.WinForms.ListControls
 
 		// The columns and their number under the names the row manager, the accessibles and the
 		// settings dialog use.
-		internal ListColumn[] columns { get { return ng; } }
-		internal ListColumn[] items { get { return ng; } }
-		internal ListColumn[] m_cols { get { return ng; } }
-		internal ListColumn[] columnData { get { return ng; } }
-		internal ListColumn[] Items { get { return ng; } }
-		internal ListColumn[] InternalItem { get { return ng; } }
-		internal ListColumn[] ItemArray { get { return ng; } }
-		internal int count { get { return nd; } }
-		internal int m_count { get { return nd; } }
-		internal int columnCount { get { return nd; } }
-		internal int ItemCount { get { return nd; } }
-		internal int GetCount() { return nd; }
-		internal ListColumn GetColumn(int index) { return ng[index]; }
-		internal ListColumn GetAt(int index) { return ng[index]; }
+		internal ListColumn[] columns { get { return items; } }
+		internal ListColumn[] m_cols { get { return items; } }
+		internal ListColumn[] columnData { get { return items; } }
+		internal ListColumn[] Items { get { return items; } }
+		internal ListColumn[] InternalItem { get { return items; } }
+		internal ListColumn[] ItemArray { get { return items; } }
+		internal int m_count { get { return count; } }
+		internal int columnCount { get { return count; } }
+		internal int ItemCount { get { return count; } }
+		internal int GetCount() { return count; }
+		internal ListColumn GetColumn(int index) { return items[index]; }
+		internal ListColumn GetAt(int index) { return items[index]; }
 
 		/// <summary>
 		/// Gets the number of columns.
 		/// </summary>
 		public int Count
 		{
-			get { return nd; }
+			get { return count; }
 		}
 
 		/// <summary>
@@ -91,11 +89,11 @@ namespace Almelix.WinForms.ListControls
 		{
 			get
 			{
-				if (index < 0 || index >= nd)
+				if (index < 0 || index >= count)
 				{
 					throw new ArgumentOutOfRangeException("index");
 				}
-				return ng[index];
+				return items[index];
 			}
 		}
 
@@ -105,7 +103,7 @@ namespace Almelix.WinForms.ListControls
 		/// <returns>A <see cref="ListColumnRange"/> from the first to the last column.</returns>
 		public ListColumnRange GetRange()
 		{
-			return new ListColumnRange(this, 0, nd - 1);
+			return new ListColumnRange(this, 0, count - 1);
 		}
 
 		/// <summary>
@@ -116,7 +114,7 @@ namespace Almelix.WinForms.ListControls
 		{
 			ArgumentGuard.NotNull(type, "type");
 			ListRowManager rows = owner.GetRowManager();
-			Append(new ListColumn(owner, CreateDataSource(type, rows.TotalRows(), null), nd, rows.RowOrder));
+			Append(new ListColumn(owner, CreateDataSource(type, rows.TotalRows(), null), count, rows.RowOrder));
 			OnColumnsChanged();
 		}
 
@@ -128,19 +126,19 @@ namespace Almelix.WinForms.ListControls
 		public void Move(int oldIndex, int newIndex)
 		{
 			ListColumn column = this[oldIndex];
-			if (newIndex < 0 || newIndex >= nd)
+			if (newIndex < 0 || newIndex >= count)
 			{
 				throw new ArgumentOutOfRangeException("newIndex");
 			}
 			if (oldIndex < newIndex)
 			{
-				Array.Copy(ng, oldIndex + 1, ng, oldIndex, newIndex - oldIndex);
+				Array.Copy(items, oldIndex + 1, items, oldIndex, newIndex - oldIndex);
 			}
 			else
 			{
-				Array.Copy(ng, newIndex, ng, newIndex + 1, oldIndex - newIndex);
+				Array.Copy(items, newIndex, items, newIndex + 1, oldIndex - newIndex);
 			}
-			ng[newIndex] = column;
+			items[newIndex] = column;
 			Reindex();
 			OnColumnsChanged();
 		}
@@ -152,9 +150,9 @@ namespace Almelix.WinForms.ListControls
 		public void RemoveAt(int index)
 		{
 			ListColumn column = this[index];
-			nd--;
-			Array.Copy(ng, index + 1, ng, index, nd - index);
-			ng[nd] = null;
+			count--;
+			Array.Copy(items, index + 1, items, index, count - index);
+			items[count] = null;
 			column.Terminate();
 			Reindex();
 			OnColumnsChanged();
@@ -191,7 +189,7 @@ namespace Almelix.WinForms.ListControls
 			int cols = source.Cols;
 			for (int i = 0; i < cols; i++)
 			{
-				BindColumn(source, nd, rowCount, layout, i, autoAlign, autoSize, live);
+				BindColumn(source, count, rowCount, layout, i, autoAlign, autoSize, live);
 			}
 		}
 
@@ -200,7 +198,7 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void CreateColumns(Array values, int rowCount, ISpanLayout layout, bool autoAlign, bool autoSize, bool live)
 		{
-			BindColumn(values, nd, rowCount, layout, autoAlign, autoSize, live);
+			BindColumn(values, count, rowCount, layout, autoAlign, autoSize, live);
 		}
 
 		/// <summary>
@@ -208,7 +206,7 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void CreateColumns(IList list, int rowCount, ISpanLayout layout, bool autoAlign, bool autoSize, bool live)
 		{
-			BindColumn(list, nd, rowCount, layout, autoAlign, autoSize, live);
+			BindColumn(list, count, rowCount, layout, autoAlign, autoSize, live);
 		}
 
 		/// <summary>
@@ -222,7 +220,7 @@ namespace Almelix.WinForms.ListControls
 				PropertyDescriptor property = properties[i];
 				if (ListRowManager.IsBindableProperty(property))
 				{
-					BindPropertyColumn(list, nd, rowCount, layout, property, i, autoAlign, autoSize, live);
+					BindPropertyColumn(list, count, rowCount, layout, property, i, autoAlign, autoSize, live);
 				}
 				else
 				{
@@ -255,11 +253,11 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void BindColumn(ISimpleTabularDataSource source, int index, int rowCount, ISpanLayout layout, int boundIndex, bool autoAlign, bool autoSize, bool live)
 		{
-			bool added = index == nd;
+			bool added = index == count;
 			SetColumn(index, new BoundItemColumn(source, boundIndex, rowCount), layout, autoAlign, autoSize, live);
 			if (added)
 			{
-				ng[index].InternalSetHeaderText(source.GetHeaderText(boundIndex));
+				items[index].InternalSetHeaderText(source.GetHeaderText(boundIndex));
 			}
 		}
 
@@ -269,11 +267,11 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void BindPropertyColumn(IList list, int index, int rowCount, ISpanLayout layout, PropertyDescriptor property, int boundIndex, bool autoAlign, bool autoSize, bool live)
 		{
-			bool added = index == nd;
+			bool added = index == count;
 			SetColumn(index, new BoundItemColumn(list, property, boundIndex, rowCount), layout, autoAlign, autoSize, live);
 			if (added)
 			{
-				ng[index].InternalSetHeaderText(property.DisplayName);
+				items[index].InternalSetHeaderText(property.DisplayName);
 			}
 		}
 
@@ -285,14 +283,14 @@ namespace Almelix.WinForms.ListControls
 		void SetColumn(int index, ColumnBase data, ISpanLayout layout, bool autoAlign, bool autoSize, bool live)
 		{
 			ListColumn column;
-			if (index == nd)
+			if (index == count)
 			{
 				column = new ListColumn(owner, data, index, layout);
 				Append(column);
 			}
 			else
 			{
-				column = ng[index];
+				column = items[index];
 				column.Initialize(data, index, layout);
 			}
 			if (autoAlign)
@@ -319,9 +317,9 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void Release()
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].Terminate();
+				items[i].Terminate();
 			}
 			DetachItems();
 		}
@@ -337,8 +335,8 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void DetachItems()
 		{
-			ng = new ListColumn[0];
-			nd = 0;
+			items = new ListColumn[0];
+			count = 0;
 		}
 
 		/// <summary>
@@ -355,9 +353,9 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void UnbindAll()
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].MakeUnbound();
+				items[i].MakeUnbound();
 			}
 		}
 
@@ -366,9 +364,9 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void CheckUnbound()
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				if (ng[i].DataMode != DataMode.Unbound)
+				if (items[i].DataMode != DataMode.Unbound)
 				{
 					throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.NotWhenBoundMsg));
 				}
@@ -380,7 +378,7 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void EnsureValid()
 		{
-			if (nd == 0)
+			if (count == 0)
 			{
 				throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ControlNotReadyMsg));
 			}
@@ -392,15 +390,15 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void ValidateRange(int firstColumn, ref int lastColumn)
 		{
-			if (firstColumn < 0 || firstColumn >= nd)
+			if (firstColumn < 0 || firstColumn >= count)
 			{
 				throw new ArgumentOutOfRangeException("col1");
 			}
 			if (lastColumn == -1)
 			{
-				lastColumn = nd - 1;
+				lastColumn = count - 1;
 			}
-			else if (lastColumn < firstColumn || lastColumn >= nd)
+			else if (lastColumn < firstColumn || lastColumn >= count)
 			{
 				throw new ArgumentOutOfRangeException("col2");
 			}
@@ -419,19 +417,19 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void InvalidateCaches()
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].ReleaseCellAccessibles();
+				items[i].ReleaseCellAccessibles();
 			}
 		}
 
 		internal int VisibleColumnCount()
 		{
 			int visible = 0;
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
 				// A column whose actual width is zero is hidden.
-				if (ng[i].ActualWidth > 0)
+				if (items[i].ActualWidth > 0)
 				{
 					visible++;
 				}
@@ -450,9 +448,9 @@ namespace Almelix.WinForms.ListControls
 		internal int GroupColumnCount()
 		{
 			int groups = 0;
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				if (ng[i].GroupHeaderSettings != null)
+				if (items[i].GroupHeaderSettings != null)
 				{
 					groups++;
 				}
@@ -469,9 +467,9 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void SetRowOrder(ISpanLayout layout)
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].InternalSetDisplayIndex(layout);
+				items[i].InternalSetDisplayIndex(layout);
 			}
 		}
 
@@ -490,9 +488,9 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void e()
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].InternalSetSortIndicator(Drawing.SortIndicator.None);
+				items[i].InternalSetSortIndicator(Drawing.SortIndicator.None);
 			}
 		}
 
@@ -509,49 +507,49 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void c()
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].ColumnFiltersInUse = false;
+				items[i].ColumnFiltersInUse = false;
 			}
 		}
 
 		internal void InsertRows(int row, int count)
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].InsertRows(row, count);
+				items[i].InsertRows(row, count);
 			}
 		}
 
 		internal void RemoveRows(int rowCount, int start, int count)
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].RemoveRows(rowCount, start, count);
+				items[i].RemoveRows(rowCount, start, count);
 			}
 		}
 
 		internal void RemoveRows(int rowCount, int[] offsets, int count)
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].RemoveRows(rowCount, offsets, count);
+				items[i].RemoveRows(rowCount, offsets, count);
 			}
 		}
 
 		internal void MoveRow(int target, int source)
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].MoveRow(target, source);
+				items[i].MoveRow(target, source);
 			}
 		}
 
 		internal void SetRowCount(int rowCount)
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].SetRowCount(rowCount);
+				items[i].SetRowCount(rowCount);
 			}
 		}
 
@@ -567,20 +565,20 @@ namespace Almelix.WinForms.ListControls
 
 		void Append(ListColumn column)
 		{
-			if (nd == ng.Length)
+			if (count == items.Length)
 			{
-				ListColumn[] grown = new ListColumn[Math.Max(4, nd * 2)];
-				Array.Copy(ng, grown, nd);
-				ng = grown;
+				ListColumn[] grown = new ListColumn[Math.Max(4, count * 2)];
+				Array.Copy(items, grown, count);
+				items = grown;
 			}
-			ng[nd++] = column;
+			items[count++] = column;
 		}
 
 		void Reindex()
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				ng[i].SetIndex(i);
+				items[i].SetIndex(i);
 			}
 		}
 
@@ -595,11 +593,11 @@ namespace Almelix.WinForms.ListControls
 
 		ListColumn FindBound(string boundName, int boundIndex)
 		{
-			for (int i = 0; i < nd; i++)
+			for (int i = 0; i < count; i++)
 			{
-				if (boundName != null ? string.Equals(ng[i].BoundName, boundName) : ng[i].BoundIndex == boundIndex)
+				if (boundName != null ? string.Equals(items[i].BoundName, boundName) : items[i].BoundIndex == boundIndex)
 				{
-					return ng[i];
+					return items[i];
 				}
 			}
 			return null;

@@ -25,9 +25,9 @@ namespace App.WinForms.Internal
 			using (XmlWriter writer = XmlWriter.Create(text, settings))
 			{
 				writer.WriteStartElement("Columns");
-				for (int i = 0; i < columns.nd; i++)
+				for (int i = 0; i < columns.count; i++)
 				{
-					ListColumn column = columns.ng[i];
+					ListColumn column = columns.items[i];
 					writer.WriteStartElement("Column");
 					writer.WriteAttributeString("Index", i.ToString(CultureInfo.InvariantCulture));
 					writer.WriteAttributeString("DataType", column.DataType.FullName);

@@ -46,7 +46,7 @@ namespace App.WinForms.Internal
             setStart = -1;
             for (column = 0; column <= lastColumn; column++)
             {
-                listColumn = columns.ng[column];
+                listColumn = columns.items[column];
                 // remaining counts the rows still free in the current set. When it is zero the set
                 // is full, and a new set begins with ColumnSetRows free rows.
                 if (remaining == 0 || listColumn.BeginNewColumnSet)
@@ -122,7 +122,7 @@ namespace App.WinForms.Internal
                 // branches where followingCounts was already checked or ItemIndexes was positive.
                 for (rows = 1; rows <= followingCounts[column]; rows++)
                 {
-                    listColumn = columns.ng[column + rows];
+                    listColumn = columns.items[column + rows];
                     if (listColumn.BeginNewColumnSet)
                     {
                         break;
@@ -173,7 +173,7 @@ namespace App.WinForms.Internal
                     {
                         if (setWidth == ColumnSetWidth.WidestColInSet)
                         {
-                            ColumnIndexes[remaining] = Math.Max(ColumnIndexes[remaining], columns.ng[column].ActualWidth);
+                            ColumnIndexes[remaining] = Math.Max(ColumnIndexes[remaining], columns.items[column].ActualWidth);
                         }
                         else
                         {
@@ -364,7 +364,7 @@ namespace App.WinForms.Internal
                     LayoutScrollBars(false, fitHeight);
                 }
             }
-            int columnCount = Columns2.nd;
+            int columnCount = Columns2.count;
             bool designMode = owner.aum();
             int previousStart;
             // ActiveRow -1 means there is no usable width, so no horizontal window is computed.
@@ -580,7 +580,7 @@ namespace App.WinForms.Internal
         {
             int remaining = ActiveRow;
             int candidate = -1;
-            for (int column = Columns2.nd - 1; column >= anchorRow2; column--)
+            for (int column = Columns2.count - 1; column >= anchorRow2; column--)
             {
                 if (ColumnIndexes[column] != -1)
                 {
@@ -656,7 +656,7 @@ namespace App.WinForms.Internal
         /// </summary>
         private int FindVisibleEndRow(int column)
         {
-            int lastColumn = checked(Columns2.nd - 1);
+            int lastColumn = checked(Columns2.count - 1);
             if (column == lastColumn)
             {
                 return column;
@@ -734,7 +734,7 @@ namespace App.WinForms.Internal
         internal ListHeaderLayout GetHeaderLayout(int column)
         {
             ListHeaderLayout layout = null;
-            LayoutHeader(owner.auk(), ref layout, column, Columns2.ng[column]);
+            LayoutHeader(owner.auk(), ref layout, column, Columns2.items[column]);
             return layout;
         }
 
@@ -792,7 +792,7 @@ namespace App.WinForms.Internal
             }
             ListItemLayout layout = null;
             bool showButton = false;
-            ListColumn listColumn = Columns2.ng[column];
+            ListColumn listColumn = Columns2.items[column];
             int lineThickness = 0;
             if (row == CurrentRow2() && listColumn.CellButton != null && owner.Focused)
             {
@@ -898,7 +898,7 @@ namespace App.WinForms.Internal
                 return false;
             }
             int group = groups[column];
-            for (int index = 0; index < Columns2.nd; index++)
+            for (int index = 0; index < Columns2.count; index++)
             {
                 if (groups[index] == group && ColumnIndexes[index] != -1)
                 {
@@ -976,7 +976,7 @@ namespace App.WinForms.Internal
                     return Visibility.Visible;
                 }
             }
-            for (int index = 0; index < Columns2.nd; index++)
+            for (int index = 0; index < Columns2.count; index++)
             {
                 if (groups[index] == group && ColumnIndexes[index] != -1)
                 {
@@ -1061,7 +1061,7 @@ namespace App.WinForms.Internal
 
         private bool HasAnyRow()
         {
-            for (int column = 0; column < Columns2.nd; column++)
+            for (int column = 0; column < Columns2.count; column++)
             {
                 if (ColumnIndexes[column] != -1)
                 {
@@ -1085,7 +1085,7 @@ namespace App.WinForms.Internal
 
         private int FindNthRowFrom(int column, int count)
         {
-            for (; column < Columns2.nd; column++)
+            for (; column < Columns2.count; column++)
             {
                 if (ColumnIndexes[column] != -1)
                 {
@@ -1135,7 +1135,7 @@ namespace App.WinForms.Internal
                         }
                         offset = checked(point.Y - ContentBounds.Y);
                         rowHeight = FooterHeight;
-                        for (index = column; index < Columns2.nd; index++)
+                        for (index = column; index < Columns2.count; index++)
                         {
                             // Only the start column and the columns stacked under it are walked.
                             // Their spans are subtracted until the offset falls inside one.
@@ -1179,7 +1179,7 @@ namespace App.WinForms.Internal
                             }
                         }
                     }
-                    for (index = column; index < Columns2.nd; index++)
+                    for (index = column; index < Columns2.count; index++)
                     {
                         if (index == column || RowOffsets[index] > 0)
                         {
@@ -1370,7 +1370,7 @@ namespace App.WinForms.Internal
         /// </summary>
         private bool ExceedsHeight(int available)
         {
-            for (int column = 0; column < Columns2.nd; column++)
+            for (int column = 0; column < Columns2.count; column++)
             {
                 int width = ColumnIndexes[column];
                 if (width != -1)

@@ -773,9 +773,9 @@ namespace App.WinForms.Internal
 
 			// The match infos of all columns are collected and combined, so a row must satisfy
 			// every active column filter.
-			for ( int columnIndex = 0; columnIndex < columns.nd; columnIndex++ )
+			for ( int columnIndex = 0; columnIndex < columns.count; columnIndex++ )
 			{
-				ListColumn column = columns.ng[columnIndex];
+				ListColumn column = columns.items[columnIndex];
 				if ( !column.ColumnFiltersInUse )
 					continue;
 

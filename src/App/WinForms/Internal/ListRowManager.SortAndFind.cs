@@ -65,7 +65,7 @@ namespace App.WinForms.Internal {
 					// A column is matched only when the binding path equals the control's data
 					// member; empty strings on either side count as null.
 					if (dataMember == path) {
-						for (int i = 0; i < columns.nd; i++) {
+						for (int i = 0; i < columns.count; i++) {
 							ListColumn column = columns[i];
 							if (string.CompareOrdinal(column.BoundName, field) == 0) {
 								ActiveColumn = column;
@@ -85,7 +85,7 @@ namespace App.WinForms.Internal {
 						path = null;
 					}
 					if (dataMember == path) {
-						for (int i = 0; i < columns.nd; i++) {
+						for (int i = 0; i < columns.count; i++) {
 							ListColumn column = columns[i];
 							if (string.CompareOrdinal(column.BoundName, field) == 0) {
 								BoundColumn = column;
@@ -212,12 +212,12 @@ namespace App.WinForms.Internal {
 
 			ListColumnCollection columns = Columns2;
 
-			IDumpWriter[] writers = new IDumpWriter[columns.nd];
-			for (int i = 0; i < columns.nd; i++) {
-				writers[i] = columns.ng[i].a(displayText);
+			IDumpWriter[] writers = new IDumpWriter[columns.count];
+			for (int i = 0; i < columns.count; i++) {
+				writers[i] = columns.items[i].a(displayText);
 			}
 
-			return RowSearch.FindMatchingCell(regex, text, columns.nd, rowCount, ref colIndex, ref rowIndex, options, writers, ActiveFilters, Selection, checkStates, DefaultFormat);
+			return RowSearch.FindMatchingCell(regex, text, columns.count, rowCount, ref colIndex, ref rowIndex, options, writers, ActiveFilters, Selection, checkStates, DefaultFormat);
 		}
 
 		internal int SetValues(int[] index, int[] colIndexes, object[] values) {
@@ -249,7 +249,7 @@ namespace App.WinForms.Internal {
 
 			int i;
 			for (i = 0; i < count; i++) {
-				if (colIndexes[i] >= columns.nd) {
+				if (colIndexes[i] >= columns.count) {
 					string message = ImageResources.GetString(ResourceKeys.ColIndexesElementOutOfRangeMsg);
 					message = message.Replace("#", ArgumentGuard.FormatInt32(i));
 
@@ -273,7 +273,7 @@ namespace App.WinForms.Internal {
 			}
 
 			for (i = 0; i < count; i++) {
-				ColumnBase column = columns.ng[colIndexes[i]].avb();
+				ColumnBase column = columns.items[colIndexes[i]].avb();
 
 				// Returns -1 without searching when a value does not fit its column's type.
 				if (!ArgumentGuard.IsInstanceOf(values[i], column)) {
@@ -366,7 +366,7 @@ namespace App.WinForms.Internal {
 			}
 
 			for (int i = 0; i < count; i++) {
-				if (colIndexes[i] >= Columns2.nd) {
+				if (colIndexes[i] >= Columns2.count) {
 					string message = ImageResources.GetString(ResourceKeys.ColIndexesElementOutOfRangeMsg);
 					message = message.Replace("#", ArgumentGuard.FormatInt32(i));
 
@@ -391,7 +391,7 @@ namespace App.WinForms.Internal {
 			}
 
 			for (int i = 0; i < count; i = checked(i + 1)) {
-				ColumnBase column = Columns2.ng[colIndexes[i]].avb();
+				ColumnBase column = Columns2.items[colIndexes[i]].avb();
 
 				buffer = column.CreateSortedView(values[i], values[i].GetType().GetElementType());
 
@@ -707,7 +707,7 @@ namespace App.WinForms.Internal {
 				buffers = new IRowBuffer[count];
 			}
 			for (int i = 0; i < count; i++) {
-				ListColumn column = Columns2.ng[indexInfos[i].colIndex];
+				ListColumn column = Columns2.items[indexInfos[i].colIndex];
 				if (indexInfos[i].Type == 0) {
 					// Only the first key gets flag 20; later keys get 4, the same as in
 					// SortByColumns.
@@ -752,7 +752,7 @@ namespace App.WinForms.Internal {
 					reversed = new bool[count];
 				}
 				for (int i = 0; i < count; i++) {
-					ListColumn column = columns.ng[sortInfos[i].colIndex];
+					ListColumn column = columns.items[sortInfos[i].colIndex];
 					if (sortInfos[i].Type == 0) {
 						// Only the first key gets flag 20; later keys get 4.
 						buffer = column.a(sortInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
@@ -777,10 +777,10 @@ namespace App.WinForms.Internal {
 				buffer.Reset();
 				for (int i = 0; i < count; i++) {
 					if (sortInfos[i].Ascending) {
-						columns.ng[sortInfos[i].colIndex].a(SortIndicator.Ascending);
+						columns.items[sortInfos[i].colIndex].a(SortIndicator.Ascending);
 					}
 					else {
-						columns.ng[sortInfos[i].colIndex].a(SortIndicator.Descending);
+						columns.items[sortInfos[i].colIndex].a(SortIndicator.Descending);
 					}
 				}
 			}
@@ -878,11 +878,11 @@ namespace App.WinForms.Internal {
 			// Any column count other than one counts as custom, and so does one column with a
 			// binding or a non-default type. Otherwise the serialized XML is compared with the
 			// default single string column.
-			if (Columns2.nd != 1) {
+			if (Columns2.count != 1) {
 				return true;
 			}
-			if (Columns2.nd == 1) {
-				if (Columns2.ng[0].BoundIndex != -1 || Columns2.ng[0].DataType != ArgumentGuard.StringType) {
+			if (Columns2.count == 1) {
+				if (Columns2.items[0].BoundIndex != -1 || Columns2.items[0].DataType != ArgumentGuard.StringType) {
 					return true;
 				}
 			}
@@ -916,7 +916,7 @@ namespace App.WinForms.Internal {
 
 		protected void MeasureLayout() {
 			this.ResetLayout();
-			if (Columns2.nd > 0) {
+			if (Columns2.count > 0) {
 				ComputeColumnWidths();
 			}
 			Graphics graphics = owner.GetGraphics();
@@ -972,13 +972,13 @@ namespace App.WinForms.Internal {
 
 		private void ComputeColumnWidths() {
 			ListColumnCollection columns = Columns2;
-			int count = columns.nd;
+			int count = columns.count;
 			int last = checked(count - 1);
 			ColumnIndexes = ArgumentGuard.RentIntArray(count);
 			int groupStart = 0;
 			bool grouped = this.GetColumnHeaders() && this.GetGroupHeaderHeight() != 0;
 			for (int i = 0; i <= last; i++) {
-				ListColumn column = columns.ng[i];
+				ListColumn column = columns.items[i];
 				ColumnIndexes[i] = column.ActualWidth;
 				// A width of 0 is stored as -1, the value this method also uses for collapsed
 				// columns.
@@ -1003,7 +1003,7 @@ namespace App.WinForms.Internal {
 			if (GroupColumnIndexes != null) {
 				for (int i = 0; i <= last; i++) {
 					if (i == GroupColumnIndexes[i]) {
-						ListGroupHeaderSettings settings = columns.ng[i].GroupHeaderSettings;
+						ListGroupHeaderSettings settings = columns.items[i].GroupHeaderSettings;
 						if (settings != null) {
 							ShowHideButton button = settings.ShowHideButton;
 							if (button != null && button.Active) {
@@ -1030,7 +1030,7 @@ namespace App.WinForms.Internal {
 
 			int[] spans = null;
 			for (int i = 0; i <= last; i++) {
-				ShowHideButton button = columns.ng[i].ShowHideButton;
+				ShowHideButton button = columns.items[i].ShowHideButton;
 				if (button != null) {
 					if (spans == null) {
 						spans = ArgumentGuard.RentIntArray(count);
