@@ -1290,7 +1290,7 @@ namespace App.WinForms.Internal {
                 else {
                     autoSize = style != ComboBoxStyle.Simple;
                     dropDownWidth = 0;
-                    for (index = 0; index < Columns2.count; index++) {
+                    for (index = 0; index < columnCollection.count; index++) {
                         if (ColumnIndexes[index] != -1) {
                             dropDownWidth += ColumnIndexes[index];
                         }
@@ -1645,7 +1645,7 @@ namespace App.WinForms.Internal {
         /// returns null when none applies.
         /// </summary>
         protected override IDumpWriter GetItemEditor(bool uiText) {
-            ListColumnCollection columns = Columns2;
+            ListColumnCollection columns = columnCollection;
             if (rowCount == 0 || columns.count == 0) {
                 return null;
             }
@@ -1922,7 +1922,7 @@ namespace App.WinForms.Internal {
                         return false;
                     }
                     int column = this.CurrentIndex;
-                    if (column != -1 && column < Columns2.count) {
+                    if (column != -1 && column < columnCollection.count) {
                         if (ItemIndexes == null || ItemIndexes[column] == 0) {
                             return true;
                         }
@@ -2121,7 +2121,7 @@ namespace App.WinForms.Internal {
 
         internal int AutoFindRow(ref string prefix, char keyChar, AutoFindRowOptions options, ref string foundText) {
             foundText = null;
-            if (rowCount == 0 || Columns2.count == 0) {
+            if (rowCount == 0 || columnCollection.count == 0) {
                 return -1;
             }
             bool skipFiltered = false;
@@ -2312,7 +2312,7 @@ namespace App.WinForms.Internal {
             }
             // No rows, no columns, or no column to read text from: nothing can match, so the edit
             // is refused as not in the list.
-            if (rowCount == 0 || Columns2.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
+            if (rowCount == 0 || columnCollection.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 owner.OnNotInList(EventArgs.Empty);
                 return true;
             }
@@ -2356,7 +2356,7 @@ namespace App.WinForms.Internal {
             if (!ArgumentGuard.HasText(insert)) {
                 return true;
             }
-            if (rowCount == 0 || Columns2.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
+            if (rowCount == 0 || columnCollection.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 owner.OnNotInList(EventArgs.Empty);
                 return true;
             }
@@ -2416,7 +2416,7 @@ namespace App.WinForms.Internal {
         /// clears the selection.
         /// </summary>
         private bool RejectEditText(string text) {
-            if (rowCount == 0 || Columns2.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
+            if (rowCount == 0 || columnCollection.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 return true;
             }
             int row = owner.RowFromEditText(text, AutoFindRowOptions.Default);
@@ -2467,7 +2467,7 @@ namespace App.WinForms.Internal {
         }
 
         private void AutoCompleteKeyPress(KeyPressEventArgs e, char keyChar, Keys keys) {
-            if (rowCount == 0 || Columns2.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
+            if (rowCount == 0 || columnCollection.count == 0 || this.CurrentIndex == -1 && BoundColumn == null && !ArgumentGuard.HasText(this.EditFormat)) {
                 if (this.LimitToList) {
                     e.Handled = true;
                     owner.OnNotInList(EventArgs.Empty);
@@ -2530,7 +2530,7 @@ namespace App.WinForms.Internal {
                 return;
             }
             int row = -1;
-            if (rowCount > 0 && Columns2.count > 0) {
+            if (rowCount > 0 && columnCollection.count > 0) {
                 string text = this.Text;
                 row = owner.RowFromEditText(text, AutoFindRowOptions.Default);
             }
@@ -2552,7 +2552,7 @@ namespace App.WinForms.Internal {
                 return;
             }
             string text = null;
-            if (rowCount > 0 && Columns2.count > 0) {
+            if (rowCount > 0 && columnCollection.count > 0) {
                 text = owner.EditTextFromRow(selectedIndex, AutoFindRowOptions.Default);
             }
             IEditState editState = this.EditState;
@@ -2571,7 +2571,7 @@ namespace App.WinForms.Internal {
         }
 
         internal string EditTextFromRow(int row, AutoFindRowOptions options) {
-            if (Columns2.count == 0 || row < 0 || row >= rowCount) {
+            if (columnCollection.count == 0 || row < 0 || row >= rowCount) {
                 return null;
             }
             bool uiText = (options & AutoFindRowOptions.UIText) != 0;
@@ -2585,7 +2585,7 @@ namespace App.WinForms.Internal {
         internal int RowFromEditText(string text, AutoFindRowOptions options) {
             // Without a matcher only an exact ordinal match counts. Filtered rows are skipped when
             // requested, and the first matching row wins.
-            if (rowCount == 0 || Columns2.count == 0 || !ArgumentGuard.HasText(text)) {
+            if (rowCount == 0 || columnCollection.count == 0 || !ArgumentGuard.HasText(text)) {
                 return -1;
             }
             bool skipFiltered = false;

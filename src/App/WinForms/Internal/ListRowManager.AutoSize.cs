@@ -116,7 +116,7 @@ namespace App.WinForms.Internal
 				ArgumentGuard.CheckPositive( value, "value" );
 				ColumnSetRows = value;
 
-				if ( Columns2.count > 0 )
+				if ( columnCollection.count > 0 )
 					owner.UpdateMetrics();
 			}
 		}
@@ -133,7 +133,7 @@ namespace App.WinForms.Internal
 		{
 			// SetEnum returns true only when the value changed. Layout is requested only when it
 			// changed, ColumnSetRows is greater than 1 and columns exist.
-			if ( Properties.SetEnum( ComponentKey.ColumnSetWidth, value, 1 ) && ColumnSetRows > 1 && Columns2.count > 0 )
+			if ( Properties.SetEnum( ComponentKey.ColumnSetWidth, value, 1 ) && ColumnSetRows > 1 && columnCollection.count > 0 )
 				owner.UpdateMetrics();
 		}
 
@@ -150,7 +150,7 @@ namespace App.WinForms.Internal
 			if ( value < 0 )
 				throw new System.ArgumentOutOfRangeException( "value", value, ImageResources.GetString( ResourceKeys.ArgGreaterThanOrEqual0Msg ) );
 
-			if ( Properties.SetInt( ComponentKey.HeaderHeight, value, 75 ) && Columns2.count > 0 )
+			if ( Properties.SetInt( ComponentKey.HeaderHeight, value, 75 ) && columnCollection.count > 0 )
 				owner.UpdateMetrics();
 		}
 
@@ -189,7 +189,7 @@ namespace App.WinForms.Internal
 
 				Properties.SetInt( ComponentKey.FrozenColumnCount, value, -1 );
 
-				if ( Columns2.count > 0 )
+				if ( columnCollection.count > 0 )
 					owner.UpdateMetrics();
 			}
 		}
@@ -590,7 +590,7 @@ namespace App.WinForms.Internal
 			if ( ItemIndexes == null )
 				source = column.GetItemSource( 0, null );
 			else
-				source = column.GetItemSource( ItemIndexes[columnIndex], Columns2 );
+				source = column.GetItemSource( ItemIndexes[columnIndex], columnCollection );
 
 			if ( source == null )
 				return padding;
@@ -825,9 +825,9 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureRows();
 
-			Columns2.EnsureValid();
+			columnCollection.EnsureValid();
 
-			Columns2.ValidateRange( firstColumn, ref lastColumn );
+			columnCollection.ValidateRange( firstColumn, ref lastColumn );
 			this.ValidateRowRange( firstRow, ref lastRow );
 
 			ArgumentGuard.CheckEnum( options, "options" );
@@ -861,7 +861,7 @@ namespace App.WinForms.Internal
 			{
 				for ( int index = firstColumn; index <= lastColumn; index++ )
 				{
-					column = Columns2.items[index];
+					column = columnCollection.items[index];
 
 					// Columns with an ActualWidth of 0 are skipped unless IncludeHiddenCols is
 					// set.
@@ -984,7 +984,7 @@ namespace App.WinForms.Internal
 			if ( ItemIndexes == null )
 				source = column.GetItemSource( 0, null );
 			else 
-				source = column.GetItemSource( ItemIndexes[columnIndex], Columns2 );
+				source = column.GetItemSource( ItemIndexes[columnIndex], columnCollection );
 
 			if ( source == null )
 			{

@@ -39,7 +39,7 @@ namespace App.WinForms.Internal
 		private void HandleGroupHeaderClick(ListHitTest hitTest)
 		{
 			int col = hitTest.MouseCol;
-			ListColumn column = Columns2.items[col];
+			ListColumn column = columnCollection.items[col];
 			ListGroupHeaderSettings gloptions = column.GroupHeaderSettings;
 			if (gloptions == null)
 			{
@@ -107,7 +107,7 @@ namespace App.WinForms.Internal
 		private void HandleHeaderClick(ListHitTest hitTest)
 		{
 			int col = hitTest.MouseCol;
-			ListColumn column = Columns2.items[col];
+			ListColumn column = columnCollection.items[col];
 			HeaderButton button;
 
 			switch (hitTest.Element)
@@ -225,7 +225,7 @@ namespace App.WinForms.Internal
 				{
 					if (p.Y < rect.Bottom)
 					{
-						col = Columns2.items[CurrentHitTest.MouseCol];
+						col = columnCollection.items[CurrentHitTest.MouseCol];
 						rightToLeft = IsRightToLeft();
 						left = CurrentHitTest.ElementBounds.X;
 						right = CurrentHitTest.ElementBounds.Right - 1;
@@ -824,9 +824,9 @@ namespace App.WinForms.Internal
 
 		internal void SetLeftColumn(int value)
 		{
-			// value must be a valid index below Columns2.count; otherwise ArgumentOutOfRangeException
+			// value must be a valid index below Columns.count; otherwise ArgumentOutOfRangeException
 			// is thrown.
-			if ((value < 0) || (value >= this.Columns2.count))
+			if ((value < 0) || (value >= this.columnCollection.count))
 			{
 				throw new ArgumentOutOfRangeException("value");
 			}
@@ -1143,7 +1143,7 @@ namespace App.WinForms.Internal
 					this.LastGroupIndex = this.FindVisibleEndRow(this.StartRow);
 					// Cached row layouts are cleared before ArrangeColumns so that no stale
 					// positions from the old scroll are reused.
-					Array.Clear(this.RowLayouts, 0, this.Columns2.count);
+					Array.Clear(this.RowLayouts, 0, this.columnCollection.count);
 					this.ArrangeColumns();
 					this.GroupHeaderPainter.a(this.SumHeightsBeforeScroll());
 					if (this.BoundRow())

@@ -18,7 +18,7 @@ namespace App.WinForms.Internal {
             if ((options & ExportOptions.IncludeHeaders) != 0) {
                 index = firstColumn;
                 for (; index <= lastColumn; index++) {
-                    values[index - firstColumn] = Columns2.Items[index].HeaderText;
+                    values[index - firstColumn] = columnCollection.Items[index].HeaderText;
                 }
                 export.WriteHeaders(writer, values);
             }
@@ -32,7 +32,7 @@ namespace App.WinForms.Internal {
             IDumpWriter[] writers = new IDumpWriter[columnCount];
             index = firstColumn;
             for (; index <= lastColumn; index++) {
-                writers[index - firstColumn] = Columns2.Items[index].CreateDumpWriter(uiText, format);
+                writers[index - firstColumn] = columnCollection.Items[index].CreateDumpWriter(uiText, format);
             }
             RowWriter rowWriter;
             int written = 0;
@@ -67,9 +67,9 @@ namespace App.WinForms.Internal {
             if (CurrentHitTest2() != null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.NotWhenBoundMsg));
             }
-            Columns2.CheckUnbound();
+            columnCollection.CheckUnbound();
             ArgumentGuard.NotNull(items, "items");
-            int columnCount = Columns2.ItemCount;
+            int columnCount = columnCollection.ItemCount;
             if (settings != null && settings.Length != columnCount) {
                 throw new ArgumentOutOfRangeException("settings", ImageResources.GetString(ResourceKeys.ArrayLengthMsg));
             }
@@ -88,7 +88,7 @@ namespace App.WinForms.Internal {
             if (CurrentHitTest2() != null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.NotWhenBoundMsg));
             }
-            Columns2.CheckUnbound();
+            columnCollection.CheckUnbound();
             try {
                 if (textReader.Peek() == -1) {
                     throw new ArgumentOutOfRangeException("textReader");
@@ -96,7 +96,7 @@ namespace App.WinForms.Internal {
             } catch (ArgumentNullException) {
                 throw new ArgumentNullException("textReader");
             }
-            int columnCount = Columns2.ItemCount;
+            int columnCount = columnCollection.ItemCount;
             if (settings != null && settings.Length != columnCount) {
                 throw new ArgumentOutOfRangeException("settings", ImageResources.GetString(ResourceKeys.ArrayLengthMsg));
             }
@@ -123,7 +123,7 @@ namespace App.WinForms.Internal {
         /// skipped but still counted, so later fields keep their positions.
         /// </summary>
         private void ParseDelimitedString(string text, string fieldSeparator, string rowSeparator, ImportSettings[] settings, int fieldSeparatorLength, int rowSeparatorLength) {
-            int columnCount = Columns2.ItemCount;
+            int columnCount = columnCollection.ItemCount;
             int column;
             Type[] types = new Type[columnCount];
             Array[] buffers = new Array[columnCount];
@@ -131,7 +131,7 @@ namespace App.WinForms.Internal {
             int capacity = 10;
             Type type;
             for (column = 0; column < columnCount; column++) {
-                type = Columns2.Items[column].DataType;
+                type = columnCollection.Items[column].DataType;
                 types[column] = type;
                 buffers[column] = Array.CreateInstance(type, capacity);
                 if (settings == null) {
@@ -255,7 +255,7 @@ namespace App.WinForms.Internal {
         /// separator", and -1 can never equal a character read from the stream.
         /// </summary>
         private void ParseDelimitedReader(TextReader reader, string fieldSeparator, string rowSeparator, ImportSettings[] settings, int fieldSeparatorLength, int rowSeparatorLength) {
-            int columnCount = Columns2.ItemCount;
+            int columnCount = columnCollection.ItemCount;
             int column;
             Type[] types = new Type[columnCount];
             Array[] buffers = new Array[columnCount];
@@ -263,7 +263,7 @@ namespace App.WinForms.Internal {
             int capacity = 10;
             Type type;
             for (column = 0; column < columnCount; column = checked(column + 1)) {
-                type = Columns2.Items[column].DataType;
+                type = columnCollection.Items[column].DataType;
                 types[column] = type;
                 buffers[column] = Array.CreateInstance(type, capacity);
                 if (settings == null) {
@@ -440,7 +440,7 @@ namespace App.WinForms.Internal {
             // plain source order.
             DefaultFormat = Defaults.IdentityLayout;
             ((IOffsetProvider)oldLayout).Release();
-            ListColumnCollection columns = Columns2;
+            ListColumnCollection columns = columnCollection;
             columns.SetLayout(DefaultFormat);
             columns.InvalidateCaches();
             columns.InvalidateLayout();
@@ -553,7 +553,7 @@ namespace App.WinForms.Internal {
             }
             // The check allows index to equal ItemCount, which is one past the last column. In
             // that case it is left to BindColumn to decide what happens.
-            if (index < 0 || index > Columns2.ItemCount) {
+            if (index < 0 || index > columnCollection.ItemCount) {
                 throw new ArgumentOutOfRangeException("index");
             }
             IList list = dataSource as IList;
@@ -566,9 +566,9 @@ namespace App.WinForms.Internal {
                 }
                 array = dataSource as Array;
                 if (array != null) {
-                    Columns2.BindColumn(array, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(array, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 } else {
-                    Columns2.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 }
                 ((ThemedControlBase)owner).UpdateMetrics();
                 return;
@@ -578,7 +578,7 @@ namespace App.WinForms.Internal {
                 if (boundIndex < 0 || boundIndex >= tabular.Cols) {
                     throw new ArgumentOutOfRangeException("boundIndex");
                 }
-                Columns2.BindColumn(tabular, index, rowCount, DefaultFormat, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                columnCollection.BindColumn(tabular, index, rowCount, DefaultFormat, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 ((ThemedControlBase)owner).UpdateMetrics();
                 return;
             }
@@ -601,9 +601,9 @@ namespace App.WinForms.Internal {
                 }
                 Array values = dataSource as Array;
                 if (values != null) {
-                    Columns2.BindColumn(values, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(values, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 } else {
-                    Columns2.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 }
                 ((ThemedControlBase)owner).UpdateMetrics();
                 return;
@@ -612,7 +612,7 @@ namespace App.WinForms.Internal {
                 throw new ArgumentOutOfRangeException("boundIndex");
             }
             PropertyDescriptor property = properties[boundIndex];
-            Columns2.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+            columnCollection.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
             ((ThemedControlBase)owner).UpdateMetrics();
         }
 
@@ -621,7 +621,7 @@ namespace App.WinForms.Internal {
             if (dataSource == null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ControlNotBoundMsg));
             }
-            if (index < 0 || index > Columns2.ItemCount) {
+            if (index < 0 || index > columnCollection.ItemCount) {
                 throw new ArgumentOutOfRangeException("index");
             }
             ArgumentGuard.NotNull(boundName, "boundName");
@@ -648,7 +648,7 @@ namespace App.WinForms.Internal {
             // The position of the property within the collection becomes the bound index, the same
             // as RebindColumn would take for this property.
             int boundIndex = properties.IndexOf(property);
-            Columns2.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+            columnCollection.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
             ((ThemedControlBase)owner).UpdateMetrics();
         }
 
@@ -705,7 +705,7 @@ namespace App.WinForms.Internal {
             BindingInfo = new BindingMemberInfo(null);
             Properties.Remove(ComponentKey.DataMember);
             Properties.Remove(ComponentKey.DataSource);
-            Columns2.UnbindAll();
+            columnCollection.UnbindAll();
         }
 
         internal bool GetRetainLayout() {
@@ -864,7 +864,7 @@ namespace App.WinForms.Internal {
                     }
                     // The layout is being kept but there are no columns to keep it from. An empty
                     // collection then stands in for generated columns.
-                    if (retainLayout && Columns2.ItemCount == 0) {
+                    if (retainLayout && columnCollection.ItemCount == 0) {
                         newColumns = new ListColumnCollection(owner);
                     }
                 }
@@ -933,16 +933,16 @@ namespace App.WinForms.Internal {
                 // generated. The generated collection is then released in favour of the rebuilt
                 // one.
                 if (retainLayout) {
-                    existingCount = Columns2.ItemCount;
+                    existingCount = columnCollection.ItemCount;
                     if (existingCount > 0) {
                         bindings = new ColumnBinding[existingCount];
                         for (column = 0; column < existingCount; column++) {
-                            bindings[column] = new ColumnBinding(Columns2.Items[column], column);
+                            bindings[column] = new ColumnBinding(columnCollection.Items[column], column);
                         }
                         oldColumns = new ListColumnCollection(owner, existingCount, bindings, newColumns, count, newLayout);
                         newColumns.Release();
                         newColumns = oldColumns;
-                        Columns2.DetachItems();
+                        columnCollection.DetachItems();
                     }
                 }
             } catch (Exception ex) {
@@ -952,11 +952,11 @@ namespace App.WinForms.Internal {
             // already succeeded.
             ResetScrollState();
             DetachSource(true);
-            oldColumns = Columns2;
-            // The new collection is attached before it is published in Columns2, and the old one
+            oldColumns = columnCollection;
+            // The new collection is attached before it is published in Columns, and the old one
             // is released only after the swap.
             newColumns.Attach();
-            Columns2 = newColumns;
+            columnCollection = newColumns;
             oldColumns.Release();
             anchorIndex = position;
             // When there is no current position, a focused control with rows starts on row 0.
@@ -1018,10 +1018,10 @@ namespace App.WinForms.Internal {
             if (count == 0) {
                 columns = new ListColumnCollection(owner);
             } else {
-                columns = new ListColumnCollection(owner, count, bindings, Columns2, rowCount, DefaultFormat);
+                columns = new ListColumnCollection(owner, count, bindings, columnCollection, rowCount, DefaultFormat);
             }
-            ListColumnCollection previous = Columns2;
-            Columns2 = columns;
+            ListColumnCollection previous = columnCollection;
+            columnCollection = columns;
             previous.Release();
         }
     }

@@ -16,7 +16,7 @@ private void ApplyColumnFilter(int A_0, string A_1, ListUserAction A_2, char A_3
 {
 ListColumn ht;
 
-	ht = this.Columns2.items[A_0];
+	ht = this.columnCollection.items[A_0];
 
 ColumnFilterCollection ia;
 
@@ -44,7 +44,7 @@ ColumnFilterCollection ia;
 	// message.
 	this.ValidateColumnBounds(A_0);
 
-	if(this.Columns2.items[A_0].HeaderFilterButton==null)
+	if(this.columnCollection.items[A_0].HeaderFilterButton==null)
 		throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ShowHeaderFilterButtonMenuMsg));
 
 	switch(this.GetCellVisibility(A_0))
@@ -71,7 +71,7 @@ private void ShowFilterMenu(int A_0, Rectangle A_1, Rectangle A_2)
 {
 ListColumn ht;
 
-	ht=this.Columns2.items[A_0];
+	ht=this.columnCollection.items[A_0];
 
 OwnerDrawContextMenu ia;
 	ia=null;
@@ -479,7 +479,7 @@ internal virtual void HandleUserAction(ListUserAction A_0)
 int ht;
 		ht=this.BoundCol;
 
-		if(ht>=0&&ht<this.Columns2.count)
+		if(ht>=0&&ht<this.columnCollection.count)
 			this.owner.OnBoundItemChanged(EventArgs.Empty);
 	}
 
@@ -600,7 +600,7 @@ private string GetTooltipText()
 {
 ListColumnCollection ht;
 
-	ht=this.Columns2;
+	ht=this.columnCollection;
 
 ListGroupHeaderSettings ia;
 ShowHideButton id;
@@ -729,7 +729,7 @@ FindInfo @if;
 
 ListColumn @in;
 
-	@in = this.Columns2.items[((ColInfo)@if).colIndex];
+	@in = this.columnCollection.items[((ColInfo)@if).colIndex];
 
 		switch(@if.filterType)
 		{
@@ -806,7 +806,7 @@ string[] id;
 ListColumn @in;
 
 		if(@if>0)
-			@in=this.Columns2.items[checked(A_0+@if)];
+			@in=this.columnCollection.items[checked(A_0+@if)];
 		else
 			@in=A_1;
 
@@ -848,7 +848,7 @@ string[] id;
 	for(int @if=0; @if<=ia; @if=checked(@if+1))
 	{
 		if(@if>0)
-			A_1=this.Columns2.items[checked(A_0+@if)];
+			A_1=this.columnCollection.items[checked(A_0+@if)];
 
 		if(A_1.ItemContentType==ContentType.Text||A_1.ItemContentType==ContentType.StringTranslationList)
 			id[@if]=A_1.GetString(A_2,true);

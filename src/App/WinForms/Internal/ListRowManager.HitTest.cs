@@ -59,7 +59,7 @@ namespace App.WinForms.Internal
 				}
 			}
 
-			ListColumn column = Columns2.InternalItem[columnIndex];
+			ListColumn column = columnCollection.InternalItem[columnIndex];
 			ListGroupHeaderSettings settings = column.GroupHeaderSettings;
 			IListColumnLayoutProvider provider = column.CustomLayoutProvider;
 			ListGroupHeaderElements elements = ListGroupHeaderElements.None;
@@ -328,7 +328,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private void LayoutScrollBars(bool causedByColumns, bool causedByRows)
 		{
-			bool hasContent = Columns2.Count > 0 && HasAnyRow();
+			bool hasContent = columnCollection.Count > 0 && HasAnyRow();
 			bool hasRows = HasHiddenRows();
 			Rectangle groupheader = Rectangle.Empty;
 			Rectangle header = Rectangle.Empty;
@@ -605,7 +605,7 @@ namespace App.WinForms.Internal
 			ListElement element;
 			Rectangle bounds;
 			UserResizing userResizing;
-			ListColumnCollection columns = Columns2;
+			ListColumnCollection columns = columnCollection;
 			// Areas are tested in a fixed order: header, rows, scroll bars, group header, then
 			// client and border. Within each area the first match wins.
 			if (ContentBounds.Contains(point))
@@ -700,7 +700,7 @@ namespace App.WinForms.Internal
 			{
 				return true;
 			}
-			ListColumn column = Columns2.InternalItem[hitTest.ColumnIndex];
+			ListColumn column = columnCollection.InternalItem[hitTest.ColumnIndex];
 			IListColumnLayoutProvider listControlCustomContent = column.CustomLayoutProvider;
 			if (listControlCustomContent != null)
 			{
@@ -725,7 +725,7 @@ namespace App.WinForms.Internal
 				return true;
 			}
 
-			ListColumn column = Columns2.InternalItem[columnIndex];
+			ListColumn column = columnCollection.InternalItem[columnIndex];
 			IListColumnLayoutProvider customLayoutProvider = column.CustomLayoutProvider;
 
 			if (customLayoutProvider != null)
@@ -995,7 +995,7 @@ namespace App.WinForms.Internal
 		{
 			// Key handling is skipped when the list is empty or while a mouse interaction is
 			// active, but the key still reports as handled.
-			if (rowCount == 0 || Columns2.Count == 0 || CurrentHitTest.Region != ListRegion.None)
+			if (rowCount == 0 || columnCollection.Count == 0 || CurrentHitTest.Region != ListRegion.None)
 			{
 				return true;
 			}
@@ -1014,7 +1014,7 @@ namespace App.WinForms.Internal
 
 		internal virtual bool HandleNavigationKey(Keys keyData)
 		{
-			if (rowCount == 0 || Columns2.Count == 0 || CurrentHitTest.Region != ListRegion.None)
+			if (rowCount == 0 || columnCollection.Count == 0 || CurrentHitTest.Region != ListRegion.None)
 			{
 				return true;
 			}

@@ -37,7 +37,7 @@ namespace App.WinForms.Internal
 			if (this.rowCount == 0)
 				return;
 
-			if (this.Columns2.ItemCount == 0)
+			if (this.columnCollection.ItemCount == 0)
 				return;
 
 			if (CurrentHitTest.Region != 0)
@@ -94,9 +94,9 @@ namespace App.WinForms.Internal
 			if (keyIn == Keys.Space)
 			{
 				// Space toggles selection only in MultiSimple mode, or when the checked list is on
-				// and its column falls within Columns2.Count. In every other case it goes through
+				// and its column falls within Columns.Count. In every other case it goes through
 				// to the normal find as a character.
-				bSpaceInMultiExtended = this.CheckedList && this.CheckedListCol >= 0 && this.CheckedListCol < this.Columns2.Count;
+				bSpaceInMultiExtended = this.CheckedList && this.CheckedListCol >= 0 && this.CheckedListCol < this.columnCollection.Count;
 				if (bMultiMode || bSpaceInMultiExtended)
 				{
 					// If we are not anchored, then user may have been positioned in the middle of a disabled header group.
@@ -223,9 +223,9 @@ namespace App.WinForms.Internal
 			// Handle all common group header and list column header buttons.
 			ListGroupHeaderSettings lastSettings = null;
 			int i = 0;
-			while (i < this.Columns2.ItemCount)
+			while (i < this.columnCollection.ItemCount)
 			{
-				ListColumn column = this.Columns2.Items[i];
+				ListColumn column = this.columnCollection.Items[i];
 
 				ListGroupHeaderSettings settings = column.GroupHeaderSettings;
 				if (settings != null)
@@ -1118,9 +1118,9 @@ namespace App.WinForms.Internal
 				return;
 
 			if (resizingArgs.newWidthValue != 0)
-				this.Columns2.Items[iCol].Width = resizingArgs.newWidthValue;
+				this.columnCollection.Items[iCol].Width = resizingArgs.newWidthValue;
 			else
-				this.AutoSizeColumn(this.Columns2.Items[iCol], resizingArgs.resizeMethod, false);
+				this.AutoSizeColumn(this.columnCollection.Items[iCol], resizingArgs.resizeMethod, false);
 
 			UserResizedColEventArgs resizedArgs = new UserResizedColEventArgs(iCol);
 			this.owner.OnUserResizedCol(resizedArgs);

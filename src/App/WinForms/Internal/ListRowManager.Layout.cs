@@ -25,7 +25,7 @@ namespace App.WinForms.Internal
             int remaining = 0;
             int setStart;
             int rows;
-            ListColumnCollection columns = Columns2;
+            ListColumnCollection columns = columnCollection;
             // The three per-column arrays are replaced on every call. Earlier arrays are not
             // released here; ResetLayout releases them.
             RowIndexes = ArgumentGuard.RentIntArray(capacity);
@@ -364,7 +364,7 @@ namespace App.WinForms.Internal
                     LayoutScrollBars(false, fitHeight);
                 }
             }
-            int columnCount = Columns2.count;
+            int columnCount = columnCollection.count;
             bool designMode = owner.aum();
             int previousStart;
             // ActiveRow -1 means there is no usable width, so no horizontal window is computed.
@@ -580,7 +580,7 @@ namespace App.WinForms.Internal
         {
             int remaining = ActiveRow;
             int candidate = -1;
-            for (int column = Columns2.count - 1; column >= anchorRow2; column--)
+            for (int column = columnCollection.count - 1; column >= anchorRow2; column--)
             {
                 if (ColumnIndexes[column] != -1)
                 {
@@ -656,7 +656,7 @@ namespace App.WinForms.Internal
         /// </summary>
         private int FindVisibleEndRow(int column)
         {
-            int lastColumn = checked(Columns2.count - 1);
+            int lastColumn = checked(columnCollection.count - 1);
             if (column == lastColumn)
             {
                 return column;
@@ -734,7 +734,7 @@ namespace App.WinForms.Internal
         internal ListHeaderLayout GetHeaderLayout(int column)
         {
             ListHeaderLayout layout = null;
-            LayoutHeader(owner.auk(), ref layout, column, Columns2.items[column]);
+            LayoutHeader(owner.auk(), ref layout, column, columnCollection.items[column]);
             return layout;
         }
 
@@ -792,7 +792,7 @@ namespace App.WinForms.Internal
             }
             ListItemLayout layout = null;
             bool showButton = false;
-            ListColumn listColumn = Columns2.items[column];
+            ListColumn listColumn = columnCollection.items[column];
             int lineThickness = 0;
             if (row == CurrentRow2() && listColumn.CellButton != null && owner.Focused)
             {
@@ -898,7 +898,7 @@ namespace App.WinForms.Internal
                 return false;
             }
             int group = groups[column];
-            for (int index = 0; index < Columns2.count; index++)
+            for (int index = 0; index < columnCollection.count; index++)
             {
                 if (groups[index] == group && ColumnIndexes[index] != -1)
                 {
@@ -976,7 +976,7 @@ namespace App.WinForms.Internal
                     return Visibility.Visible;
                 }
             }
-            for (int index = 0; index < Columns2.count; index++)
+            for (int index = 0; index < columnCollection.count; index++)
             {
                 if (groups[index] == group && ColumnIndexes[index] != -1)
                 {
@@ -1061,7 +1061,7 @@ namespace App.WinForms.Internal
 
         private bool HasAnyRow()
         {
-            for (int column = 0; column < Columns2.count; column++)
+            for (int column = 0; column < columnCollection.count; column++)
             {
                 if (ColumnIndexes[column] != -1)
                 {
@@ -1085,7 +1085,7 @@ namespace App.WinForms.Internal
 
         private int FindNthRowFrom(int column, int count)
         {
-            for (; column < Columns2.count; column++)
+            for (; column < columnCollection.count; column++)
             {
                 if (ColumnIndexes[column] != -1)
                 {
@@ -1135,7 +1135,7 @@ namespace App.WinForms.Internal
                         }
                         offset = checked(point.Y - ContentBounds.Y);
                         rowHeight = FooterHeight;
-                        for (index = column; index < Columns2.count; index++)
+                        for (index = column; index < columnCollection.count; index++)
                         {
                             // Only the start column and the columns stacked under it are walked.
                             // Their spans are subtracted until the offset falls inside one.
@@ -1179,7 +1179,7 @@ namespace App.WinForms.Internal
                             }
                         }
                     }
-                    for (index = column; index < Columns2.count; index++)
+                    for (index = column; index < columnCollection.count; index++)
                     {
                         if (index == column || RowOffsets[index] > 0)
                         {
@@ -1370,7 +1370,7 @@ namespace App.WinForms.Internal
         /// </summary>
         private bool ExceedsHeight(int available)
         {
-            for (int column = 0; column < Columns2.count; column++)
+            for (int column = 0; column < columnCollection.count; column++)
             {
                 int width = ColumnIndexes[column];
                 if (width != -1)

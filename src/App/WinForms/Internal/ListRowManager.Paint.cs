@@ -21,7 +21,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private ColumnLayout[] CreateRowLayouts(ref int A_0)
 		{
-			var listColumnCollection = this.Columns2;
+			var listColumnCollection = this.columnCollection;
 			A_0 = listColumnCollection.ItemCount;
 			var num = this.ColumnSetRows;
 			// num2 is 1 only when more than one row band is stacked per data row (ColumnSetRows
@@ -810,7 +810,7 @@ namespace App.WinForms.Internal
 			{
 				return;
 			}
-			var listColumn = this.Columns2.ItemArray[A_3];
+			var listColumn = this.columnCollection.ItemArray[A_3];
 			var normal = ElementState.Normal;
 			var normal2 = ElementState.Normal;
 			var normal3 = ElementState.Normal;
@@ -879,7 +879,7 @@ namespace App.WinForms.Internal
 		}
 		private void PaintHeaders(PaintManager A_0, Graphics A_1, Rectangle A_2)
 		{
-			var listColumnCollection = this.Columns2;
+			var listColumnCollection = this.columnCollection;
 			var rowPaintSettings = ElementState.Normal;
 			var elementState = ElementState.Normal;
 			var normal = ElementState.Normal;
@@ -1000,7 +1000,7 @@ namespace App.WinForms.Internal
 			area.Height = checked(this.ClientArea.Height - this.BottomRect.Height);
 			var cursor = this.GetCursorPosition();
 			var position = cursor.X;
-			var columnWidth = this.Columns2.ItemArray[this.CurrentHitTest.ColumnIndex].ActualWidth;
+			var columnWidth = this.columnCollection.ItemArray[this.CurrentHitTest.ColumnIndex].ActualWidth;
 			var rightToLeft = this.IsRightToLeft();
 			var columnBounds = this.CurrentHitTest.Bounds;
 			var left = columnBounds.X;

@@ -532,7 +532,7 @@ namespace App.WinForms.Internal
 		internal void ClearFilter( )
         {
 			// The columns' visible flags are reset before the filters are cleared.
-			this.Columns2.c( );
+			this.columnCollection.c( );
 
 			// Listeners are told only when clearing actually removed a filter. Otherwise a repaint
 			// is enough.
@@ -615,7 +615,7 @@ namespace App.WinForms.Internal
 			// first, reset the column's visible flags in case this is
 			// being called more than once
 			//
-			this.Columns2.c();
+			this.columnCollection.c();
 			// ApplyFilter must follow the column reset above; reversing the order would leave
 			// stale visible flags from an earlier call.
 			this.ActiveFilters.ApplyFilter( filterer, options );
@@ -656,7 +656,7 @@ namespace App.WinForms.Internal
 			// first, reset the column's visible flags in case this is
 			// being called more than once
 			//
-			this.Columns2.c();
+			this.columnCollection.c();
 			this.ActiveFilters.ApplyFilter( filterer, options );
 
 			rowListChanged = rowListChanged || this.FilteredCount() > 0;
@@ -672,7 +672,7 @@ namespace App.WinForms.Internal
 		internal bool SetFiltered( int rowIndex, bool filtered )
 		{
 			this.ValidateRowIndex( rowIndex );
-			this.Columns2.c();
+			this.columnCollection.c();
 			// A single row is passed as a range from rowIndex to rowIndex.
 			return this.ActiveFilters.SetRange( rowIndex, rowIndex, this.DefaultFormat, filtered );
 		}
@@ -683,7 +683,7 @@ namespace App.WinForms.Internal
 		internal bool SetRangeFiltered( int rowIndex, int count, bool filtered )
 		{
 			this.ValidateRowRange( rowIndex, ref count );
-			this.Columns2.c();
+			this.columnCollection.c();
 			return this.ActiveFilters.SetRange( rowIndex, count, this.DefaultFormat, filtered );
 		}
 
@@ -708,7 +708,7 @@ namespace App.WinForms.Internal
 				throw new ArgumentNullException( "filtered" );
 			}
 
-			this.Columns2.c();
+			this.columnCollection.c();
 
 			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
@@ -735,7 +735,7 @@ namespace App.WinForms.Internal
 			// The indexes are validated before any bit is set, so an invalid index leaves the
 			// filter unchanged.
 			this.ValidateRows( rowIndexes );
-			this.Columns2.c();
+			this.columnCollection.c();
 
 			int count = rowIndexes.Length;
 
@@ -767,7 +767,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal void ApplyColumnFilters( ListUserAction action, char keyChar, Keys keyData )
 		{
-			ListColumnCollection columns = this.Columns2;
+			ListColumnCollection columns = this.columnCollection;
 			int matchCount = 0;
 			MatchInfo[] matches = null;
 

@@ -189,7 +189,7 @@ namespace App.WinForms.Internal
 
 		internal void ValidateColumnIndex( int column )
 		{
-			if ( column < 0 || column >= Columns2.columnCount )
+			if ( column < 0 || column >= columnCollection.columnCount )
 			{
 				throw new ArgumentOutOfRangeException( "anyColInGroup" );
 			}
@@ -238,7 +238,7 @@ namespace App.WinForms.Internal
 						);
 					throw new ArgumentNullException( "info", message );
 				}
-				else if ( info[ index ].colIndex >= Columns2.columnCount )
+				else if ( info[ index ].colIndex >= columnCollection.columnCount )
 				{
 					string message = ImageResources.GetString( ResourceKeys.InfoElementOutOfRangeMsg );
 					message = message.Replace(
@@ -357,7 +357,7 @@ namespace App.WinForms.Internal
 
 		internal void ValidateColumnBounds( int column )
 		{
-			if ( column < 0 || column >= Columns2.columnCount )
+			if ( column < 0 || column >= columnCollection.columnCount )
 			{
 				throw new ArgumentOutOfRangeException( "col" );
 			}
@@ -454,8 +454,8 @@ namespace App.WinForms.Internal
 
 			DetachSource( true );
 
-			Columns2.Release();
-			Columns2 = null;
+			columnCollection.Release();
+			columnCollection = null;
 
 			if ( count > 0 && owner.Focused )
 			{
@@ -562,7 +562,7 @@ namespace App.WinForms.Internal
 			if ( keepColumns )
 			{
 				// When filling, rowCount still holds the old count here, not the pending one.
-				Columns2 = new ListColumnCollection(
+				columnCollection = new ListColumnCollection(
 					owner,
 					rowCount,
 					DefaultFormat,
@@ -571,7 +571,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				Columns2 = new ListColumnCollection( owner );
+				columnCollection = new ListColumnCollection( owner );
 			}
 		}
 
@@ -582,7 +582,7 @@ namespace App.WinForms.Internal
 		{
 			get
 			{
-				return Columns2;
+				return columnCollection;
 			}
 		}
 
@@ -722,13 +722,13 @@ namespace App.WinForms.Internal
 				if ( _identity != null )
 				{
 					DefaultFormat = new ExplicitRowIndex( _identity );
-					Columns2.SetRowOrder( DefaultFormat );
+					columnCollection.SetRowOrder( DefaultFormat );
 				}
 
 				DefaultFormat.SetSpan( row, count );
 			}
 
-			Columns2.InsertRows( row, count );
+			columnCollection.InsertRows( row, count );
 			rowCount += count;
 			this.OnColumnResized( row, count );
 
@@ -762,7 +762,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal ListColumn GetColumn( int column )
 		{
-			return Columns2[ column ];
+			return columnCollection[ column ];
 		}
 
 		/// <summary>
@@ -773,7 +773,7 @@ namespace App.WinForms.Internal
 		{
 			get
 			{
-				return Columns2[ column ][ row ];
+				return columnCollection[ column ][ row ];
 			}
 		}
 
@@ -863,13 +863,13 @@ namespace App.WinForms.Internal
 				if ( _identity != null )
 				{
 					DefaultFormat = new ExplicitRowIndex( _identity );
-					Columns2.SetRowOrder( DefaultFormat );
+					columnCollection.SetRowOrder( DefaultFormat );
 				}
 
 				DefaultFormat.SetSpanWithLength( rowCount, target, source );
 			}
 
-			Columns2.MoveRow( targetOffset, sourceOffset );
+			columnCollection.MoveRow( targetOffset, sourceOffset );
 
 			return ApplyRowMove( target, source );
 		}
@@ -962,7 +962,7 @@ namespace App.WinForms.Internal
 			if ( DefaultFormat.GetCount() == 0 )
 			{
 				DefaultFormat = new ExplicitRowIndex( rowCount );
-				Columns2.SetRowOrder( DefaultFormat );
+				columnCollection.SetRowOrder( DefaultFormat );
 			}
 			else
 			{
@@ -972,7 +972,7 @@ namespace App.WinForms.Internal
 				if ( _identity != null )
 				{
 					DefaultFormat = new ExplicitRowIndex( _identity );
-					Columns2.SetRowOrder( DefaultFormat );
+					columnCollection.SetRowOrder( DefaultFormat );
 				}
 			}
 
@@ -1130,7 +1130,7 @@ namespace App.WinForms.Internal
 
 				// finally, remove the rows from the column collection
 
-				Columns2.RemoveRows( rowCount, start, count );
+				columnCollection.RemoveRows( rowCount, start, count );
 				rowCount -= count;
 			}
 
@@ -1148,16 +1148,16 @@ namespace App.WinForms.Internal
 			{
 				ISpanLayout _previous = DefaultFormat;
 				DefaultFormat = Defaults.EmptyRowOrder;
-				Columns2.SetRowOrder( DefaultFormat );
+				columnCollection.SetRowOrder( DefaultFormat );
 				( (IOffsetProvider)_previous ).Release();
 			}
 
 			if ( rowCount == 1 )
 			{
-				Columns2.ResetSingleRow();
+				columnCollection.ResetSingleRow();
 			}
 
-			Columns2.SetRowCount( rowCount );
+			columnCollection.SetRowCount( rowCount );
 
 			if ( Properties.Count > 0 )
 			{
@@ -1212,10 +1212,10 @@ namespace App.WinForms.Internal
 			{
 				// An identity order is replaced by a smaller identity order rather than edited.
 				DefaultFormat = new IdentityRowIndex( rowCount - 1 );
-				Columns2.SetRowOrder( DefaultFormat );
+				columnCollection.SetRowOrder( DefaultFormat );
 			}
 
-			Columns2.RemoveRows( rowCount, offset, 1 );
+			columnCollection.RemoveRows( rowCount, offset, 1 );
 
 			return _changes;
 		}
@@ -1259,10 +1259,10 @@ namespace App.WinForms.Internal
 			else
 			{
 				DefaultFormat = new IdentityRowIndex( rowCount - count );
-				Columns2.SetRowOrder( DefaultFormat );
+				columnCollection.SetRowOrder( DefaultFormat );
 			}
 
-			Columns2.RemoveRows( rowCount, _offsets, count );
+			columnCollection.RemoveRows( rowCount, _offsets, count );
 
 			// The rented buffer goes back after the columns are done with it.
 			ArgumentGuard.ReturnBuffer( _offsets );
@@ -1338,13 +1338,13 @@ namespace App.WinForms.Internal
 				{
 					ISpanLayout _previous = DefaultFormat;
 					DefaultFormat = Defaults.EmptyRowOrder;
-					Columns2.SetRowOrder( DefaultFormat );
+					columnCollection.SetRowOrder( DefaultFormat );
 					( (IOffsetProvider)_previous ).Release();
 				}
 				else if ( DefaultFormat is IdentityRowIndex )
 				{
 					DefaultFormat = new IdentityRowIndex( count );
-					Columns2.SetRowOrder( DefaultFormat );
+					columnCollection.SetRowOrder( DefaultFormat );
 				}
 				else
 				{
@@ -1356,13 +1356,13 @@ namespace App.WinForms.Internal
 
 			if ( count < 2 )
 			{
-				Columns2.ResetSingleRow();
+				columnCollection.ResetSingleRow();
 				if ( count == 0 )
 				{
-					Columns2.ClearRows();
+					columnCollection.ClearRows();
 				}
 			}
-			Columns2.SetRowCount( count );
+			columnCollection.SetRowCount( count );
 
 			this.OnColumnChanged( count );
 
@@ -1507,10 +1507,10 @@ namespace App.WinForms.Internal
 			ExportOptions options
 			)
 		{
-			Columns2.EnsureValid();
+			columnCollection.EnsureValid();
 			EnsureRows();
 
-			Columns2.ValidateRange(
+			columnCollection.ValidateRange(
 				startColumn,
 				ref endColumn
 				);
@@ -1578,7 +1578,7 @@ namespace App.WinForms.Internal
 
 			if ( !autoBuildRowFormat ) ArgumentGuard.NotNull( rowFormat, "rowFormat" );
 
-			ListColumnCollection columns = Columns2;
+			ListColumnCollection columns = columnCollection;
 
 			if ( autoBuildRowFormat )
 			{

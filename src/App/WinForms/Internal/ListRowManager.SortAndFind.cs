@@ -48,7 +48,7 @@ namespace App.WinForms.Internal {
 			BoundColumn = null;
 
 			try {
-				ListColumnCollection columns = Columns2;
+				ListColumnCollection columns = columnCollection;
 				string dataMember = this.GetDataMember();
 				string field;
 				string path;
@@ -210,7 +210,7 @@ namespace App.WinForms.Internal {
 			this.ValidateColumnBounds(colIndex);
 			this.ValidateRowIndex(rowIndex);
 
-			ListColumnCollection columns = Columns2;
+			ListColumnCollection columns = columnCollection;
 
 			IDumpWriter[] writers = new IDumpWriter[columns.count];
 			for (int i = 0; i < columns.count; i++) {
@@ -223,7 +223,7 @@ namespace App.WinForms.Internal {
 		internal int SetValues(int[] index, int[] colIndexes, object[] values) {
 			EnsureRows();
 
-			ListColumnCollection columns = Columns2;
+			ListColumnCollection columns = columnCollection;
 
 			try {
 				// Index must hold one entry per row, because it serves as the row permutation for
@@ -366,7 +366,7 @@ namespace App.WinForms.Internal {
 			}
 
 			for (int i = 0; i < count; i++) {
-				if (colIndexes[i] >= Columns2.count) {
+				if (colIndexes[i] >= columnCollection.count) {
 					string message = ImageResources.GetString(ResourceKeys.ColIndexesElementOutOfRangeMsg);
 					message = message.Replace("#", ArgumentGuard.FormatInt32(i));
 
@@ -391,7 +391,7 @@ namespace App.WinForms.Internal {
 			}
 
 			for (int i = 0; i < count; i = checked(i + 1)) {
-				ColumnBase column = Columns2.items[colIndexes[i]].avb();
+				ColumnBase column = columnCollection.items[colIndexes[i]].avb();
 
 				buffer = column.CreateSortedView(values[i], values[i].GetType().GetElementType());
 
@@ -681,12 +681,12 @@ namespace App.WinForms.Internal {
 						changed |= ListRowStateChangedFlags.SelectedIndex;
 					}
 				}
-				Columns2.e();
+				columnCollection.e();
 				ISpanLayout previous = DefaultFormat;
 				// The previous layout is kept until the selection has been moved from it to the
 				// default layout, then released.
 				DefaultFormat = Defaults.yn;
-				Columns2.a(DefaultFormat);
+				columnCollection.a(DefaultFormat);
 				this.OnSelectionChanged(DefaultFormat, previous);
 				((IOffsetProvider)previous).a();
 			}
@@ -707,7 +707,7 @@ namespace App.WinForms.Internal {
 				buffers = new IRowBuffer[count];
 			}
 			for (int i = 0; i < count; i++) {
-				ListColumn column = Columns2.items[indexInfos[i].colIndex];
+				ListColumn column = columnCollection.items[indexInfos[i].colIndex];
 				if (indexInfos[i].Type == 0) {
 					// Only the first key gets flag 20; later keys get 4, the same as in
 					// SortByColumns.
@@ -743,7 +743,7 @@ namespace App.WinForms.Internal {
 			this.ValidateColumnInfos(sortInfos);
 			int count = sortInfos.Length;
 			IRowBuffer buffer = null;
-			ListColumnCollection columns = Columns2;
+			ListColumnCollection columns = columnCollection;
 			if (rowCount > 1) {
 				IRowBuffer[] buffers = null;
 				bool[] reversed = null;
@@ -802,7 +802,7 @@ namespace App.WinForms.Internal {
 				// it through reversed rather than as a new order.
 				sorted = ExplicitRowIndex.a(previous, rowCount, ascending, buffer, ref reversed);
 			}
-			Columns2.e();
+			columnCollection.e();
 			this.ResetPendingState();
 			ListRowStateChangedFlags changed = ListRowStateChangedFlags.SortCompleted;
 			int row;
@@ -860,7 +860,7 @@ namespace App.WinForms.Internal {
 				// The layout is swapped only after every index has been mapped, because the
 				// mapping still reads from the previous layout.
 				DefaultFormat = sorted;
-				Columns2.a(sorted);
+				columnCollection.a(sorted);
 				this.OnSelectionChanged(DefaultFormat, previous);
 				((IOffsetProvider)previous).a();
 			}
@@ -869,20 +869,20 @@ namespace App.WinForms.Internal {
 
 		internal string GetColumnsXml() {
 			ColumnsXmlWriter serializer = new ColumnsXmlWriter();
-			return serializer.Write(Columns2);
+			return serializer.Write(columnCollection);
 		}
 
 		internal bool HasCustomColumns(ref string xml) {
 			ColumnsXmlWriter serializer = new ColumnsXmlWriter();
-			xml = serializer.Write(Columns2);
+			xml = serializer.Write(columnCollection);
 			// Any column count other than one counts as custom, and so does one column with a
 			// binding or a non-default type. Otherwise the serialized XML is compared with the
 			// default single string column.
-			if (Columns2.count != 1) {
+			if (columnCollection.count != 1) {
 				return true;
 			}
-			if (Columns2.count == 1) {
-				if (Columns2.items[0].BoundIndex != -1 || Columns2.items[0].DataType != ArgumentGuard.StringType) {
+			if (columnCollection.count == 1) {
+				if (columnCollection.items[0].BoundIndex != -1 || columnCollection.items[0].DataType != ArgumentGuard.StringType) {
 					return true;
 				}
 			}
@@ -916,7 +916,7 @@ namespace App.WinForms.Internal {
 
 		protected void MeasureLayout() {
 			this.ResetLayout();
-			if (Columns2.count > 0) {
+			if (columnCollection.count > 0) {
 				ComputeColumnWidths();
 			}
 			Graphics graphics = owner.GetGraphics();
@@ -971,7 +971,7 @@ namespace App.WinForms.Internal {
 		}
 
 		private void ComputeColumnWidths() {
-			ListColumnCollection columns = Columns2;
+			ListColumnCollection columns = columnCollection;
 			int count = columns.count;
 			int last = checked(count - 1);
 			ColumnIndexes = ArgumentGuard.RentIntArray(count);

@@ -15,7 +15,7 @@ namespace App.WinForms.Internal
 		private ListControlBase owner;
 		protected Timer RefreshTimer;
 		protected ListItemCache DisplayCache;
-		protected ListColumnCollection Columns2;
+		protected ListColumnCollection columnCollection;
 		private CheckStateStore checkStates;
 		protected BitSet ActiveFilters;
 		private CellStateSet rowHeights;
@@ -80,7 +80,7 @@ namespace App.WinForms.Internal
 			this.CurrentHitTest = this.HitTest = new ListHitTest(ListRegion.None);
 			this.Properties = new PropertyStore();
 			SelectedRowStyle = new DisplayStyle(SystemColors.Highlight, SystemColors.HighlightText);
-			this.Columns2 = new ListColumnCollection(owner, 0, DefaultFormat, true);
+			this.columnCollection = new ListColumnCollection(owner, 0, DefaultFormat, true);
 			DisplayStyle.SetEventHandler(null, SelectedRowStyle, new EventHandler(this.HandleStyleChanged));
 		}
 		#endregion
@@ -136,10 +136,10 @@ namespace App.WinForms.Internal
 				this.DetachSource(false);
 				this.Properties.Clear();
 			}
-			if (this.Columns2 != null)
+			if (this.columnCollection != null)
 			{
-				this.Columns2.Dispose();
-				this.Columns2 = null;
+				this.columnCollection.Dispose();
+				this.columnCollection = null;
 			}
 			this.checkStates = null;
 			this.ActiveFilters = null;
@@ -249,7 +249,7 @@ namespace App.WinForms.Internal
 			{
 				// Re-layout only when the color actually changed and the current state can show
 				// it: more than one selected row, at least one column, and hidden rows.
-				if (Properties.SetColor(ComponentKey.HighlightColor, value, Color.Empty) && this.ColumnSetRows > 1 && Columns2.count > 0 && this.HasHiddenRows())
+				if (Properties.SetColor(ComponentKey.HighlightColor, value, Color.Empty) && this.ColumnSetRows > 1 && columnCollection.count > 0 && this.HasHiddenRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -261,7 +261,7 @@ namespace App.WinForms.Internal
 			get { return (LineStyle)this.Properties.GetInt(ComponentKey.HeaderLineStyle, 2); }
 			set
 			{
-				if (Properties.SetEnum(ComponentKey.HeaderLineStyle, value, 2) && this.ColumnSetRows > 1 && Columns2.count > 0 && this.HasHiddenRows())
+				if (Properties.SetEnum(ComponentKey.HeaderLineStyle, value, 2) && this.ColumnSetRows > 1 && columnCollection.count > 0 && this.HasHiddenRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -287,7 +287,7 @@ namespace App.WinForms.Internal
 			get { return this.Properties.GetObject(ComponentKey.HeaderFont) as Font; }
 			set
 			{
-				if (this.Properties.SetObject(ComponentKey.HeaderFont, value) && Columns2.count > 0 && this.GetColumnHeaders() && this.GetGroupHeaderHeight() != 0)
+				if (this.Properties.SetObject(ComponentKey.HeaderFont, value) && columnCollection.count > 0 && this.GetColumnHeaders() && this.GetGroupHeaderHeight() != 0)
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -299,7 +299,7 @@ namespace App.WinForms.Internal
 			get { return this.Properties.GetObject(ComponentKey.ItemFont) as Font; }
 			set
 			{
-				if (this.Properties.SetObject(ComponentKey.ItemFont, value) && Columns2.count > 0 && this.GetColumnHeaders() && this.GetHeaderHeight() != 0)
+				if (this.Properties.SetObject(ComponentKey.ItemFont, value) && columnCollection.count > 0 && this.GetColumnHeaders() && this.GetHeaderHeight() != 0)
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -329,7 +329,7 @@ namespace App.WinForms.Internal
 			get { return Properties.GetColor(ComponentKey.SelectionBackColor, Color.Empty); }
 			set
 			{
-				if (Properties.SetColor(ComponentKey.SelectionBackColor, value, Color.Empty) && Columns2.count > 0 && this.HasHiddenRows())
+				if (Properties.SetColor(ComponentKey.SelectionBackColor, value, Color.Empty) && columnCollection.count > 0 && this.HasHiddenRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -341,7 +341,7 @@ namespace App.WinForms.Internal
 			get { return (LineStyle)this.Properties.GetInt(ComponentKey.CellLineStyle, 2); }
 			set
 			{
-				if (Properties.SetEnum(ComponentKey.CellLineStyle, value, 2) && Columns2.count > 0 && this.HasHiddenRows())
+				if (Properties.SetEnum(ComponentKey.CellLineStyle, value, 2) && columnCollection.count > 0 && this.HasHiddenRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -459,13 +459,13 @@ namespace App.WinForms.Internal
 				ListColumn col;
 				if (calcTop)
 				{
-					col = Columns2.columns[oldTopHit.col];
+					col = columnCollection.columns[oldTopHit.col];
 					if (col.ItemHotStyle != null)
 						calcTop = false;
 				}
 				if (calcBottom)
 				{
-					col = Columns2.columns[oldBottomHit.col];
+					col = columnCollection.columns[oldBottomHit.col];
 					if (col.ItemHotStyle != null)
 						calcBottom = false;
 				}
@@ -619,7 +619,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		protected virtual IDumpWriter GetItemEditor(bool useCache)
 		{
-			ListColumnCollection columns = this.Columns2;
+			ListColumnCollection columns = this.columnCollection;
 			if (rowCount == 0 || columns.count == 0)
 				return null;
 			int listIndex = this.CurrentIndex;
@@ -982,7 +982,7 @@ namespace App.WinForms.Internal
 						return null;
 					}
 					int boundRow = this.BoundCol;
-					ListColumnCollection columns = this.Columns2;
+					ListColumnCollection columns = this.columnCollection;
 					if (boundRow >= 0 && boundRow < columns.count)
 						return columns.columns[boundRow][this.selectedIndex];
 				}
@@ -1008,7 +1008,7 @@ namespace App.WinForms.Internal
 						return;
 					}
 					int boundRow = this.BoundCol;
-					ListColumnCollection columns = this.Columns2;
+					ListColumnCollection columns = this.columnCollection;
 					if (boundRow >= 0 && boundRow < columns.count)
 					{
 						int si = -1;
