@@ -2152,17 +2152,6 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		// The members above under the names the row manager, the combo and the accessibles use.
-		internal IDumpWriter a(bool uiText) {return GetStringSource(uiText);}
-		internal IRowBuffer a(bool uiText, HitTestFlags options) {return CreateRowBuffer(uiText, options);}
-		internal IVisibilityTest a(object value, CompareMethod compareMethod) {return InternalCreateComparer(value, compareMethod);}
-		internal IVisibilityTest a(string value, CompareMethod compareMethod, bool uiText) {return InternalCreateComparer(value, compareMethod, uiText);}
-		internal IVisibilityTest a(string value, bool uiText) {return InternalCreateComparer(value, uiText);}
-		internal IVisibilityTest a(Regex value, bool uiText) {return InternalCreateComparer(value, uiText);}
-		internal IVisibilityTest a(MatchItemCallback value) {return InternalCreateComparer(value);}
-		internal void a(Drawing.SortIndicator sortIndicator) {InternalSetSortIndicator(sortIndicator);}
-		internal ColumnFilterCollection ava() {return InternalColumnFilters;}
-		internal ColumnBase avb() {return dataSource;}
-		internal string avi() {return InternalGetText();}
 		internal ColumnBase GetColumnData() {return dataSource;}
 		internal ColumnBase GetData() {return dataSource;}
 		internal IDumpWriter CreateDumpWriter(bool uiText, string nullText) {return GetStringSource(uiText, nullText);}
@@ -2183,12 +2172,8 @@ namespace Almelix.WinForms.ListControls
 		/// The width of the vertical line of the items: the thickness of the line style, or 0 when
 		/// the line color is fully transparent.
 		/// </summary>
-		internal int avd() {
+		internal int ItemLineThickness() {
 			return LineColor.A > 0 ? PaintHelpers.GetLineThickness(LineStyle) : 0;
-		}
-
-		internal int GetItemLayoutOptions() {
-			return avd();
 		}
 
 		/// <summary>

@@ -478,15 +478,10 @@ namespace Almelix.WinForms.ListControls
 			SetRowOrder(layout);
 		}
 
-		internal void a(ISpanLayout layout)
-		{
-			SetRowOrder(layout);
-		}
-
 		/// <summary>
 		/// Clears the sort indicators, when the sort order of the rows is dropped.
 		/// </summary>
-		internal void e()
+		internal void ClearSortIndicators()
 		{
 			for (int i = 0; i < count; i++)
 			{
@@ -499,13 +494,13 @@ namespace Almelix.WinForms.ListControls
 		/// </summary>
 		internal void ResetSingleRow()
 		{
-			e();
+			ClearSortIndicators();
 		}
 
 		/// <summary>
 		/// Clears the columns' filters-in-use flags before the row filter is set again.
 		/// </summary>
-		internal void c()
+		internal void ClearFiltersInUse()
 		{
 			for (int i = 0; i < count; i++)
 			{

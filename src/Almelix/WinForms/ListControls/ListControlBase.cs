@@ -144,16 +144,6 @@ namespace Almelix.WinForms.ListControls
 			return (stateFlags & 0x10) != 0;
 		}
 
-		internal ThemeManager auk()
-		{
-			return GetThemeManager();
-		}
-
-		internal bool aum()
-		{
-			return IsDesignTimeInitialized();
-		}
-
 		/// <exclude/>
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected override void OnBindingContextChanged(EventArgs e)

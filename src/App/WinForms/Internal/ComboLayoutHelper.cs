@@ -1674,7 +1674,7 @@ namespace App.WinForms.Internal {
                             valid = false;
                             break;
                         }
-                        writers[index] = columns.items[columnIndexes[index]].a(uiText);
+                        writers[index] = columns.items[columnIndexes[index]].GetStringSource(uiText);
                     }
                     if (valid) {
                         return new CompositeTextSource(writers, count, pattern, TextRenderMethod.Default);
@@ -1683,7 +1683,7 @@ namespace App.WinForms.Internal {
             }
             if (ArgumentGuard.HasText(BindingInfo.BindingMember)) {
                 if (BoundColumn != null) {
-                    return BoundColumn.a(uiText);
+                    return BoundColumn.GetStringSource(uiText);
                 }
                 return null;
             }
@@ -1691,7 +1691,7 @@ namespace App.WinForms.Internal {
             if (index == -1 || index >= columns.count) {
                 return null;
             }
-            return columns.items[index].a(uiText);
+            return columns.items[index].GetStringSource(uiText);
         }
 
         protected override bool CanEditContent() {

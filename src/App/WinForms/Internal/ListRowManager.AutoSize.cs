@@ -550,7 +550,7 @@ namespace App.WinForms.Internal
 			if ( this.CheckedList && columnIndex == this.CheckedListCol )
 				elements |= Almelix.WinForms.ListControls.ListItemElements.CheckedListCheckBox;
 
-			Almelix.WinForms.ListControls.ListItemLayout itemLayout = new Almelix.WinForms.ListControls.ListItemLayout( themeManager, new System.Drawing.Rectangle( 0, 0, 10000, 10000 ), this.IsRightToLeft(), columnIndex, elements, -1, this.GetMaxBorderWidth(), column.GetItemLayoutOptions() );
+			Almelix.WinForms.ListControls.ListItemLayout itemLayout = new Almelix.WinForms.ListControls.ListItemLayout( themeManager, new System.Drawing.Rectangle( 0, 0, 10000, 10000 ), this.IsRightToLeft(), columnIndex, elements, -1, this.GetMaxBorderWidth(), column.ItemLineThickness() );
 
 			Almelix.WinForms.ListControls.IListColumnLayoutProvider provider = column.CustomLayoutProvider;
 			
@@ -928,7 +928,7 @@ namespace App.WinForms.Internal
 				width = 10000;
 
 			Almelix.WinForms.Drawing.ThemeManager themeManager = owner.GetThemeManager();
-			Almelix.WinForms.ListControls.ListItemLayout itemLayout = new Almelix.WinForms.ListControls.ListItemLayout( themeManager, new System.Drawing.Rectangle( 0, 0, width, 10000 ), this.IsRightToLeft(), columnIndex, elements, -1, this.GetMaxBorderWidth(), column.GetItemLayoutOptions() );
+			Almelix.WinForms.ListControls.ListItemLayout itemLayout = new Almelix.WinForms.ListControls.ListItemLayout( themeManager, new System.Drawing.Rectangle( 0, 0, width, 10000 ), this.IsRightToLeft(), columnIndex, elements, -1, this.GetMaxBorderWidth(), column.ItemLineThickness() );
 
 			Almelix.WinForms.ListControls.IListColumnLayoutProvider provider = column.CustomLayoutProvider;
 			

@@ -774,7 +774,7 @@ namespace App.WinForms.Internal
 
 		internal void ToggleColumnFilter(ListColumn column, Rectangle bounds)
 		{
-			ColumnFilterCollection filters = column.ava();
+			ColumnFilterCollection filters = column.InternalColumnFilters;
 			if (filters != null)
 			{
 				if (filters.Count > 0)

@@ -579,7 +579,7 @@ SetListTooltipEventArgs @in;
 	if(this.rowCount > 0)
 	{
 ColumnFilterCollection ht;
-		ht=A_0.ava();
+		ht=A_0.InternalColumnFilters;
 
 		if(ht!=null&&ht.Count>0)
 		{
@@ -734,26 +734,26 @@ ListColumn @in;
 		switch(@if.filterType)
 		{
 			case FindMatchInfoType.Compare:
-				ia[id] = @in.a(@if.CompareTo,@if.CompareMethod);
+				ia[id] = @in.InternalCreateComparer(@if.CompareTo,@if.CompareMethod);
 				break;
 
 			case FindMatchInfoType.CompareString:
-				ia[id] = @in.a(@if.CompareToString,@if.CompareMethod,@if.CompareUIText);
+				ia[id] = @in.InternalCreateComparer(@if.CompareToString,@if.CompareMethod,@if.CompareUIText);
 				break;
 
 			case FindMatchInfoType.Regex:
-				ia[id] = @in.a(@if.Regex,@if.CompareUIText);
+				ia[id] = @in.InternalCreateComparer(@if.Regex,@if.CompareUIText);
 				break;
 
 			case FindMatchInfoType.RegularExpression:
-				ia[id] = @in.a(@if.RegularExpression,@if.CompareUIText);
+				ia[id] = @in.InternalCreateComparer(@if.RegularExpression,@if.CompareUIText);
 				break;
 
 			case FindMatchInfoType.MatchItemCallback:
 MatchInfo is1;
 
 			is1=((object)@if) as MatchInfo;
-				ia[id] = @in.a(is1.MatchItemCallback);
+				ia[id] = @in.InternalCreateComparer(is1.MatchItemCallback);
 				break;
 		}
 	}
@@ -778,7 +778,7 @@ string ht;
 			return A_1.HeaderText;
 
 		if(A_1.HeaderContentType==ContentType.StringTranslationList)
-			return A_1.avi();
+			return A_1.InternalGetText();
 	}
 
 	ht=A_1.ShowHideButton.HeaderMergeFormat;
@@ -789,7 +789,7 @@ string ht;
 			return A_1.HeaderText;
 
 		if(A_1.HeaderContentType==ContentType.StringTranslationList)
-			return A_1.avi();
+			return A_1.InternalGetText();
 	}
 
 int ia;
@@ -815,7 +815,7 @@ ListColumn @in;
 		if(@in.HeaderContentType==ContentType.Text)
 			id[@if]=@in.HeaderText;
 		else if(@in.HeaderContentType==ContentType.StringTranslationList)
-			id[@if]=@in.avi();
+			id[@if]=@in.InternalGetText();
 	}
 
 	return Regex.Unescape(string.Format(ArgumentGuard.InvariantCulture,ht,(object[])id));

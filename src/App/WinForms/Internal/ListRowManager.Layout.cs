@@ -365,7 +365,7 @@ namespace App.WinForms.Internal
                 }
             }
             int columnCount = columnCollection.count;
-            bool designMode = owner.aum();
+            bool designMode = owner.IsDesignTimeInitialized();
             int previousStart;
             // ActiveRow -1 means there is no usable width, so no horizontal window is computed.
             if (ActiveRow == -1)
@@ -445,7 +445,7 @@ namespace App.WinForms.Internal
                 }
                 lastVisibleRow = GetRowEndFrom(firstVisibleRow);
             }
-            ThemeManager theme = owner.auk();
+            ThemeManager theme = owner.GetThemeManager();
             // The vertical scroll bar is created only when it has width. It is live only when
             // there is more than one possible top row.
             if (AutoScrollRect.Width <= 0)
@@ -727,14 +727,14 @@ namespace App.WinForms.Internal
         internal ListGroupHeaderLayout GetGroupHeaderLayout(int column)
         {
             ListGroupHeaderLayout layout = null;
-            LayoutGroupHeader(owner.auk(), ref layout, column);
+            LayoutGroupHeader(owner.GetThemeManager(), ref layout, column);
             return layout;
         }
 
         internal ListHeaderLayout GetHeaderLayout(int column)
         {
             ListHeaderLayout layout = null;
-            LayoutHeader(owner.auk(), ref layout, column, columnCollection.items[column]);
+            LayoutHeader(owner.GetThemeManager(), ref layout, column, columnCollection.items[column]);
             return layout;
         }
 
@@ -815,7 +815,7 @@ namespace App.WinForms.Internal
             {
                 lineThickness = PaintHelpers.GetLineThickness(HeaderLineStyle);
             }
-            LayoutItem(owner.auk(), bounds, ref layout, listColumn.CustomLayoutProvider, column, row, lineThickness, listColumn.avd(), showButton, (CheckedList && column == CheckedListCol));
+            LayoutItem(owner.GetThemeManager(), bounds, ref layout, listColumn.CustomLayoutProvider, column, row, lineThickness, listColumn.ItemLineThickness(), showButton, (CheckedList && column == CheckedListCol));
             return layout;
         }
 

@@ -532,7 +532,7 @@ namespace App.WinForms.Internal
 		internal void ClearFilter( )
         {
 			// The columns' visible flags are reset before the filters are cleared.
-			this.columnCollection.c( );
+			this.columnCollection.ClearFiltersInUse( );
 
 			// Listeners are told only when clearing actually removed a filter. Otherwise a repaint
 			// is enough.
@@ -615,7 +615,7 @@ namespace App.WinForms.Internal
 			// first, reset the column's visible flags in case this is
 			// being called more than once
 			//
-			this.columnCollection.c();
+			this.columnCollection.ClearFiltersInUse();
 			// ApplyFilter must follow the column reset above; reversing the order would leave
 			// stale visible flags from an earlier call.
 			this.ActiveFilters.ApplyFilter( filterer, options );
@@ -656,7 +656,7 @@ namespace App.WinForms.Internal
 			// first, reset the column's visible flags in case this is
 			// being called more than once
 			//
-			this.columnCollection.c();
+			this.columnCollection.ClearFiltersInUse();
 			this.ActiveFilters.ApplyFilter( filterer, options );
 
 			rowListChanged = rowListChanged || this.FilteredCount() > 0;
@@ -672,7 +672,7 @@ namespace App.WinForms.Internal
 		internal bool SetFiltered( int rowIndex, bool filtered )
 		{
 			this.ValidateRowIndex( rowIndex );
-			this.columnCollection.c();
+			this.columnCollection.ClearFiltersInUse();
 			// A single row is passed as a range from rowIndex to rowIndex.
 			return this.ActiveFilters.SetRange( rowIndex, rowIndex, this.DefaultFormat, filtered );
 		}
@@ -683,7 +683,7 @@ namespace App.WinForms.Internal
 		internal bool SetRangeFiltered( int rowIndex, int count, bool filtered )
 		{
 			this.ValidateRowRange( rowIndex, ref count );
-			this.columnCollection.c();
+			this.columnCollection.ClearFiltersInUse();
 			return this.ActiveFilters.SetRange( rowIndex, count, this.DefaultFormat, filtered );
 		}
 
@@ -708,7 +708,7 @@ namespace App.WinForms.Internal
 				throw new ArgumentNullException( "filtered" );
 			}
 
-			this.columnCollection.c();
+			this.columnCollection.ClearFiltersInUse();
 
 			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
@@ -735,7 +735,7 @@ namespace App.WinForms.Internal
 			// The indexes are validated before any bit is set, so an invalid index leaves the
 			// filter unchanged.
 			this.ValidateRows( rowIndexes );
-			this.columnCollection.c();
+			this.columnCollection.ClearFiltersInUse();
 
 			int count = rowIndexes.Length;
 
@@ -779,7 +779,7 @@ namespace App.WinForms.Internal
 				if ( !column.ColumnFiltersInUse )
 					continue;
 
-				ColumnFilterCollection filters = column.ava();
+				ColumnFilterCollection filters = column.InternalColumnFilters;
 				if ( filters == null || filters.Count == 0 )
 					continue;
 

@@ -214,7 +214,7 @@ namespace App.WinForms.Internal {
 
 			IDumpWriter[] writers = new IDumpWriter[columns.count];
 			for (int i = 0; i < columns.count; i++) {
-				writers[i] = columns.items[i].a(displayText);
+				writers[i] = columns.items[i].GetStringSource(displayText);
 			}
 
 			return RowSearch.FindMatchingCell(regex, text, columns.count, rowCount, ref colIndex, ref rowIndex, options, writers, ActiveFilters, Selection, checkStates, DefaultFormat);
@@ -273,7 +273,7 @@ namespace App.WinForms.Internal {
 			}
 
 			for (i = 0; i < count; i++) {
-				ColumnBase column = columns.items[colIndexes[i]].avb();
+				ColumnBase column = columns.items[colIndexes[i]].GetColumnData();
 
 				// Returns -1 without searching when a value does not fit its column's type.
 				if (!ArgumentGuard.IsInstanceOf(values[i], column)) {
@@ -391,7 +391,7 @@ namespace App.WinForms.Internal {
 			}
 
 			for (int i = 0; i < count; i = checked(i + 1)) {
-				ColumnBase column = columnCollection.items[colIndexes[i]].avb();
+				ColumnBase column = columnCollection.items[colIndexes[i]].GetColumnData();
 
 				buffer = column.CreateSortedView(values[i], values[i].GetType().GetElementType());
 
@@ -681,12 +681,12 @@ namespace App.WinForms.Internal {
 						changed |= ListRowStateChangedFlags.SelectedIndex;
 					}
 				}
-				columnCollection.e();
+				columnCollection.ClearSortIndicators();
 				ISpanLayout previous = DefaultFormat;
 				// The previous layout is kept until the selection has been moved from it to the
 				// default layout, then released.
 				DefaultFormat = Defaults.yn;
-				columnCollection.a(DefaultFormat);
+				columnCollection.SetRowOrder(DefaultFormat);
 				this.OnSelectionChanged(DefaultFormat, previous);
 				((IOffsetProvider)previous).a();
 			}
@@ -711,10 +711,10 @@ namespace App.WinForms.Internal {
 				if (indexInfos[i].Type == 0) {
 					// Only the first key gets flag 20; later keys get 4, the same as in
 					// SortByColumns.
-					buffer = column.a(indexInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
+					buffer = column.CreateRowBuffer(indexInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
 				}
 				else {
-					buffer = new ItemCallbackCursor(column.avb(), indexInfos[i].CompareItemsCallback);
+					buffer = new ItemCallbackCursor(column.GetColumnData(), indexInfos[i].CompareItemsCallback);
 				}
 				if (count > 1) {
 					buffers[i] = buffer;
@@ -755,10 +755,10 @@ namespace App.WinForms.Internal {
 					ListColumn column = columns.items[sortInfos[i].colIndex];
 					if (sortInfos[i].Type == 0) {
 						// Only the first key gets flag 20; later keys get 4.
-						buffer = column.a(sortInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
+						buffer = column.CreateRowBuffer(sortInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
 					}
 					else {
-						buffer = new ItemCallbackCursor(column.avb(), sortInfos[i].CompareItemsCallback);
+						buffer = new ItemCallbackCursor(column.GetColumnData(), sortInfos[i].CompareItemsCallback);
 					}
 					if (count > 1) {
 						buffers[i] = buffer;
@@ -777,10 +777,10 @@ namespace App.WinForms.Internal {
 				buffer.Reset();
 				for (int i = 0; i < count; i++) {
 					if (sortInfos[i].Ascending) {
-						columns.items[sortInfos[i].colIndex].a(SortIndicator.Ascending);
+						columns.items[sortInfos[i].colIndex].InternalSetSortIndicator(SortIndicator.Ascending);
 					}
 					else {
-						columns.items[sortInfos[i].colIndex].a(SortIndicator.Descending);
+						columns.items[sortInfos[i].colIndex].InternalSetSortIndicator(SortIndicator.Descending);
 					}
 				}
 			}
@@ -802,7 +802,7 @@ namespace App.WinForms.Internal {
 				// it through reversed rather than as a new order.
 				sorted = ExplicitRowIndex.a(previous, rowCount, ascending, buffer, ref reversed);
 			}
-			columnCollection.e();
+			columnCollection.ClearSortIndicators();
 			this.ResetPendingState();
 			ListRowStateChangedFlags changed = ListRowStateChangedFlags.SortCompleted;
 			int row;
@@ -860,7 +860,7 @@ namespace App.WinForms.Internal {
 				// The layout is swapped only after every index has been mapped, because the
 				// mapping still reads from the previous layout.
 				DefaultFormat = sorted;
-				columnCollection.a(sorted);
+				columnCollection.SetRowOrder(sorted);
 				this.OnSelectionChanged(DefaultFormat, previous);
 				((IOffsetProvider)previous).a();
 			}
