@@ -217,7 +217,7 @@ namespace App.WinForms.Internal
 			{
 				return null;
 			}
-			return rows.a(bestRow);
+			return rows.GetRowValue(bestRow);
 		}
 		/// <summary>
 		/// Weight of first..last as a percentage of the total over all rows. Returns 0 when either

@@ -16,7 +16,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		public override int CompareToNull (int row)
 			{
-			object value = this.Source.a (row);
+			object value = this.Source.GetRowValue (row);
 
 			if (value == null)
 				{

@@ -32,7 +32,7 @@ namespace App.WinForms.Internal
 
 		public virtual int CompareToNull (int row)
 			{
-			object	value = this.Source.a (row);
+			object	value = this.Source.GetRowValue (row);
 
 			if (value == null)
 				{

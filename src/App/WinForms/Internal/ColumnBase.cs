@@ -71,7 +71,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       return true;
    }
 
-   object IRowSource.a(int row)
+   object IRowSource.GetRowValue(int row)
    {
       return this.GetValue(row);
    }

@@ -370,13 +370,13 @@ namespace App.WinForms.Internal
 
 		public int CountRows (int leftRow, int rightRow)
 			{
-			return this.Callback (this.Source.a (leftRow), this.Source.a (rightRow));
+			return this.Callback (this.Source.GetRowValue (leftRow), this.Source.GetRowValue (rightRow));
 			}
 
 
 		public int d (int row)
 			{
-			return this.Callback (this.Value, this.Source.a (row));
+			return this.Callback (this.Value, this.Source.GetRowValue (row));
 			}
 
 

@@ -23,7 +23,7 @@ namespace App.WinForms.Internal
 		}
 		public string GetValue(int row, string nullText)
 		{
-			object obj = rowSource.a(row);
+			object obj = rowSource.GetRowValue(row);
 			// DBNull is checked only for nullable columns; otherwise it goes to string.Format like
 			// any other value.
 			if (isNullable && Convert.IsDBNull(obj))
@@ -36,7 +36,7 @@ namespace App.WinForms.Internal
 		}
 		public void GetValue(int row, string nullText, TextWriter writer)
 		{
-			object obj = rowSource.a(row);
+			object obj = rowSource.GetRowValue(row);
 			if (isNullable && Convert.IsDBNull(obj))
 			{
 				// Writes the same text the other GetValue would return, straight to the writer.

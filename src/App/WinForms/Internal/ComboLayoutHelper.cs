@@ -1774,7 +1774,7 @@ namespace App.WinForms.Internal {
         protected override void OnSelectionChanged(ISpanLayout newLayout, ISpanLayout oldLayout) {
             if (pendingIndex != -1) {
                 pendingIndex = ((IOffsetProvider)oldLayout).GetOffset(pendingIndex);
-                pendingIndex = newLayout.a(pendingIndex);
+                pendingIndex = newLayout.IndexOf(pendingIndex);
             }
             base.OnSelectionChanged(newLayout, oldLayout);
         }
@@ -2185,7 +2185,7 @@ namespace App.WinForms.Internal {
                             int dataRow = ((IOffsetProvider)layout).GetOffset(row);
                             int length, position;
                             if (matcher == null) {
-                                text = writer.a(dataRow);
+                                text = writer.GetText(dataRow);
                                 if (text == null) {
                                     continue;
                                 }
@@ -2214,12 +2214,12 @@ namespace App.WinForms.Internal {
                                 // row "ab" was already skipped because it has no third character.
                                 if (compareInfo.Compare(text, position, 1, keyText, 0, 1, CompareOptions.IgnoreCase) == 0) {
                                     prefix = text.Substring(0, position + 1);
-                                    foundText = writer.a(dataRow);
+                                    foundText = writer.GetText(dataRow);
                                     return row;
                                 }
                             }
                             else if (matcher.MatchTextWithOptions(ref prefix, prefixLength, keyChar, keyText, dataRow, compareInfo, skipSeparators, findOptions)) {
-                                foundText = writer.a(dataRow);
+                                foundText = writer.GetText(dataRow);
                                 return row;
                             }
                             if (trackTime) {
@@ -2579,7 +2579,7 @@ namespace App.WinForms.Internal {
             if (writer == null) {
                 return null;
             }
-            return writer.a(((IOffsetProvider)DefaultFormat).GetOffset(row));
+            return writer.GetText(((IOffsetProvider)DefaultFormat).GetOffset(row));
         }
 
         internal int RowFromEditText(string text, AutoFindRowOptions options) {
@@ -2617,7 +2617,7 @@ namespace App.WinForms.Internal {
                 }
                 int dataRow = ((IOffsetProvider)layout).GetOffset(row);
                 if (matcher == null) {
-                    string rowText = writer.a(dataRow);
+                    string rowText = writer.GetText(dataRow);
                     if (string.CompareOrdinal(text, rowText) == 0) {
                         return row;
                     }

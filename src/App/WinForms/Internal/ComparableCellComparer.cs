@@ -40,7 +40,7 @@ namespace App.WinForms.Internal
 
 		public virtual int CompareToComparable (int row)
 			{
-			System.IComparable	value = this.Source.a (row) as System.IComparable;
+			System.IComparable	value = this.Source.GetRowValue (row) as System.IComparable;
 
 			// The value is passed as null when the cell is not IComparable; how that is handled
 			// depends on CompareTo.
@@ -77,7 +77,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedLeftIndex = leftRow;
 
-				left = this.Source.a (leftRow) as System.IComparable;
+				left = this.Source.GetRowValue (leftRow) as System.IComparable;
 				this.CachedLeft = left;
 				}
 
@@ -92,7 +92,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedRightIndex = rightRow;
 
-				right = this.Source.a (rightRow) as System.IComparable;
+				right = this.Source.GetRowValue (rightRow) as System.IComparable;
 				this.CachedRight = right;
 				}
 

@@ -50,13 +50,6 @@ namespace App.WinForms.Internal
 		{
 			return null;
 		}
-		/// <summary>
-		/// The same text as GetText.
-		/// </summary>
-		public string a(int row)
-		{
-			return this.GetText(row);
-		}
 		public virtual void WriteDump(int row, TextWriter writer)
 		{
 		}

@@ -128,24 +128,12 @@ namespace App.WinForms.Internal
 			this.Count = 0;
 			}
 
-
-		void IOffsetProvider.a()
-			{
-			this.Release();
-			}
-
 		#endregion
 
 
 		#region ISpanLayout
 
 		public int GetMappedCount()
-			{
-			return this.Count;
-			}
-
-
-		public int a()
 			{
 			return this.Count;
 			}
@@ -177,12 +165,6 @@ namespace App.WinForms.Internal
 				}
 
 			return this.Positions[row];
-			}
-
-
-		public int a (int row)
-			{
-			return this.IndexOf (row);
 			}
 
 
@@ -392,12 +374,6 @@ namespace App.WinForms.Internal
 			{
 			ArgumentGuard.ReturnArray (this.Order);
 			this.Order = null;
-			}
-
-
-		void IOffsetProvider.a()
-			{
-			this.Release();
 			}
 		}
 

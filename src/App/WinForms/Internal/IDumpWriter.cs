@@ -10,9 +10,8 @@ namespace App.WinForms.Internal
 		/// </summary>
 		void WriteDump(Int32 indent, System.IO.TextWriter writer);
 		/// <summary>
-		/// Returns the text of the row. a(int) returns the same text.
+		/// Returns the text of the row.
 		/// </summary>
 		String GetText(Int32 row);
-		String a(Int32 row);
 	}
 }

@@ -10,9 +10,8 @@ namespace App.WinForms.Internal
 		/// </summary>
 		Int32 GetOffset(Int32 index);
 		/// <summary>
-		/// Lets the storage go once the provider is no longer used. a() does the same.
+		/// Lets the storage go once the provider is no longer used.
 		/// </summary>
 		void Release();
-		void a();
 	}
 }

@@ -7,6 +7,6 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Returns the value of the row.
 		/// </summary>
-		Object a(Int32 row);
+		Object GetRowValue(Int32 row);
 	}
 }

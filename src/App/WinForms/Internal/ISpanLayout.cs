@@ -13,16 +13,14 @@ namespace App.WinForms.Internal
 		void ExtendSpan(int index, int value);
 		/// <summary>
 		/// Number of leading display positions the layout maps; every later position shows the row
-		/// of the same index. a() and GetCount() are the same number.
+		/// of the same index. GetCount() is the same number.
 		/// </summary>
 		int GetMappedCount();
-		new int a();
 		int GetCount();
 		/// <summary>
-		/// Display position of a data row, the inverse of GetOffset. a(int) is the same.
+		/// Display position of a data row, the inverse of GetOffset.
 		/// </summary>
 		int IndexOf(int row);
-		int a(int row);
 		/// <summary>
 		/// Drops the rows from count on and keeps the order of the others.
 		/// </summary>

@@ -65,7 +65,7 @@ namespace App.WinForms.Internal
 
         internal override Image LoadImage(int row)
         {
-            Object obj = this.rowSource.a(row);
+            Object obj = this.rowSource.GetRowValue(row);
             if (obj == null)
                 return null;
 

@@ -183,26 +183,26 @@ namespace App.WinForms.Internal
                 if (ownsARow)
                 {
                     // add rows
-                    owner.b(DefaultFormat.a(e.NewIndex), 1);
+                    owner.b(DefaultFormat.IndexOf(e.NewIndex), 1);
                 }
                 else
                 {
                     ListContentChangedEventArgs lc =
                         new ListContentChangedEventArgs(ContentChangedType.AddItemComplete,
-                            DefaultFormat.a(e.NewIndex), -1, 1);
+                            DefaultFormat.IndexOf(e.NewIndex), -1, 1);
                     owner.a(lc, ListRowStateChangedFlags.None, false, false);
                 }
             }
             break;
 
             case ListChangedType.ItemDeleted://delete rows
-                owner.c(DefaultFormat.a(e.NewIndex), 1);
+                owner.c(DefaultFormat.IndexOf(e.NewIndex), 1);
                 break;
 
             case ListChangedType.ItemMoved:
                 // The new and old indexes are mapped through DefaultFormat, so the owner receives
                 // display positions, not list positions.
-                owner.a(DefaultFormat.a(e.NewIndex), DefaultFormat.a(e.OldIndex));
+                owner.a(DefaultFormat.IndexOf(e.NewIndex), DefaultFormat.IndexOf(e.OldIndex));
                 break;
 
             case ListChangedType.ItemChanged:
@@ -210,7 +210,7 @@ namespace App.WinForms.Internal
                 // item was changed
                 ListContentChangedEventArgs lc =
                     new ListContentChangedEventArgs(ContentChangedType.BoundItemChanged,
-                        DefaultFormat.a(e.NewIndex), -1, 1);
+                        DefaultFormat.IndexOf(e.NewIndex), -1, 1);
                 owner.a(lc, ListRowStateChangedFlags.None, false, false);
             }
             break;
@@ -245,7 +245,7 @@ namespace App.WinForms.Internal
             // DefaultFormat.
             int cp = currencyManager.Position;
             if (cp != -1)
-                cp = DefaultFormat.a(cp);
+                cp = DefaultFormat.IndexOf(cp);
 
             // Only a real move of the anchor raises a CurrentRow notification. The branch below
             // just resynchronises the focus without notifying.
@@ -329,7 +329,7 @@ namespace App.WinForms.Internal
             {
                 ListContentChangedEventArgs lc =
                     new ListContentChangedEventArgs(ContentChangedType.BoundItemChanged,
-                        DefaultFormat.a(e.newIndex), -1, e.changedCount);
+                        DefaultFormat.IndexOf(e.newIndex), -1, e.changedCount);
                 owner.a(lc, ListRowStateChangedFlags.None, false, false);
             }
             break;
@@ -339,15 +339,15 @@ namespace App.WinForms.Internal
                 break;
 
             case SimpleTabularDataSourceChangedType.RowMoved:
-                owner.a(DefaultFormat.a(e.newIndex), DefaultFormat.a(e.oldIndex));
+                owner.a(DefaultFormat.IndexOf(e.newIndex), DefaultFormat.IndexOf(e.oldIndex));
                 break;
 
             case SimpleTabularDataSourceChangedType.RowsInserted:
-                owner.b(DefaultFormat.a(e.newIndex), e.changedCount);
+                owner.b(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
                 break;
 
             case SimpleTabularDataSourceChangedType.RowsRemoved:
-                owner.c(DefaultFormat.a(e.newIndex), e.changedCount);
+                owner.c(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
                 break;
             }
         }
@@ -712,9 +712,9 @@ namespace App.WinForms.Internal
 
 			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
-			// When format.a() is 0, display positions equal list positions, so no offset mapping
+			// When format.GetMappedCount() is 0, display positions equal list positions, so no offset mapping
 			// is needed.
-			if ( 0 == format.a() )
+			if ( 0 == format.GetMappedCount() )
 			{
 				for ( int in_i = 0; in_i < count; in_i++ )
 					anyChanged |= this.ActiveFilters.SetBit( rowIndex + in_i, filtered[in_i] );
@@ -741,7 +741,7 @@ namespace App.WinForms.Internal
 
 			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
-			if ( 0 == format.a() )
+			if ( 0 == format.GetMappedCount() )
 			{
 				for ( int n = 0; n < count; n++ )
 					anyChanged |= this.ActiveFilters.SetBit( rowIndexes[n], filtered );
@@ -1170,9 +1170,9 @@ namespace App.WinForms.Internal
 			bool anyChanged = false;
 
 			ISpanLayout format = this.DefaultFormat;
-			// When format.a() is 0, display and list positions coincide and rows are used
+			// When format.GetMappedCount() is 0, display and list positions coincide and rows are used
 			// directly.
-			if ( 0 == format.a() )
+			if ( 0 == format.GetMappedCount() )
 			{
 				for ( int in_i = 0; in_i < count; in_i++ )
 					anyChanged |= this.checkStates.a( rowIndex + in_i, state[in_i] );
@@ -1204,7 +1204,7 @@ namespace App.WinForms.Internal
 			int count = rowIndexes.Length;
 
 			ISpanLayout format = this.DefaultFormat;
-            if (0 == format.a())
+            if (0 == format.GetMappedCount())
             {
 				bool anyChanged = false;
                 for (int n = 0; n < count; n++)
@@ -1422,7 +1422,7 @@ namespace App.WinForms.Internal
 
 			ISpanLayout format = this.DefaultFormat;
 			bool anyChanged = false;
-			if ( 0 == format.a() )
+			if ( 0 == format.GetMappedCount() )
 			{
 				for ( int in_i = 0; in_i < count; in_i++ )
 					anyChanged |= this.Selection.SetBit( rowIndex + in_i, selected[in_i] );

@@ -658,7 +658,7 @@ namespace App.WinForms.Internal {
 			// Runs only when the current layout is not identity. Each stored display index is
 			// turned into its data position, which becomes its display position once Defaults.yn
 			// is in place.
-			if (DefaultFormat.a() > 0) {
+			if (DefaultFormat.GetMappedCount() > 0) {
 				changed |= ListRowStateChangedFlags.SortCleared;
 				int row;
 				if (anchorIndex != -1) {
@@ -688,7 +688,7 @@ namespace App.WinForms.Internal {
 				DefaultFormat = Defaults.yn;
 				columnCollection.SetRowOrder(DefaultFormat);
 				this.OnSelectionChanged(DefaultFormat, previous);
-				((IOffsetProvider)previous).a();
+				((IOffsetProvider)previous).Release();
 			}
 			return changed;
 		}
@@ -838,7 +838,7 @@ namespace App.WinForms.Internal {
 				// after the order changes.
 				row = anchorIndex;
 				if (row != -1) {
-					row = sorted.a(((IOffsetProvider)previous).GetOffset(row));
+					row = sorted.IndexOf(((IOffsetProvider)previous).GetOffset(row));
 					if (anchorIndex != row) {
 						anchorIndex = row;
 						changed |= ListRowStateChangedFlags.CurrentRow;
@@ -846,12 +846,12 @@ namespace App.WinForms.Internal {
 				}
 				row = Properties.GetInt(ComponentKey.TypeAheadRow, -1);
 				if (row != -1) {
-					row = sorted.a(((IOffsetProvider)previous).GetOffset(row));
+					row = sorted.IndexOf(((IOffsetProvider)previous).GetOffset(row));
 					Properties.SetInt(ComponentKey.TypeAheadRow, row, -1);
 				}
 				row = selectedIndex;
 				if (row != -1) {
-					row = sorted.a(((IOffsetProvider)previous).GetOffset(row));
+					row = sorted.IndexOf(((IOffsetProvider)previous).GetOffset(row));
 					if (selectedIndex != row) {
 						selectedIndex = row;
 						changed |= ListRowStateChangedFlags.SelectedIndex;
@@ -862,7 +862,7 @@ namespace App.WinForms.Internal {
 				DefaultFormat = sorted;
 				columnCollection.SetRowOrder(sorted);
 				this.OnSelectionChanged(DefaultFormat, previous);
-				((IOffsetProvider)previous).a();
+				((IOffsetProvider)previous).Release();
 			}
 			return changed;
 		}

@@ -24,7 +24,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		public override int CompareToComparable (int row)
 			{
-			object value = this.Source.a (row);
+			object value = this.Source.GetRowValue (row);
 
 
 			if (this.ValueIsDBNull)
@@ -72,7 +72,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedLeftIndex = leftRow;
 
-				left = this.Source.a (leftRow);
+				left = this.Source.GetRowValue (leftRow);
 				this.CachedLeftValue = left;
 				}
 
@@ -87,7 +87,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedRightIndex = rightRow;
 
-				right = this.Source.a (rightRow);
+				right = this.Source.GetRowValue (rightRow);
 				this.CachedRightValue = right;
 				}
 

@@ -19,7 +19,7 @@ namespace App.WinForms.Internal
 
 		public override int CompareToValue (int row)
 			{
-			object value = this.Source.a (row);
+			object value = this.Source.GetRowValue (row);
 
 			if (this.Value == null)
 				{
@@ -92,7 +92,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedLeftIndex = leftRow;
 
-				left = this.Source.a (leftRow);
+				left = this.Source.GetRowValue (leftRow);
 				this.CachedLeft = left;
 				}
 			
@@ -107,7 +107,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedRightIndex = rightRow;
 
-				right = this.Source.a (rightRow);
+				right = this.Source.GetRowValue (rightRow);
 				this.CachedRight = right;
 				}
 

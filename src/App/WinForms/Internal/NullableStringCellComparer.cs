@@ -44,7 +44,7 @@ namespace App.WinForms.Internal
 
 		int IRowBuffer.d (int row)
 			{
-			object	value = this.Source.a (row);
+			object	value = this.Source.GetRowValue (row);
 
 
 			// A plain null search value (not DBNull) equals only null.
@@ -102,7 +102,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedLeftIndex = leftRow;
 
-				left = this.Source.a (leftRow);
+				left = this.Source.GetRowValue (leftRow);
 				this.CachedLeft = left;
 				}
 
@@ -117,7 +117,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedRightIndex = rightRow;
 
-				right = this.Source.a (rightRow);
+				right = this.Source.GetRowValue (rightRow);
 				this.CachedRight = right;
 				}
 

@@ -43,7 +43,7 @@ namespace App.WinForms.Internal
 
 		public virtual int CompareToValue (int row)
 			{
-			object value = this.Source.a (row);
+			object value = this.Source.GetRowValue (row);
 
 			if (this.Value == null)
 				{
@@ -108,7 +108,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedLeftIndex = leftRow;
 
-				left = this.Source.a (leftRow);
+				left = this.Source.GetRowValue (leftRow);
 				this.CachedLeft = left;
 				}
 
@@ -123,7 +123,7 @@ namespace App.WinForms.Internal
 				{
 				this.CachedRightIndex = rightRow;
 
-				right = this.Source.a (rightRow);
+				right = this.Source.GetRowValue (rightRow);
 				this.CachedRight = right;
 				}
 

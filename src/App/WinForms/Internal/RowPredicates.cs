@@ -242,7 +242,7 @@ namespace App.WinForms.Internal
 
 		public bool IsVisible (int row)
 			{
-			return !Convert.IsDBNull (this.Source.a (row));
+			return !Convert.IsDBNull (this.Source.GetRowValue (row));
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		public override int CompareToNull (int row)
 			{
-			return this.Expected.Equals (this.Source.a (row)) ? 0 : -2;
+			return this.Expected.Equals (this.Source.GetRowValue (row)) ? 0 : -2;
 			}
 		}
 	}

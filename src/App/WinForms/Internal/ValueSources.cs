@@ -49,12 +49,6 @@ namespace App.WinForms.Internal
 			}
 
 
-		public string a (int row)
-			{
-			return this.GetText (row);
-			}
-
-
 		public void WriteDump (int row, TextWriter writer)
 			{
 			this.Source.GetValue (row, this.NullText, writer);
@@ -95,12 +89,6 @@ namespace App.WinForms.Internal
 
 
 		public string GetText (int row)
-			{
-			return this.Texts[row];
-			}
-
-
-		public string a (int row)
 			{
 			return this.Texts[row];
 			}
@@ -152,12 +140,6 @@ namespace App.WinForms.Internal
 			}
 
 
-		public string a (int row)
-			{
-			return this.GetText (row);
-			}
-
-
 		public void WriteDump (int row, TextWriter writer)
 			{
 			writer.Write (this.GetText (row));
@@ -188,7 +170,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public object a (int row)
+		public object GetRowValue (int row)
 			{
 			object	value = this.Values[row];
 
@@ -229,7 +211,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public object a (int row)
+		public object GetRowValue (int row)
 			{
 			return this.Values[row];
 			}
