@@ -26,8 +26,8 @@ namespace Almelix.WinForms.Drawing {
 		/// <param name="backColor">The background color.</param>
 		/// <param name="foreColor">The foreground color.</param>
 		public DisplayStyle(Color backColor, Color foreColor) {
-			rt = backColor;
-			b = foreColor;
+			backColorValue = backColor;
+			foreColorValue = foreColor;
 		}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace Almelix.WinForms.Drawing {
 		/// </summary>
 		/// <param name="font">The font.</param>
 		public DisplayStyle(Font font) {
-			ru = font;
+			fontValue = font;
 		}
 
 		/// <summary>
@@ -47,9 +47,9 @@ namespace Almelix.WinForms.Drawing {
 		/// <param name="foreColor">The foreground color.</param>
 		/// <param name="font">The font.</param>
 		public DisplayStyle(Color backColor, Color foreColor, Font font) {
-			rt = backColor;
-			b = foreColor;
-			ru = font;
+			backColorValue = backColor;
+			foreColorValue = foreColor;
+			fontValue = font;
 		}
 
 		/// <summary>
@@ -61,11 +61,11 @@ namespace Almelix.WinForms.Drawing {
 		[ResourceDescription(ResourceKeys.BackColor)]
 		public Color BackColor {
 			get {
-				return rt;
+				return backColorValue;
 			}
 			set {
-				if (rt != value) {
-					rt = value;
+				if (backColorValue != value) {
+					backColorValue = value;
 					OnChanged();
 				}
 			}
@@ -80,11 +80,11 @@ namespace Almelix.WinForms.Drawing {
 		[ResourceDescription(ResourceKeys.ForeColor)]
 		public Color ForeColor {
 			get {
-				return b;
+				return foreColorValue;
 			}
 			set {
-				if (b != value) {
-					b = value;
+				if (foreColorValue != value) {
+					foreColorValue = value;
 					OnChanged();
 				}
 			}
@@ -99,11 +99,11 @@ namespace Almelix.WinForms.Drawing {
 		[ResourceDescription(ResourceKeys.Font)]
 		public Font Font {
 			get {
-				return ru;
+				return fontValue;
 			}
 			set {
-				if (ru != value) {
-					ru = value;
+				if (fontValue != value) {
+					fontValue = value;
 					OnChanged();
 				}
 			}
@@ -114,7 +114,7 @@ namespace Almelix.WinForms.Drawing {
 		/// </summary>
 		/// <returns>A new <see cref="DisplayStyle"/> with the same colors and font.</returns>
 		public object Clone() {
-			return new DisplayStyle(rt, b, ru);
+			return new DisplayStyle(backColorValue, foreColorValue, fontValue);
 		}
 
 		/// <summary>
@@ -139,9 +139,9 @@ namespace Almelix.WinForms.Drawing {
 		/// <summary>
 		/// The background color, foreground color and font, read directly by the painters.
 		/// </summary>
-		internal Color rt;
-		internal Color b;
-		internal Font ru;
+		internal Color backColorValue;
+		internal Color foreColorValue;
+		internal Font fontValue;
 		private EventHandler changed;
 	}
 }

@@ -98,13 +98,6 @@ namespace App.WinForms.Internal
 			return this.count;
 		}
 		/// <summary>
-		/// The same as Count().
-		/// </summary>
-		internal int a()
-		{
-			return this.count;
-		}
-		/// <summary>
 		/// Clears every bit.
 		/// </summary>
 		internal void Clear()
@@ -494,20 +487,6 @@ namespace App.WinForms.Internal
 				start++;
 			}
 			return lastFound;
-		}
-		/// <summary>
-		/// The same as FindNthClear.
-		/// </summary>
-		internal int b(int start, int n, ISpanLayout layout)
-		{
-			return this.FindNthClear(start, n, layout);
-		}
-		/// <summary>
-		/// The same as FindNthClearBackward.
-		/// </summary>
-		internal int a(int start, int n, ISpanLayout layout)
-		{
-			return this.FindNthClearBackward(start, n, layout);
 		}
 		internal int FindNthClearBackward(int start, int n, ISpanLayout layout)
 		{

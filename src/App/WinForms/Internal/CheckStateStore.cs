@@ -28,21 +28,15 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Number of indeterminate rows.
 		/// </summary>
-		internal int a()
+		internal int CountIndeterminate()
 			{
 			return this.IndeterminateRows.Count();
 			}
 
 
 		/// <summary>
-		/// Number of checked rows; Count() is the same.
+		/// Number of checked rows.
 		/// </summary>
-		internal int b()
-			{
-			return this.CheckedRows.Count();
-			}
-
-
 		internal int Count()
 			{
 			return this.CheckedRows.Count();
@@ -52,7 +46,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Number of unchecked rows.
 		/// </summary>
-		internal int c()
+		internal int CountUnchecked()
 			{
 			return this.Length - this.CheckedRows.Count() - this.IndeterminateRows.Count();
 			}
@@ -63,9 +57,9 @@ namespace App.WinForms.Internal
 		#region Rows
 
 		/// <summary>
-		/// State of a data row; GetState is the same.
+		/// State of a data row.
 		/// </summary>
-		internal CheckState a (int row)
+		internal CheckState GetState (int row)
 			{
 			if (this.CheckedRows.IsSet (row))
 				{
@@ -81,16 +75,10 @@ namespace App.WinForms.Internal
 			}
 
 
-		internal CheckState GetState (int row)
-			{
-			return this.a (row);
-			}
-
-
 		/// <summary>
 		/// Whether a data row is checked.
 		/// </summary>
-		internal bool b (int row)
+		internal bool IsChecked (int row)
 			{
 			return this.CheckedRows.IsSet (row);
 			}
@@ -99,7 +87,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Whether a data row is unchecked.
 		/// </summary>
-		internal bool c (int row)
+		internal bool IsUnchecked (int row)
 			{
 			return !this.CheckedRows.IsSet (row) && !this.IndeterminateRows.IsSet (row);
 			}
@@ -108,7 +96,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Whether a data row is indeterminate.
 		/// </summary>
-		internal bool awi (int row)
+		internal bool IsIndeterminate (int row)
 			{
 			return this.IndeterminateRows.IsSet (row);
 			}
@@ -117,7 +105,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Display positions of the checked rows.
 		/// </summary>
-		internal int[] a (ISpanLayout layout)
+		internal int[] GetCheckedPositions (ISpanLayout layout)
 			{
 			return this.CheckedRows.GetSetIndices (layout);
 			}
@@ -126,7 +114,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Display positions of the indeterminate rows.
 		/// </summary>
-		internal int[] b (ISpanLayout layout)
+		internal int[] GetIndeterminatePositions (ISpanLayout layout)
 			{
 			return this.IndeterminateRows.GetSetIndices (layout);
 			}
@@ -139,7 +127,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Sets the state of a data row. Returns whether it changed.
 		/// </summary>
-		internal bool a (int row, CheckState state)
+		internal bool SetState (int row, CheckState state)
 			{
 			bool	changed = this.CheckedRows.SetBit (row, state == CheckState.Checked);
 
@@ -152,7 +140,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Sets the state of the display positions first..last.
 		/// </summary>
-		internal bool a (int first, int last, ISpanLayout layout, CheckState state)
+		internal bool SetStateRange (int first, int last, ISpanLayout layout, CheckState state)
 			{
 			bool	changed = this.CheckedRows.SetRange (first, last, layout, state == CheckState.Checked);
 
@@ -166,7 +154,7 @@ namespace App.WinForms.Internal
 		/// Sets the state of the rows the test passes. With clearFirst every row is unchecked
 		/// first.
 		/// </summary>
-		internal bool a (IVisibilityTest test, CheckState state, bool clearFirst)
+		internal bool SetStateWhere (IVisibilityTest test, CheckState state, bool clearFirst)
 			{
 			bool	changed = this.CheckedRows.UpdateByFilter (test, state == CheckState.Checked, clearFirst);
 
@@ -179,7 +167,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Makes every checked row indeterminate. Returns whether any row changed.
 		/// </summary>
-		internal bool awh()
+		internal bool MakeCheckedIndeterminate()
 			{
 			int		count = this.CheckedRows.Count();
 

@@ -780,13 +780,13 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.b(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
             }
             else {
-                row = ActiveFilters.b(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClear(row, 2, DefaultFormat);
             }
             if (row != -1) {
-                int last = ActiveFilters.a(checked(rowCount - 1), 1, DefaultFormat);
+                int last = ActiveFilters.FindNthClearBackward(checked(rowCount - 1), 1, DefaultFormat);
                 if (interval == -1) {
                     if (row < last) {
                         RefreshTimer.Interval = 50;
@@ -812,13 +812,13 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.b(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
             }
             else {
-                row = ActiveFilters.a(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClearBackward(row, 2, DefaultFormat);
             }
             if (row != -1) {
-                int first = ActiveFilters.b(0, 1, DefaultFormat);
+                int first = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
                 if (interval == -1) {
                     if (row > first) {
                         RefreshTimer.Interval = 50;
@@ -847,7 +847,7 @@ namespace App.WinForms.Internal {
                 // Otherwise a negative delta moves down and a positive one moves up. Each move
                 // raises SelectedIndexChanging, which can cancel it.
                 if (selectedIndex == -1 || selectedIndex < checked(rowCount - 1) && e.Delta < 0) {
-                    int next = ActiveFilters.b(checked(selectedIndex + 1), 1, DefaultFormat);
+                    int next = ActiveFilters.FindNthClear(checked(selectedIndex + 1), 1, DefaultFormat);
                     if (next != -1 && next != selectedIndex) {
                         ListSelectedIndexChangingEventArgs args = new ListSelectedIndexChangingEventArgs(next, selectedIndex, ListUserAction.MouseWheel, '\0', Keys.None);
                         owner.OnSelectedIndexChanging(args);
@@ -858,7 +858,7 @@ namespace App.WinForms.Internal {
                     }
                 }
                 else if (selectedIndex > 0 && e.Delta > 0) {
-                    int previous = ActiveFilters.a(checked(selectedIndex - 1), 1, DefaultFormat);
+                    int previous = ActiveFilters.FindNthClearBackward(checked(selectedIndex - 1), 1, DefaultFormat);
                     if (previous != -1 && previous != selectedIndex) {
                         ListSelectedIndexChangingEventArgs args = new ListSelectedIndexChangingEventArgs(previous, selectedIndex, ListUserAction.MouseWheel, '\0', Keys.None);
                         owner.OnSelectedIndexChanging(args);
@@ -965,10 +965,10 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.b(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
             }
             else {
-                row = ActiveFilters.b(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClear(row, 2, DefaultFormat);
             }
             if (row != -1) {
                 base.SelectRowFromUser(row, action);
@@ -981,10 +981,10 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.b(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
             }
             else {
-                row = ActiveFilters.a(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClearBackward(row, 2, DefaultFormat);
             }
             if (row != -1) {
                 base.SelectRowFromUser(row, action);
@@ -2126,10 +2126,10 @@ namespace App.WinForms.Internal {
             }
             bool skipFiltered = false;
             if ((options & AutoFindRowOptions.IgnoreFilteredRows) != 0) {
-                if (ActiveFilters.a() == rowCount) {
+                if (ActiveFilters.Count() == rowCount) {
                     return -1;
                 }
-                if (ActiveFilters.a() > 0) {
+                if (ActiveFilters.Count() > 0) {
                     skipFiltered = true;
                 }
             }
@@ -2177,7 +2177,7 @@ namespace App.WinForms.Internal {
                     while (true) {
                         for (int row = first; row <= last; row++) {
                             if (skipFiltered) {
-                                row = ActiveFilters.b(row, 1, layout);
+                                row = ActiveFilters.FindNthClear(row, 1, layout);
                                 if (row == -1) {
                                     break;
                                 }
@@ -2590,10 +2590,10 @@ namespace App.WinForms.Internal {
             }
             bool skipFiltered = false;
             if ((options & AutoFindRowOptions.IgnoreFilteredRows) != 0) {
-                if (ActiveFilters.a() == rowCount) {
+                if (ActiveFilters.Count() == rowCount) {
                     return -1;
                 }
-                if (ActiveFilters.a() > 0) {
+                if (ActiveFilters.Count() > 0) {
                     skipFiltered = true;
                 }
             }
@@ -2610,7 +2610,7 @@ namespace App.WinForms.Internal {
             ISpanLayout layout = DefaultFormat;
             for (int row = 0; row < rowCount; row++) {
                 if (skipFiltered) {
-                    row = ActiveFilters.b(row, 1, layout);
+                    row = ActiveFilters.FindNthClear(row, 1, layout);
                     if (row == -1) {
                         return -1;
                     }

@@ -16,7 +16,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// The owner whose IAccessible members every property and method here forwards to.
 		/// </summary>
-		private readonly AccessibleObjectBase aru;
+		private readonly AccessibleObjectBase owner;
 
 		/// <summary>
 		/// Child id of the represented element; the owner-only constructor leaves it at 0, which
@@ -30,7 +30,7 @@ namespace App.WinForms.Internal
 		internal ElementAccessibleObject(AccessibleObjectBase owner) {
 			// The id stays 0 here, so every call below addresses the owner rather than one of its
 			// elements.
-			this.aru = owner;
+			this.owner = owner;
 		}
 
 		/// <summary>
@@ -38,7 +38,7 @@ namespace App.WinForms.Internal
 		/// specified <see cref="AccessibleObjectBase"/> with the given child id.
 		/// </summary>
 		internal ElementAccessibleObject(AccessibleObjectBase owner, int id) {
-			this.aru = owner;
+			this.owner = owner;
             this.id = id;
 		}
 
@@ -49,8 +49,8 @@ namespace App.WinForms.Internal
 		public override void DoDefaultAction() {
 			try {
 				int childID = -1;
-				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-				aru.DoDefaultAction(this.id, element, childID);
+				AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+				owner.DoDefaultAction(this.id, element, childID);
 			}
 			catch (COMException ex) {
 				// 0x80020003 (DISP_E_MEMBERNOTFOUND) and code 1 both mean "not supported or
@@ -69,8 +69,8 @@ namespace App.WinForms.Internal
 		public override Rectangle Bounds {
 			get {
 				int childID = -1;
-				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-				return aru.GetLocation(this.id, element, childID);
+				AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+				return owner.GetLocation(this.id, element, childID);
 			}
 		}
 
@@ -78,8 +78,8 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-					return aru.GetDefaultAction(this.id, element, childID);
+					AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+					return owner.GetDefaultAction(this.id, element, childID);
 				}
 				catch (COMException ex) {
 					// Unsupported or empty results become null, the managed way of saying "no
@@ -95,8 +95,8 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-					return aru.GetDescription(this.id, element, childID);
+					AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+					return owner.GetDescription(this.id, element, childID);
 				}
 				catch (COMException ex) {
 					if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -119,8 +119,8 @@ namespace App.WinForms.Internal
 			Accessibility.IAccessible child;
 			try {
 				int childID = -1;
-				AccessibleElement element = aru.GetAccessibleElement(childIndex, ref childID);
-				child = aru.GetChild(childIndex, element, childID);
+				AccessibleElement element = owner.GetAccessibleElement(childIndex, ref childID);
+				child = owner.GetChild(childIndex, element, childID);
 			}
 			catch (COMException ex) {
 				// -2147024809 is 0x80070057 (E_INVALIDARG), which the owner raises for a child id
@@ -131,7 +131,7 @@ namespace App.WinForms.Internal
 				// Code 1 means the element has no IAccessible of its own, so it is wrapped like
 				// any simple child.
 				if(ex.ErrorCode == 1)
-					return new ElementAccessibleObject(aru, childIndex);
+					return new ElementAccessibleObject(owner, childIndex);
 
 				// Otherwise, we re-throw
 				throw;
@@ -141,17 +141,17 @@ namespace App.WinForms.Internal
 			// child id, so this method never returns null on success.
 			if (child != null)
 				return this.ToAccessibleObject(child);
-			return new ElementAccessibleObject(aru, childIndex);
+			return new ElementAccessibleObject(owner, childIndex);
 		}
 
 		public override int GetChildCount() {
 			// An object that stands for a single element has no children of its own.
-			return this.id != 0 ? 0 : aru.ChildCount();
+			return this.id != 0 ? 0 : owner.ChildCount();
 		}
 
 		public override AccessibleObject GetFocused() {
 			try {
-				return ToAccessibleObject(aru.FocusedChild);
+				return ToAccessibleObject(owner.FocusedChild);
 			}
 			catch (COMException ex) {
 				if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -162,7 +162,7 @@ namespace App.WinForms.Internal
 
 		public override AccessibleObject GetSelected() {
 			try {
-				return ToAccessibleObject(aru.Selection);
+				return ToAccessibleObject(owner.Selection);
 			}
 			catch (COMException ex) {
 				if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -185,7 +185,7 @@ namespace App.WinForms.Internal
 
 		public override AccessibleObject HitTest(int x, int y) {
 			try {
-				return ToAccessibleObject(aru.HitTest(new Point(x, y)));
+				return ToAccessibleObject(owner.HitTest(new Point(x, y)));
 			}
 			catch (COMException ex) {
 				if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -198,8 +198,8 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-					return aru.GetKeyboardShortcut(this.id, element, childID);
+					AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+					return owner.GetKeyboardShortcut(this.id, element, childID);
 				}
 				catch (COMException ex) {
 					if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -213,8 +213,8 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-					return aru.GetName(this.id, element, childID);
+					AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+					return owner.GetName(this.id, element, childID);
 				}
 				catch (COMException ex) {
 					if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -227,8 +227,8 @@ namespace App.WinForms.Internal
 		public override AccessibleObject Navigate(AccessibleNavigation navdir) {
 			try {
 				int childID = -1;
-				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-				return ToAccessibleObject(aru.Navigate(this.id, element, childID, navdir));
+				AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+				return ToAccessibleObject(owner.Navigate(this.id, element, childID, navdir));
 			}
 			catch (COMException ex) {
 				if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -244,7 +244,7 @@ namespace App.WinForms.Internal
 			get {			
 				Accessibility.IAccessible parent;
 				try {
-					parent = aru.ParentAccessible;
+					parent = owner.ParentAccessible;
 				}
 				catch (COMException ex) {
 					// No parent is available.
@@ -264,8 +264,8 @@ namespace App.WinForms.Internal
 		public override void Select(AccessibleSelection flags) {
 			try {
 				int childID =  -1;
-				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-				aru.Select(this.id, element, childID, flags);
+				AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+				owner.Select(this.id, element, childID, flags);
 			}
 			catch (COMException ex) {
 				if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -277,16 +277,16 @@ namespace App.WinForms.Internal
 		public override AccessibleRole Role {
 			get {
 				int childID = -1;
-				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-				return aru.GetRole(this.id, element, childID);
+				AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+				return owner.GetRole(this.id, element, childID);
 			}
 		}
 	
 		public override AccessibleStates State {
 			get {
 				int childID = -1;
-				AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-				return (AccessibleStates) aru.GetState(this.id, element, childID);
+				AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+				return (AccessibleStates) owner.GetState(this.id, element, childID);
 			}
 		}
 	
@@ -294,8 +294,8 @@ namespace App.WinForms.Internal
 			get {
 				try {
 					int childID = -1;
-					AccessibleElement element = aru.GetAccessibleElement(this.id, ref childID);
-					return aru.GetValue(this.id, element, childID);
+					AccessibleElement element = owner.GetAccessibleElement(this.id, ref childID);
+					return owner.GetValue(this.id, element, childID);
 				}
 				catch (COMException ex) {
 					if (ex.ErrorCode == unchecked((int) 0x80020003) || ex.ErrorCode == 1)
@@ -317,7 +317,7 @@ namespace App.WinForms.Internal
             }
             // The owner maps to this wrapper so that callers keep receiving the same object for
             // it.
-            if (value == (object) this.aru) {
+            if (value == (object) this.owner) {
                 return this;
             }
 
@@ -336,7 +336,7 @@ namespace App.WinForms.Internal
                 // Kept as a fallback so an int id always yields a wrapper, even if GetChild
                 // returns null.
                 if (value == null) {
-                    return new ElementAccessibleObject(this.aru, childID);
+                    return new ElementAccessibleObject(this.owner, childID);
                 }
             }
 

@@ -384,12 +384,10 @@ namespace App.WinForms.Internal
 	internal static class Defaults
 		{
 		/// <summary>
-		/// The order that maps no position, so every row is shown at its own index. Identity,
-		/// EmptyRowOrder and yn are the same order. Releasing it changes nothing.
+		/// The order that maps no position, so every row is shown at its own index. Identity and
+		/// EmptyRowOrder are the same order. Releasing it changes nothing.
 		/// </summary>
 		internal static readonly ISpanLayout IdentityLayout = new IdentityRowIndex (0);
-
-		internal static readonly ISpanLayout yn = IdentityLayout;
 
 
 		internal static ISpanLayout Identity

@@ -7,8 +7,8 @@ using Almelix.WinForms.ListControls;
 namespace App.WinForms.Internal
 {
 	/// <summary>
-	/// A scroll bar of the list: its parts laid out in bounds, its position between 0 and us, and
-	/// the mapping between a point on the track and a position. The arrows are square, cut to
+	/// A scroll bar of the list: its parts laid out in bounds, its position between 0 and
+	/// maxPosition, and the mapping between a point on the track and a position. The arrows are square, cut to
 	/// half the bar when it is short, and the thumb is as long as the page is to the whole range.
 	/// In right-to-left layout a horizontal bar runs from right to left: its first arrow stays on
 	/// the left, and position 0 puts the thumb on the right.
@@ -18,7 +18,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// The highest position; MaxPosition and ScrollRange give the same value.
 		/// </summary>
-		internal readonly int us;
+		internal readonly int maxPosition;
 
 		private readonly Rectangle bounds;
 		private readonly bool vertical;
@@ -39,7 +39,7 @@ namespace App.WinForms.Internal
 			this.vertical = vertical;
 			this.rightToLeft = rightToLeft && !vertical;
 			this.pageSize = pageSize;
-			this.us = maximum;
+			this.maxPosition = maximum;
 			this.arrowLength = Math.Min(vertical ? theme.VerticalScrollBarWidth : theme.HorizontalScrollBarHeight, Length / 2);
 			a(position);
 		}
@@ -51,12 +51,12 @@ namespace App.WinForms.Internal
 
 		internal int MaxPosition
 		{
-			get { return us; }
+			get { return maxPosition; }
 		}
 
 		internal int ScrollRange
 		{
-			get { return us; }
+			get { return maxPosition; }
 		}
 
 		internal int GetPosition()
@@ -71,15 +71,15 @@ namespace App.WinForms.Internal
 		{
 			this.position = position;
 			int track = Length - 2 * arrowLength;
-			if (us <= 0 || track <= 0)
+			if (maxPosition <= 0 || track <= 0)
 			{
 				thumbStart = arrowLength;
 				thumbLength = 0;
 				return;
 			}
 			int minimum = vertical ? SystemInformation.VerticalScrollBarThumbHeight : SystemInformation.HorizontalScrollBarThumbWidth;
-			thumbLength = Math.Min(track, Math.Max(minimum, (int)((long)track * pageSize / ((long)us + pageSize))));
-			int offset = (int)((long)(track - thumbLength) * position / us);
+			thumbLength = Math.Min(track, Math.Max(minimum, (int)((long)track * pageSize / ((long)maxPosition + pageSize))));
+			int offset = (int)((long)(track - thumbLength) * position / maxPosition);
 			thumbStart = arrowLength + (rightToLeft ? track - thumbLength - offset : offset);
 		}
 
@@ -103,7 +103,7 @@ namespace App.WinForms.Internal
 			{
 				offset = free - offset;
 			}
-			return (int)(((long)offset * us + free / 2) / free);
+			return (int)(((long)offset * maxPosition + free / 2) / free);
 		}
 
 		internal ListElement ElementFromPoint(Point point)
@@ -166,7 +166,7 @@ namespace App.WinForms.Internal
 				}
 				element = (ScrollBarElements)((int)element << 1);
 			}
-			bool disabled = us <= 0 || paintManager.elementStateValue == ElementState.Disabled;
+			bool disabled = maxPosition <= 0 || paintManager.elementStateValue == ElementState.Disabled;
 			return new DrawScrollBarArgs(paintManager, graphics, bounds, vertical,
 				ElementToRectangle(ListElement.ScrollArrow1), ElementToRectangle(ListElement.ScrollArrow2), ElementToRectangle(ListElement.ScrollThumb),
 				ElementToRectangle(ListElement.ScrollTrack1), ElementToRectangle(ListElement.ScrollTrack2), elements,

@@ -923,7 +923,7 @@ namespace App.WinForms.Internal
 								// Thumb positions 0 and the maximum us map straight to the first
 								// and last rows rather than being counted through the visible
 								// rows.
-								if (value == scrollBar.us)
+								if (value == scrollBar.maxPosition)
 								{
 									row = this.lastCol;
 								}
@@ -963,7 +963,7 @@ namespace App.WinForms.Internal
 								{
 									if ((this.anchorRow2 != -1) && (this.StartRow == this.lastRow))
 									{
-										this.FindRowStart(scrollBar.us, ref row, ref offset);
+										this.FindRowStart(scrollBar.maxPosition, ref row, ref offset);
 									}
 								}
 								break;
@@ -984,7 +984,7 @@ namespace App.WinForms.Internal
 								{
 									if ((this.anchorRow2 != -1) && (this.StartRow == this.lastRow))
 									{
-										this.FindRowStart(scrollBar.us, ref row, ref offset);
+										this.FindRowStart(scrollBar.maxPosition, ref row, ref offset);
 									}
 								}
 								break;
@@ -1005,7 +1005,7 @@ namespace App.WinForms.Internal
 								{
 									if ((this.anchorRow2 != -1) && (this.StartRow == this.lastRow))
 									{
-										this.FindRowStart(scrollBar.us, ref row, ref offset);
+										this.FindRowStart(scrollBar.maxPosition, ref row, ref offset);
 									}
 								}
 								break;
@@ -1182,7 +1182,7 @@ namespace App.WinForms.Internal
 					{
 						if (this.firstVisibleRow == this.lastCol)
 						{
-							position = this.DisplayCache.us;
+							position = this.DisplayCache.maxPosition;
 						}
 						else
 						{

@@ -508,7 +508,7 @@ namespace App.WinForms.Internal
         {
             this.EnsureCheckStates( );
 
-            return this.checkStates.b();
+            return this.checkStates.Count();
         }
 
 		internal void ResetIfPending( )
@@ -551,7 +551,7 @@ namespace App.WinForms.Internal
 			this.EnsureCheckStates( );
 
 			// The owner is notified only when at least one checked row actually changed state.
-			if ( this.checkStates.awh() )
+			if ( this.checkStates.MakeCheckedIndeterminate() )
 			{
 				this.owner.a(null, ListRowStateChangedFlags.CheckState, false, true);
 			}
@@ -862,7 +862,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureCheckStates();
 
-			return this.checkStates.a( this.DefaultFormat );
+			return this.checkStates.GetCheckedPositions( this.DefaultFormat );
 		}
 
 
@@ -911,7 +911,7 @@ namespace App.WinForms.Internal
 						continue;
                 
 					// checkStates.c tests the row's tracked state, which IsRowUnchecked also uses.
-					if ( ! checkStateOnly || this.checkStates.c( primaryIndex )  )
+					if ( ! checkStateOnly || this.checkStates.IsUnchecked( primaryIndex )  )
 						retVal++;
 				}
 			}
@@ -925,7 +925,7 @@ namespace App.WinForms.Internal
 			// Check states are ensured before validation, so GetCheckState prepares them even when
 			// the index then throws.
 			this.ValidateRowIndex( index );
-			return this.checkStates.a( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.GetState( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -943,7 +943,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureCheckStates();
 
-			return this.checkStates.b(this.DefaultFormat);
+			return this.checkStates.GetIndeterminatePositions(this.DefaultFormat);
 		}
 
 		/// <summary>
@@ -966,7 +966,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureCheckStates( );
 
-			return this.checkStates.c( );
+			return this.checkStates.CountUnchecked( );
 		}
 
 		/// <summary>
@@ -980,7 +980,7 @@ namespace App.WinForms.Internal
 			this.EnsureCheckStates();
 
 			this.ValidateRowIndex( index );
-			return this.checkStates.c( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.IsUnchecked( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -1011,7 +1011,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureCheckStates();
 			this.ValidateRowIndex( index );
-			return this.checkStates.b( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.IsChecked( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -1048,7 +1048,7 @@ namespace App.WinForms.Internal
 
 			this.ValidateRowIndex( index );
 
-			return this.checkStates.awi( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.IsIndeterminate( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
 		}
 
 		#endregion // Row Properties that depend on checkStates
@@ -1100,7 +1100,7 @@ namespace App.WinForms.Internal
             IVisibilityTest filterer = this.BuildFindMatchers(infos);
 			// The filtered argument decides whether rows that are filtered out are changed as
 			// well.
-			return this.checkStates.a(filterer, state, filtered);
+			return this.checkStates.SetStateWhere(filterer, state, filtered);
 		}
 
         /// <summary>
@@ -1116,7 +1116,7 @@ namespace App.WinForms.Internal
 			ArgumentGuard.CheckEnum( state, "state" );
 
 			// The row is mapped to its list position before its check state is stored.
-			return this.checkStates.a( ((IOffsetProvider)this.DefaultFormat).GetOffset( rowIndex ), state );
+			return this.checkStates.SetState( ((IOffsetProvider)this.DefaultFormat).GetOffset( rowIndex ), state );
 		}
 
 		/// <summary> 
@@ -1136,7 +1136,7 @@ namespace App.WinForms.Internal
 
 			ArgumentGuard.CheckEnum( state, "state" );
 
-			return this.checkStates.a( rowIndex, count, this.DefaultFormat, state );
+			return this.checkStates.SetStateRange( rowIndex, count, this.DefaultFormat, state );
 		}
 
         /// <summary> 
@@ -1175,12 +1175,12 @@ namespace App.WinForms.Internal
 			if ( 0 == format.GetMappedCount() )
 			{
 				for ( int in_i = 0; in_i < count; in_i++ )
-					anyChanged |= this.checkStates.a( rowIndex + in_i, state[in_i] );
+					anyChanged |= this.checkStates.SetState( rowIndex + in_i, state[in_i] );
 			}
 			else
 			{
 				for ( int in_i = 0; in_i < count; in_i++ )
-					anyChanged |= this.checkStates.a( ((IOffsetProvider)format).GetOffset( rowIndex + in_i ), state[in_i] );
+					anyChanged |= this.checkStates.SetState( ((IOffsetProvider)format).GetOffset( rowIndex + in_i ), state[in_i] );
 			}
 
 			return anyChanged;
@@ -1208,14 +1208,14 @@ namespace App.WinForms.Internal
             {
 				bool anyChanged = false;
                 for (int n = 0; n < count; n++)
-                    anyChanged |= this.checkStates.a( rowIndexes[n], state );
+                    anyChanged |= this.checkStates.SetState( rowIndexes[n], state );
 				return anyChanged;
             }
 			else
 			{
 				bool anyChanged = false;
                 for (int n = 0; n < count; n++)
-                    anyChanged |= this.checkStates.a( ((IOffsetProvider)format).GetOffset( rowIndexes[n] ), state );
+                    anyChanged |= this.checkStates.SetState( ((IOffsetProvider)format).GetOffset( rowIndexes[n] ), state );
 				return anyChanged;
 			}
 		}

@@ -685,7 +685,7 @@ namespace App.WinForms.Internal {
 				ISpanLayout previous = DefaultFormat;
 				// The previous layout is kept until the selection has been moved from it to the
 				// default layout, then released.
-				DefaultFormat = Defaults.yn;
+				DefaultFormat = Defaults.IdentityLayout;
 				columnCollection.SetRowOrder(DefaultFormat);
 				this.OnSelectionChanged(DefaultFormat, previous);
 				((IOffsetProvider)previous).Release();
@@ -794,7 +794,7 @@ namespace App.WinForms.Internal {
 			// A null buffer comes from a sort over zero or one row and resets the order to
 			// Defaults.yn.
 			if (buffer == null) {
-				sorted = Defaults.yn;
+				sorted = Defaults.IdentityLayout;
 			}
 			else {
 				// The sorted layout is built from the current layout, so the sort runs over the

@@ -48,12 +48,12 @@ namespace App.WinForms.Internal
 
 			if (checkedOnly)
 				{
-				if (checkStates == null || checkStates.b() == 0)
+				if (checkStates == null || checkStates.Count() == 0)
 					{
 					return true;
 					}
 				
-				if (checkStates.b() == rowCount)
+				if (checkStates.Count() == rowCount)
 					{
 					checkedOnly = false;
 					}
@@ -61,12 +61,12 @@ namespace App.WinForms.Internal
 
 			if (indeterminateOnly)
 				{
-				if (checkStates == null || checkStates.a() == 0)
+				if (checkStates == null || checkStates.CountIndeterminate() == 0)
 					{
 					return true;
 					}
 				
-				if (checkStates.a() == rowCount)
+				if (checkStates.CountIndeterminate() == rowCount)
 					{
 					indeterminateOnly = false;
 					}
@@ -74,12 +74,12 @@ namespace App.WinForms.Internal
 
 			if (uncheckedOnly)
 				{
-				if (checkStates == null || checkStates.c() == 0)
+				if (checkStates == null || checkStates.CountUnchecked() == 0)
 					{
 					return true;
 					}
 				
-				if (checkStates.c() == rowCount)
+				if (checkStates.CountUnchecked() == rowCount)
 					{
 					uncheckedOnly = false;
 					}

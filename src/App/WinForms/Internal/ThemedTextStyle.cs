@@ -20,18 +20,18 @@ namespace App.WinForms.Internal
 			// values.
 			if (style != null)
 			{
-				if (!style.rt.IsEmpty)
+				if (!style.backColorValue.IsEmpty)
 				{
-					BackColor = style.rt;
+					BackColor = style.backColorValue;
 				}
-				if (style.ru != null)
+				if (style.fontValue != null)
 				{
-					Font = style.ru;
+					Font = style.fontValue;
 				}
 				// The fore colour is taken only when the caller asks for it.
-				if (applyForeColor && !style.b.IsEmpty)
+				if (applyForeColor && !style.foreColorValue.IsEmpty)
 				{
-					TextColor = style.b;
+					TextColor = style.foreColorValue;
 				}
 			}
 		}
