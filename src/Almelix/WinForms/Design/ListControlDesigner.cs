@@ -19,7 +19,7 @@ namespace Almelix.WinForms.Design
             {
                 return new DesignerVerbCollection(new DesignerVerb[] {
                     new DesignerVerb(ImageResources.GetString(ResourceKeys.DesignerVerb),
-                        new EventHandler(((ListControlBase)Component).a)) });
+                        new EventHandler(((ListControlBase)Component).OnSettingsVerbClick)) });
             }
         }
     }

@@ -71,7 +71,7 @@ namespace Almelix.WinForms.ListControls
 		/// again when the rows shown changed, repaints, lets the row manager follow a new selected
 		/// index (the bound item, the combo text), and raises RowStateChanged for the flags.
 		/// </summary>
-		internal void a(ListContentChangedEventArgs e, ListRowStateChangedFlags flags, ListUserAction action, char keyChar, Keys keyData, bool rowListChanged, bool repaint)
+		internal void ReportChange(ListContentChangedEventArgs e, ListRowStateChangedFlags flags, ListUserAction action, char keyChar, Keys keyData, bool rowListChanged, bool repaint)
 		{
 			if (e != null)
 			{
@@ -95,39 +95,39 @@ namespace Almelix.WinForms.ListControls
 			}
 		}
 
-		internal void a(ListContentChangedEventArgs e, ListRowStateChangedFlags flags, bool rowListChanged, bool repaint)
+		internal void ReportChange(ListContentChangedEventArgs e, ListRowStateChangedFlags flags, bool rowListChanged, bool repaint)
 		{
-			a(e, flags, ListUserAction.None, '\0', Keys.None, rowListChanged, repaint);
+			ReportChange(e, flags, ListUserAction.None, '\0', Keys.None, rowListChanged, repaint);
 		}
 
 		/// <summary>
 		/// A row of the data source moved.
 		/// </summary>
-		internal void a(int newIndex, int oldIndex)
+		internal void OnSourceRowMoved(int newIndex, int oldIndex)
 		{
-			a(new ListContentChangedEventArgs(ContentChangedType.RowMoved, newIndex, oldIndex, 1), rowManager.MoveRows(newIndex, oldIndex), false, false);
+			ReportChange(new ListContentChangedEventArgs(ContentChangedType.RowMoved, newIndex, oldIndex, 1), rowManager.MoveRows(newIndex, oldIndex), false, false);
 		}
 
 		/// <summary>
 		/// Rows were inserted into the data source.
 		/// </summary>
-		internal void b(int index, int count)
+		internal void OnSourceRowsInserted(int index, int count)
 		{
-			a(new ListContentChangedEventArgs(ContentChangedType.RowsInserted, index, -1, count), rowManager.InsertRows(index, count), true, false);
+			ReportChange(new ListContentChangedEventArgs(ContentChangedType.RowsInserted, index, -1, count), rowManager.InsertRows(index, count), true, false);
 		}
 
 		/// <summary>
 		/// Rows were removed from the data source.
 		/// </summary>
-		internal void c(int index, int count)
+		internal void OnSourceRowsRemoved(int index, int count)
 		{
-			a(new ListContentChangedEventArgs(ContentChangedType.RowsRemoved, index, -1, count), rowManager.RemoveRows(index, count), true, false);
+			ReportChange(new ListContentChangedEventArgs(ContentChangedType.RowsRemoved, index, -1, count), rowManager.RemoveRows(index, count), true, false);
 		}
 
 		/// <summary>
 		/// Click handler of the designer button: opens the settings dialog of the list.
 		/// </summary>
-		internal void a(object sender, EventArgs e)
+		internal void OnSettingsVerbClick(object sender, EventArgs e)
 		{
 			using (ListControlSettingsForm form = new ListControlSettingsForm(this))
 			{
@@ -848,7 +848,7 @@ namespace Almelix.WinForms.ListControls
 		public void Clear(int rows, bool keepColumns)
 		{
 			rowManager.ResetRows(rows, keepColumns);
-			a(null, ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows | ListRowStateChangedFlags.CurrentRow, true, false);
+			ReportChange(null, ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows | ListRowStateChangedFlags.CurrentRow, true, false);
 		}
 
 		/// <summary>
@@ -914,7 +914,7 @@ namespace Almelix.WinForms.ListControls
 		{
 			if (rowManager.SetCheckState(row, state))
 			{
-				a(null, ListRowStateChangedFlags.CheckState, false, false);
+				ReportChange(null, ListRowStateChangedFlags.CheckState, false, false);
 			}
 		}
 
@@ -922,13 +922,13 @@ namespace Almelix.WinForms.ListControls
 		{
 			if (rowManager.SetFiltered(row, filtered))
 			{
-				a(null, ListRowStateChangedFlags.FilteredRows, true, false);
+				ReportChange(null, ListRowStateChangedFlags.FilteredRows, true, false);
 			}
 		}
 
 		internal void SetSelected(int row, bool selected)
 		{
-			a(null, rowManager.SetRowSelected(row, selected), false, false);
+			ReportChange(null, rowManager.SetRowSelected(row, selected), false, false);
 		}
 
 		internal int GetRowHeight(int row)
@@ -1050,7 +1050,7 @@ namespace Almelix.WinForms.ListControls
 		/// <param name="sortInfos">The columns to sort by, the first one first.</param>
 		public void SortByColumns(params SortInfo[] sortInfos)
 		{
-			a(null, rowManager.SortByColumns(sortInfos), false, false);
+			ReportChange(null, rowManager.SortByColumns(sortInfos), false, false);
 		}
 
 		/// <summary>
@@ -1060,7 +1060,7 @@ namespace Almelix.WinForms.ListControls
 		/// <param name="ascending">True to sort in ascending order.</param>
 		public void SortByCallback(CompareRowsCallback callback, bool ascending)
 		{
-			a(null, rowManager.SortByCallback(callback, ascending), false, false);
+			ReportChange(null, rowManager.SortByCallback(callback, ascending), false, false);
 		}
 
 		/// <summary>
@@ -1127,7 +1127,7 @@ namespace Almelix.WinForms.ListControls
 		{
 			if (rowManager.SetCheckStateByMatch(infos, state, filtered))
 			{
-				a(null, ListRowStateChangedFlags.CheckState, false, false);
+				ReportChange(null, ListRowStateChangedFlags.CheckState, false, false);
 			}
 		}
 
@@ -1141,7 +1141,7 @@ namespace Almelix.WinForms.ListControls
 		{
 			if (rowManager.SetCheckStateRange(row1, row2, state))
 			{
-				a(null, ListRowStateChangedFlags.CheckState, false, false);
+				ReportChange(null, ListRowStateChangedFlags.CheckState, false, false);
 			}
 		}
 
@@ -1155,7 +1155,7 @@ namespace Almelix.WinForms.ListControls
 		{
 			if (rowManager.SetCheckStates(row, count, states))
 			{
-				a(null, ListRowStateChangedFlags.CheckState, false, false);
+				ReportChange(null, ListRowStateChangedFlags.CheckState, false, false);
 			}
 		}
 
@@ -1168,7 +1168,7 @@ namespace Almelix.WinForms.ListControls
 		{
 			if (rowManager.SetCheckStatesAt(rows, state))
 			{
-				a(null, ListRowStateChangedFlags.CheckState, false, false);
+				ReportChange(null, ListRowStateChangedFlags.CheckState, false, false);
 			}
 		}
 

@@ -290,9 +290,9 @@ namespace Almelix.WinForms.ListControls
       /// <param name="selected">True if the range of rows should be selected, false if it should be deselected.</param>
       public void SetSelected(int row1, int row2, bool selected)
       {
-         // Each SetSelected overload hands the helper's result to a() with a null first
+         // Each SetSelected overload hands the helper's result to ReportChange with a null first
          // argument and both flags false, so all selection changes take the same path.
-         a(null, _impl.SetRangeSelected(row1, row2, selected), false, false);
+         ReportChange(null, _impl.SetRangeSelected(row1, row2, selected), false, false);
       }
 
       /// <summary>
@@ -303,7 +303,7 @@ namespace Almelix.WinForms.ListControls
       /// <param name="selected">An array containing the new selection status of the corresponding rows.</param>
       public void SetSelected(int startIndex, int count, bool[] selected)
       {
-         a(null, _impl.SetSelectedFlags(startIndex, count, selected), false, false);
+         ReportChange(null, _impl.SetSelectedFlags(startIndex, count, selected), false, false);
       }
 
       /// <summary>
@@ -313,7 +313,7 @@ namespace Almelix.WinForms.ListControls
       /// <param name="selected">True if the rows should be selected, false if they should be deselected.</param>
       public void SetSelected(int[] rows, bool selected)
       {
-         a(null, _impl.SetRowsSelected(rows, selected), false, false);
+         ReportChange(null, _impl.SetRowsSelected(rows, selected), false, false);
       }
 
       /// <summary>
@@ -379,7 +379,7 @@ namespace Almelix.WinForms.ListControls
       /// <param name="clearExisting">True if the new selection status replaces any existing selection status.</param>
       public void SetSelected(MatchRowCallback callback, bool selected, bool clearExisting)
       {
-         a(null, _impl.SelectByCallback(callback, selected, clearExisting), false, false);
+         ReportChange(null, _impl.SelectByCallback(callback, selected, clearExisting), false, false);
       }
 
       /// <summary>
@@ -388,7 +388,7 @@ namespace Almelix.WinForms.ListControls
       /// </summary>
       private void SelectMatches(bool selected, bool clearExisting, params MatchInfo[] info)
       {
-         a(null, _impl.SelectByMatch(info, selected, clearExisting), false, false);
+         ReportChange(null, _impl.SelectByMatch(info, selected, clearExisting), false, false);
       }
       #endregion
       #endregion

@@ -446,7 +446,7 @@ namespace App.WinForms.Internal {
                     changed = this.SetCurrentRowCore(row);
                     this.ApplyCurrentRow(this.GetScrollTargetRow(row));
                     if (changed) {
-                        owner.a((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
+                        owner.ReportChange((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
                     }
                 }
                 dropDown = new ComboDropDown(owner, this.DropDownPosition, HeaderBounds.Size);
@@ -587,7 +587,7 @@ namespace App.WinForms.Internal {
                             this.ChangeRowSelection(index, false, false, ListUserAction.DialogKey, '\0', keyData, false, changed);
                         }
                         else if (changed) {
-                            owner.a((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
+                            owner.ReportChange((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
                         }
                     }
                     this.CloseDropDown(true, true);

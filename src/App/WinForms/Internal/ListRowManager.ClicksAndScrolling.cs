@@ -551,7 +551,7 @@ namespace App.WinForms.Internal
 			}
 			// All accumulated flags are reported in a single call, even when nothing changed and
 			// the flags are None.
-			this.owner.a((ListContentChangedEventArgs)null, flags, action, keyChar, keyData, false, false);
+			this.owner.ReportChange((ListContentChangedEventArgs)null, flags, action, keyChar, keyData, false, false);
 		}
 
 
@@ -713,7 +713,7 @@ namespace App.WinForms.Internal
 		{
 			if ((this.ReadOnly == false) && this.ToggleRowCheckState(row, action, keyChar, keyData))
 			{
-				owner.a((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CheckState, action, keyChar, keyData, false, false);
+				owner.ReportChange((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CheckState, action, keyChar, keyData, false, false);
 			}
 		}
 

@@ -778,7 +778,7 @@ namespace App.WinForms.Internal {
                     owner.OnDataSourceChanged(EventArgs.Empty);
                 }
                 if (anchorIndex != -1) {
-                    owner.a(null, ListRowStateChangedFlags.CurrentRow, false, false);
+                    owner.ReportChange(null, ListRowStateChangedFlags.CurrentRow, false, false);
                 }
             } else {
                 ((ThemedControlBase)owner).Repaint();

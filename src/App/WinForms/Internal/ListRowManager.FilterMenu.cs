@@ -401,7 +401,7 @@ bool id;
 			this.owner.ResumeLayoutBase();
 		}
 
-		ht.Click += new EventHandler(this.owner.a);
+		ht.Click += new EventHandler(this.owner.OnSettingsVerbClick);
 	}
 
 	return;

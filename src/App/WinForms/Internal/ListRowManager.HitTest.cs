@@ -1005,7 +1005,7 @@ namespace App.WinForms.Internal
 			{
 				if (!ReadOnly)
 				{
-					owner.a((ListContentChangedEventArgs)null, SetRangeSelected(0, -1, true), false, false);
+					owner.ReportChange((ListContentChangedEventArgs)null, SetRangeSelected(0, -1, true), false, false);
 				}
 				return true;
 			}
@@ -1115,7 +1115,7 @@ namespace App.WinForms.Internal
 			else if (currentChanged)
 			{
 				FocusRectVisible();
-				owner.a((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
+				owner.ReportChange((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
 			}
 			return true;
 		}

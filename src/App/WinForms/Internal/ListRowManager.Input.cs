@@ -171,7 +171,7 @@ namespace App.WinForms.Internal
 				if (bRowChanged)
 				{
 					this.FocusRectVisible();
-					this.owner.a(null, ListRowStateChangedFlags.CurrentRow, false, false);
+					this.owner.ReportChange(null, ListRowStateChangedFlags.CurrentRow, false, false);
 				}
 			}
 
@@ -967,7 +967,7 @@ namespace App.WinForms.Internal
 			// This performs the re-positioning of the cell and row based on the above event.
 			if (lStepsTaken != ListRowStateChangedFlags.None)
 			{
-				this.owner.a(null, lStepsTaken, ListUserAction.Mouse, '\0', Keys.None, false, false);
+				this.owner.ReportChange(null, lStepsTaken, ListUserAction.Mouse, '\0', Keys.None, false, false);
 				return;
 			}
 
@@ -1301,7 +1301,7 @@ namespace App.WinForms.Internal
 					if (bRowChanged)
 					{
 						this.FocusRectVisible();
-						this.owner.a(null, ListRowStateChangedFlags.CurrentRow, false, false);
+						this.owner.ReportChange(null, ListRowStateChangedFlags.CurrentRow, false, false);
 					}
 				}
 

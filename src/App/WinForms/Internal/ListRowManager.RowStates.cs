@@ -183,26 +183,26 @@ namespace App.WinForms.Internal
                 if (ownsARow)
                 {
                     // add rows
-                    owner.b(DefaultFormat.IndexOf(e.NewIndex), 1);
+                    owner.OnSourceRowsInserted(DefaultFormat.IndexOf(e.NewIndex), 1);
                 }
                 else
                 {
                     ListContentChangedEventArgs lc =
                         new ListContentChangedEventArgs(ContentChangedType.AddItemComplete,
                             DefaultFormat.IndexOf(e.NewIndex), -1, 1);
-                    owner.a(lc, ListRowStateChangedFlags.None, false, false);
+                    owner.ReportChange(lc, ListRowStateChangedFlags.None, false, false);
                 }
             }
             break;
 
             case ListChangedType.ItemDeleted://delete rows
-                owner.c(DefaultFormat.IndexOf(e.NewIndex), 1);
+                owner.OnSourceRowsRemoved(DefaultFormat.IndexOf(e.NewIndex), 1);
                 break;
 
             case ListChangedType.ItemMoved:
                 // The new and old indexes are mapped through DefaultFormat, so the owner receives
                 // display positions, not list positions.
-                owner.a(DefaultFormat.IndexOf(e.NewIndex), DefaultFormat.IndexOf(e.OldIndex));
+                owner.OnSourceRowMoved(DefaultFormat.IndexOf(e.NewIndex), DefaultFormat.IndexOf(e.OldIndex));
                 break;
 
             case ListChangedType.ItemChanged:
@@ -211,7 +211,7 @@ namespace App.WinForms.Internal
                 ListContentChangedEventArgs lc =
                     new ListContentChangedEventArgs(ContentChangedType.BoundItemChanged,
                         DefaultFormat.IndexOf(e.NewIndex), -1, 1);
-                owner.a(lc, ListRowStateChangedFlags.None, false, false);
+                owner.ReportChange(lc, ListRowStateChangedFlags.None, false, false);
             }
             break;
 
@@ -261,7 +261,7 @@ namespace App.WinForms.Internal
                 }
 
                 // Fire the list content change event even though the content hasn't changed.
-                owner.a((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
+                owner.ReportChange((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
                 return;
             }
 
@@ -330,7 +330,7 @@ namespace App.WinForms.Internal
                 ListContentChangedEventArgs lc =
                     new ListContentChangedEventArgs(ContentChangedType.BoundItemChanged,
                         DefaultFormat.IndexOf(e.newIndex), -1, e.changedCount);
-                owner.a(lc, ListRowStateChangedFlags.None, false, false);
+                owner.ReportChange(lc, ListRowStateChangedFlags.None, false, false);
             }
             break;
 
@@ -339,15 +339,15 @@ namespace App.WinForms.Internal
                 break;
 
             case SimpleTabularDataSourceChangedType.RowMoved:
-                owner.a(DefaultFormat.IndexOf(e.newIndex), DefaultFormat.IndexOf(e.oldIndex));
+                owner.OnSourceRowMoved(DefaultFormat.IndexOf(e.newIndex), DefaultFormat.IndexOf(e.oldIndex));
                 break;
 
             case SimpleTabularDataSourceChangedType.RowsInserted:
-                owner.b(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
+                owner.OnSourceRowsInserted(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
                 break;
 
             case SimpleTabularDataSourceChangedType.RowsRemoved:
-                owner.c(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
+                owner.OnSourceRowsRemoved(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
                 break;
             }
         }
@@ -537,7 +537,7 @@ namespace App.WinForms.Internal
 			// Listeners are told only when clearing actually removed a filter. Otherwise a repaint
 			// is enough.
 			if ( this.ActiveFilters.TryClear( ) )
-				this.owner.a( null, ListRowStateChangedFlags.FilteredRows, true, false );
+				this.owner.ReportChange( null, ListRowStateChangedFlags.FilteredRows, true, false );
 			else
 				((ThemedControlBase)owner).Repaint();
 
@@ -553,7 +553,7 @@ namespace App.WinForms.Internal
 			// The owner is notified only when at least one checked row actually changed state.
 			if ( this.checkStates.MakeCheckedIndeterminate() )
 			{
-				this.owner.a(null, ListRowStateChangedFlags.CheckState, false, true);
+				this.owner.ReportChange(null, ListRowStateChangedFlags.CheckState, false, true);
 			}
 		}
 		#region Selected Properties and Methods
@@ -574,7 +574,7 @@ namespace App.WinForms.Internal
 				if ( this.Selection != null )
 					this.Selection.TryClear();
 
-				this.owner.a( null, 
+				this.owner.ReportChange( null, 
 					ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows, 
 					false, false);
 			}
@@ -623,7 +623,7 @@ namespace App.WinForms.Internal
 			rowListChanged = rowListChanged || this.FilteredCount() > 0;
 
 			// update the list to display the new row set
-			this.owner.a( null, ListRowStateChangedFlags.FilteredRows, rowListChanged, false );
+			this.owner.ReportChange( null, ListRowStateChangedFlags.FilteredRows, rowListChanged, false );
 		}
 
 		/// <summary>
@@ -662,7 +662,7 @@ namespace App.WinForms.Internal
 			rowListChanged = rowListChanged || this.FilteredCount() > 0;
 
 			// update the list to display the new row set
-			this.owner.a( null, ListRowStateChangedFlags.FilteredRows, 
+			this.owner.ReportChange( null, ListRowStateChangedFlags.FilteredRows, 
 				rowListChanged, false );
 		}
 
@@ -829,7 +829,7 @@ namespace App.WinForms.Internal
 			{
 				if ( this.ActiveFilters.TryClear() )
 				{
-					this.owner.a( null, ListRowStateChangedFlags.FilteredRows, action, keyChar, keyData, true, false );
+					this.owner.ReportChange( null, ListRowStateChangedFlags.FilteredRows, action, keyChar, keyData, true, false );
 					return;
 				}
 				((ThemedControlBase)owner).Repaint();
@@ -843,7 +843,7 @@ namespace App.WinForms.Internal
 			this.ActiveFilters.ApplyFilter( filterer, FilterOptions.ClearExistingFilter );
 			rowListChanged = rowListChanged || this.FilteredCount() > 0;
 
-			this.owner.a( null, ListRowStateChangedFlags.FilteredRows, action, keyChar, keyData, rowListChanged, false );
+			this.owner.ReportChange( null, ListRowStateChangedFlags.FilteredRows, action, keyChar, keyData, rowListChanged, false );
 		}
 
         #endregion // Row Filters

@@ -123,7 +123,7 @@ namespace App.WinForms.Internal
 					ScrollToFocusedRow();
 				}
 
-				owner.a( null, _changes, action, keyChar, keyData, false, false );
+				owner.ReportChange( null, _changes, action, keyChar, keyData, false, false );
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace App.WinForms.Internal
 
 			if ( _changes != ListRowStateChangedFlags.None )
 			{
-				owner.a( null, _changes, false, false );
+				owner.ReportChange( null, _changes, false, false );
 			}
 		}
 
@@ -620,7 +620,7 @@ namespace App.WinForms.Internal
 						);
 				}
 
-				owner.a( null, ListRowStateChangedFlags.CurrentRow, false, false );
+				owner.ReportChange( null, ListRowStateChangedFlags.CurrentRow, false, false );
 			}
 		}
 
@@ -1436,7 +1436,7 @@ namespace App.WinForms.Internal
 							);
 					}
 
-					owner.a( null, ListRowStateChangedFlags.CurrentRow, false, false );
+					owner.ReportChange( null, ListRowStateChangedFlags.CurrentRow, false, false );
 				}
 			}
 		}

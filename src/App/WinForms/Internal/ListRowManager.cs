@@ -128,7 +128,7 @@ namespace App.WinForms.Internal
 				if (pushButton != null)
 				{
 					this.Properties.Remove(ComponentKey.ActionButton);
-					pushButton.Click -= new EventHandler(this.owner.a);
+					pushButton.Click -= new EventHandler(this.owner.OnSettingsVerbClick);
 					this.owner.SuspendLayout();
 					this.owner.Controls.Remove(pushButton);
 					pushButton.Dispose();
@@ -820,11 +820,11 @@ namespace App.WinForms.Internal
 					// only, and anything else just repaints.
 					if (selectionCleared)
 					{
-						owner.a(null, ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows, false, false);
+						owner.ReportChange(null, ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows, false, false);
 					}
 					else if (pluralItemsCleared)
 					{
-						owner.a(null, ListRowStateChangedFlags.SelectedRows, false, false);
+						owner.ReportChange(null, ListRowStateChangedFlags.SelectedRows, false, false);
 					}
 					else
 						((ThemedControlBase)this.owner).Repaint();
