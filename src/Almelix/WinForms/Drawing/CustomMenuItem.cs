@@ -21,13 +21,13 @@ namespace Almelix.WinForms.Drawing
         /// </summary>
         internal CustomMenuItem(CustomMenuItem copyFrom)
         {
-            pv = copyFrom.pv;
-            py = copyFrom.py;
-            pw = copyFrom.pw;
-            a = copyFrom.a;
-            b = copyFrom.b;
-            c = copyFrom.c;
-            px = copyFrom.px;
+            id = copyFrom.id;
+            text = copyFrom.text;
+            itemImage = copyFrom.itemImage;
+            click = copyFrom.click;
+            isChecked = copyFrom.isChecked;
+            enabled = copyFrom.enabled;
+            shortcut = copyFrom.shortcut;
             beginNewGroup = copyFrom.beginNewGroup;
         }
 
@@ -42,15 +42,15 @@ namespace Almelix.WinForms.Drawing
         /// </summary>
         internal CustomMenuItem(int itemId, string itemText, Image image, MenuItemClickEventHandler onClick, bool beginNewGroup)
         {
-            pv = itemId;
-            py = itemText;
-            pw = image;
-            c = true;
-            px = Shortcut.None;
+            id = itemId;
+            text = itemText;
+            itemImage = image;
+            enabled = true;
+            shortcut = Shortcut.None;
             this.beginNewGroup = beginNewGroup;
             if (onClick != null)
             {
-                a = delegate(object sender, EventArgs e) { onClick(sender, new MenuItemClickEventArgs(itemId, itemText)); };
+                click = delegate(object sender, EventArgs e) { onClick(sender, new MenuItemClickEventArgs(itemId, itemText)); };
             }
         }
 
@@ -75,14 +75,14 @@ namespace Almelix.WinForms.Drawing
         #region Fields
 
         // identifier, text, image and click handler of the menu item
-        internal readonly int pv;
-        internal readonly string py;
-        internal readonly Image pw;
-        internal readonly EventHandler a;
+        internal readonly int id;
+        internal readonly string text;
+        internal readonly Image itemImage;
+        internal readonly EventHandler click;
         // checked and enabled state, and shortcut
-        internal readonly bool b;
-        internal readonly bool c;
-        internal readonly Shortcut px;
+        internal readonly bool isChecked;
+        internal readonly bool enabled;
+        internal readonly Shortcut shortcut;
         private readonly bool beginNewGroup;
 
         #endregion

@@ -1512,8 +1512,8 @@ namespace Almelix.WinForms.ListControls
 		[BehaviorCategory]
 		public event ListHitTestChangedEventHandler HitTestChanged
 		{
-			add { AddHandler(HandlerKey.s, value); }
-			remove { RemoveHandler(HandlerKey.s, value); }
+			add { AddHandler(HandlerKey.HitTestChanged, value); }
+			remove { RemoveHandler(HandlerKey.HitTestChanged, value); }
 		}
 
 		/// <summary>
@@ -1523,7 +1523,7 @@ namespace Almelix.WinForms.ListControls
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected virtual internal void OnHitTestChanged(ListHitTestChangedEventArgs e)
 		{
-			ListHitTestChangedEventHandler h = GetHandler(HandlerKey.s) as ListHitTestChangedEventHandler;
+			ListHitTestChangedEventHandler h = GetHandler(HandlerKey.HitTestChanged) as ListHitTestChangedEventHandler;
 			if (e != null && h != null) h(this, e);
 		}
 
@@ -1533,8 +1533,8 @@ namespace Almelix.WinForms.ListControls
 		[BehaviorCategory]
 		public event SetListTooltipEventHandler SetTooltip
 		{
-			add { AddHandler(HandlerKey.ae, value); }
-			remove { RemoveHandler(HandlerKey.ae, value); }
+			add { AddHandler(HandlerKey.SetTooltip, value); }
+			remove { RemoveHandler(HandlerKey.SetTooltip, value); }
 		}
 
 		/// <summary>
@@ -1544,7 +1544,7 @@ namespace Almelix.WinForms.ListControls
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected virtual internal void OnSetTooltip(SetListTooltipEventArgs e)
 		{
-			SetListTooltipEventHandler h = GetHandler(HandlerKey.ae) as SetListTooltipEventHandler;
+			SetListTooltipEventHandler h = GetHandler(HandlerKey.SetTooltip) as SetListTooltipEventHandler;
 			if (e != null && h != null) h(this, e);
 		}
 

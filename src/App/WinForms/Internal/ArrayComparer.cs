@@ -39,7 +39,7 @@ namespace App.WinForms.Internal
 		public abstract void Add (object value);
 
 
-		public void h (int index)
+		public void MoveToKeyAfter (int index)
 			{
 			this.Current = index + 1;
 			}

@@ -56,7 +56,7 @@ namespace App.WinForms.Internal
 			{
 			}
 
-		void IRowBuffer.h (int row)
+		void IRowBuffer.MoveToKeyAfter (int row)
 			{
 			}
 		#endregion

@@ -81,9 +81,9 @@ namespace App.WinForms.Internal
 			}
 
 
-		public void h (int index)
+		public void MoveToKeyAfter (int index)
 			{
-			this.Inner.h (index);
+			this.Inner.MoveToKeyAfter (index);
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public void h (int index)
+		public void MoveToKeyAfter (int index)
 			{
 			this.Current = index + 1;
 			}
@@ -290,11 +290,11 @@ namespace App.WinForms.Internal
 			}
 
 
-		public void h (int index)
+		public void MoveToKeyAfter (int index)
 			{
 			for (int cursor = 0; cursor < this.Count; ++cursor)
 				{
-				this.Cursors[cursor].h (index);
+				this.Cursors[cursor].MoveToKeyAfter (index);
 				}
 			}
 		}
@@ -339,7 +339,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public void h (int index)
+		public void MoveToKeyAfter (int index)
 			{
 			}
 		}
@@ -386,7 +386,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public void h (int index)
+		public void MoveToKeyAfter (int index)
 			{
 			}
 		}

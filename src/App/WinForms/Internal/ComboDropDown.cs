@@ -40,14 +40,14 @@ namespace App.WinForms.Internal
             if (ArgumentGuard.IsAnimateWindowSupported)
             {
                 bool enabled;
-                NativeMethods.a(
+                NativeMethods.SystemParametersInfo(
                     4100, //SPI_GETCOMBOBOXANIMATION
                     0, out enabled,
                     0
                 );
                 if (enabled)
                 {
-                    NativeMethods.b(
+                    NativeMethods.AnimateWindow(
                         Handle,
                         0xC8,
                         opensDownward

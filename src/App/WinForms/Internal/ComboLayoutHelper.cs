@@ -3080,7 +3080,7 @@ namespace App.WinForms.Internal {
             }
 
             internal void ClearNativeState() {
-                NativeMethods.a(this.Handle, 205, IntPtr.Zero, IntPtr.Zero);
+                NativeMethods.SendMessage(this.Handle, 205, IntPtr.Zero, IntPtr.Zero);
             }
 
             private bool IsShowingText() {

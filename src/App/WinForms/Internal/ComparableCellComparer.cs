@@ -33,7 +33,7 @@ namespace App.WinForms.Internal
 
 			if (state != null)
 				{
-				state.a();
+				state.ReleaseCache();
 				}
 			}
 
@@ -118,7 +118,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		void IRowBuffer.h (int row)
+		void IRowBuffer.MoveToKeyAfter (int row)
 			{
 			}
 		}

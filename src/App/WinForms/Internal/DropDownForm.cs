@@ -26,12 +26,12 @@ namespace App.WinForms.Internal
             }
 
             // GWL_STYLE: WS_CHILD.
-            int attr = NativeMethods.a(handle, -16) | 0x40000000;
-            NativeMethods.a(handle, -16, attr);
+            int attr = NativeMethods.GetWindowLong(handle, -16) | 0x40000000;
+            NativeMethods.SetWindowLong(handle, -16, attr);
 
             // GWL_EXSTYLE: WS_EX_TOOLWINDOW + WS_EX_TOPMOST.
-            attr = NativeMethods.a(handle, -20) | 0x80 | 0x08;
-            NativeMethods.a(handle, -20, attr);
+            attr = NativeMethods.GetWindowLong(handle, -20) | 0x80 | 0x08;
+            NativeMethods.SetWindowLong(handle, -20, attr);
 
             // Opening state is settled by position, so subclasses can read Top after this base
             // constructor.

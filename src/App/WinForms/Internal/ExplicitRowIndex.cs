@@ -55,7 +55,7 @@ namespace App.WinForms.Internal
 		/// returned as it is; one that is exactly the wrong way round is reversed in place and
 		/// reversed is set.
 		/// </summary>
-		internal static ISpanLayout a (ISpanLayout previous, int rowCount, bool ascending, IRowBuffer cursor, ref bool reversed)
+		internal static ISpanLayout BuildSortedOrder (ISpanLayout previous, int rowCount, bool ascending, IRowBuffer cursor, ref bool reversed)
 			{
 			switch (RowSearch.GetSortDirection (rowCount, ascending, cursor, previous))
 				{

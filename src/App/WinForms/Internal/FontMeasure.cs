@@ -13,7 +13,6 @@ namespace App.WinForms.Internal
 	{
 		internal static int LineSpacing(Font font, Graphics graphics) => (int)Math.Ceiling(font.GetHeight(graphics));
 		internal static int LineSpacing(Font font) => (int)Math.Ceiling(font.GetHeight());
-		internal static int a(Font font, Graphics graphics) => LineSpacing(font, graphics);
 		internal static int Height(Font font, Graphics graphics) => CellHeight(font, font.GetHeight(graphics));
 		internal static int Height(Font font) => CellHeight(font, font.GetHeight());
 		internal static int GetHeight(Font font, Graphics graphics) => Height(font, graphics);
@@ -28,7 +27,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Returns the font's ascent on the surface and sets lineSpacing.
 		/// </summary>
-		internal static int a(Font font, Graphics graphics, ref int lineSpacing)
+		internal static int GetAscent(Font font, Graphics graphics, ref int lineSpacing)
 		{
 			float spacing = font.GetHeight(graphics);
 			FontFamily family = font.FontFamily;
@@ -41,7 +40,7 @@ namespace App.WinForms.Internal
 		/// Where the word that holds the character at length - 1 begins: just past the last white
 		/// space before it, or 0 when the text has none.
 		/// </summary>
-		internal static int a(string text, int length)
+		internal static int FindWordStart(string text, int length)
 		{
 			int index = length - 1;
 			while (index >= 0 && !char.IsWhiteSpace(text[index]))
@@ -53,7 +52,7 @@ namespace App.WinForms.Internal
 		/// Whether formatted text may be laid out run by run; false only on the Windows 9x family,
 		/// where it is drawn plainly instead.
 		/// </summary>
-		internal static bool a() => Environment.OSVersion.Platform != PlatformID.Win32Windows;
+		internal static bool CanLayoutRuns() => Environment.OSVersion.Platform != PlatformID.Win32Windows;
 
 		internal static bool IsVisualStylesEnabled() => Application.RenderWithVisualStyles;
 

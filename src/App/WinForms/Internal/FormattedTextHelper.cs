@@ -49,7 +49,7 @@ namespace App.WinForms.Internal
 						{
 							result = DrawWithRegions(paintManager, graphics, ref bounds, foreColor, font, format, flags, tokens, tokenCount, plainText, segmentCount, trailingText);
 						}
-						else if (FontMeasure.a())
+						else if (FontMeasure.CanLayoutRuns())
 						{
 							result = DrawWithLayout(paintManager, graphics, ref bounds, foreColor, font, format, tokens, tokenCount, trailingText);
 						}
@@ -621,7 +621,7 @@ namespace App.WinForms.Internal
 			internal void SetFont(Font font)
 			{
 				baseFont = font;
-				fontAscent = FontMeasure.a(font, graphics, ref fontLineHeight);
+				fontAscent = FontMeasure.GetAscent(font, graphics, ref fontLineHeight);
 			}
 
 			internal bool HasRuns() { return runCount > 0; }
@@ -668,7 +668,7 @@ namespace App.WinForms.Internal
 					{
 						cachedStyleSourceFont = font;
 						font = paintManager.GetCachedFont(font, font.Size, font.Style | Style);
-						ascent = FontMeasure.a(font, graphics, ref height);
+						ascent = FontMeasure.GetAscent(font, graphics, ref height);
 						cachedStyledFont = font;
 						cachedStyledAscent = ascent;
 						cachedStyledLineHeight = height;
@@ -865,7 +865,7 @@ namespace App.WinForms.Internal
 								foreach (Region region in regions) { region.Dispose(); }
 								regions = null;
 								int breakIndex = checked(offset + index);
-								int wordBreak = FontMeasure.a(text, checked(breakIndex + 1));
+								int wordBreak = FontMeasure.FindWordStart(text, checked(breakIndex + 1));
 								if (wordBreak != -1)
 								{
 									// A word break at index 0 is only taken when the line already

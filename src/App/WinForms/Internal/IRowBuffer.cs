@@ -19,6 +19,6 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Moves a cursor that searches a list of values on to the value after the given index.
 		/// </summary>
-		void h(int index);
+		void MoveToKeyAfter(int index);
 	}
 }

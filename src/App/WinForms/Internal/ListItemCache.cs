@@ -41,7 +41,7 @@ namespace App.WinForms.Internal
 			this.pageSize = pageSize;
 			this.maxPosition = maximum;
 			this.arrowLength = Math.Min(vertical ? theme.VerticalScrollBarWidth : theme.HorizontalScrollBarHeight, Length / 2);
-			a(position);
+			SetPosition(position);
 		}
 
 		internal Rectangle Bounds
@@ -67,7 +67,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Sets the position and moves the thumb to it.
 		/// </summary>
-		internal void a(int position)
+		internal void SetPosition(int position)
 		{
 			this.position = position;
 			int track = Length - 2 * arrowLength;

@@ -1145,7 +1145,7 @@ namespace App.WinForms.Internal
 					// positions from the old scroll are reused.
 					Array.Clear(this.RowLayouts, 0, this.columnCollection.count);
 					this.ArrangeColumns();
-					this.GroupHeaderPainter.a(this.SumHeightsBeforeScroll());
+					this.GroupHeaderPainter.SetPosition(this.SumHeightsBeforeScroll());
 					if (this.BoundRow())
 					{
 						this.UpdateHotTracking(SortOrder.First);
@@ -1191,7 +1191,7 @@ namespace App.WinForms.Internal
 							position = checked((this.firstVisibleRow - this.Anchor) - this.CountVisibleRows(this.Anchor, this.firstVisibleRow));
 						}
 					}
-					this.DisplayCache.a(position);
+					this.DisplayCache.SetPosition(position);
 					if (this.BoundRow())
 					{
 						this.UpdateHotTracking(SortOrder.Fifth);

@@ -506,7 +506,7 @@ ListHitTestChangedEventHandler id;
 
 	if(ht==false)
 	{
-		id=((ThemedControlBase)this.owner).GetHandler(HandlerKey.s) as ListHitTestChangedEventHandler;
+		id=((ThemedControlBase)this.owner).GetHandler(HandlerKey.HitTestChanged) as ListHitTestChangedEventHandler;
 
 		if(id!=null)
 		{
@@ -539,7 +539,7 @@ SetListTooltipEventArgs @in;
 		{
 			SetListTooltipEventHandler @if;
 
-			@if = ((ThemedControlBase)this.owner).GetHandler(HandlerKey.ae) as SetListTooltipEventHandler;
+			@if = ((ThemedControlBase)this.owner).GetHandler(HandlerKey.SetTooltip) as SetListTooltipEventHandler;
 
 			if(@if!=null)
 			{

@@ -117,14 +117,14 @@ namespace App.WinForms.Internal {
 			BitArray matches = new BitArray(valueCount);
 			for (int i = 0; i < valueCount; i++) {
 				// Each pass searches the whole range for the buffer's current value set.
-				// buffer.h(i) then moves it to the next set, so bit i matches values[*][i].
+				// buffer.MoveToKeyAfter(i) then moves it to the next set, so bit i matches values[*][i].
 				int row = RowSearch.FindSortedRow(rowCount, 0, rowCount, DefaultFormat, offsets, buffer, false);
 				if (row >= 0) {
 					matches.Set(i, true);
 				}
 				// This test is always true inside the loop.
 				if (i < valueCount) {
-					buffer.h(i);
+					buffer.MoveToKeyAfter(i);
 				}
 			}
 			// The buffer is reset after the search so the column cursors it holds are released.
@@ -319,7 +319,7 @@ namespace App.WinForms.Internal {
 				}
 				rows[i] = row;
 				if (i < valueCount) {
-					buffer.h(i);
+					buffer.MoveToKeyAfter(i);
 				}
 			}
 			buffer.Reset();
@@ -800,7 +800,7 @@ namespace App.WinForms.Internal {
 				// The sorted layout is built from the current layout, so the sort runs over the
 				// rows as they are now ordered. When only the direction flips, the layout reports
 				// it through reversed rather than as a new order.
-				sorted = ExplicitRowIndex.a(previous, rowCount, ascending, buffer, ref reversed);
+				sorted = ExplicitRowIndex.BuildSortedOrder(previous, rowCount, ascending, buffer, ref reversed);
 			}
 			columnCollection.ClearSortIndicators();
 			this.ResetPendingState();
@@ -924,7 +924,7 @@ namespace App.WinForms.Internal {
 				graphics = owner.CreateGraphics();
 			}
 			try {
-				DefaultRowHeight = FontMeasure.a(owner.Font, graphics);
+				DefaultRowHeight = FontMeasure.LineSpacing(owner.Font, graphics);
 				if (this.GetColumnHeaders()) {
 					GroupHeaderHeight = this.GetGroupHeaderHeight();
 					FooterHeight = this.GetHeaderHeight();
@@ -936,7 +936,7 @@ namespace App.WinForms.Internal {
 							lineHeight = DefaultRowHeight;
 						}
 						else {
-							lineHeight = FontMeasure.a(font, graphics);
+							lineHeight = FontMeasure.LineSpacing(font, graphics);
 						}
 						// A negative header or footer height counts lines of its own font plus 4,
 						// with no border added.
@@ -948,7 +948,7 @@ namespace App.WinForms.Internal {
 							lineHeight = DefaultRowHeight;
 						}
 						else {
-							lineHeight = FontMeasure.a(font, graphics);
+							lineHeight = FontMeasure.LineSpacing(font, graphics);
 						}
 						FooterHeight = checked((0 - FooterHeight) * lineHeight + 4);
 					}

@@ -129,19 +129,19 @@ namespace App.WinForms.Internal
 		#region user32
 
 		[DllImport("user32.dll", EntryPoint = "GetWindowLong", CharSet = CharSet.Auto)]
-		internal static extern int a(IntPtr hWnd, int nIndex);
+		internal static extern int GetWindowLong(IntPtr hWnd, int nIndex);
 
 		[DllImport("user32.dll", EntryPoint = "SetWindowLong", CharSet = CharSet.Auto)]
-		internal static extern int a(IntPtr hWnd, int nIndex, int dwNewLong);
+		internal static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
 
 		[DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
-		internal static extern IntPtr a(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+		internal static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
 		[DllImport("user32.dll", EntryPoint = "SystemParametersInfo", CharSet = CharSet.Auto)]
-		internal static extern bool a(int uiAction, int uiParam, out bool pvParam, int fWinIni);
+		internal static extern bool SystemParametersInfo(int uiAction, int uiParam, out bool pvParam, int fWinIni);
 
 		[DllImport("user32.dll", EntryPoint = "AnimateWindow")]
-		internal static extern bool b(IntPtr hWnd, int dwTime, int dwFlags);
+		internal static extern bool AnimateWindow(IntPtr hWnd, int dwTime, int dwFlags);
 
 		[DllImport("user32.dll", CharSet = CharSet.Unicode)]
 		internal static extern int DrawText(IntPtr hDC, string lpString, int nCount, ref TextBounds lpRect, int uFormat);

@@ -37,7 +37,7 @@ namespace App.WinForms.Internal
 
 			if (state != null)
 				{
-				state.a();
+				state.ReleaseCache();
 				}
 			}
 
@@ -190,7 +190,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		void IRowBuffer.h (int row)
+		void IRowBuffer.MoveToKeyAfter (int row)
 			{
 			}
 		}

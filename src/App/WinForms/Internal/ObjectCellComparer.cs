@@ -36,7 +36,7 @@ namespace App.WinForms.Internal
 
 			if (state != null)
 				{
-				state.a();
+				state.ReleaseCache();
 				}
 			}
 
@@ -180,7 +180,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		void IRowBuffer.h (int row)
+		void IRowBuffer.MoveToKeyAfter (int row)
 			{
 			}
 		}

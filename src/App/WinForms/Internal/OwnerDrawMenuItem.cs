@@ -19,16 +19,16 @@ namespace App.WinForms.Internal
         internal bool measured;
 
         internal OwnerDrawMenuItem(OwnerDrawContextMenu menu, CustomMenuItem item)
-            : this(menu, item.pv, item.py, item.a, item.pw)
+            : this(menu, item.id, item.text, item.click, item.itemImage)
         {
             // Copies checked, disabled and shortcut state from the source item after the base
             // setup.
-            if (item.b)
+            if (item.isChecked)
                 Checked = true;
-            if (!item.c)
+            if (!item.enabled)
                 Enabled = false;
-            if (item.px != Shortcut.None)
-                Shortcut = item.px;
+            if (item.shortcut != Shortcut.None)
+                Shortcut = item.shortcut;
         }
 
         internal OwnerDrawMenuItem(OwnerDrawContextMenu menu, int id, string text, EventHandler onClick)

@@ -7,6 +7,6 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Lets a cursor report itself whether the first count rows are already in order.
 		/// </summary>
-		Boolean a(Int32 count);
+		Boolean IsSorted(Int32 count);
 	}
 }

@@ -745,7 +745,7 @@ namespace App.WinForms.Internal
 
 			if (range != null)
 				{
-				return range.a (count);
+				return range.IsSorted (count);
 				}
 
 			if (count >= 16)

@@ -35,7 +35,7 @@ namespace App.WinForms.Internal
 
 			if (state != null)
 				{
-				state.a();
+				state.ReleaseCache();
 				}
 			}
 
@@ -116,7 +116,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		void IRowBuffer.h (int row)
+		void IRowBuffer.MoveToKeyAfter (int row)
 			{
 			}
 		}

@@ -4,12 +4,12 @@ using System.IO;
 namespace App.WinForms.Internal
 	{
 	/// <summary>
-	/// Base of the sources that keep per-row state. The cursors built over such a source call a()
-	/// when they are reset, so the state can go.
+	/// Base of the sources that keep per-row state. The cursors built over such a source call
+	/// ReleaseCache() when they are reset, so the state can go.
 	/// </summary>
 	internal abstract class BaseStateSet
 		{
-		internal virtual void a()
+		internal virtual void ReleaseCache()
 			{
 			}
 		}
@@ -70,7 +70,7 @@ namespace App.WinForms.Internal
 
 	/// <summary>
 	/// Texts of all count rows, read once when the source is built, so that a sort reads each
-	/// text only once. a() lets the texts go.
+	/// text only once. ReleaseCache() lets the texts go.
 	/// </summary>
 	internal sealed class FormattedValueSource : BaseStateSet, IDumpWriter
 		{
@@ -100,7 +100,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		internal override void a()
+		internal override void ReleaseCache()
 			{
 			this.Texts = null;
 			}
@@ -109,7 +109,7 @@ namespace App.WinForms.Internal
 
 	/// <summary>
 	/// Keeps the text of each of count rows once it has been read. A row whose text is null is
-	/// read again. a() forgets the texts read so far.
+	/// read again. ReleaseCache() forgets the texts read so far.
 	/// </summary>
 	internal sealed class FormattedNullTextSource : BaseStateSet, IDumpWriter
 		{
@@ -146,7 +146,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		internal override void a()
+		internal override void ReleaseCache()
 			{
 			Array.Clear (this.Texts, 0, this.Texts.Length);
 			}
@@ -155,7 +155,7 @@ namespace App.WinForms.Internal
 
 	/// <summary>
 	/// Keeps the value of each of count rows once it has been read from the column. A null value
-	/// is read again. a() forgets the values read so far.
+	/// is read again. ReleaseCache() forgets the values read so far.
 	/// </summary>
 	internal sealed class IndexedRowSource : BaseStateSet, IRowSource
 		{
@@ -184,7 +184,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		internal override void a()
+		internal override void ReleaseCache()
 			{
 			Array.Clear (this.Values, 0, this.Values.Length);
 			}
@@ -193,7 +193,7 @@ namespace App.WinForms.Internal
 
 	/// <summary>
 	/// Values of all count rows, read once when the source is built, so that a sort reads each
-	/// value only once. a() lets the values go.
+	/// value only once. ReleaseCache() lets the values go.
 	/// </summary>
 	internal sealed class OffsetRowSource : BaseStateSet, IRowSource
 		{
@@ -217,7 +217,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		internal override void a()
+		internal override void ReleaseCache()
 			{
 			this.Values = null;
 			}
