@@ -113,11 +113,11 @@ namespace App.WinForms.Internal {
 
         internal Color EditHighlightBackColor {
             get {
-                return Properties.GetColor(ComponentKey.ag, SystemColors.Highlight);
+                return Properties.GetColor(ComponentKey.EditHighlightBackColor, SystemColors.Highlight);
             }
             set {
                 if (this.EditHighlightBackColor != value) {
-                    Properties.SetColor(ComponentKey.ag, value, SystemColors.Highlight);
+                    Properties.SetColor(ComponentKey.EditHighlightBackColor, value, SystemColors.Highlight);
                     // Highlight colours are seen only while IsSelectionHighlighted is true, so
                     // only then is a repaint needed.
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsSelectionHighlighted()) {
@@ -129,11 +129,11 @@ namespace App.WinForms.Internal {
 
         internal Color EditHighlightForeColor {
             get {
-                return Properties.GetColor(ComponentKey.ah, SystemColors.HighlightText);
+                return Properties.GetColor(ComponentKey.EditHighlightForeColor, SystemColors.HighlightText);
             }
             set {
                 if (this.EditHighlightForeColor != value) {
-                    Properties.SetColor(ComponentKey.ah, value, SystemColors.HighlightText);
+                    Properties.SetColor(ComponentKey.EditHighlightForeColor, value, SystemColors.HighlightText);
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsSelectionHighlighted()) {
                         owner.PlaceBounds(editContentBounds);
                     }
@@ -143,10 +143,10 @@ namespace App.WinForms.Internal {
 
         internal Image EditImage {
             get {
-                return Properties.GetObject(ComponentKey.ai) as Image;
+                return Properties.GetObject(ComponentKey.EditImage) as Image;
             }
             set {
-                if (Properties.SetObject(ComponentKey.ai, value)) {
+                if (Properties.SetObject(ComponentKey.EditImage, value)) {
                     owner.UpdateMetrics();
                 }
             }
@@ -237,15 +237,15 @@ namespace App.WinForms.Internal {
 
         internal string EditFormat {
             get {
-                return Properties.GetObject(ComponentKey.ad) as string;
+                return Properties.GetObject(ComponentKey.EditFormat) as string;
             }
             // A new format clears bit 16 and the cached pattern and indexes, so the next text
             // lookup parses it again.
             set {
-                if (Properties.SetObject(ComponentKey.ad, value)) {
+                if (Properties.SetObject(ComponentKey.EditFormat, value)) {
                     stateFlags &= -17;
-                    Properties.Remove(ComponentKey.ae);
-                    Properties.Remove(ComponentKey.af);
+                    Properties.Remove(ComponentKey.EditFormatColumns);
+                    Properties.Remove(ComponentKey.EditFormatPattern);
                     this.ClearTypeAhead();
                     this.SyncTextFromSelection();
                     this.AllowUserSort();
@@ -255,11 +255,11 @@ namespace App.WinForms.Internal {
 
         internal ListDropDownAutoResizeMethod DropDownAutoResizeMethod {
             get {
-                return (ListDropDownAutoResizeMethod)Properties.GetInt(ComponentKey.aa, 0);
+                return (ListDropDownAutoResizeMethod)Properties.GetInt(ComponentKey.DropDownAutoResizeMethod, 0);
             }
             set {
                 // Switching to None keeps the last computed width, so no layout is needed.
-                if (Properties.SetEnum(ComponentKey.aa, value, 0) && value != ListDropDownAutoResizeMethod.None) {
+                if (Properties.SetEnum(ComponentKey.DropDownAutoResizeMethod, value, 0) && value != ListDropDownAutoResizeMethod.None) {
                     owner.UpdateMetrics();
                 }
             }
@@ -267,10 +267,10 @@ namespace App.WinForms.Internal {
 
         internal DropDownPosition DropDownPosition {
             get {
-                return (DropDownPosition)Properties.GetInt(ComponentKey.ac);
+                return (DropDownPosition)Properties.GetInt(ComponentKey.DropDownPosition);
             }
             set {
-                if (Properties.SetEnum(ComponentKey.ac, value)) {
+                if (Properties.SetEnum(ComponentKey.DropDownPosition, value)) {
                     ComboDropDown dropDown = this.DropDown;
                     if (dropDown != null) {
                         dropDown.PositionDropDown(owner, value, HeaderBounds.Size);
@@ -358,7 +358,7 @@ namespace App.WinForms.Internal {
 
         internal ComboDropDown DropDown {
             get {
-                return Properties.GetObject(ComponentKey.ab) as ComboDropDown;
+                return Properties.GetObject(ComponentKey.DropDown) as ComboDropDown;
             }
         }
 
@@ -385,13 +385,13 @@ namespace App.WinForms.Internal {
             pendingIndex = -1;
             ComboDropDown dropDown = this.DropDown;
             if (dropDown != null) {
-                MessageHook hook = Properties.GetObject(ComponentKey.au) as MessageHook;
+                MessageHook hook = Properties.GetObject(ComponentKey.DropDownHook) as MessageHook;
                 hook.RemoveCallback(new MessageHook.MessageCallback(this.OnHookMouseDown));
                 hook.Dispose();
                 // The drop-down is removed from Properties before Hide, Close and Dispose.
                 // DroppedDown is therefore already false in any handler those raise.
-                Properties.Remove(ComponentKey.au);
-                Properties.Remove(ComponentKey.ab);
+                Properties.Remove(ComponentKey.DropDownHook);
+                Properties.Remove(ComponentKey.DropDown);
                 dropDown.MouseDown -= new MouseEventHandler(this.OnDropDownMouseDown);
                 dropDown.MouseUp -= new MouseEventHandler(this.OnDropDownMouseUp);
                 dropDown.Hide();
@@ -450,9 +450,9 @@ namespace App.WinForms.Internal {
                     }
                 }
                 dropDown = new ComboDropDown(owner, this.DropDownPosition, HeaderBounds.Size);
-                Properties.SetObject(ComponentKey.ab, dropDown);
+                Properties.SetObject(ComponentKey.DropDown, dropDown);
                 MessageHook hook = new MessageHook();
-                Properties.SetObject(ComponentKey.au, hook);
+                Properties.SetObject(ComponentKey.DropDownHook, hook);
                 dropDown.MouseDown += new MouseEventHandler(this.OnDropDownMouseDown);
                 dropDown.MouseUp += new MouseEventHandler(this.OnDropDownMouseUp);
                 hook.AddCallback(new MessageHook.MessageCallback(this.OnHookMouseDown));
@@ -471,8 +471,8 @@ namespace App.WinForms.Internal {
                     if (failed) {
                         hook.RemoveCallback(new MessageHook.MessageCallback(this.OnHookMouseDown));
                         hook.Dispose();
-                        Properties.Remove(ComponentKey.au);
-                        Properties.Remove(ComponentKey.ab);
+                        Properties.Remove(ComponentKey.DropDownHook);
+                        Properties.Remove(ComponentKey.DropDown);
                         dropDown.MouseDown -= new MouseEventHandler(this.OnDropDownMouseDown);
                         dropDown.MouseUp -= new MouseEventHandler(this.OnDropDownMouseUp);
                         dropDown.Hide();
@@ -1660,8 +1660,8 @@ namespace App.WinForms.Internal {
                     this.ParseFormatString(format, ref pattern, ref columnIndexes);
                 }
                 else {
-                    pattern = Properties.GetObject(ComponentKey.af) as string;
-                    columnIndexes = Properties.GetObject(ComponentKey.ae) as int[];
+                    pattern = Properties.GetObject(ComponentKey.EditFormatPattern) as string;
+                    columnIndexes = Properties.GetObject(ComponentKey.EditFormatColumns) as int[];
                 }
                 if (pattern != null && columnIndexes != null) {
                     int count = columnIndexes.Length;
@@ -2671,8 +2671,8 @@ namespace App.WinForms.Internal {
                     builder.Append(format, position, checked(format.Length - position));
                 }
                 pattern = builder.ToString();
-                Properties.SetObject(ComponentKey.ae, columnIndexes);
-                Properties.SetObject(ComponentKey.af, pattern);
+                Properties.SetObject(ComponentKey.EditFormatColumns, columnIndexes);
+                Properties.SetObject(ComponentKey.EditFormatPattern, pattern);
             }
             // Set even when nothing matched, so the format is not parsed again until EditFormat
             // changes.

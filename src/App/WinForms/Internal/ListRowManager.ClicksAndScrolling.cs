@@ -570,14 +570,14 @@ namespace App.WinForms.Internal
 			{
 				if (selectRange)
 				{
-					// The snapshot stored under aw is the selection as it was before the first
-					// Shift-extend. Each later Shift-click restores it, so a range that shrinks
-					// deselects what it no longer covers.
-					previous = this.Properties.GetObject(ComponentKey.aw) as BitSet;
+					// The snapshot stored under ShiftSelectionSnapshot is the selection as it was
+					// before the first Shift-extend. Each later Shift-click restores it, so a range
+					// that shrinks deselects what it no longer covers.
+					previous = this.Properties.GetObject(ComponentKey.ShiftSelectionSnapshot) as BitSet;
 					if (previous == null)
 					{
 						previous = this.Selection.Clone();
-						this.Properties.SetObject(ComponentKey.aw, previous);
+						this.Properties.SetObject(ComponentKey.ShiftSelectionSnapshot, previous);
 					}
 					else
 					{
@@ -586,7 +586,7 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					this.Properties.Remove(ComponentKey.aw);
+					this.Properties.Remove(ComponentKey.ShiftSelectionSnapshot);
 				}
 			}
 			else
@@ -596,13 +596,13 @@ namespace App.WinForms.Internal
 				previous = this.Selection.Clone();
 				cleared = true;
 				this.Selection.TryClear();
-				this.Properties.Remove(ComponentKey.aw);
+				this.Properties.Remove(ComponentKey.ShiftSelectionSnapshot);
 				this.selectedIndex = -1;
 			}
 
 			if (selectRange)
 			{
-				int anchor = this.Properties.GetInt(ComponentKey.ax, -1);
+				int anchor = this.Properties.GetInt(ComponentKey.ShiftSelectionAnchor, -1);
 				// A missing or hidden anchor falls back to the clicked row, so the range is then
 				// that row alone.
 				if (anchor == -1 || this.IsRowHidden(anchor))
@@ -675,7 +675,7 @@ namespace App.WinForms.Internal
 				}
 				// A plain click or Ctrl-click moves the range anchor to this row; Shift-clicks
 				// leave it where it is.
-				this.Properties.SetInt(ComponentKey.ax, row, -1);
+				this.Properties.SetInt(ComponentKey.ShiftSelectionAnchor, row, -1);
 			}
 
 			// selectedIndex is always recomputed as the first selected row, so it becomes -1

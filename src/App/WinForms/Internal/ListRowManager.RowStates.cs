@@ -71,7 +71,7 @@ namespace App.WinForms.Internal
                     }
                     // Stored only when there was at least one binding. DetachSource treats a
                     // missing array as nothing to unhook.
-                    this.Properties.SetObject(ComponentKey.m, controls);
+                    this.Properties.SetObject(ComponentKey.BoundControls, controls);
                 }
             }
 
@@ -124,10 +124,10 @@ namespace App.WinForms.Internal
                 currencyManager.PositionChanged -= this.OnPositionChanged;
                 // The array may hold null entries for bindings without a control; those are
                 // skipped below.
-                Control[] arr = this.Properties.GetObject(ComponentKey.m) as Control[];
+                Control[] arr = this.Properties.GetObject(ComponentKey.BoundControls) as Control[];
                 if (arr != null)
                 {
-                    this.Properties.Remove(ComponentKey.m);
+                    this.Properties.Remove(ComponentKey.BoundControls);
                     CancelEventHandler controlValidatingEvent = new CancelEventHandler(this.OnValidating);
                     int count = arr.Length;
                     for (int i = 0; i < count; ++i)
