@@ -273,7 +273,7 @@ namespace App.WinForms.Internal {
                 if (Properties.SetEnum(ComponentKey.DropDownPosition, value)) {
                     ComboDropDown dropDown = this.DropDown;
                     if (dropDown != null) {
-                        dropDown.PositionDropDown(owner, value, HeaderBounds.Size);
+                        dropDown.PositionDropDown(owner, value, ListBounds.Size);
                     }
                 }
             }
@@ -449,7 +449,7 @@ namespace App.WinForms.Internal {
                         owner.ReportChange((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
                     }
                 }
-                dropDown = new ComboDropDown(owner, this.DropDownPosition, HeaderBounds.Size);
+                dropDown = new ComboDropDown(owner, this.DropDownPosition, ListBounds.Size);
                 Properties.SetObject(ComponentKey.DropDown, dropDown);
                 MessageHook hook = new MessageHook();
                 Properties.SetObject(ComponentKey.DropDownHook, hook);
@@ -780,13 +780,13 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, displayOrder);
             }
             else {
-                row = ActiveFilters.FindNthClear(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClear(row, 2, displayOrder);
             }
             if (row != -1) {
-                int last = ActiveFilters.FindNthClearBackward(checked(rowCount - 1), 1, DefaultFormat);
+                int last = ActiveFilters.FindNthClearBackward(checked(rowCount - 1), 1, displayOrder);
                 if (interval == -1) {
                     if (row < last) {
                         RefreshTimer.Interval = 50;
@@ -812,13 +812,13 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, displayOrder);
             }
             else {
-                row = ActiveFilters.FindNthClearBackward(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClearBackward(row, 2, displayOrder);
             }
             if (row != -1) {
-                int first = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
+                int first = ActiveFilters.FindNthClear(0, 1, displayOrder);
                 if (interval == -1) {
                     if (row > first) {
                         RefreshTimer.Interval = 50;
@@ -847,7 +847,7 @@ namespace App.WinForms.Internal {
                 // Otherwise a negative delta moves down and a positive one moves up. Each move
                 // raises SelectedIndexChanging, which can cancel it.
                 if (selectedIndex == -1 || selectedIndex < checked(rowCount - 1) && e.Delta < 0) {
-                    int next = ActiveFilters.FindNthClear(checked(selectedIndex + 1), 1, DefaultFormat);
+                    int next = ActiveFilters.FindNthClear(checked(selectedIndex + 1), 1, displayOrder);
                     if (next != -1 && next != selectedIndex) {
                         ListSelectedIndexChangingEventArgs args = new ListSelectedIndexChangingEventArgs(next, selectedIndex, ListUserAction.MouseWheel, '\0', Keys.None);
                         owner.OnSelectedIndexChanging(args);
@@ -858,7 +858,7 @@ namespace App.WinForms.Internal {
                     }
                 }
                 else if (selectedIndex > 0 && e.Delta > 0) {
-                    int previous = ActiveFilters.FindNthClearBackward(checked(selectedIndex - 1), 1, DefaultFormat);
+                    int previous = ActiveFilters.FindNthClearBackward(checked(selectedIndex - 1), 1, displayOrder);
                     if (previous != -1 && previous != selectedIndex) {
                         ListSelectedIndexChangingEventArgs args = new ListSelectedIndexChangingEventArgs(previous, selectedIndex, ListUserAction.MouseWheel, '\0', Keys.None);
                         owner.OnSelectedIndexChanging(args);
@@ -965,10 +965,10 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, displayOrder);
             }
             else {
-                row = ActiveFilters.FindNthClear(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClear(row, 2, displayOrder);
             }
             if (row != -1) {
                 base.SelectRowFromUser(row, action);
@@ -981,10 +981,10 @@ namespace App.WinForms.Internal {
             }
             int row = selectedIndex;
             if (row == -1) {
-                row = ActiveFilters.FindNthClear(0, 1, DefaultFormat);
+                row = ActiveFilters.FindNthClear(0, 1, displayOrder);
             }
             else {
-                row = ActiveFilters.FindNthClearBackward(row, 2, DefaultFormat);
+                row = ActiveFilters.FindNthClearBackward(row, 2, displayOrder);
             }
             if (row != -1) {
                 base.SelectRowFromUser(row, action);
@@ -1291,8 +1291,8 @@ namespace App.WinForms.Internal {
                     autoSize = style != ComboBoxStyle.Simple;
                     dropDownWidth = 0;
                     for (index = 0; index < columnCollection.count; index++) {
-                        if (ColumnIndexes[index] != -1) {
-                            dropDownWidth += ColumnIndexes[index];
+                        if (ColumnWidths[index] != -1) {
+                            dropDownWidth += ColumnWidths[index];
                         }
                     }
                     if (dropDownWidth == 0) {
@@ -1332,14 +1332,14 @@ namespace App.WinForms.Internal {
                 }
                 this.ApplyBounds(listSize, autoSize, fixedWidth, listRows, minWidth, listTop);
                 if (autoSize) {
-                    dropDownWidth = HeaderBounds.Width;
+                    dropDownWidth = ListBounds.Width;
                 }
                 // In Simple style the control grows or shrinks to list height plus edit height. In
                 // the other styles it is exactly the edit height. ClientRectangle is re-read
                 // because the resize changes it.
                 if (style == ComboBoxStyle.Simple) {
-                    if (clientBounds.Height != checked(HeaderBounds.Height + editHeight)) {
-                        owner.Height = checked(HeaderBounds.Height + editHeight);
+                    if (clientBounds.Height != checked(ListBounds.Height + editHeight)) {
+                        owner.Height = checked(ListBounds.Height + editHeight);
                         clientBounds = owner.ClientRectangle;
                     }
                 }
@@ -1542,7 +1542,7 @@ namespace App.WinForms.Internal {
                 }
                 ComboDropDown dropDown = this.DropDown;
                 if (dropDown != null) {
-                    dropDown.PositionDropDown(owner, this.DropDownPosition, HeaderBounds.Size);
+                    dropDown.PositionDropDown(owner, this.DropDownPosition, ListBounds.Size);
                 }
                 // The event fires only if this layout changed the width, for example through
                 // autosizing.
@@ -1585,7 +1585,7 @@ namespace App.WinForms.Internal {
             Point point;
             if (dropDownStyle == ComboBoxStyle.Simple) {
                 point = owner.PointToClient(screenPoint);
-                if (HeaderBounds.Contains(point)) {
+                if (ListBounds.Contains(point)) {
                     return this.HitTestInternal(point);
                 }
             }
@@ -1593,7 +1593,7 @@ namespace App.WinForms.Internal {
                 ComboDropDown dropDown = this.DropDown;
                 if (dropDown != null) {
                     point = dropDown.PointToClient(screenPoint);
-                    if (HeaderBounds.Contains(point)) {
+                    if (ListBounds.Contains(point)) {
                         return this.HitTestInternal(point);
                     }
                 }
@@ -2166,7 +2166,7 @@ namespace App.WinForms.Internal {
             int prefixLength = prefix == null ? 0 : prefix.Length;
             int first, last;
             ISearchMatcher matcher = writer as ISearchMatcher;
-            ISpanLayout layout = DefaultFormat;
+            ISpanLayout layout = displayOrder;
             try {
                 while (true) {
                     // The search starts at the current selection (or at row 0 when there is none),
@@ -2579,7 +2579,7 @@ namespace App.WinForms.Internal {
             if (writer == null) {
                 return null;
             }
-            return writer.GetText(((IOffsetProvider)DefaultFormat).GetOffset(row));
+            return writer.GetText(((IOffsetProvider)displayOrder).GetOffset(row));
         }
 
         internal int RowFromEditText(string text, AutoFindRowOptions options) {
@@ -2607,7 +2607,7 @@ namespace App.WinForms.Internal {
             if (matcher != null) {
                 length = text.Length;
             }
-            ISpanLayout layout = DefaultFormat;
+            ISpanLayout layout = displayOrder;
             for (int row = 0; row < rowCount; row++) {
                 if (skipFiltered) {
                     row = ActiveFilters.FindNthClear(row, 1, layout);

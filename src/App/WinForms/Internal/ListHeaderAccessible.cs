@@ -74,7 +74,7 @@ namespace App.WinForms.Internal
             if ( host != null && rows.Columns.GetCount() > 0 )
             {
                // The group bounds are converted to screen coordinates before being returned.
-               Rectangle  bounds = rows.GroupBounds();
+               Rectangle  bounds = rows.GetColumnHeaderBounds();
 
                if ( !bounds.IsEmpty )
                   return host.RectangleToScreen( bounds );

@@ -482,7 +482,7 @@ namespace App.WinForms.Internal
 
 		private int MeasureItemColumnWidth( Almelix.WinForms.ListControls.ListColumn column, int maxWidth, bool allRows, Almelix.WinForms.Drawing.ThemeManager themeManager, ref System.Drawing.Graphics graphics )
 		{
-			ISpanLayout				layout	= DefaultFormat;
+			ISpanLayout				layout	= displayOrder;
 			CellStateSet			rowStates	= rowHeights;
 			BitSet					filters	= ActiveFilters;
 			int						first;
@@ -808,7 +808,7 @@ namespace App.WinForms.Internal
 
 							// The null text counts toward the width only if it is non-empty and a
 							// DBNull value actually occurs in the row range.
-							if ( nullLength > 0 && data.FindValue( System.DBNull.Value, firstRow, lastRow - firstRow + 1, DefaultFormat, false ) > 0 )
+							if ( nullLength > 0 && data.FindValue( System.DBNull.Value, firstRow, lastRow - firstRow + 1, displayOrder, false ) > 0 )
 								textWidth = System.Math.Max( textWidth, metrics.MeasureWidth( nullText, nullLength ) );
 						}
 					}
@@ -844,7 +844,7 @@ namespace App.WinForms.Internal
 				if ( rowHeights == null )
 					rowHeights = new CellStateSet( rowCount );
 
-				rowHeights.SetRange( firstRow, lastRow, DefaultFormat, maxHeight );
+				rowHeights.SetRange( firstRow, lastRow, displayOrder, maxHeight );
 
 				owner.UpdateMetrics();
 				return;
@@ -904,7 +904,7 @@ namespace App.WinForms.Internal
 			if ( rowHeights == null )
 				rowHeights = new CellStateSet( rowCount );
 
-			rowHeights.SetValues( firstRow, lastRow - firstRow + 1, DefaultFormat, heights );
+			rowHeights.SetValues( firstRow, lastRow - firstRow + 1, displayOrder, heights );
 			ArgumentGuard.ReturnArray( heights );
 
 			owner.UpdateMetrics();
@@ -1022,7 +1022,7 @@ namespace App.WinForms.Internal
 			{
 				for ( int slot = 0, row = firstRow ; row <= lastRow ; row++, slot++ )
 				{
-					int height = padding + source.CompareRows( ((IOffsetProvider) DefaultFormat).GetOffset( row ), ciMeasureInfo );
+					int height = padding + source.CompareRows( ((IOffsetProvider) displayOrder).GetOffset( row ), ciMeasureInfo );
 
 					if ( maxHeight == -1 )
 						heights[slot] = System.Math.Max( minHeight, System.Math.Max( heights[slot], height ) );

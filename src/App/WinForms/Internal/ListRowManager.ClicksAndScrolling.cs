@@ -209,7 +209,7 @@ namespace App.WinForms.Internal
 				return;
 			}
 			this.Properties.Remove(ComponentKey.ColumnResizeOrigin);
-			rect = this.ContentBounds;
+			rect = this.ColumnHeaderBounds;
 			// When the item area has a width its height is added, so a drop over that strip still
 			// counts as inside the list.
 			if (this.ItemBounds.Width > 0)
@@ -361,13 +361,13 @@ namespace App.WinForms.Internal
 
 		internal virtual void OnMouseWheelScroll(MouseEventArgs e)
 		{
-			// Without Ctrl the wheel scrolls rows through DisplayCache; with Ctrl held it scrolls
-			// GroupHeaderPainter one step per notch.
+			// Without Ctrl the wheel scrolls rows through VerticalScrollBar; with Ctrl held it scrolls
+			// HorizontalScrollBar one step per notch.
 			if ((Control.ModifierKeys & Keys.Control) == 0)
 			{
 				if (this.firstVisibleRow != -1)
 				{
-					if (this.DisplayCache != null)
+					if (this.VerticalScrollBar != null)
 					{
 						// A value of -1 means no fixed page size applies, so the step is taken
 						// from the wheel delta instead.
@@ -382,13 +382,13 @@ namespace App.WinForms.Internal
 						}
 						if (e.Delta > 0)
 						{
-							this.ScrollByEvent(this.DisplayCache, ScrollEventType.SmallDecrement, lines);
+							this.ScrollByEvent(this.VerticalScrollBar, ScrollEventType.SmallDecrement, lines);
 						}
 						else
 						{
 							if (e.Delta < 0)
 							{
-								this.ScrollByEvent(this.DisplayCache, ScrollEventType.SmallIncrement, lines);
+								this.ScrollByEvent(this.VerticalScrollBar, ScrollEventType.SmallIncrement, lines);
 							}
 						}
 					}
@@ -398,17 +398,17 @@ namespace App.WinForms.Internal
 			{
 				if (this.StartRow != -1)
 				{
-					if (this.GroupHeaderPainter != null)
+					if (this.HorizontalScrollBar != null)
 					{
 						if (e.Delta > 0)
 						{
-							this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallDecrement, 1);
+							this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallDecrement, 1);
 						}
 						else
 						{
 							if (e.Delta < 0)
 							{
-								this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallIncrement, 1);
+								this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallIncrement, 1);
 							}
 						}
 					}
@@ -636,7 +636,7 @@ namespace App.WinForms.Internal
 					anchor = first;
 					while (anchor <= last)
 					{
-						if (!this.IsRowHidden(anchor) && this.Selection.SetBit(((IOffsetProvider)DefaultFormat).GetOffset(anchor), selected) && previous == null)
+						if (!this.IsRowHidden(anchor) && this.Selection.SetBit(((IOffsetProvider)displayOrder).GetOffset(anchor), selected) && previous == null)
 						{
 							result |= ListRowStateChangedFlags.SelectedRows;
 						}
@@ -680,7 +680,7 @@ namespace App.WinForms.Internal
 
 			// selectedIndex is always recomputed as the first selected row, so it becomes -1
 			// whenever nothing is selected.
-			this.selectedIndex = this.Selection.FindFirst(this.DefaultFormat);
+			this.selectedIndex = this.Selection.FindFirst(this.displayOrder);
 			if (this.selectedIndex != oldIndex)
 			{
 				result |= ListRowStateChangedFlags.SelectedIndex | ListRowStateChangedFlags.SelectedRows;
@@ -859,7 +859,7 @@ namespace App.WinForms.Internal
 
 
 		/// <summary>
-		/// Maps a scroll-bar action to a target position; only DisplayCache and GroupHeaderPainter
+		/// Maps a scroll-bar action to a target position; only VerticalScrollBar and HorizontalScrollBar
 		/// are handled, and any other cache is ignored.
 		/// </summary>
 		internal void ScrollByEvent(ListItemCache scrollBar, ScrollEventType scrollType, int value)
@@ -869,7 +869,7 @@ namespace App.WinForms.Internal
 				int row;
 				int offset;
 				ScrollEventType type;
-				if (scrollBar == this.DisplayCache)
+				if (scrollBar == this.VerticalScrollBar)
 				{
 					row = this.firstVisibleRow;
 					type = scrollType;
@@ -941,7 +941,7 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					if (scrollBar == this.GroupHeaderPainter)
+					if (scrollBar == this.HorizontalScrollBar)
 					{
 						row = this.StartRow;
 						offset = 0;
@@ -1117,7 +1117,7 @@ namespace App.WinForms.Internal
 
 		/// <summary>
 		/// The requested column and offset are stored before clamping. When the offset is not
-		/// smaller than the entry in ColumnIndexes, it is reset to 0.
+		/// smaller than the entry in ColumnWidths, it is reset to 0.
 		/// </summary>
 		private void ApplyLeftColumn(int column, int offset)
 		{
@@ -1128,11 +1128,11 @@ namespace App.WinForms.Internal
 				column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
 				// An entry of -1 means the column can't be used as a start, so the next one found
 				// by FindNthRowFrom is used.
-				if (this.ColumnIndexes[column] == -1)
+				if (this.ColumnWidths[column] == -1)
 				{
 					column = this.FindNthRowFrom(column, 1);
 				}
-				if (offset >= this.ColumnIndexes[column])
+				if (offset >= this.ColumnWidths[column])
 				{
 					offset = 0;
 				}
@@ -1145,7 +1145,7 @@ namespace App.WinForms.Internal
 					// positions from the old scroll are reused.
 					Array.Clear(this.RowLayouts, 0, this.columnCollection.count);
 					this.ArrangeColumns();
-					this.GroupHeaderPainter.SetPosition(this.SumHeightsBeforeScroll());
+					this.HorizontalScrollBar.SetPosition(this.SumHeightsBeforeScroll());
 					if (this.BoundRow())
 					{
 						this.UpdateHotTracking(SortOrder.First);
@@ -1182,7 +1182,7 @@ namespace App.WinForms.Internal
 					{
 						if (this.firstVisibleRow == this.lastCol)
 						{
-							position = this.DisplayCache.maxPosition;
+							position = this.VerticalScrollBar.maxPosition;
 						}
 						else
 						{
@@ -1191,7 +1191,7 @@ namespace App.WinForms.Internal
 							position = checked((this.firstVisibleRow - this.Anchor) - this.CountVisibleRows(this.Anchor, this.firstVisibleRow));
 						}
 					}
-					this.DisplayCache.SetPosition(position);
+					this.VerticalScrollBar.SetPosition(position);
 					if (this.BoundRow())
 					{
 						this.UpdateHotTracking(SortOrder.Fifth);
@@ -1259,16 +1259,16 @@ namespace App.WinForms.Internal
 					// The bottom strip and the vertical scroll-bar strip are removed from the
 					// background area; in right-to-left layout the scroll bar is on the left, so X
 					// moves right.
-					if (this.BottomRect.Height > 0)
+					if (this.HorizontalScrollBounds.Height > 0)
 					{
-						bounds.Height -= this.BottomRect.Height;
+						bounds.Height -= this.HorizontalScrollBounds.Height;
 					}
-					if (this.AutoScrollRect.Width > 0)
+					if (this.VerticalScrollBounds.Width > 0)
 					{
-						bounds.Width -= this.AutoScrollRect.Width;
+						bounds.Width -= this.VerticalScrollBounds.Width;
 						if (this.IsRightToLeft())
 						{
-							bounds.X += this.AutoScrollRect.Width;
+							bounds.X += this.VerticalScrollBounds.Width;
 						}
 					}
 					if ((bounds.Width > 0) && (bounds.Height > 0))
@@ -1322,7 +1322,7 @@ namespace App.WinForms.Internal
 
 			if ((this.stateFlags & 0x200) == 0)
 			{
-				Rectangle headerBounds = this.HeaderBounds;
+				Rectangle headerBounds = this.ListBounds;
 				if ((headerBounds.Width > 0) && (headerBounds.Height > 0))
 				{
 					if (clipRect.IntersectsWith(headerBounds))

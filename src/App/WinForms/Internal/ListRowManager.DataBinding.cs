@@ -39,7 +39,7 @@ namespace App.WinForms.Internal {
             if (escapeXml || (rowWriter = export as RowWriter) == null) {
                 index = firstRow;
                 for (; index <= lastRow; index++) {
-                    int row = ((IOffsetProvider)DefaultFormat).GetOffset(index);
+                    int row = ((IOffsetProvider)displayOrder).GetOffset(index);
                     if (filter == null || filter.IsVisible(row)) {
                         for (int column = 0; column < columnCount; column++) {
                             values[column] = writers[column] == null ? null : writers[column].GetText(row);
@@ -55,7 +55,7 @@ namespace App.WinForms.Internal {
             }
             index = firstRow;
             for (; index <= lastRow; index++) {
-                int row = ((IOffsetProvider)DefaultFormat).GetOffset(index);
+                int row = ((IOffsetProvider)displayOrder).GetOffset(index);
                 if (filter == null || filter.IsVisible(row)) {
                     rowWriter.WriteRow(writer, row, writers);
                     written++;
@@ -434,14 +434,14 @@ namespace App.WinForms.Internal {
             }
             objectCache = null;
             rowCache = null;
-            ISpanLayout oldLayout = DefaultFormat;
+            ISpanLayout oldLayout = displayOrder;
             // The layout is replaced by the identity layout before the old one is released. This
             // keeps the old layout out of use by anything after release, and the new data is in
             // plain source order.
-            DefaultFormat = Defaults.IdentityLayout;
+            displayOrder = Defaults.IdentityLayout;
             ((IOffsetProvider)oldLayout).Release();
             ListColumnCollection columns = columnCollection;
-            columns.SetLayout(DefaultFormat);
+            columns.SetLayout(displayOrder);
             columns.InvalidateCaches();
             columns.InvalidateLayout();
             // Setting an empty result on columns that already have zero rows is skipped. Only a
@@ -566,9 +566,9 @@ namespace App.WinForms.Internal {
                 }
                 array = dataSource as Array;
                 if (array != null) {
-                    columnCollection.BindColumn(array, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(array, index, rowCount, displayOrder, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 } else {
-                    columnCollection.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(list, index, rowCount, displayOrder, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 }
                 ((ThemedControlBase)owner).UpdateMetrics();
                 return;
@@ -578,7 +578,7 @@ namespace App.WinForms.Internal {
                 if (boundIndex < 0 || boundIndex >= tabular.Cols) {
                     throw new ArgumentOutOfRangeException("boundIndex");
                 }
-                columnCollection.BindColumn(tabular, index, rowCount, DefaultFormat, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                columnCollection.BindColumn(tabular, index, rowCount, displayOrder, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 ((ThemedControlBase)owner).UpdateMetrics();
                 return;
             }
@@ -601,9 +601,9 @@ namespace App.WinForms.Internal {
                 }
                 Array values = dataSource as Array;
                 if (values != null) {
-                    columnCollection.BindColumn(values, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(values, index, rowCount, displayOrder, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 } else {
-                    columnCollection.BindColumn(list, index, rowCount, DefaultFormat, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+                    columnCollection.BindColumn(list, index, rowCount, displayOrder, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
                 }
                 ((ThemedControlBase)owner).UpdateMetrics();
                 return;
@@ -612,7 +612,7 @@ namespace App.WinForms.Internal {
                 throw new ArgumentOutOfRangeException("boundIndex");
             }
             PropertyDescriptor property = properties[boundIndex];
-            columnCollection.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+            columnCollection.BindPropertyColumn(list, index, rowCount, displayOrder, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
             ((ThemedControlBase)owner).UpdateMetrics();
         }
 
@@ -648,7 +648,7 @@ namespace App.WinForms.Internal {
             // The position of the property within the collection becomes the bound index, the same
             // as RebindColumn would take for this property.
             int boundIndex = properties.IndexOf(property);
-            columnCollection.BindPropertyColumn(list, index, rowCount, DefaultFormat, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
+            columnCollection.BindPropertyColumn(list, index, rowCount, displayOrder, property, boundIndex, owner.AutoAlignColumns, owner.AutoSizeColumns, true);
             ((ThemedControlBase)owner).UpdateMetrics();
         }
 
@@ -800,7 +800,7 @@ namespace App.WinForms.Internal {
             ListColumnCollection newColumns = null;
             int position = -1;
             ListColumnCollection oldColumns;
-            ISpanLayout oldLayout = DefaultFormat;
+            ISpanLayout oldLayout = displayOrder;
             ISpanLayout newLayout = Defaults.IdentityLayout;
             try {
                 BindingContext context;
@@ -976,7 +976,7 @@ namespace App.WinForms.Internal {
             BoundColumn = null;
             Properties.SetObject(ComponentKey.DataMember, dataMember);
             Properties.SetObject(ComponentKey.DataSource, dataSource);
-            DefaultFormat = newLayout;
+            displayOrder = newLayout;
             ((IOffsetProvider)oldLayout).Release();
             selectedIndex = -1;
             // At design time, the row count and the per-row stores are left as they are, since no
@@ -1018,7 +1018,7 @@ namespace App.WinForms.Internal {
             if (count == 0) {
                 columns = new ListColumnCollection(owner);
             } else {
-                columns = new ListColumnCollection(owner, count, bindings, columnCollection, rowCount, DefaultFormat);
+                columns = new ListColumnCollection(owner, count, bindings, columnCollection, rowCount, displayOrder);
             }
             ListColumnCollection previous = columnCollection;
             columnCollection = columns;

@@ -304,27 +304,27 @@ Rectangle ht;
 	{
 		ht=this.ClientArea;
 
-		if(this.ClientBounds.Height>0)
+		if(this.GroupHeaderBounds.Height>0)
 		{
-			ht.Y=checked(ht.Y+ClientBounds.Height);
-			ht.Height=checked(ht.Height-ClientBounds.Height);
+			ht.Y=checked(ht.Y+GroupHeaderBounds.Height);
+			ht.Height=checked(ht.Height-GroupHeaderBounds.Height);
 		}
 
-		if(this.ContentBounds.Height>0)
+		if(this.ColumnHeaderBounds.Height>0)
 		{
-			ht.Y=checked(ht.Y+ContentBounds.Height);
-			ht.Height=checked(ht.Height-ContentBounds.Height);
+			ht.Y=checked(ht.Y+ColumnHeaderBounds.Height);
+			ht.Height=checked(ht.Height-ColumnHeaderBounds.Height);
 		}
 
-		if(this.BottomRect.Height>0)
-			ht.Height=checked(ht.Height-BottomRect.Height);
+		if(this.HorizontalScrollBounds.Height>0)
+			ht.Height=checked(ht.Height-HorizontalScrollBounds.Height);
 
-		if(this.AutoScrollRect.Width>0)
+		if(this.VerticalScrollBounds.Width>0)
 		{
-			ht.Width=checked(ht.Width-AutoScrollRect.Width);
+			ht.Width=checked(ht.Width-VerticalScrollBounds.Width);
 
 			if(this.IsRightToLeft()==true)
-				ht.X=checked(ht.X+AutoScrollRect.Width);
+				ht.X=checked(ht.X+VerticalScrollBounds.Width);
 		}
 	}
 

@@ -13,7 +13,7 @@ namespace App.WinForms.Internal
 		{
 			// Starts from the whole group header band; when columns are grouped, it is narrowed to
 			// the span of the columns that share this column's group id.
-			Rectangle layoutBounds = ClientBounds;
+			Rectangle layoutBounds = GroupHeaderBounds;
 			if (GroupColumnIndexes != null)
 			{
 				// Width is rebuilt as the sum of the member column widths, and X moves right past
@@ -26,16 +26,16 @@ namespace App.WinForms.Internal
 					// never decrease from StartRow to LastGroupIndex.
 					if (GroupColumnIndexes[i] < columnIndex)
 					{
-						if (ColumnIndexes[i] != -1)
+						if (ColumnWidths[i] != -1)
 						{
-							layoutBounds.X += ColumnIndexes[i];
+							layoutBounds.X += ColumnWidths[i];
 						}
 					}
 					else if (GroupColumnIndexes[i] == columnIndex)
 					{
-						if (ColumnIndexes[i] != -1)
+						if (ColumnWidths[i] != -1)
 						{
-							layoutBounds.Width = checked(layoutBounds.Width + ColumnIndexes[i]);
+							layoutBounds.Width = checked(layoutBounds.Width + ColumnWidths[i]);
 						}
 					}
 					else
@@ -48,14 +48,14 @@ namespace App.WinForms.Internal
 				// the headers always fill the full width.
 				if (columnIndex == GroupColumnIndexes[LastGroupIndex])
 				{
-					layoutBounds.Width = checked(layoutBounds.Width + (ClientBounds.Right - layoutBounds.Right));
+					layoutBounds.Width = checked(layoutBounds.Width + (GroupHeaderBounds.Right - layoutBounds.Right));
 				}
 
 				// Mirroring only matters when there is more than one column. With a single column
 				// the rectangle already spans the band.
 				if (LastGroupIndex > StartRow && IsRightToLeft())
 				{
-					PaintHelpers.MirrorRectangleInPlace(ref layoutBounds, ClientBounds.X, ClientBounds.Right);
+					PaintHelpers.MirrorRectangleInPlace(ref layoutBounds, GroupHeaderBounds.X, GroupHeaderBounds.Right);
 				}
 			}
 
@@ -113,9 +113,9 @@ namespace App.WinForms.Internal
 			// A column with its own width (not -1) starts at the top of the header band. A column
 			// with width -1 is stacked inside the column at RowIndexes, RowOffsets header rows
 			// down.
-			if (ColumnIndexes[columnIndex] != -1)
+			if (ColumnWidths[columnIndex] != -1)
 			{
-				layoutBounds = RowLayouts[columnIndex].ToRectangle(ContentBounds.Y);
+				layoutBounds = RowLayouts[columnIndex].ToRectangle(ColumnHeaderBounds.Y);
 
 				// With a single header row the cell is one FooterHeight tall whatever its span.
 				// Otherwise it is FooterHeight times RowSpans, for example 20 * 2 = 40.
@@ -130,7 +130,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				layoutBounds = RowLayouts[RowIndexes[columnIndex]].ToRectangle(ContentBounds.Y);
+				layoutBounds = RowLayouts[RowIndexes[columnIndex]].ToRectangle(ColumnHeaderBounds.Y);
 				layoutBounds.Y = checked(layoutBounds.Y + FooterHeight * RowOffsets[columnIndex]);
 				layoutBounds.Height = checked(FooterHeight * RowSpans[columnIndex]);
 			}
@@ -258,8 +258,8 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				viewportContentStart = ContentBounds.X;
-				viewportContentEnd = ContentBounds.Right;
+				viewportContentStart = ColumnHeaderBounds.X;
+				viewportContentEnd = ColumnHeaderBounds.Right;
 			}
 
 			// anchorIndex2 is the horizontal scroll offset, so the first column may start left of
@@ -268,10 +268,10 @@ namespace App.WinForms.Internal
 
 			for (int i = StartRow; i <= LastGroupIndex; i++)
 			{
-				if (ColumnIndexes[i] != -1)
+				if (ColumnWidths[i] != -1)
 				{
-					RowLayouts[i].SetRange(columnX, ColumnIndexes[i]);
-					columnX = checked(columnX + ColumnIndexes[i]);
+					RowLayouts[i].SetRange(columnX, ColumnWidths[i]);
+					columnX = checked(columnX + ColumnWidths[i]);
 				}
 			}
 
@@ -286,18 +286,18 @@ namespace App.WinForms.Internal
 				// extending its end.
 				if (firstMovableColumn != -1 
 						&& firstMovableColumn >= StartRow && firstMovableColumn < LastGroupIndex 
-						&& ColumnIndexes[firstMovableColumn] != -1)
+						&& ColumnWidths[firstMovableColumn] != -1)
 				{
 					// This reads RowLayouts[LastGroupIndex].end, so the last column must be
 					// visible. A -1 width leaves its range unset by the loop above.
 					int blankWidth = checked(viewportContentEnd - RowLayouts[LastGroupIndex].end);
-					ColumnIndexes[firstMovableColumn] = checked(ColumnIndexes[firstMovableColumn] + blankWidth);
+					ColumnWidths[firstMovableColumn] = checked(ColumnWidths[firstMovableColumn] + blankWidth);
 
 					RowLayouts[firstMovableColumn].end = checked(RowLayouts[firstMovableColumn].end + blankWidth);
 
 					for (int i = checked(firstMovableColumn + 1); i <= LastGroupIndex; i = checked(i + 1))
 					{
-						if (ColumnIndexes[i] != -1)
+						if (ColumnWidths[i] != -1)
 						{
 							RowLayouts[i].Shift(blankWidth);
 						}
@@ -313,7 +313,7 @@ namespace App.WinForms.Internal
 			{
 				for (int i = StartRow; i <= LastGroupIndex; i++)
 				{
-					if (ColumnIndexes[i] != -1)
+					if (ColumnWidths[i] != -1)
 					{
 						RowLayouts[i].Mirror(viewportContentStart, viewportContentEnd);
 					}
@@ -323,8 +323,8 @@ namespace App.WinForms.Internal
 
 		/// <summary>
 		/// Splits ClientArea into the group header, the header, the scroll bars and the row area,
-		/// then stores the pieces (mirrored when right-to-left) in ClientBounds, ContentBounds,
-		/// BottomRect, ItemBounds and AutoScrollRect.
+		/// then stores the pieces (mirrored when right-to-left) in GroupHeaderBounds,
+		/// ColumnHeaderBounds, HorizontalScrollBounds, ItemBounds and VerticalScrollBounds.
 		/// </summary>
 		private void LayoutScrollBars(bool causedByColumns, bool causedByRows)
 		{
@@ -371,7 +371,7 @@ namespace App.WinForms.Internal
 			{
 				if (causedByColumns)
 				{
-					HeaderBounds.Width = checked(HeaderBounds.Width + scrollBarWidth);
+					ListBounds.Width = checked(ListBounds.Width + scrollBarWidth);
 					ClientArea.Width = checked(ClientArea.Width + scrollBarWidth);
 				}
 				else
@@ -384,7 +384,7 @@ namespace App.WinForms.Internal
 			{
 				if (causedByRows)
 				{
-					HeaderBounds.Height = checked(HeaderBounds.Height + scrollBarHeight);
+					ListBounds.Height = checked(ListBounds.Height + scrollBarHeight);
 					ClientArea.Height = checked(ClientArea.Height + scrollBarHeight);
 				}
 				else
@@ -403,7 +403,7 @@ namespace App.WinForms.Internal
 				{
 					if (causedByColumns)
 					{
-						HeaderBounds.Width = checked(HeaderBounds.Width + scrollBarWidth);
+						ListBounds.Width = checked(ListBounds.Width + scrollBarWidth);
 						ClientArea.Width = checked(ClientArea.Width + scrollBarWidth);
 					}
 					else
@@ -420,7 +420,7 @@ namespace App.WinForms.Internal
 				{
 					if (causedByRows)
 					{
-						HeaderBounds.Height = checked(HeaderBounds.Height + scrollBarHeight);
+						ListBounds.Height = checked(ListBounds.Height + scrollBarHeight);
 						ClientArea.Height = checked(ClientArea.Height + scrollBarHeight);
 					}
 					else
@@ -435,7 +435,7 @@ namespace App.WinForms.Internal
 						{
 							if (causedByColumns)
 							{
-								HeaderBounds.Width = checked(HeaderBounds.Width + scrollBarWidth);
+								ListBounds.Width = checked(ListBounds.Width + scrollBarWidth);
 								ClientArea.Width = checked(ClientArea.Width + scrollBarWidth);
 							}
 							else
@@ -495,26 +495,26 @@ namespace App.WinForms.Internal
 				}
 			}
 
-			// ActiveRow keeps the usable content width, taken from the first area that exists.
+			// ContentWidth keeps the usable content width, taken from the first area that exists.
 			if (hasContent && hasRows)
 			{
-				ActiveRow = availablespace.Width;
+				ContentWidth = availablespace.Width;
 			}
 			else if (groupheader.Width > 0)
 			{
-				ActiveRow = groupheader.Width;
+				ContentWidth = groupheader.Width;
 			}
 			else if (header.Width > 0)
 			{
-				ActiveRow = header.Width;
+				ContentWidth = header.Width;
 			}
 
 			// All output rectangles are reset first, so an area absent from this pass stays empty.
-			ClientBounds = Rectangle.Empty;
-			ContentBounds = Rectangle.Empty;
-			BottomRect = Rectangle.Empty;
+			GroupHeaderBounds = Rectangle.Empty;
+			ColumnHeaderBounds = Rectangle.Empty;
+			HorizontalScrollBounds = Rectangle.Empty;
 			ItemBounds = Rectangle.Empty;
-			AutoScrollRect = Rectangle.Empty;
+			VerticalScrollBounds = Rectangle.Empty;
 
 			if (IsRightToLeft())
 			{
@@ -523,15 +523,15 @@ namespace App.WinForms.Internal
 
 				if (groupheader.Width > 0)
 				{
-					ClientBounds = PaintHelpers.MirroredRectangle(groupheader, l, r);
+					GroupHeaderBounds = PaintHelpers.MirroredRectangle(groupheader, l, r);
 				}
 				if (header.Width > 0)
 				{
-					ContentBounds = PaintHelpers.MirroredRectangle(header, l, r);
+					ColumnHeaderBounds = PaintHelpers.MirroredRectangle(header, l, r);
 				}
 				if (hscroll.Width > 0)
 				{
-					BottomRect = PaintHelpers.MirroredRectangle(hscroll, l, r);
+					HorizontalScrollBounds = PaintHelpers.MirroredRectangle(hscroll, l, r);
 				}
 				if (hasContent && hasRows)
 				{
@@ -539,22 +539,22 @@ namespace App.WinForms.Internal
 				}
 				if (vscroll.Width > 0)
 				{
-					AutoScrollRect = PaintHelpers.MirroredRectangle(vscroll, l, r);
+					VerticalScrollBounds = PaintHelpers.MirroredRectangle(vscroll, l, r);
 				}
 			}
 			else
 			{
 				if (groupheader.Width > 0)
 				{
-					ClientBounds = groupheader;
+					GroupHeaderBounds = groupheader;
 				}
 				if (header.Width > 0)
 				{
-					ContentBounds = header;
+					ColumnHeaderBounds = header;
 				}
 				if (hscroll.Width > 0)
 				{
-					BottomRect = hscroll;
+					HorizontalScrollBounds = hscroll;
 				}
 				if (hasContent && hasRows)
 				{
@@ -562,7 +562,7 @@ namespace App.WinForms.Internal
 				}
 				if (vscroll.Width > 0)
 				{
-					AutoScrollRect = vscroll;
+					VerticalScrollBounds = vscroll;
 				}
 			}
 		}
@@ -608,7 +608,7 @@ namespace App.WinForms.Internal
 			ListColumnCollection columns = columnCollection;
 			// Areas are tested in a fixed order: header, rows, scroll bars, group header, then
 			// client and border. Within each area the first match wins.
-			if (ContentBounds.Contains(point))
+			if (ColumnHeaderBounds.Contains(point))
 			{
 				columnIndex = HitTestItem(point, -1);
 				layout = GetHeaderLayout(columnIndex);
@@ -650,21 +650,21 @@ namespace App.WinForms.Internal
 				element = layout.ElementFromPoint(point, provider);
 				return new ListHitTest(ListRegion.ListRows, element, columnIndex, rowIndex, layout.bounds, layout.ElementToRectangle(element));
 			}
-			if (AutoScrollRect.Contains(point))
+			if (VerticalScrollBounds.Contains(point))
 			{
-				element = DisplayCache.ElementFromPoint(point);
-				return new ListHitTest(ListRegion.VScroll, element, AutoScrollRect, DisplayCache.ElementToRectangle(element));
+				element = VerticalScrollBar.ElementFromPoint(point);
+				return new ListHitTest(ListRegion.VScroll, element, VerticalScrollBounds, VerticalScrollBar.ElementToRectangle(element));
 			}
-			if (BottomRect.Contains(point))
+			if (HorizontalScrollBounds.Contains(point))
 			{
-				element = GroupHeaderPainter.ElementFromPoint(point);
-				return new ListHitTest(ListRegion.HScroll, element, BottomRect, GroupHeaderPainter.ElementToRectangle(element));
+				element = HorizontalScrollBar.ElementFromPoint(point);
+				return new ListHitTest(ListRegion.HScroll, element, HorizontalScrollBounds, HorizontalScrollBar.ElementToRectangle(element));
 			}
-			if (ClientBounds.Contains(point))
+			if (GroupHeaderBounds.Contains(point))
 			{
 				// When there are neither headers nor rows there are no column ranges to test
 				// against, so the group header reports nothing.
-				if (ContentBounds.Width == 0 && ItemBounds.Width == 0)
+				if (ColumnHeaderBounds.Width == 0 && ItemBounds.Width == 0)
 				{
 					return new ListHitTest(ListRegion.None);
 				}
@@ -678,7 +678,7 @@ namespace App.WinForms.Internal
 			{
 				return new ListHitTest(ListRegion.ListUnused);
 			}
-			if (HeaderBounds.Contains(point))
+			if (ListBounds.Contains(point))
 			{
 				return new ListHitTest(ListRegion.ListBorder);
 			}
@@ -919,18 +919,18 @@ namespace App.WinForms.Internal
 				case SortOrder.Fifth:
 					if (ItemBounds.Width > 0)
 					{
-						if (AutoScrollRect.Width > 0)
+						if (VerticalScrollBounds.Width > 0)
 						{
-							((ThemedControlBase) owner).InvalidateRegion(Rectangle.Union(ItemBounds, AutoScrollRect));
+							((ThemedControlBase) owner).InvalidateRegion(Rectangle.Union(ItemBounds, VerticalScrollBounds));
 						}
 						else
 						{
 							((ThemedControlBase) owner).InvalidateRegion(ItemBounds);
 						}
 					}
-					else if (AutoScrollRect.Width > 0)
+					else if (VerticalScrollBounds.Width > 0)
 					{
-						((ThemedControlBase) owner).InvalidateRegion(AutoScrollRect);
+						((ThemedControlBase) owner).InvalidateRegion(VerticalScrollBounds);
 					}
 					break;
 				case SortOrder.First:
@@ -1028,7 +1028,7 @@ namespace App.WinForms.Internal
 					// differs from lastRow. Otherwise they act as Up and Down.
 					if (anchorRow2 != lastRow && CanEditContent())
 					{
-						ScrollByEvent(GroupHeaderPainter, System.Windows.Forms.ScrollEventType.SmallDecrement, 1);
+						ScrollByEvent(HorizontalScrollBar, System.Windows.Forms.ScrollEventType.SmallDecrement, 1);
 						return true;
 					}
 					keyCode = System.Windows.Forms.Keys.Up;
@@ -1037,7 +1037,7 @@ namespace App.WinForms.Internal
 				case System.Windows.Forms.Keys.Right:
 					if (anchorRow2 != lastRow && CanEditContent())
 					{
-						ScrollByEvent(GroupHeaderPainter, System.Windows.Forms.ScrollEventType.SmallIncrement, 1);
+						ScrollByEvent(HorizontalScrollBar, System.Windows.Forms.ScrollEventType.SmallIncrement, 1);
 						return true;
 					}
 					keyCode = System.Windows.Forms.Keys.Down;

@@ -371,7 +371,7 @@ namespace App.WinForms.Internal
 			int cRef = previousText == null ? 0 : previousText.Length;
 
 			ISearchMatcher sRows = sColumn as ISearchMatcher;
-			ISpanLayout rowOrder = this.DefaultFormat;
+			ISpanLayout rowOrder = this.displayOrder;
 
 			try
 			{
@@ -700,7 +700,7 @@ namespace App.WinForms.Internal
 			switch (CurrentHitTest.Region)
 			{
 				case ListRegion.HScroll:
-					this.PerformScrollAction(GroupHeaderPainter);
+					this.PerformScrollAction(HorizontalScrollBar);
 					break;
 
 				case ListRegion.ListRows:
@@ -708,7 +708,7 @@ namespace App.WinForms.Internal
 					break;
 
 				case ListRegion.VScroll:
-					this.PerformScrollAction(DisplayCache);
+					this.PerformScrollAction(VerticalScrollBar);
 					break;
 			}
 		}
@@ -736,7 +736,7 @@ namespace App.WinForms.Internal
 				// The first tick comes after the initial delay. After that the interval drops to
 				// 50 ms, and the timer stops once the scroll reaches its limit.
 				case ListElement.ScrollArrow1:
-					if (scrollBar == this.GroupHeaderPainter && this.IsRightToLeft())
+					if (scrollBar == this.HorizontalScrollBar && this.IsRightToLeft())
 					{
 						this.ScrollByEvent(scrollBar, ScrollEventType.SmallIncrement, 1);
 
@@ -760,7 +760,7 @@ namespace App.WinForms.Internal
 					return;
 
 				case ListElement.ScrollArrow2:
-					if (scrollBar == this.GroupHeaderPainter && this.IsRightToLeft())
+					if (scrollBar == this.HorizontalScrollBar && this.IsRightToLeft())
 					{
 						this.ScrollByEvent(scrollBar, ScrollEventType.SmallDecrement, 1);
 
@@ -785,7 +785,7 @@ namespace App.WinForms.Internal
 
 				// In right-to-left layout the horizontal track directions are reversed.
 				case ListElement.ScrollTrack1:
-					if (scrollBar == this.GroupHeaderPainter && this.IsRightToLeft())
+					if (scrollBar == this.HorizontalScrollBar && this.IsRightToLeft())
 						this.ScrollByEvent(scrollBar, ScrollEventType.LargeIncrement, -1);
 					else
 						this.ScrollByEvent(scrollBar, ScrollEventType.LargeDecrement, -1);
@@ -793,7 +793,7 @@ namespace App.WinForms.Internal
 					return;
 
 				case ListElement.ScrollTrack2:
-					if (scrollBar == this.GroupHeaderPainter && this.IsRightToLeft())
+					if (scrollBar == this.HorizontalScrollBar && this.IsRightToLeft())
 						this.ScrollByEvent(scrollBar, ScrollEventType.LargeDecrement, -1);
 					else
 						this.ScrollByEvent(scrollBar, ScrollEventType.LargeIncrement, -1);
@@ -821,9 +821,9 @@ namespace App.WinForms.Internal
 				Point cCursorPosition = this.GetCursorPosition();
 				int iNewRow = this.anchorIndex;
 
-				if (this.DisplayCache != null && this.DisplayCache.MaxPosition > 0)
+				if (this.VerticalScrollBar != null && this.VerticalScrollBar.MaxPosition > 0)
 				{
-					if (cCursorPosition.Y < this.HeaderBounds.Y)
+					if (cCursorPosition.Y < this.ListBounds.Y)
 					{
 						// Intellisense type scrolling.
 
@@ -838,15 +838,15 @@ namespace App.WinForms.Internal
 								iDelta = ArgumentGuard.Clamp(1, this.GetListRows(), iDelta);
 							}
 
-							this.ScrollByEvent(this.DisplayCache, ScrollEventType.SmallDecrement, iDelta);
+							this.ScrollByEvent(this.VerticalScrollBar, ScrollEventType.SmallDecrement, iDelta);
 						}
 						else
 						{
 							bVScrolled = true;
-							this.ScrollByEvent(this.DisplayCache, ScrollEventType.SmallDecrement, 1);
+							this.ScrollByEvent(this.VerticalScrollBar, ScrollEventType.SmallDecrement, 1);
 						}
 					}
-					else if (cCursorPosition.Y > this.HeaderBounds.Bottom)
+					else if (cCursorPosition.Y > this.ListBounds.Bottom)
 					{
 						// Intellisense type scrolling.
 
@@ -859,44 +859,44 @@ namespace App.WinForms.Internal
 								iDelta = System.Windows.Forms.SystemInformation.MouseWheelScrollLines;
 								iDelta = ArgumentGuard.Clamp(1, this.GetListRows(), iDelta);
 							}
-							this.ScrollByEvent(this.DisplayCache, ScrollEventType.SmallIncrement, iDelta);
+							this.ScrollByEvent(this.VerticalScrollBar, ScrollEventType.SmallIncrement, iDelta);
 						}
 						else
 						{
 							bVScrolled = true;
-							this.ScrollByEvent(this.DisplayCache, ScrollEventType.SmallIncrement, 1);
+							this.ScrollByEvent(this.VerticalScrollBar, ScrollEventType.SmallIncrement, 1);
 						}
 					}
 
 					bAnyScrolled |= bVScrolled;
 				}
 
-				if (this.GroupHeaderPainter != null && this.GroupHeaderPainter.MaxPosition > 0)
+				if (this.HorizontalScrollBar != null && this.HorizontalScrollBar.MaxPosition > 0)
 				{
 					if (this.IsRightToLeft())
 					{
-						if (cCursorPosition.X < this.HeaderBounds.X)
+						if (cCursorPosition.X < this.ListBounds.X)
 						{
 							bHScrolled = true;
-							this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallIncrement, 1);
+							this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallIncrement, 1);
 						}
-						else if (cCursorPosition.X > this.HeaderBounds.Right)
+						else if (cCursorPosition.X > this.ListBounds.Right)
 						{
 							bHScrolled = true;
-							this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallDecrement, 1);
+							this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallDecrement, 1);
 						}
 					}
 					else
 					{
-						if (cCursorPosition.X < this.HeaderBounds.X)
+						if (cCursorPosition.X < this.ListBounds.X)
 						{
 							bHScrolled = true;
-							this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallDecrement, 1);
+							this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallDecrement, 1);
 						}
-						else if (cCursorPosition.X > this.HeaderBounds.Right)
+						else if (cCursorPosition.X > this.ListBounds.Right)
 						{
 							bHScrolled = true;
-							this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallIncrement, 1);
+							this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallIncrement, 1);
 						}
 					}
 
@@ -911,9 +911,9 @@ namespace App.WinForms.Internal
 				{
 					// When the cursor is above or below the rows, selection extends to the first
 					// or last visible row.
-					if (cCursorPosition.Y < this.HeaderBounds.Y)
+					if (cCursorPosition.Y < this.ListBounds.Y)
 						iNewRow = firstVisibleRow;
-					else if (cCursorPosition.Y > this.HeaderBounds.Bottom)
+					else if (cCursorPosition.Y > this.ListBounds.Bottom)
 						iNewRow = lastVisibleRow;
 				}
 
@@ -986,9 +986,9 @@ namespace App.WinForms.Internal
 
 					if (this.ItemBounds.Width > 0)
 					{
-						if (AutoScrollRect.Width > 0)
+						if (VerticalScrollBounds.Width > 0)
 						{
-							this.owner.InvalidateRegion(Rectangle.Union(this.ItemBounds, this.AutoScrollRect));
+							this.owner.InvalidateRegion(Rectangle.Union(this.ItemBounds, this.VerticalScrollBounds));
 							return;
 						}
 
@@ -996,8 +996,8 @@ namespace App.WinForms.Internal
 						return;
 					}
 
-					if (this.AutoScrollRect.Width > 0)
-						this.owner.InvalidateRegion(this.AutoScrollRect);
+					if (this.VerticalScrollBounds.Width > 0)
+						this.owner.InvalidateRegion(this.VerticalScrollBounds);
 				}
 				else	// Do region invalidate to make it normal Windows behavior instead.
 					this.owner.Repaint();
@@ -1055,7 +1055,7 @@ namespace App.WinForms.Internal
 					return;
 
 				case ListRegion.HScroll:
-					if (this.GroupHeaderPainter.MaxPosition == 0)
+					if (this.HorizontalScrollBar.MaxPosition == 0)
 						return;
 
 					this.ProcessScrollArrowPress(ref bStartTimer, ref TimerInterval);
@@ -1068,7 +1068,7 @@ namespace App.WinForms.Internal
 					break;
 
 				case ListRegion.VScroll:
-					if (this.DisplayCache.MaxPosition == 0)
+					if (this.VerticalScrollBar.MaxPosition == 0)
 						return;
 
 					this.ProcessVerticalScrollPress(ref bStartTimer, ref TimerInterval);
@@ -1206,12 +1206,12 @@ namespace App.WinForms.Internal
 				case ListElement.ScrollArrow1:
 					if (this.IsRightToLeft())
 					{
-						if (this.GroupHeaderPainter.GetPosition() < this.GroupHeaderPainter.MaxPosition)
+						if (this.HorizontalScrollBar.GetPosition() < this.HorizontalScrollBar.MaxPosition)
 						{
-							this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallIncrement, 1);
+							this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallIncrement, 1);
 							// The repeat timer starts only if a further scroll is still possible,
 							// after a 500 ms delay.
-							if (this.GroupHeaderPainter.GetPosition() < this.GroupHeaderPainter.MaxPosition)
+							if (this.HorizontalScrollBar.GetPosition() < this.HorizontalScrollBar.MaxPosition)
 							{
 								startTimer = true;
 								timerInterval = 500;
@@ -1219,10 +1219,10 @@ namespace App.WinForms.Internal
 							}
 						}
 					}
-					else if (this.GroupHeaderPainter.GetPosition() > 0)
+					else if (this.HorizontalScrollBar.GetPosition() > 0)
 					{
-						this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallDecrement, 1);
-						if (this.GroupHeaderPainter.GetPosition() > 0)
+						this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallDecrement, 1);
+						if (this.HorizontalScrollBar.GetPosition() > 0)
 						{
 							startTimer = true;
 							timerInterval = 500;
@@ -1235,10 +1235,10 @@ namespace App.WinForms.Internal
 				case ListElement.ScrollArrow2:
 					if (this.IsRightToLeft())
 					{
-						if (this.GroupHeaderPainter.GetPosition() > 0)
+						if (this.HorizontalScrollBar.GetPosition() > 0)
 						{
-							this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallDecrement, 1);
-							if (this.GroupHeaderPainter.GetPosition() > 0)
+							this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallDecrement, 1);
+							if (this.HorizontalScrollBar.GetPosition() > 0)
 							{
 								startTimer = true;
 								timerInterval = 500;
@@ -1246,10 +1246,10 @@ namespace App.WinForms.Internal
 							}
 						}
 					}
-					else if (this.GroupHeaderPainter.GetPosition() < this.GroupHeaderPainter.MaxPosition)
+					else if (this.HorizontalScrollBar.GetPosition() < this.HorizontalScrollBar.MaxPosition)
 					{
-						this.ScrollByEvent(this.GroupHeaderPainter, ScrollEventType.SmallIncrement, 1);
-						if (this.GroupHeaderPainter.GetPosition() < this.GroupHeaderPainter.MaxPosition)
+						this.ScrollByEvent(this.HorizontalScrollBar, ScrollEventType.SmallIncrement, 1);
+						if (this.HorizontalScrollBar.GetPosition() < this.HorizontalScrollBar.MaxPosition)
 						{
 							startTimer = true;
 							timerInterval = 500;
@@ -1261,7 +1261,7 @@ namespace App.WinForms.Internal
 
 				case ListElement.ScrollThumb:
 					// Raise event.
-					this.GroupHeaderPainter.BeginThumbTrack(this.GetCursorPosition());
+					this.HorizontalScrollBar.BeginThumbTrack(this.GetCursorPosition());
 					return;
 
 				case ListElement.ScrollTrack1:
@@ -1323,10 +1323,10 @@ namespace App.WinForms.Internal
 			switch (CurrentHitTest.Element)
 			{
 				case ListElement.ScrollArrow1:
-					if (DisplayCache.GetPosition() > 0)
+					if (VerticalScrollBar.GetPosition() > 0)
 					{
-						this.ScrollByEvent(DisplayCache, ScrollEventType.SmallDecrement, 1);
-						if (DisplayCache.GetPosition() > 0)
+						this.ScrollByEvent(VerticalScrollBar, ScrollEventType.SmallDecrement, 1);
+						if (VerticalScrollBar.GetPosition() > 0)
 						{
 							startTimer = true;
 							timerInterval = 500;
@@ -1337,10 +1337,10 @@ namespace App.WinForms.Internal
 					break;
 
 				case ListElement.ScrollArrow2:
-					if (DisplayCache.GetPosition() < DisplayCache.MaxPosition)
+					if (VerticalScrollBar.GetPosition() < VerticalScrollBar.MaxPosition)
 					{
-						this.ScrollByEvent(DisplayCache, ScrollEventType.SmallIncrement, 1);
-						if (DisplayCache.GetPosition() < DisplayCache.MaxPosition)
+						this.ScrollByEvent(VerticalScrollBar, ScrollEventType.SmallIncrement, 1);
+						if (VerticalScrollBar.GetPosition() < VerticalScrollBar.MaxPosition)
 						{
 							startTimer = true;
 							timerInterval = 500;
@@ -1352,7 +1352,7 @@ namespace App.WinForms.Internal
 
 				case ListElement.ScrollThumb:
 					// Raise event.
-					this.DisplayCache.BeginThumbTrack(this.GetCursorPosition());
+					this.VerticalScrollBar.BeginThumbTrack(this.GetCursorPosition());
 					return;
 
 				case ListElement.ScrollTrack1:
@@ -1407,14 +1407,14 @@ namespace App.WinForms.Internal
 
 				case ListRegion.VScroll:
 					// This code allows dragging of the thumb without hitting the thumb itself.
-					if (CurrentHitTest.Element == ListElement.ScrollThumb && this.DisplayCache.MaxPosition > 0)
-						this.ScrollByEvent(DisplayCache, ScrollEventType.ThumbTrack, DisplayCache.GetThumbPosition(this.GetCursorPosition()));
+					if (CurrentHitTest.Element == ListElement.ScrollThumb && this.VerticalScrollBar.MaxPosition > 0)
+						this.ScrollByEvent(VerticalScrollBar, ScrollEventType.ThumbTrack, VerticalScrollBar.GetThumbPosition(this.GetCursorPosition()));
 
 					break;
 
 				case ListRegion.HScroll:
-					if (this.CurrentHitTest.Element == ListElement.ScrollThumb && this.GroupHeaderPainter.MaxPosition > 0)
-						this.ScrollByEvent(GroupHeaderPainter, ScrollEventType.ThumbTrack, GroupHeaderPainter.GetThumbPosition(this.GetCursorPosition()));
+					if (this.CurrentHitTest.Element == ListElement.ScrollThumb && this.HorizontalScrollBar.MaxPosition > 0)
+						this.ScrollByEvent(HorizontalScrollBar, ScrollEventType.ThumbTrack, HorizontalScrollBar.GetThumbPosition(this.GetCursorPosition()));
 
 					break;
 			}

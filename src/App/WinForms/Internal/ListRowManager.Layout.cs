@@ -16,7 +16,7 @@ namespace App.WinForms.Internal
         /// Groups columns 0..lastColumn into stacked sets of ColumnSetRows rows each. A set starts
         /// at a visible column when the previous set is full or the column has BeginNewColumnSet.
         /// On return, RowIndexes holds each column's set-start column (-1 if hidden), RowOffsets
-        /// its first row inside the set, and RowSpans how many rows it covers. ColumnIndexes is
+        /// its first row inside the set, and RowSpans how many rows it covers. ColumnWidths is
         /// changed in place: a column that does not start a set becomes -1.
         /// </summary>
         private void AssignColumnSets(int capacity, int lastColumn, int[] followingCounts)
@@ -56,18 +56,18 @@ namespace App.WinForms.Internal
                 // Only a visible column at the top of a fresh set becomes the set start. A hidden
                 // column at that position leaves setStart unchanged, so the next visible column
                 // takes the role.
-                if (remaining == ColumnSetRows && ColumnIndexes[column] != -1)
+                if (remaining == ColumnSetRows && ColumnWidths[column] != -1)
                 {
                     setStart = column;
                 }
                 if (setWidth != 0)
                 {
-                    // These are recorded before ColumnIndexes is overwritten below, so the merge
+                    // These are recorded before ColumnWidths is overwritten below, so the merge
                     // pass still sees each column's own width.
                     setStarts[column] = setStart;
-                    widths[column] = ColumnIndexes[column];
+                    widths[column] = ColumnWidths[column];
                 }
-                if (ColumnIndexes[column] == -1)
+                if (ColumnWidths[column] == -1)
                 {
                     RowIndexes[column] = -1;
                     continue;
@@ -79,7 +79,7 @@ namespace App.WinForms.Internal
                 // offset 2.
                 if (remaining != ColumnSetRows)
                 {
-                    ColumnIndexes[column] = -1;
+                    ColumnWidths[column] = -1;
                     RowOffsets[column] = ColumnSetRows - remaining;
                 }
                 rows = listColumn.ColumnSetRows;
@@ -173,11 +173,11 @@ namespace App.WinForms.Internal
                     {
                         if (setWidth == ColumnSetWidth.WidestColInSet)
                         {
-                            ColumnIndexes[remaining] = Math.Max(ColumnIndexes[remaining], columns.items[column].ActualWidth);
+                            ColumnWidths[remaining] = Math.Max(ColumnWidths[remaining], columns.items[column].ActualWidth);
                         }
                         else
                         {
-                            ColumnIndexes[remaining] = Math.Max(ColumnIndexes[remaining], widths[column]);
+                            ColumnWidths[remaining] = Math.Max(ColumnWidths[remaining], widths[column]);
                         }
                     }
                 }
@@ -218,10 +218,10 @@ namespace App.WinForms.Internal
                 RowOffsets = null;
                 ArgumentGuard.ReturnArray(array);
             }
-            array = ColumnIndexes;
+            array = ColumnWidths;
             if (array != null)
             {
-                ColumnIndexes = null;
+                ColumnWidths = null;
                 ArgumentGuard.ReturnArray(array);
             }
             array = GroupColumnIndexes;
@@ -250,7 +250,7 @@ namespace App.WinForms.Internal
             }
             // -1 is the "no selection / no layout" value that the visibility and bounds code tests
             // for.
-            ActiveRow = -1;
+            ContentWidth = -1;
             DefaultRowHeight = 0;
             GroupHeaderHeight = 0;
             FooterHeight = 0;
@@ -259,15 +259,15 @@ namespace App.WinForms.Internal
             lastCol = -1;
             anchorRow2 = -1;
             Anchor = -1;
-            HeaderBounds = Rectangle.Empty;
-            ClientBounds = Rectangle.Empty;
-            ContentBounds = Rectangle.Empty;
-            BottomRect = Rectangle.Empty;
+            ListBounds = Rectangle.Empty;
+            GroupHeaderBounds = Rectangle.Empty;
+            ColumnHeaderBounds = Rectangle.Empty;
+            HorizontalScrollBounds = Rectangle.Empty;
             ClientArea = Rectangle.Empty;
             ItemBounds = Rectangle.Empty;
-            AutoScrollRect = Rectangle.Empty;
-            GroupHeaderPainter = null;
-            DisplayCache = null;
+            VerticalScrollBounds = Rectangle.Empty;
+            HorizontalScrollBar = null;
+            VerticalScrollBar = null;
             ClearResizeState();
             return ;
         }
@@ -310,9 +310,9 @@ namespace App.WinForms.Internal
                 ApplyBounds(size, false, fitHeight, GetListRows(), -1, 0);
                 // The owner is resized only when the computed size differs, which avoids a
                 // redundant resize event.
-                if (size != HeaderBounds.Size)
+                if (size != ListBounds.Size)
                 {
-                    owner.SetBounds(0, 0, HeaderBounds.Width, HeaderBounds.Height, BoundsSpecified.Size);
+                    owner.SetBounds(0, 0, ListBounds.Width, ListBounds.Height, BoundsSpecified.Size);
                 }
                 // Marks the layout as valid. ResetLayout and BoundRow test this bit.
                 stateFlags |= 32;
@@ -344,22 +344,22 @@ namespace App.WinForms.Internal
                 checked { height += border * 2; }
                 size.Height = height;
             }
-            HeaderBounds.Size = size;
-            HeaderBounds.Y = top;
+            ListBounds.Size = size;
+            ListBounds.Y = top;
             // With no room inside the borders, ClientArea and the scroll bars keep their previous
             // values.
             if (checked(size.Width > border * 2 && size.Height > border * 2))
             {
-                ClientArea = HeaderBounds;
+                ClientArea = ListBounds;
                 checked { ClientArea.Inflate(0 - border, 0 - border); }
                 LayoutScrollBars(layoutFlag, fitHeight);
                 // When the width is below the minimum, it is widened and the scroll bars are laid
                 // out again for the new client width.
-                if (HeaderBounds.Width < minWidth)
+                if (ListBounds.Width < minWidth)
                 {
-                    HeaderBounds.Height = size.Height;
-                    HeaderBounds.Width = minWidth;
-                    ClientArea = HeaderBounds;
+                    ListBounds.Height = size.Height;
+                    ListBounds.Width = minWidth;
+                    ClientArea = ListBounds;
                     checked { ClientArea.Inflate(0 - border, 0 - border); }
                     LayoutScrollBars(false, fitHeight);
                 }
@@ -367,8 +367,8 @@ namespace App.WinForms.Internal
             int columnCount = columnCollection.count;
             bool designMode = owner.IsDesignTimeInitialized();
             int previousStart;
-            // ActiveRow -1 means there is no usable width, so no horizontal window is computed.
-            if (ActiveRow == -1)
+            // ContentWidth -1 means there is no usable width, so no horizontal window is computed.
+            if (ContentWidth == -1)
             {
                 anchorIndex2 = 0;
                 StartRow = -1;
@@ -396,7 +396,7 @@ namespace App.WinForms.Internal
                     // a stacked column.
                     pivotRow = ArgumentGuard.Clamp(0, checked(columnCount - 1), pivotRow);
                     StartRow = ArgumentGuard.Clamp(anchorRow2, lastRow, pivotRow);
-                    if (ColumnIndexes[StartRow] == -1)
+                    if (ColumnWidths[StartRow] == -1)
                     {
                         StartRow = FindNthRowFrom(StartRow, 1);
                     }
@@ -404,7 +404,7 @@ namespace App.WinForms.Internal
                     // inside that column's width.
                     if (StartRow == previousStart)
                     {
-                        if (anchorRow >= ColumnIndexes[StartRow])
+                        if (anchorRow >= ColumnWidths[StartRow])
                         {
                             anchorIndex2 = 0;
                         }
@@ -448,9 +448,9 @@ namespace App.WinForms.Internal
             ThemeManager theme = owner.GetThemeManager();
             // The vertical scroll bar is created only when it has width. It is live only when
             // there is more than one possible top row.
-            if (AutoScrollRect.Width <= 0)
+            if (VerticalScrollBounds.Width <= 0)
             {
-                DisplayCache = null;
+                VerticalScrollBar = null;
             }
             else if (lastCol > Anchor && !designMode)
             {
@@ -476,23 +476,23 @@ namespace App.WinForms.Internal
                 {
                     position = 0;
                 }
-                DisplayCache = new ListItemCache(theme, ref AutoScrollRect, true, false, pageSize, maximum, position);
+                VerticalScrollBar = new ListItemCache(theme, ref VerticalScrollBounds, true, false, pageSize, maximum, position);
             }
             else
             {
-                DisplayCache = new ListItemCache(theme, ref AutoScrollRect, true, false, 0, 0, 0);
+                VerticalScrollBar = new ListItemCache(theme, ref VerticalScrollBounds, true, false, 0, 0, 0);
             }
-            if (BottomRect.Width <= 0)
+            if (HorizontalScrollBounds.Width <= 0)
             {
-                GroupHeaderPainter = null;
+                HorizontalScrollBar = null;
             }
-            else if (!designMode && (lastRow > anchorRow2 || (LastGroupIndex != -1 && ColumnIndexes[LastGroupIndex] > ActiveRow)))
+            else if (!designMode && (lastRow > anchorRow2 || (LastGroupIndex != -1 && ColumnWidths[LastGroupIndex] > ContentWidth)))
             {
-                GroupHeaderPainter = new ListItemCache(theme, ref BottomRect, false, IsRightToLeft(), SumVisibleHeights(), SumHeightsToEnd(), SumHeightsBeforeScroll());
+                HorizontalScrollBar = new ListItemCache(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), SumVisibleHeights(), SumHeightsToEnd(), SumHeightsBeforeScroll());
             }
             else
             {
-                GroupHeaderPainter = new ListItemCache(theme, ref BottomRect, false, IsRightToLeft(), 0, 0, 0);
+                HorizontalScrollBar = new ListItemCache(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), 0, 0, 0);
             }
             if (designMode)
             {
@@ -556,7 +556,7 @@ namespace App.WinForms.Internal
             column = anchorRow2;
             while (column < lastRow)
             {
-                int width = ColumnIndexes[column];
+                int width = ColumnWidths[column];
                 if (width != -1)
                 {
                     if (width > offset)
@@ -573,18 +573,18 @@ namespace App.WinForms.Internal
 
         /// <summary>
         /// Walks columns from the right, summing widths, to find the leftmost column from which the
-        /// right-hand columns still fill ActiveRow. When a column overflows, the previous column
+        /// right-hand columns still fill ContentWidth. When a column overflows, the previous column
         /// that fit is preferred.
         /// </summary>
         private int FindLastRowIndex()
         {
-            int remaining = ActiveRow;
+            int remaining = ContentWidth;
             int candidate = -1;
             for (int column = columnCollection.count - 1; column >= anchorRow2; column--)
             {
-                if (ColumnIndexes[column] != -1)
+                if (ColumnWidths[column] != -1)
                 {
-                    remaining -= ColumnIndexes[column];
+                    remaining -= ColumnWidths[column];
                     if (remaining == 0)
                     {
                         return column;
@@ -661,13 +661,13 @@ namespace App.WinForms.Internal
             {
                 return column;
             }
-            int remaining = checked(ActiveRow + anchorIndex2);
+            int remaining = checked(ContentWidth + anchorIndex2);
             int candidate = column;
             for (; column <= lastColumn; column++)
             {
-                if (ColumnIndexes[column] != -1)
+                if (ColumnWidths[column] != -1)
                 {
-                    checked { remaining -= ColumnIndexes[column]; }
+                    checked { remaining -= ColumnWidths[column]; }
                     if (remaining <= 0)
                     {
                         return column;
@@ -716,12 +716,12 @@ namespace App.WinForms.Internal
 
         internal Rectangle GetGroupHeaderBounds()
         {
-            return ClientBounds;
+            return GroupHeaderBounds;
         }
 
-        internal Rectangle GroupBounds()
+        internal Rectangle GetColumnHeaderBounds()
         {
-            return ContentBounds;
+            return ColumnHeaderBounds;
         }
 
         internal ListGroupHeaderLayout GetGroupHeaderLayout(int column)
@@ -745,7 +745,7 @@ namespace App.WinForms.Internal
         internal ListItemLayout GetItemLayout(int column, int row)
         {
             Rectangle bounds;
-            if (ColumnIndexes[column] != -1)
+            if (ColumnWidths[column] != -1)
             {
                 bounds = RowLayouts[column].ToRectangle(ItemBounds.Y);
             }
@@ -860,7 +860,7 @@ namespace App.WinForms.Internal
 
         internal Rectangle Bounds()
         {
-            return HeaderBounds;
+            return ListBounds;
         }
 
         /// <summary>
@@ -868,7 +868,7 @@ namespace App.WinForms.Internal
         /// </summary>
         internal bool IsRowRendered(int column)
         {
-            if (ColumnIndexes[column] == -1)
+            if (ColumnWidths[column] == -1)
             {
                 if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
@@ -884,7 +884,7 @@ namespace App.WinForms.Internal
         /// </summary>
         internal bool HasVisibleColumnGroup(int column)
         {
-            if (ClientBounds.Width == 0)
+            if (GroupHeaderBounds.Width == 0)
             {
                 return false;
             }
@@ -900,7 +900,7 @@ namespace App.WinForms.Internal
             int group = groups[column];
             for (int index = 0; index < columnCollection.count; index++)
             {
-                if (groups[index] == group && ColumnIndexes[index] != -1)
+                if (groups[index] == group && ColumnWidths[index] != -1)
                 {
                     return true;
                 }
@@ -910,11 +910,11 @@ namespace App.WinForms.Internal
 
         internal bool IsCellRendered(int column)
         {
-            if (ContentBounds.Width == 0)
+            if (ColumnHeaderBounds.Width == 0)
             {
                 return false;
             }
-            if (ColumnIndexes[column] == -1)
+            if (ColumnWidths[column] == -1)
             {
                 if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
@@ -930,11 +930,11 @@ namespace App.WinForms.Internal
         /// </summary>
         internal Visibility GetRowVisibility(int column)
         {
-            if (StartRow == -1 || ActiveRow == -1)
+            if (StartRow == -1 || ContentWidth == -1)
             {
                 return Visibility.Hidden;
             }
-            if (ColumnIndexes[column] == -1)
+            if (ColumnWidths[column] == -1)
             {
                 if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
@@ -954,7 +954,7 @@ namespace App.WinForms.Internal
 
         internal Visibility GetColumnVisibility(int column)
         {
-            if (StartRow == -1 || ClientBounds.Width == 0)
+            if (StartRow == -1 || GroupHeaderBounds.Width == 0)
             {
                 return Visibility.Hidden;
             }
@@ -971,14 +971,14 @@ namespace App.WinForms.Internal
             // The repeated range test in the condition is already implied by the loop bounds.
             for (int index = StartRow; index <= LastGroupIndex; index++)
             {
-                if (groups[index] == group && ColumnIndexes[index] != -1 && index >= StartRow && index <= LastGroupIndex)
+                if (groups[index] == group && ColumnWidths[index] != -1 && index >= StartRow && index <= LastGroupIndex)
                 {
                     return Visibility.Visible;
                 }
             }
             for (int index = 0; index < columnCollection.count; index++)
             {
-                if (groups[index] == group && ColumnIndexes[index] != -1)
+                if (groups[index] == group && ColumnWidths[index] != -1)
                 {
                     return Visibility.OffScreen;
                 }
@@ -988,11 +988,11 @@ namespace App.WinForms.Internal
 
         internal Visibility GetCellVisibility(int column)
         {
-            if (StartRow == -1 || ContentBounds.Width == 0)
+            if (StartRow == -1 || ColumnHeaderBounds.Width == 0)
             {
                 return Visibility.Hidden;
             }
-            if (ColumnIndexes[column] == -1)
+            if (ColumnWidths[column] == -1)
             {
                 if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
@@ -1020,7 +1020,7 @@ namespace App.WinForms.Internal
             {
                 return Visibility.Hidden;
             }
-            if (ColumnIndexes[column] == -1)
+            if (ColumnWidths[column] == -1)
             {
                 if (ColumnSetRows == 1 || RowSpans[column] == 0)
                 {
@@ -1063,7 +1063,7 @@ namespace App.WinForms.Internal
         {
             for (int column = 0; column < columnCollection.count; column++)
             {
-                if (ColumnIndexes[column] != -1)
+                if (ColumnWidths[column] != -1)
                 {
                     return true;
                 }
@@ -1075,7 +1075,7 @@ namespace App.WinForms.Internal
         {
             for (; column >= 0; column--)
             {
-                if (ColumnIndexes[column] != -1)
+                if (ColumnWidths[column] != -1)
                 {
                     return column;
                 }
@@ -1087,7 +1087,7 @@ namespace App.WinForms.Internal
         {
             for (; column < columnCollection.count; column++)
             {
-                if (ColumnIndexes[column] != -1)
+                if (ColumnWidths[column] != -1)
                 {
                     count--;
                     if (count == 0)
@@ -1106,7 +1106,7 @@ namespace App.WinForms.Internal
         private int HitTestItem(Point point, int row)
         {
             int column;
-            if (ClientBounds.Contains(point))
+            if (GroupHeaderBounds.Contains(point))
             {
                 for (column = StartRow; column <= LastGroupIndex; column++)
                 {
@@ -1123,7 +1123,7 @@ namespace App.WinForms.Internal
             int offset;
             int rowHeight;
             int index;
-            if (ContentBounds.Contains(point))
+            if (ColumnHeaderBounds.Contains(point))
             {
                 for (column = StartRow; column <= LastGroupIndex; column++)
                 {
@@ -1133,7 +1133,7 @@ namespace App.WinForms.Internal
                         {
                             return column;
                         }
-                        offset = checked(point.Y - ContentBounds.Y);
+                        offset = checked(point.Y - ColumnHeaderBounds.Y);
                         rowHeight = FooterHeight;
                         for (index = column; index < columnCollection.count; index++)
                         {
@@ -1279,7 +1279,7 @@ namespace App.WinForms.Internal
         }
 
         /// <summary>
-        /// True when the visible columns together are wider than ActiveRow. With a single visible
+        /// True when the visible columns together are wider than ContentWidth. With a single visible
         /// column this returns false.
         /// </summary>
         internal bool LastColLeftIsPartial()
@@ -1288,12 +1288,12 @@ namespace App.WinForms.Internal
             {
                 return false;
             }
-            int remaining = ActiveRow;
+            int remaining = ContentWidth;
             for (int column = StartRow; column <= LastGroupIndex; column++)
             {
-                if (ColumnIndexes[column] != -1)
+                if (ColumnWidths[column] != -1)
                 {
-                    checked { remaining -= ColumnIndexes[column]; }
+                    checked { remaining -= ColumnWidths[column]; }
                 }
             }
             return remaining < 0;
@@ -1309,16 +1309,16 @@ namespace App.WinForms.Internal
             int width;
             for (int column = anchorRow2; column < lastRow; column++)
             {
-                width = ColumnIndexes[column];
+                width = ColumnWidths[column];
                 if (width != -1)
                 {
                     checked { total += width; }
                 }
             }
-            width = ColumnIndexes[lastRow];
-            if (width > ActiveRow)
+            width = ColumnWidths[lastRow];
+            if (width > ContentWidth)
             {
-                checked { total += width - ActiveRow; }
+                checked { total += width - ContentWidth; }
             }
             return total;
         }
@@ -1332,7 +1332,7 @@ namespace App.WinForms.Internal
             int total = 0;
             for (int column = anchorRow2; column < StartRow; column++)
             {
-                int width = ColumnIndexes[column];
+                int width = ColumnWidths[column];
                 if (width != -1)
                 {
                     checked { total += width; }
@@ -1351,7 +1351,7 @@ namespace App.WinForms.Internal
             int endColumn = FindVisibleEndRow(0);
             for (int column = 0; column <= endColumn; column++)
             {
-                int width = ColumnIndexes[column];
+                int width = ColumnWidths[column];
                 if (width != -1)
                 {
                     checked { total += width; }
@@ -1362,7 +1362,7 @@ namespace App.WinForms.Internal
 
         internal ListItemCache GetHorizontalScrollBar()
         {
-            return GroupHeaderPainter;
+            return HorizontalScrollBar;
         }
 
         /// <summary>
@@ -1372,7 +1372,7 @@ namespace App.WinForms.Internal
         {
             for (int column = 0; column < columnCollection.count; column++)
             {
-                int width = ColumnIndexes[column];
+                int width = ColumnWidths[column];
                 if (width != -1)
                 {
                     checked { available -= width; }
@@ -1423,7 +1423,7 @@ namespace App.WinForms.Internal
 
         internal ListItemCache GetVerticalScrollBar()
         {
-            return DisplayCache;
+            return VerticalScrollBar;
         }
 
         /// <summary>
@@ -1485,13 +1485,13 @@ namespace App.WinForms.Internal
             {
                 return anchorRow2;
             }
-            int remaining = ActiveRow;
+            int remaining = ContentWidth;
             int candidate = -1;
             for (int column = StartRow - 1; column > anchorRow2; column--)
             {
-                if (ColumnIndexes[column] != -1)
+                if (ColumnWidths[column] != -1)
                 {
-                    checked { remaining -= ColumnIndexes[column]; }
+                    checked { remaining -= ColumnWidths[column]; }
                     if (remaining == 0)
                     {
                         return column;

@@ -30,7 +30,7 @@ namespace App.WinForms.Internal
 			var num3 = this.StartRow;
 			var num4 = this.LastGroupIndex;
 			int num6;
-			var array2 = this.ColumnIndexes;
+			var array2 = this.ColumnWidths;
 			// The rented flag array marks which column slots will get a layout; it is handed back
 			// before returning.
 			var array3 = (bool[])ArgumentGuard.RentArray(typeof(bool), A_0);
@@ -329,7 +329,7 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					var num13 = ((IOffsetProvider)this.DefaultFormat).GetOffset(rowDataIndex);
+					var num13 = ((IOffsetProvider)this.displayOrder).GetOffset(rowDataIndex);
 					switch (this.selectionMode)
 					{
 					case System.Windows.Forms.SelectionMode.One:
@@ -611,17 +611,17 @@ namespace App.WinForms.Internal
 			var flag = this.owner.IsDesignTimeInitialized();
 			Region region = null;
 			// With no active row only the caption is drawn.
-			if (this.ActiveRow == -1)
+			if (this.ContentWidth == -1)
 			{
 				this.PaintCaption(A_1, A_0, A_2, flag);
 			}
 			else
 			{
-				if (this.ClientBounds.Width > 0)
+				if (this.GroupHeaderBounds.Width > 0)
 				{
 					this.PaintGroupArea(A_1, A_0, A_2);
 				}
-				if (this.ContentBounds.Width > 0)
+				if (this.ColumnHeaderBounds.Width > 0)
 				{
 					this.PaintHeaderArea(A_1, A_0, A_2);
 				}
@@ -657,20 +657,20 @@ namespace App.WinForms.Internal
 					}
 				}
 			}
-			A_3 = this.AutoScrollRect;
+			A_3 = this.VerticalScrollBounds;
 			if (A_3.Width > 0)
 			{
 				this.PaintFilterRow(A_1, A_0, A_2);
 			}
-			if (this.BottomRect.Width > 0)
+			if (this.HorizontalScrollBounds.Width > 0)
 			{
 				this.PaintFooter(A_1, A_0, A_2);
 			}
-			if (A_3.Width > 0 && this.BottomRect.Height > 0)
+			if (A_3.Width > 0 && this.HorizontalScrollBounds.Height > 0)
 			{
 				// Fills the corner from the bottom of the auto-scroll area down to the bottom
 				// area's bottom.
-				A_3 = Rectangle.FromLTRB(A_3.X, A_3.Bottom, A_3.Right, this.BottomRect.Bottom);
+				A_3 = Rectangle.FromLTRB(A_3.X, A_3.Bottom, A_3.Right, this.HorizontalScrollBounds.Bottom);
 				if (A_3.IntersectsWith(A_2))
 				{
 					A_0.FillRectangle(SystemBrushes.Control, A_3);
@@ -705,7 +705,7 @@ namespace App.WinForms.Internal
 		}
 		private void PaintFooter(PaintManager A_0, Graphics A_1, Rectangle A_2)
 		{
-			var vExtButtonRectangle = this.BottomRect;
+			var vExtButtonRectangle = this.HorizontalScrollBounds;
 			if (!vExtButtonRectangle.IntersectsWith(A_2))
 			{
 				return;
@@ -717,7 +717,7 @@ namespace App.WinForms.Internal
 			A_1.SetClip(vExtButtonRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
 			try
 			{
-				A_0.DispatchDrawScrollBar(this.GroupHeaderPainter.CreateDrawArgs(A_0, A_1, ref vExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
+				A_0.DispatchDrawScrollBar(this.HorizontalScrollBar.CreateDrawArgs(A_0, A_1, ref vExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
 			}
 			finally
 			{
@@ -733,7 +733,7 @@ namespace App.WinForms.Internal
 		}
 		private void PaintFilterRow(PaintManager A_0, Graphics A_1, Rectangle A_2)
 		{
-			var hExtButtonRectangle = this.AutoScrollRect;
+			var hExtButtonRectangle = this.VerticalScrollBounds;
 			if (!hExtButtonRectangle.IntersectsWith(A_2))
 			{
 				return;
@@ -743,7 +743,7 @@ namespace App.WinForms.Internal
 			A_1.SetClip(hExtButtonRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
 			try
 			{
-				A_0.DispatchDrawScrollBar(this.DisplayCache.CreateDrawArgs(A_0, A_1, ref hExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
+				A_0.DispatchDrawScrollBar(this.VerticalScrollBar.CreateDrawArgs(A_0, A_1, ref hExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
 			}
 			finally
 			{
@@ -759,7 +759,7 @@ namespace App.WinForms.Internal
 		}
 		private void PaintGroupArea(PaintManager A_0, Graphics A_1, Rectangle A_2)
 		{
-			var allHVExtRectangle = this.ClientBounds;
+			var allHVExtRectangle = this.GroupHeaderBounds;
 			if (!allHVExtRectangle.IntersectsWith(A_2))
 			{
 				return;
@@ -793,7 +793,7 @@ namespace App.WinForms.Internal
 				num = this.GroupColumnIndexes[this.StartRow];
 				for (var i = this.StartRow; i <= this.LastGroupIndex; i++)
 				{
-					if (this.GroupColumnIndexes[i] != num && this.ColumnIndexes[i] != -1)
+					if (this.GroupColumnIndexes[i] != num && this.ColumnWidths[i] != -1)
 					{
 						this.PaintGroupHeader(A_0, A_1, A_2, num);
 						num = this.GroupColumnIndexes[i];
@@ -853,7 +853,7 @@ namespace App.WinForms.Internal
 		}
 		private void PaintHeaderArea(PaintManager A_0, Graphics A_1, Rectangle A_2)
 		{
-			var allHVExtRectangle = this.ContentBounds;
+			var allHVExtRectangle = this.ColumnHeaderBounds;
 			if (!allHVExtRectangle.IntersectsWith(A_2))
 			{
 				return;
@@ -890,7 +890,7 @@ namespace App.WinForms.Internal
 			string value = null;
 			for (var i = this.StartRow; i < listColumnCollection.ItemCount; i = checked(i + 1))
 			{
-				if (this.ColumnIndexes[i] == -1)
+				if (this.ColumnWidths[i] == -1)
 				{
 					// Slots with no column index are skipped in single-band mode or when they span
 					// no bands; a slot with an index past LastGroupIndex ends the loop.
@@ -995,9 +995,9 @@ namespace App.WinForms.Internal
 			{
 				return;
 			}
-			var area = this.ContentBounds;
+			var area = this.ColumnHeaderBounds;
 			area.Y = this.ClientArea.Y;
-			area.Height = checked(this.ClientArea.Height - this.BottomRect.Height);
+			area.Height = checked(this.ClientArea.Height - this.HorizontalScrollBounds.Height);
 			var cursor = this.GetCursorPosition();
 			var position = cursor.X;
 			var columnWidth = this.columnCollection.ItemArray[this.CurrentHitTest.ColumnIndex].ActualWidth;

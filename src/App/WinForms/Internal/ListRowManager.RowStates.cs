@@ -183,26 +183,26 @@ namespace App.WinForms.Internal
                 if (ownsARow)
                 {
                     // add rows
-                    owner.OnSourceRowsInserted(DefaultFormat.IndexOf(e.NewIndex), 1);
+                    owner.OnSourceRowsInserted(displayOrder.IndexOf(e.NewIndex), 1);
                 }
                 else
                 {
                     ListContentChangedEventArgs lc =
                         new ListContentChangedEventArgs(ContentChangedType.AddItemComplete,
-                            DefaultFormat.IndexOf(e.NewIndex), -1, 1);
+                            displayOrder.IndexOf(e.NewIndex), -1, 1);
                     owner.ReportChange(lc, ListRowStateChangedFlags.None, false, false);
                 }
             }
             break;
 
             case ListChangedType.ItemDeleted://delete rows
-                owner.OnSourceRowsRemoved(DefaultFormat.IndexOf(e.NewIndex), 1);
+                owner.OnSourceRowsRemoved(displayOrder.IndexOf(e.NewIndex), 1);
                 break;
 
             case ListChangedType.ItemMoved:
-                // The new and old indexes are mapped through DefaultFormat, so the owner receives
+                // The new and old indexes are mapped through displayOrder, so the owner receives
                 // display positions, not list positions.
-                owner.OnSourceRowMoved(DefaultFormat.IndexOf(e.NewIndex), DefaultFormat.IndexOf(e.OldIndex));
+                owner.OnSourceRowMoved(displayOrder.IndexOf(e.NewIndex), displayOrder.IndexOf(e.OldIndex));
                 break;
 
             case ListChangedType.ItemChanged:
@@ -210,7 +210,7 @@ namespace App.WinForms.Internal
                 // item was changed
                 ListContentChangedEventArgs lc =
                     new ListContentChangedEventArgs(ContentChangedType.BoundItemChanged,
-                        DefaultFormat.IndexOf(e.NewIndex), -1, 1);
+                        displayOrder.IndexOf(e.NewIndex), -1, 1);
                 owner.ReportChange(lc, ListRowStateChangedFlags.None, false, false);
             }
             break;
@@ -242,10 +242,10 @@ namespace App.WinForms.Internal
 
             CurrencyManager currencyManager = sender as CurrencyManager;
             // Position -1 means no current item. It is kept as -1 instead of being mapped through
-            // DefaultFormat.
+            // displayOrder.
             int cp = currencyManager.Position;
             if (cp != -1)
-                cp = DefaultFormat.IndexOf(cp);
+                cp = displayOrder.IndexOf(cp);
 
             // Only a real move of the anchor raises a CurrentRow notification. The branch below
             // just resynchronises the focus without notifying.
@@ -329,7 +329,7 @@ namespace App.WinForms.Internal
             {
                 ListContentChangedEventArgs lc =
                     new ListContentChangedEventArgs(ContentChangedType.BoundItemChanged,
-                        DefaultFormat.IndexOf(e.newIndex), -1, e.changedCount);
+                        displayOrder.IndexOf(e.newIndex), -1, e.changedCount);
                 owner.ReportChange(lc, ListRowStateChangedFlags.None, false, false);
             }
             break;
@@ -339,15 +339,15 @@ namespace App.WinForms.Internal
                 break;
 
             case SimpleTabularDataSourceChangedType.RowMoved:
-                owner.OnSourceRowMoved(DefaultFormat.IndexOf(e.newIndex), DefaultFormat.IndexOf(e.oldIndex));
+                owner.OnSourceRowMoved(displayOrder.IndexOf(e.newIndex), displayOrder.IndexOf(e.oldIndex));
                 break;
 
             case SimpleTabularDataSourceChangedType.RowsInserted:
-                owner.OnSourceRowsInserted(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
+                owner.OnSourceRowsInserted(displayOrder.IndexOf(e.newIndex), e.changedCount);
                 break;
 
             case SimpleTabularDataSourceChangedType.RowsRemoved:
-                owner.OnSourceRowsRemoved(DefaultFormat.IndexOf(e.newIndex), e.changedCount);
+                owner.OnSourceRowsRemoved(displayOrder.IndexOf(e.newIndex), e.changedCount);
                 break;
             }
         }
@@ -493,7 +493,7 @@ namespace App.WinForms.Internal
 					filterer = this.BuildFindMatchers( infos );
 			}
 
-            return column.Aggregate(function, rowIndex, count, this.DefaultFormat, filterer);
+            return column.Aggregate(function, rowIndex, count, this.displayOrder, filterer);
         }
 
 
@@ -603,9 +603,9 @@ namespace App.WinForms.Internal
 			ArgumentGuard.CheckEnum( options, "options" );
 			ArgumentGuard.NotNull( callback, "callback" );
 
-			// The adapter is given DefaultFormat so the callback sees rows by their display
+			// The adapter is given displayOrder so the callback sees rows by their display
 			// position.
-			IVisibilityTest filterer = new MatchRowCallbackAdapter( callback, this.DefaultFormat );
+			IVisibilityTest filterer = new MatchRowCallbackAdapter( callback, this.displayOrder );
 
 			// The row list counts as changed if rows were filtered before or after. For example, a
 			// filter that removes a previous filter of 3 rows and hides none still forces a
@@ -674,7 +674,7 @@ namespace App.WinForms.Internal
 			this.ValidateRowIndex( rowIndex );
 			this.columnCollection.ClearFiltersInUse();
 			// A single row is passed as a range from rowIndex to rowIndex.
-			return this.ActiveFilters.SetRange( rowIndex, rowIndex, this.DefaultFormat, filtered );
+			return this.ActiveFilters.SetRange( rowIndex, rowIndex, this.displayOrder, filtered );
 		}
 
 		/// <summary>
@@ -684,7 +684,7 @@ namespace App.WinForms.Internal
 		{
 			this.ValidateRowRange( rowIndex, ref count );
 			this.columnCollection.ClearFiltersInUse();
-			return this.ActiveFilters.SetRange( rowIndex, count, this.DefaultFormat, filtered );
+			return this.ActiveFilters.SetRange( rowIndex, count, this.displayOrder, filtered );
 		}
 
 		/// <summary>
@@ -710,7 +710,7 @@ namespace App.WinForms.Internal
 
 			this.columnCollection.ClearFiltersInUse();
 
-			ISpanLayout format = this.DefaultFormat;
+			ISpanLayout format = this.displayOrder;
 			bool anyChanged = false;
 			// When format.GetMappedCount() is 0, display positions equal list positions, so no offset mapping
 			// is needed.
@@ -739,7 +739,7 @@ namespace App.WinForms.Internal
 
 			int count = rowIndexes.Length;
 
-			ISpanLayout format = this.DefaultFormat;
+			ISpanLayout format = this.displayOrder;
 			bool anyChanged = false;
 			if ( 0 == format.GetMappedCount() )
 			{
@@ -862,7 +862,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureCheckStates();
 
-			return this.checkStates.GetCheckedPositions( this.DefaultFormat );
+			return this.checkStates.GetCheckedPositions( this.displayOrder );
 		}
 
 
@@ -897,7 +897,7 @@ namespace App.WinForms.Internal
 			{
 				// Filter, selection and check bits are kept by list position, so each display row
 				// is mapped first.
-				int primaryIndex = ((IOffsetProvider)this.DefaultFormat).GetOffset( in_i );
+				int primaryIndex = ((IOffsetProvider)this.displayOrder).GetOffset( in_i );
 
 				// proceed if we aren't only interested in those that
 				// aren't filtered or if the row isn't filtered
@@ -925,7 +925,7 @@ namespace App.WinForms.Internal
 			// Check states are ensured before validation, so GetCheckState prepares them even when
 			// the index then throws.
 			this.ValidateRowIndex( index );
-			return this.checkStates.GetState( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.GetState( ((IOffsetProvider)this.displayOrder).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -933,7 +933,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal int[] GetFilteredIndices( )
 		{
-			return this.ActiveFilters.GetSetIndices(this.DefaultFormat);
+			return this.ActiveFilters.GetSetIndices(this.displayOrder);
 		}
 
 		/// <summary>
@@ -943,7 +943,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureCheckStates();
 
-			return this.checkStates.GetIndeterminatePositions(this.DefaultFormat);
+			return this.checkStates.GetIndeterminatePositions(this.displayOrder);
 		}
 
 		/// <summary>
@@ -956,7 +956,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureMultiSelect();
 
-			return this.Selection.GetSetIndices(this.DefaultFormat);
+			return this.Selection.GetSetIndices(this.displayOrder);
 		}
 
 		/// <summary>
@@ -980,7 +980,7 @@ namespace App.WinForms.Internal
 			this.EnsureCheckStates();
 
 			this.ValidateRowIndex( index );
-			return this.checkStates.IsUnchecked( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.IsUnchecked( ((IOffsetProvider)this.displayOrder).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -998,7 +998,7 @@ namespace App.WinForms.Internal
 		internal bool IsRowFiltered( int index )
 		{
 			this.ValidateRowIndex( index );
-			return this.ActiveFilters.IsSet( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.ActiveFilters.IsSet( ((IOffsetProvider)this.displayOrder).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -1011,7 +1011,7 @@ namespace App.WinForms.Internal
 		{
 			this.EnsureCheckStates();
 			this.ValidateRowIndex( index );
-			return this.checkStates.IsChecked( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.IsChecked( ((IOffsetProvider)this.displayOrder).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -1035,7 +1035,7 @@ namespace App.WinForms.Internal
 				return false;
 
 			// In multi-select mode the bits are authoritative, keyed by list position.
-			return this.Selection.IsSet( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.Selection.IsSet( ((IOffsetProvider)this.displayOrder).GetOffset( index ) );
 		}
 
 		/// <summary>
@@ -1048,7 +1048,7 @@ namespace App.WinForms.Internal
 
 			this.ValidateRowIndex( index );
 
-			return this.checkStates.IsIndeterminate( ((IOffsetProvider)this.DefaultFormat).GetOffset( index ) );
+			return this.checkStates.IsIndeterminate( ((IOffsetProvider)this.displayOrder).GetOffset( index ) );
 		}
 
 		#endregion // Row Properties that depend on checkStates
@@ -1116,7 +1116,7 @@ namespace App.WinForms.Internal
 			ArgumentGuard.CheckEnum( state, "state" );
 
 			// The row is mapped to its list position before its check state is stored.
-			return this.checkStates.SetState( ((IOffsetProvider)this.DefaultFormat).GetOffset( rowIndex ), state );
+			return this.checkStates.SetState( ((IOffsetProvider)this.displayOrder).GetOffset( rowIndex ), state );
 		}
 
 		/// <summary> 
@@ -1136,7 +1136,7 @@ namespace App.WinForms.Internal
 
 			ArgumentGuard.CheckEnum( state, "state" );
 
-			return this.checkStates.SetStateRange( rowIndex, count, this.DefaultFormat, state );
+			return this.checkStates.SetStateRange( rowIndex, count, this.displayOrder, state );
 		}
 
         /// <summary> 
@@ -1169,7 +1169,7 @@ namespace App.WinForms.Internal
 			
 			bool anyChanged = false;
 
-			ISpanLayout format = this.DefaultFormat;
+			ISpanLayout format = this.displayOrder;
 			// When format.GetMappedCount() is 0, display and list positions coincide and rows are used
 			// directly.
 			if ( 0 == format.GetMappedCount() )
@@ -1203,7 +1203,7 @@ namespace App.WinForms.Internal
 
 			int count = rowIndexes.Length;
 
-			ISpanLayout format = this.DefaultFormat;
+			ISpanLayout format = this.displayOrder;
             if (0 == format.GetMappedCount())
             {
 				bool anyChanged = false;
@@ -1247,7 +1247,7 @@ namespace App.WinForms.Internal
 				cf |= Almelix.WinForms.ListControls.ListRowStateChangedFlags.SelectedRows;
 				// After a bulk change, selectedIndex becomes the first selected row, or whatever
 				// FindFirst returns when no row is selected.
-				int nc = this.Selection.FindFirst( this.DefaultFormat );
+				int nc = this.Selection.FindFirst( this.displayOrder );
 				if ( this.selectedIndex != nc )
 				{
 					this.selectedIndex = nc;
@@ -1273,12 +1273,12 @@ namespace App.WinForms.Internal
 
 			// synthesize a matcher that wraps the callback
 			//
-			IVisibilityTest bm = new MatchRowCallbackAdapter(callback, this.DefaultFormat);
+			IVisibilityTest bm = new MatchRowCallbackAdapter(callback, this.displayOrder);
 
             if (this.Selection.UpdateByFilter(bm, selected, filtered))
 			{
 				cf |= Almelix.WinForms.ListControls.ListRowStateChangedFlags.SelectedRows;
-				int nc = this.Selection.FindFirst( this.DefaultFormat );
+				int nc = this.Selection.FindFirst( this.displayOrder );
 				if ( this.selectedIndex != nc )
 				{
 					this.selectedIndex = nc;
@@ -1319,7 +1319,7 @@ namespace App.WinForms.Internal
 					cf |= Almelix.WinForms.ListControls.ListRowStateChangedFlags.SelectedIndex | Almelix.WinForms.ListControls.ListRowStateChangedFlags.SelectedRows;
 				}
 			}
-			else if (this.Selection.SetBit(((IOffsetProvider)this.DefaultFormat).GetOffset(index), selected))
+			else if (this.Selection.SetBit(((IOffsetProvider)this.displayOrder).GetOffset(index), selected))
 			{
 				cf |= Almelix.WinForms.ListControls.ListRowStateChangedFlags.SelectedRows;
 				int nc;
@@ -1333,7 +1333,7 @@ namespace App.WinForms.Internal
 						nc = Math.Min( this.selectedIndex, index );
 				}
 				else
-					nc = this.Selection.FindFirst( this.DefaultFormat );
+					nc = this.Selection.FindFirst( this.displayOrder );
 
 				// The selected index changes only if the index is different.
 				if ( this.selectedIndex != nc )
@@ -1362,7 +1362,7 @@ namespace App.WinForms.Internal
 
 			Almelix.WinForms.ListControls.ListRowStateChangedFlags cf = Almelix.WinForms.ListControls.ListRowStateChangedFlags.None;
 
-            if (this.Selection.SetRange(first, last, this.DefaultFormat, selected))
+            if (this.Selection.SetRange(first, last, this.displayOrder, selected))
 			{
 				cf |= Almelix.WinForms.ListControls.ListRowStateChangedFlags.SelectedRows;
 
@@ -1379,7 +1379,7 @@ namespace App.WinForms.Internal
 						nc = Math.Min( this.selectedIndex, first );
 				}
 				else
-					nc = this.Selection.FindFirst( this.DefaultFormat );
+					nc = this.Selection.FindFirst( this.displayOrder );
 
 				if ( this.selectedIndex != nc )
 				{
@@ -1420,7 +1420,7 @@ namespace App.WinForms.Internal
 				throw new ArgumentNullException( "selected" );
 			}
 
-			ISpanLayout format = this.DefaultFormat;
+			ISpanLayout format = this.displayOrder;
 			bool anyChanged = false;
 			if ( 0 == format.GetMappedCount() )
 			{
@@ -1439,7 +1439,7 @@ namespace App.WinForms.Internal
 
 				// Individual flags can both add and remove rows, so the lowest selected row is
 				// always searched again, never derived with Math.Min.
-				int nc = this.Selection.FindFirst( this.DefaultFormat );
+				int nc = this.Selection.FindFirst( this.displayOrder );
 
 				if ( this.selectedIndex != nc )
 				{

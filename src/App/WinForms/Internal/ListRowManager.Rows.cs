@@ -31,7 +31,7 @@ namespace App.WinForms.Internal
 			// then change the selection state of the rows
 
 			int count = rows.Length, index;
-			ISpanLayout order = DefaultFormat;
+			ISpanLayout order = displayOrder;
 			bool changed = false;
 
 			// There are 2 types of orders upon which we can index the selection
@@ -61,7 +61,7 @@ namespace App.WinForms.Internal
 
 				// The selected index always follows the first selected row in display order, so it
 				// is recomputed whenever any bit changed.
-				index = Selection.FindFirst( DefaultFormat );
+				index = Selection.FindFirst( displayOrder );
 				if ( selectedIndex != index )
 				{
 					selectedIndex = index;
@@ -153,7 +153,7 @@ namespace App.WinForms.Internal
 
 					// and then apply the new selection
 
-					Selection.SetBit( ( (IOffsetProvider)DefaultFormat ).GetOffset( row ), true );
+					Selection.SetBit( ( (IOffsetProvider)displayOrder ).GetOffset( row ), true );
 				}
 			}
 			else
@@ -165,7 +165,7 @@ namespace App.WinForms.Internal
 					_changes |= ListRowStateChangedFlags.SelectedRows;
 
 					Selection.TryClear();
-					Selection.SetBit( ( (IOffsetProvider)DefaultFormat ).GetOffset( row ), true );
+					Selection.SetBit( ( (IOffsetProvider)displayOrder ).GetOffset( row ), true );
 				}
 			}
 
@@ -474,11 +474,11 @@ namespace App.WinForms.Internal
 			Properties.Remove( ComponentKey.BoundColumnIndex );
 			Properties.Remove( ComponentKey.ActiveColumnIndex );
 
-			ISpanLayout previous = DefaultFormat;
+			ISpanLayout previous = displayOrder;
 
-			// The empty order is installed before the previous one is released, so DefaultFormat
+			// The empty order is installed before the previous one is released, so displayOrder
 			// never refers to a released order.
-			DefaultFormat = Defaults.EmptyRowOrder;
+			displayOrder = Defaults.EmptyRowOrder;
 			( (IOffsetProvider)previous ).Release();
 
 			if ( Properties.Count > 0 )
@@ -565,7 +565,7 @@ namespace App.WinForms.Internal
 				columnCollection = new ListColumnCollection(
 					owner,
 					rowCount,
-					DefaultFormat,
+					displayOrder,
 					true
 					);
 			}
@@ -655,7 +655,7 @@ namespace App.WinForms.Internal
 		{
 			get
 			{
-				return DefaultFormat;
+				return displayOrder;
 			}
 		}
 
@@ -664,7 +664,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal int ToDisplayRow( int dataRow )
 		{
-			return DefaultFormat.IndexOf( dataRow );
+			return displayOrder.IndexOf( dataRow );
 		}
 
 		/// <summary>
@@ -716,16 +716,16 @@ namespace App.WinForms.Internal
 
 			// insert the new rows into the row order
 
-			if ( row < DefaultFormat.GetCount() )
+			if ( row < displayOrder.GetCount() )
 			{
-				IdentityRowIndex _identity = DefaultFormat as IdentityRowIndex;
+				IdentityRowIndex _identity = displayOrder as IdentityRowIndex;
 				if ( _identity != null )
 				{
-					DefaultFormat = new ExplicitRowIndex( _identity );
-					columnCollection.SetRowOrder( DefaultFormat );
+					displayOrder = new ExplicitRowIndex( _identity );
+					columnCollection.SetRowOrder( displayOrder );
 				}
 
-				DefaultFormat.SetSpan( row, count );
+				displayOrder.SetSpan( row, count );
 			}
 
 			columnCollection.InsertRows( row, count );
@@ -842,8 +842,8 @@ namespace App.WinForms.Internal
 		{
 			// Both offsets are read before the row order is changed below, because the vectors and
 			// columns are addressed by physical offset.
-			int targetOffset = ( (IOffsetProvider)DefaultFormat ).GetOffset( target );
-			int sourceOffset = ( (IOffsetProvider)DefaultFormat ).GetOffset( source );
+			int targetOffset = ( (IOffsetProvider)displayOrder ).GetOffset( target );
+			int sourceOffset = ( (IOffsetProvider)displayOrder ).GetOffset( source );
 
 			if ( checkStates != null ) checkStates.MoveItem( targetOffset, sourceOffset );
 
@@ -857,16 +857,16 @@ namespace App.WinForms.Internal
 
 			// update the row order
 
-			if ( target < DefaultFormat.GetCount() || source < DefaultFormat.GetCount() )
+			if ( target < displayOrder.GetCount() || source < displayOrder.GetCount() )
 			{
-				IdentityRowIndex _identity = DefaultFormat as IdentityRowIndex;
+				IdentityRowIndex _identity = displayOrder as IdentityRowIndex;
 				if ( _identity != null )
 				{
-					DefaultFormat = new ExplicitRowIndex( _identity );
-					columnCollection.SetRowOrder( DefaultFormat );
+					displayOrder = new ExplicitRowIndex( _identity );
+					columnCollection.SetRowOrder( displayOrder );
 				}
 
-				DefaultFormat.SetSpanWithLength( rowCount, target, source );
+				displayOrder.SetSpanWithLength( rowCount, target, source );
 			}
 
 			columnCollection.MoveRow( targetOffset, sourceOffset );
@@ -959,24 +959,24 @@ namespace App.WinForms.Internal
 		{
 			// With no order yet, an explicit order over all rows is created so the move can be
 			// recorded in it.
-			if ( DefaultFormat.GetCount() == 0 )
+			if ( displayOrder.GetCount() == 0 )
 			{
-				DefaultFormat = new ExplicitRowIndex( rowCount );
-				columnCollection.SetRowOrder( DefaultFormat );
+				displayOrder = new ExplicitRowIndex( rowCount );
+				columnCollection.SetRowOrder( displayOrder );
 			}
 			else
 			{
 				IdentityRowIndex _identity;
 
-				_identity = DefaultFormat as IdentityRowIndex;
+				_identity = displayOrder as IdentityRowIndex;
 				if ( _identity != null )
 				{
-					DefaultFormat = new ExplicitRowIndex( _identity );
-					columnCollection.SetRowOrder( DefaultFormat );
+					displayOrder = new ExplicitRowIndex( _identity );
+					columnCollection.SetRowOrder( displayOrder );
 				}
 			}
 
-			DefaultFormat.MoveSpan(
+			displayOrder.MoveSpan(
 				rowCount,
 				target,
 				source
@@ -1013,7 +1013,7 @@ namespace App.WinForms.Internal
 
 			// Removing every row, or only rows past the explicit order up to the end, is a plain
 			// truncation.
-			if ( count == rowCount || ( start >= DefaultFormat.GetCount() && start + count == rowCount ) )
+			if ( count == rowCount || ( start >= displayOrder.GetCount() && start + count == rowCount ) )
 			{
 				return TruncateRows( rowCount - count );
 			}
@@ -1085,7 +1085,7 @@ namespace App.WinForms.Internal
 					);
 			}
 
-			bool _ordered = DefaultFormat.GetCount() > 0;
+			bool _ordered = displayOrder.GetCount() > 0;
 			bool _dropOrder = false;
 
 			if ( _ordered )
@@ -1093,11 +1093,11 @@ namespace App.WinForms.Internal
 				// The rows in the range to be deleted that are part of the row order
 				// are removed through the order vector.
 
-				int _orderedCount = ArgumentGuard.Clamp( 0, count, DefaultFormat.GetCount() - start );
+				int _orderedCount = ArgumentGuard.Clamp( 0, count, displayOrder.GetCount() - start );
 
 				// When all but at most one ordered row go, the order is dropped as a whole further
 				// down instead of being edited.
-				if ( _orderedCount >= ( DefaultFormat.GetCount() - 1 ) )
+				if ( _orderedCount >= ( displayOrder.GetCount() - 1 ) )
 				{
 					// the row order is dropped as a whole below
 					_dropOrder = _ordered;
@@ -1146,9 +1146,9 @@ namespace App.WinForms.Internal
 			// The empty order is set on the columns before the old order is released.
 			if ( _dropOrder )
 			{
-				ISpanLayout _previous = DefaultFormat;
-				DefaultFormat = Defaults.EmptyRowOrder;
-				columnCollection.SetRowOrder( DefaultFormat );
+				ISpanLayout _previous = displayOrder;
+				displayOrder = Defaults.EmptyRowOrder;
+				columnCollection.SetRowOrder( displayOrder );
 				( (IOffsetProvider)_previous ).Release();
 			}
 
@@ -1174,7 +1174,7 @@ namespace App.WinForms.Internal
 				// selected row in display order becomes the selected index.
 				if ( selectionMode == SysWF.SelectionMode.MultiExtended || selectionMode == SysWF.SelectionMode.MultiSimple )
 				{
-					if ( selectedIndex == -1 && Selection.Count() > 0 ) selectedIndex = Selection.FindFirst( DefaultFormat );
+					if ( selectedIndex == -1 && Selection.Count() > 0 ) selectedIndex = Selection.FindFirst( displayOrder );
 				}
 			}
 
@@ -1190,7 +1190,7 @@ namespace App.WinForms.Internal
 
 			// The display row is mapped to its physical offset once, and every vector and the
 			// columns are cut at that offset.
-			int offset = ( (IOffsetProvider)DefaultFormat ).GetOffset( row );
+			int offset = ( (IOffsetProvider)displayOrder ).GetOffset( row );
 
 			if ( checkStates != null && checkStates.RemoveRange( rowCount, offset, 1 ) ) _changes |= ListRowStateChangedFlags.CheckState;
 
@@ -1200,10 +1200,10 @@ namespace App.WinForms.Internal
 
 			if ( Selection != null && Selection.RemoveRange( rowCount, offset, 1 ) ) _changes |= ListRowStateChangedFlags.SelectedRows;
 
-			IdentityRowIndex _identity = DefaultFormat as IdentityRowIndex;
+			IdentityRowIndex _identity = displayOrder as IdentityRowIndex;
 			if ( _identity == null )
 			{
-				DefaultFormat.ExtendSpan(
+				displayOrder.ExtendSpan(
 					row,
 					1
 					);
@@ -1211,8 +1211,8 @@ namespace App.WinForms.Internal
 			else
 			{
 				// An identity order is replaced by a smaller identity order rather than edited.
-				DefaultFormat = new IdentityRowIndex( rowCount - 1 );
-				columnCollection.SetRowOrder( DefaultFormat );
+				displayOrder = new IdentityRowIndex( rowCount - 1 );
+				columnCollection.SetRowOrder( displayOrder );
 			}
 
 			columnCollection.RemoveRows( rowCount, offset, 1 );
@@ -1235,7 +1235,7 @@ namespace App.WinForms.Internal
 
 			for ( index = 0; index < count; index++ )
 			{
-				_offsets[ index ] = ( (IOffsetProvider)DefaultFormat ).GetOffset( start + index );
+				_offsets[ index ] = ( (IOffsetProvider)displayOrder ).GetOffset( start + index );
 			}
 
 			// The offsets are sorted so every vector and the columns receive the same ascending
@@ -1251,15 +1251,15 @@ namespace App.WinForms.Internal
 
 			if ( Selection != null && Selection.RemoveIndices( rowCount, _offsets, count ) ) _changes |= ListRowStateChangedFlags.SelectedRows;
 
-			IdentityRowIndex _identity = DefaultFormat as IdentityRowIndex;
+			IdentityRowIndex _identity = displayOrder as IdentityRowIndex;
 			if ( _identity == null )
 			{
-				DefaultFormat.ExtendSpan( start, count );
+				displayOrder.ExtendSpan( start, count );
 			}
 			else
 			{
-				DefaultFormat = new IdentityRowIndex( rowCount - count );
-				columnCollection.SetRowOrder( DefaultFormat );
+				displayOrder = new IdentityRowIndex( rowCount - count );
+				columnCollection.SetRowOrder( displayOrder );
 			}
 
 			columnCollection.RemoveRows( rowCount, _offsets, count );
@@ -1330,25 +1330,25 @@ namespace App.WinForms.Internal
 				}
 			}
 
-			if ( DefaultFormat.GetCount() > count )
+			if ( displayOrder.GetCount() > count )
 			{
 				// With fewer than two rows any order is trivial, so the order is dropped; an
 				// identity order is rebuilt at the new size, and an explicit one is cut.
 				if ( count < 2 )
 				{
-					ISpanLayout _previous = DefaultFormat;
-					DefaultFormat = Defaults.EmptyRowOrder;
-					columnCollection.SetRowOrder( DefaultFormat );
+					ISpanLayout _previous = displayOrder;
+					displayOrder = Defaults.EmptyRowOrder;
+					columnCollection.SetRowOrder( displayOrder );
 					( (IOffsetProvider)_previous ).Release();
 				}
-				else if ( DefaultFormat is IdentityRowIndex )
+				else if ( displayOrder is IdentityRowIndex )
 				{
-					DefaultFormat = new IdentityRowIndex( count );
-					columnCollection.SetRowOrder( DefaultFormat );
+					displayOrder = new IdentityRowIndex( count );
+					columnCollection.SetRowOrder( displayOrder );
 				}
 				else
 				{
-					DefaultFormat.Truncate( count );
+					displayOrder.Truncate( count );
 				}
 			}
 
@@ -1394,7 +1394,7 @@ namespace App.WinForms.Internal
 				{
 					// Only the first selected row is reflected by the selected index.
 
-					if ( Selection.Count() > 0 ) selectedIndex = Selection.FindFirst( DefaultFormat );
+					if ( Selection.Count() > 0 ) selectedIndex = Selection.FindFirst( displayOrder );
 				}
 			}
 
@@ -1477,7 +1477,7 @@ namespace App.WinForms.Internal
 							// The currency manager works on physical positions, so the display row
 							// is turned into its offset in the row order first; its final position
 							// is turned back into a display row through IndexOf below.
-							manager.Position = ( (IOffsetProvider)DefaultFormat ).GetOffset( row );
+							manager.Position = ( (IOffsetProvider)displayOrder ).GetOffset( row );
 						}
 					}
 					finally
@@ -1489,7 +1489,7 @@ namespace App.WinForms.Internal
 					row = manager.Position;
 					if ( row != -1 )
 					{
-						row = DefaultFormat.IndexOf( row );
+						row = displayOrder.IndexOf( row );
 					}
 				}
 

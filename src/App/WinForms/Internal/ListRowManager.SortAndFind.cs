@@ -118,7 +118,7 @@ namespace App.WinForms.Internal {
 			for (int i = 0; i < valueCount; i++) {
 				// Each pass searches the whole range for the buffer's current value set.
 				// buffer.MoveToKeyAfter(i) then moves it to the next set, so bit i matches values[*][i].
-				int row = RowSearch.FindSortedRow(rowCount, 0, rowCount, DefaultFormat, offsets, buffer, false);
+				int row = RowSearch.FindSortedRow(rowCount, 0, rowCount, displayOrder, offsets, buffer, false);
 				if (row >= 0) {
 					matches.Set(i, true);
 				}
@@ -140,7 +140,7 @@ namespace App.WinForms.Internal {
 			}
 			this.ValidateRowRange(startIndex, ref count);
 			IVisibilityTest matcher = this.BuildFindMatchers(findInfos);
-			return RowSearch.FindRowIndex(rowCount, startIndex, count, options, matcher, ActiveFilters, Selection, checkStates, DefaultFormat);
+			return RowSearch.FindRowIndex(rowCount, startIndex, count, options, matcher, ActiveFilters, Selection, checkStates, displayOrder);
 		}
 
 		private void ValidateFindOptions(FindOptions options) {
@@ -197,7 +197,7 @@ namespace App.WinForms.Internal {
 			found.ApplyFilter(matcher, FilterOptions.None);
 			// The found rows are read as the clear indices of the set, mapped through the current
 			// layout.
-			int[] rows = found.GetClearIndices(DefaultFormat);
+			int[] rows = found.GetClearIndices(displayOrder);
 			found.Count();
 			return rows;
 		}
@@ -217,7 +217,7 @@ namespace App.WinForms.Internal {
 				writers[i] = columns.items[i].GetStringSource(displayText);
 			}
 
-			return RowSearch.FindMatchingCell(regex, text, columns.count, rowCount, ref colIndex, ref rowIndex, options, writers, ActiveFilters, Selection, checkStates, DefaultFormat);
+			return RowSearch.FindMatchingCell(regex, text, columns.count, rowCount, ref colIndex, ref rowIndex, options, writers, ActiveFilters, Selection, checkStates, displayOrder);
 		}
 
 		internal int SetValues(int[] index, int[] colIndexes, object[] values) {
@@ -293,7 +293,7 @@ namespace App.WinForms.Internal {
 
 			IOffsetProvider offsets = new RowPermutation(rowCount, index);
 
-			int row = RowSearch.FindSortedRow(rowCount, 0, rowCount, DefaultFormat, offsets, buffer, false);
+			int row = RowSearch.FindSortedRow(rowCount, 0, rowCount, displayOrder, offsets, buffer, false);
 
 			// -2 is folded into -1, so callers see a single "not found" value.
 			if (row == -2) {
@@ -311,7 +311,7 @@ namespace App.WinForms.Internal {
 			IOffsetProvider offsets = new RowPermutation(rowCount, index);
 			int[] rows = new int[valueCount];
 			for (int i = 0; i < valueCount; i++) {
-				int row = RowSearch.FindSortedRow(rowCount, 0, rowCount, DefaultFormat, offsets, buffer, false);
+				int row = RowSearch.FindSortedRow(rowCount, 0, rowCount, displayOrder, offsets, buffer, false);
 				// -2 from the search is returned as -1, the same "not found" value as a plain
 				// miss.
 				if (row == -2) {
@@ -443,7 +443,7 @@ namespace App.WinForms.Internal {
 			}
 			// Heights are stored by data position, so the display row is mapped through the
 			// current layout first.
-			int height = rowHeights.GetState(((IOffsetProvider)DefaultFormat).GetOffset(row));
+			int height = rowHeights.GetState(((IOffsetProvider)displayOrder).GetOffset(row));
 			// -11 means no height is stored for this row, so it falls back to the shared row
 			// height.
 			if (height == -11) {
@@ -466,7 +466,7 @@ namespace App.WinForms.Internal {
 		internal int GetStoredRowHeight(int row) {
 			this.ValidateRowIndex(row);
 			if (rowHeights != null) {
-				return rowHeights.GetState(((IOffsetProvider)DefaultFormat).GetOffset(row));
+				return rowHeights.GetState(((IOffsetProvider)displayOrder).GetOffset(row));
 			}
 			// -11 is the "no stored height" value, the same one GetRowHeight treats as unset.
 			return -11;
@@ -521,16 +521,16 @@ namespace App.WinForms.Internal {
 				if (filteredCount == 0) {
 					return 0;
 				}
-				return ActiveFilters.CountInRange(firstRow, lastRow, DefaultFormat);
+				return ActiveFilters.CountInRange(firstRow, lastRow, displayOrder);
 			}
 			if (filteredCount == 0) {
-				return rowHeights.CountFree(firstRow, lastRow, RowHeight == 0, DefaultFormat);
+				return rowHeights.CountFree(firstRow, lastRow, RowHeight == 0, displayOrder);
 			}
-			return rowHeights.CountFreeOrExcluded(firstRow, lastRow, RowHeight == 0, DefaultFormat, ActiveFilters);
+			return rowHeights.CountFreeOrExcluded(firstRow, lastRow, RowHeight == 0, displayOrder, ActiveFilters);
 		}
 
 		protected bool IsRowHidden(int row) {
-			row = ((IOffsetProvider)DefaultFormat).GetOffset(row);
+			row = ((IOffsetProvider)displayOrder).GetOffset(row);
 			if (ActiveFilters.IsSet(row)) {
 				return true;
 			}
@@ -553,12 +553,12 @@ namespace App.WinForms.Internal {
 					// gives 9.
 					return checked(Math.Min(rowCount - 1, startRow + (count - 1)));
 				}
-				return ActiveFilters.FindNthClear(startRow, count, DefaultFormat);
+				return ActiveFilters.FindNthClear(startRow, count, displayOrder);
 			}
 			if (filteredCount == 0) {
-				return rowHeights.FindUsed(startRow, count, RowHeight == 0, DefaultFormat);
+				return rowHeights.FindUsed(startRow, count, RowHeight == 0, displayOrder);
 			}
-			return rowHeights.FindUsedExcluding(startRow, count, RowHeight == 0, DefaultFormat, ActiveFilters);
+			return rowHeights.FindUsedExcluding(startRow, count, RowHeight == 0, displayOrder, ActiveFilters);
 		}
 
 		internal int GetFirstVisibleRow(int startRow, int count) {
@@ -568,12 +568,12 @@ namespace App.WinForms.Internal {
 					// Clamped at row 0. For example, start 2 with count 5 gives 0.
 					return Math.Max(0, checked(startRow - (count - 1)));
 				}
-				return ActiveFilters.FindNthClearBackward(startRow, count, DefaultFormat);
+				return ActiveFilters.FindNthClearBackward(startRow, count, displayOrder);
 			}
 			if (filteredCount == 0) {
-				return rowHeights.FindUsedBackward(startRow, count, RowHeight == 0, DefaultFormat);
+				return rowHeights.FindUsedBackward(startRow, count, RowHeight == 0, displayOrder);
 			}
-			return rowHeights.FindUsedBackwardExcluding(startRow, count, RowHeight == 0, DefaultFormat, ActiveFilters);
+			return rowHeights.FindUsedBackwardExcluding(startRow, count, RowHeight == 0, displayOrder, ActiveFilters);
 		}
 
 		protected int GetHiddenRowCount() {
@@ -593,11 +593,11 @@ namespace App.WinForms.Internal {
 				// The set is created on the first explicit height, so every other row keeps
 				// reading as -11, the unset value.
 				rowHeights = new CellStateSet(rowCount);
-				rowHeights.SetRange(row, row, DefaultFormat, height);
+				rowHeights.SetRange(row, row, displayOrder, height);
 				return true;
 			}
 			int oldHeight = GetRowHeight(row);
-			rowHeights.SetRange(row, row, DefaultFormat, height);
+			rowHeights.SetRange(row, row, displayOrder, height);
 			// Returns true only when the row's effective height actually changed.
 			return oldHeight != GetRowHeight(row);
 		}
@@ -610,7 +610,7 @@ namespace App.WinForms.Internal {
 			if (rowHeights == null) {
 				rowHeights = new CellStateSet(rowCount);
 			}
-			rowHeights.SetRange(startIndex, count, DefaultFormat, height);
+			rowHeights.SetRange(startIndex, count, displayOrder, height);
 			return true;
 		}
 
@@ -637,7 +637,7 @@ namespace App.WinForms.Internal {
 			if (rowHeights == null) {
 				rowHeights = new CellStateSet(rowCount);
 			}
-			rowHeights.SetValues(startIndex, count, DefaultFormat, heights);
+			rowHeights.SetValues(startIndex, count, displayOrder, heights);
 			return;
 		}
 
@@ -649,7 +649,7 @@ namespace App.WinForms.Internal {
 			if (rowHeights == null) {
 				rowHeights = new CellStateSet(rowCount);
 			}
-			rowHeights.SetAt(rows, DefaultFormat, height);
+			rowHeights.SetAt(rows, displayOrder, height);
 			return true;
 		}
 
@@ -658,11 +658,11 @@ namespace App.WinForms.Internal {
 			// Runs only when the current layout is not identity. Each stored display index is
 			// turned into its data position, which becomes its display position once Defaults.yn
 			// is in place.
-			if (DefaultFormat.GetMappedCount() > 0) {
+			if (displayOrder.GetMappedCount() > 0) {
 				changed |= ListRowStateChangedFlags.SortCleared;
 				int row;
 				if (anchorIndex != -1) {
-					row = ((IOffsetProvider)DefaultFormat).GetOffset(anchorIndex);
+					row = ((IOffsetProvider)displayOrder).GetOffset(anchorIndex);
 					if (anchorIndex != row) {
 						anchorIndex = row;
 						changed |= ListRowStateChangedFlags.CurrentRow;
@@ -670,24 +670,24 @@ namespace App.WinForms.Internal {
 				}
 				row = Properties.GetInt(ComponentKey.TypeAheadRow, -1);
 				if (row != -1) {
-					row = ((IOffsetProvider)DefaultFormat).GetOffset(row);
+					row = ((IOffsetProvider)displayOrder).GetOffset(row);
 					Properties.SetInt(ComponentKey.TypeAheadRow, row, -1);
 				}
 				this.ResetPendingState();
 				if (selectedIndex != -1) {
-					row = ((IOffsetProvider)DefaultFormat).GetOffset(selectedIndex);
+					row = ((IOffsetProvider)displayOrder).GetOffset(selectedIndex);
 					if (selectedIndex != row) {
 						selectedIndex = row;
 						changed |= ListRowStateChangedFlags.SelectedIndex;
 					}
 				}
 				columnCollection.ClearSortIndicators();
-				ISpanLayout previous = DefaultFormat;
+				ISpanLayout previous = displayOrder;
 				// The previous layout is kept until the selection has been moved from it to the
 				// default layout, then released.
-				DefaultFormat = Defaults.IdentityLayout;
-				columnCollection.SetRowOrder(DefaultFormat);
-				this.OnSelectionChanged(DefaultFormat, previous);
+				displayOrder = Defaults.IdentityLayout;
+				columnCollection.SetRowOrder(displayOrder);
+				this.OnSelectionChanged(displayOrder, previous);
 				((IOffsetProvider)previous).Release();
 			}
 			return changed;
@@ -733,7 +733,7 @@ namespace App.WinForms.Internal {
 			ArgumentGuard.NotNull((object)callback, "callback");
 			IRowBuffer buffer = null;
 			if (rowCount > 1) {
-				buffer = new RowCallbackCursor(callback, DefaultFormat);
+				buffer = new RowCallbackCursor(callback, displayOrder);
 			}
 			return this.ApplySort(buffer, ascending);
 		}
@@ -789,7 +789,7 @@ namespace App.WinForms.Internal {
 
 		private ListRowStateChangedFlags ApplySort(IRowBuffer buffer, bool ascending) {
 			ISpanLayout sorted;
-			ISpanLayout previous = DefaultFormat;
+			ISpanLayout previous = displayOrder;
 			bool reversed = false;
 			// A null buffer comes from a sort over zero or one row and resets the order to
 			// Defaults.yn.
@@ -859,9 +859,9 @@ namespace App.WinForms.Internal {
 				}
 				// The layout is swapped only after every index has been mapped, because the
 				// mapping still reads from the previous layout.
-				DefaultFormat = sorted;
+				displayOrder = sorted;
 				columnCollection.SetRowOrder(sorted);
-				this.OnSelectionChanged(DefaultFormat, previous);
+				this.OnSelectionChanged(displayOrder, previous);
 				((IOffsetProvider)previous).Release();
 			}
 			return changed;
@@ -974,16 +974,16 @@ namespace App.WinForms.Internal {
 			ListColumnCollection columns = columnCollection;
 			int count = columns.count;
 			int last = checked(count - 1);
-			ColumnIndexes = ArgumentGuard.RentIntArray(count);
+			ColumnWidths = ArgumentGuard.RentIntArray(count);
 			int groupStart = 0;
 			bool grouped = this.GetColumnHeaders() && this.GetGroupHeaderHeight() != 0;
 			for (int i = 0; i <= last; i++) {
 				ListColumn column = columns.items[i];
-				ColumnIndexes[i] = column.ActualWidth;
+				ColumnWidths[i] = column.ActualWidth;
 				// A width of 0 is stored as -1, the value this method also uses for collapsed
 				// columns.
-				if (ColumnIndexes[i] == 0) {
-					ColumnIndexes[i] = -1;
+				if (ColumnWidths[i] == 0) {
+					ColumnWidths[i] = -1;
 				}
 				if (grouped) {
 					if (column.GroupHeaderSettings != null) {
@@ -1019,7 +1019,7 @@ namespace App.WinForms.Internal {
 												break;
 											}
 										}
-										ColumnIndexes[j] = -1;
+										ColumnWidths[j] = -1;
 									}
 								}
 							}
@@ -1044,7 +1044,7 @@ namespace App.WinForms.Internal {
 						}
 						ItemIndexes[i] = spans[i];
 						for (int j = i + 1; j <= i + spans[i]; j++) {
-							ColumnIndexes[j] = -1;
+							ColumnWidths[j] = -1;
 						}
 					}
 				}

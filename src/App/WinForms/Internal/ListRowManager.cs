@@ -11,16 +11,16 @@ namespace App.WinForms.Internal
 	
 	internal partial class ListRowManager
 	{
-		protected ListItemCache GroupHeaderPainter;
+		protected ListItemCache HorizontalScrollBar;
 		private ListControlBase owner;
 		protected Timer RefreshTimer;
-		protected ListItemCache DisplayCache;
+		protected ListItemCache VerticalScrollBar;
 		protected ListColumnCollection columnCollection;
 		private CheckStateStore checkStates;
 		protected BitSet ActiveFilters;
 		private CellStateSet rowHeights;
 		private BitSet Selection;
-		protected ISpanLayout DefaultFormat;
+		protected ISpanLayout displayOrder;
 		private ColumnViewCache objectCache;
 		private ColumnViewCache rowCache;
 		protected int Flags;
@@ -32,21 +32,21 @@ namespace App.WinForms.Internal
 		protected BindingMemberInfo BindingInfo;
 		protected ListColumn ActiveColumn;
 		protected BindingMemberInfo BindingInfo2;
-		protected Rectangle HeaderBounds;
+		protected Rectangle ListBounds;
 		private int DefaultRowHeight;
 		private int GroupHeaderHeight;
 		private int FooterHeight;
 		private int RowHeight;
-		protected Rectangle ClientBounds;
-		protected Rectangle ContentBounds;
+		protected Rectangle GroupHeaderBounds;
+		protected Rectangle ColumnHeaderBounds;
 		protected ListHitTest HitTest;
-		protected Rectangle BottomRect;
+		protected Rectangle HorizontalScrollBounds;
 		protected Rectangle ClientArea;
 		protected ListHitTest CurrentHitTest;
 		protected Rectangle ItemBounds;
-		protected Rectangle AutoScrollRect;
+		protected Rectangle VerticalScrollBounds;
 		private PixelSpan[] RowLayouts;
-		protected int[] ColumnIndexes;
+		protected int[] ColumnWidths;
 		private int[] RowIndexes;
 		private int[] RowSpans;
 		private int[] RowOffsets;
@@ -59,7 +59,7 @@ namespace App.WinForms.Internal
 		private int anchorIndex = -1;
 		protected int selectedIndex = -1;
 		private SelectionMode selectionMode = SelectionMode.One;
-		private int ActiveRow = -1;
+		private int ContentWidth = -1;
 		private int pivotRow = -1;
 		private int bottomRowSeed = -1;
 		private int lastVisibleRow = -1;
@@ -75,12 +75,12 @@ namespace App.WinForms.Internal
 		internal ListRowManager(ListControlBase owner)
 		{
 			this.ActiveFilters = new BitSet(0);
-			this.DefaultFormat = Defaults.Identity;
+			this.displayOrder = Defaults.Identity;
 			this.owner = owner;
 			this.CurrentHitTest = this.HitTest = new ListHitTest(ListRegion.None);
 			this.Properties = new PropertyStore();
 			SelectedRowStyle = new DisplayStyle(SystemColors.Highlight, SystemColors.HighlightText);
-			this.columnCollection = new ListColumnCollection(owner, 0, DefaultFormat, true);
+			this.columnCollection = new ListColumnCollection(owner, 0, displayOrder, true);
 			DisplayStyle.SetEventHandler(null, SelectedRowStyle, new EventHandler(this.HandleStyleChanged));
 		}
 		#endregion
@@ -145,19 +145,19 @@ namespace App.WinForms.Internal
 			this.ActiveFilters = null;
 			this.rowHeights = null;
 			this.Selection = null;
-			this.DefaultFormat = null;
+			this.displayOrder = null;
 			this.objectCache = null;
 			this.rowCache = null;
-			this.GroupHeaderPainter = null;
+			this.HorizontalScrollBar = null;
 			this.owner = null;
 			this.Properties = null;
 			this.SelectedRowStyle = null;
 			this.RefreshTimer = null;
-			this.DisplayCache = null;
+			this.VerticalScrollBar = null;
 			this.RowIndexes = null;
 			this.RowSpans = null;
 			this.RowOffsets = null;
-			this.ColumnIndexes = null;
+			this.ColumnWidths = null;
 			this.GroupColumnIndexes = null;
 			this.ItemIndexes = null;
 			this.VerticalColumns = null;
@@ -802,10 +802,10 @@ namespace App.WinForms.Internal
 								this.Selection = new BitSet(rowCount);
 							// This test reads the old mode because selectionMode is assigned only
 							// after the switch. Only a move from One seeds the new set with the
-							// current row, and the row is stored at its offset from DefaultFormat
+							// current row, and the row is stored at its offset from displayOrder
 							// rather than at its raw index.
 							if (this.selectionMode == SelectionMode.One && this.selectedIndex != -1)
-								this.Selection.SetBit(((IOffsetProvider)this.DefaultFormat).GetOffset(this.selectedIndex), true);
+								this.Selection.SetBit(((IOffsetProvider)this.displayOrder).GetOffset(this.selectedIndex), true);
 							break;
 							
 						default:
