@@ -9,7 +9,7 @@ using Xunit;
 namespace Almelix.WinForms.Tests
 {
 	/// <summary>
-	/// itCombo: the drop-down list (job 19) and typing into the edit box (job 20).
+	/// itCombo: the drop-down list and typing into the edit box.
 	/// </summary>
 	public class ComboTests
 	{
