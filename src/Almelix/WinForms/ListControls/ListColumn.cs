@@ -2242,13 +2242,13 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		internal void RemoveRows(int rowCount, int start, int count) {
-			dataSource.SetRange(rowCount, start, count);
-			if (cellAccessibles != null) cellAccessibles.SetRange(rowCount, start, count);
+			dataSource.RemoveRange(rowCount, start, count);
+			if (cellAccessibles != null) cellAccessibles.RemoveRange(rowCount, start, count);
 		}
 
 		internal void RemoveRows(int rowCount, int[] offsets, int count) {
-			dataSource.SetIndices(rowCount, offsets, count);
-			if (cellAccessibles != null) cellAccessibles.SetIndices(rowCount, offsets, count);
+			dataSource.RemoveIndices(rowCount, offsets, count);
+			if (cellAccessibles != null) cellAccessibles.RemoveIndices(rowCount, offsets, count);
 		}
 
 		internal void ReleaseCellAccessibles() {

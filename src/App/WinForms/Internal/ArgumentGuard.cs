@@ -221,14 +221,14 @@ namespace App.WinForms.Internal
 		internal static void MoveItem(Array array, int target, int source) => ArrayHelper.MoveItem(array, target, source);
 
 		/// <summary>
-		/// See <see cref="ArrayHelper.MoveRange"/>.
+		/// See <see cref="ArrayHelper.RemoveRange"/>.
 		/// </summary>
-		internal static void MoveRange(Array array, int length, int start, int count) => ArrayHelper.MoveRange(array, length, start, count);
+		internal static void RemoveRange(Array array, int length, int start, int count) => ArrayHelper.RemoveRange(array, length, start, count);
 
 		/// <summary>
-		/// See <see cref="ArrayHelper.Reorder"/>.
+		/// See <see cref="ArrayHelper.RemoveIndices"/>.
 		/// </summary>
-		internal static void Reorder(Array array, int length, int[] indices, int count) => ArrayHelper.Reorder(array, length, indices, count);
+		internal static void RemoveIndices(Array array, int length, int[] indices, int count) => ArrayHelper.RemoveIndices(array, length, indices, count);
 		internal static void CopyArray(Array source, int sourceIndex, Array destination, int destinationIndex, int length) => ArrayHelper.CopyArray(source, sourceIndex, destination, destinationIndex, length);
 		internal static IIndexedCollection Wrap(Array array, Type type) => ArrayHelper.CreateIndexedCollection(array, type);
 		internal static IIndexedCollection Wrap(Array array, TypeCode typeCode) => ArrayHelper.CreateIndexedCollection(array, array.GetType().GetElementType());

@@ -84,7 +84,7 @@ namespace App.WinForms.Internal
 		/// Removes count elements at start from the first length elements: the elements after
 		/// them move down, and the freed slots at the end are zeroed.
 		/// </summary>
-		internal static void MoveRange(Array array, int length, int start, int count)
+		internal static void RemoveRange(Array array, int length, int start, int count)
 		{
 			Array.Copy(array, checked(start + count), array, start, checked(length - start - count));
 			Array.Clear(array, checked(length - count), count);
@@ -95,7 +95,7 @@ namespace App.WinForms.Internal
 		/// ascending, from the first length elements; the rest close up in order, and the freed
 		/// slots at the end are zeroed.
 		/// </summary>
-		internal static void Reorder(Array array, int length, int[] indices, int count)
+		internal static void RemoveIndices(Array array, int length, int[] indices, int count)
 		{
 			int target = count > 0 ? indices[0] : length;
 			for (int i = 0; i < count; i++)

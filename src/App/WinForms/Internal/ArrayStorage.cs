@@ -240,19 +240,19 @@ namespace App.WinForms.Internal
 			base.OnRangeChanged(index, count);
 		}
 
-		internal override void SetRange(int source, int target, int count)
+		internal override void RemoveRange(int totalLength, int start, int count)
 		{
 			if (this.boundIndex == -1)
 			{
-				ArrayHelper.MoveRange(this.Values, source, target, count);
+				ArrayHelper.RemoveRange(this.Values, totalLength, start, count);
 			}
 		}
 
-		internal override void SetIndices(int start, int[] indices, int count)
+		internal override void RemoveIndices(int totalLength, int[] indices, int count)
 		{
 			if (this.boundIndex == -1)
 			{
-				ArrayHelper.Reorder(this.Values, start, indices, count);
+				ArrayHelper.RemoveIndices(this.Values, totalLength, indices, count);
 			}
 		}
 

@@ -259,10 +259,10 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal void Delete( int position, int length)
+		internal void MoveItem( int target, int source)
 		{
 			// Only the storage changes here, and count is left as it was.
-			ArgumentGuard.MoveItem( this.values, position, length);
+			ArgumentGuard.MoveItem( this.values, target, source);
 		}
 
 		internal int FindUsed( int start, int nth, bool ignoreUnset, ISpanLayout layout)
@@ -580,14 +580,14 @@ namespace App.WinForms.Internal
 			return last;
 		}
 
-		internal void Fill( int start, int length, int value)
+		internal void RemoveRange( int totalLength, int start, int count)
 		{
-			ArgumentGuard.MoveRange( this.values, start, length, value);
+			ArgumentGuard.RemoveRange( this.values, totalLength, start, count);
 		}
 
-		internal void CopyFrom( int start, int[] source, int length)
+		internal void RemoveIndices( int totalLength, int[] indices, int count)
 		{
-			ArgumentGuard.Reorder( this.values, start, source, length);
+			ArgumentGuard.RemoveIndices( this.values, totalLength, indices, count);
 		}
 
 		internal void Resize( int newCount)

@@ -36,9 +36,9 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
 
    internal abstract void SetPair(int row, int value);
 
-   internal abstract void SetRange(int start, int count, int value);
+   internal abstract void RemoveRange(int totalLength, int start, int count);
 
-   internal abstract void SetIndices(int start, int[] indices, int count);
+   internal abstract void RemoveIndices(int totalLength, int[] indices, int count);
 
    internal abstract void SetValue(int row, object value);
 

@@ -551,14 +551,14 @@ namespace App.WinForms.Internal
 			nullMask.MoveBit(from, to);
 		}
 	
-		internal override void SetRange(int index, int count, int offset) {
-			valueStorage.SetRange(index, count, offset);
-			nullMask.RemoveRange(index, count, offset);
+		internal override void RemoveRange(int totalLength, int start, int count) {
+			valueStorage.RemoveRange(totalLength, start, count);
+			nullMask.RemoveRange(totalLength, start, count);
 		}
 	
-		internal override void SetIndices(int index, int[] indices, int count) {
-			valueStorage.SetIndices(index, indices, count);
-			nullMask.RemoveIndices(index, indices, count);
+		internal override void RemoveIndices(int totalLength, int[] indices, int count) {
+			valueStorage.RemoveIndices(totalLength, indices, count);
+			nullMask.RemoveIndices(totalLength, indices, count);
 		}
 
 		internal override bool HasCursor(HitTestFlags options) {
@@ -666,10 +666,10 @@ namespace App.WinForms.Internal
 			base.SetLength(length + count);
 		}
 
-		internal override void SetRange(int index, int count, int offset) {
+		internal override void RemoveRange(int totalLength, int start, int count) {
 		}
 
-		internal override void SetIndices(int index, int[] indices, int count) {
+		internal override void RemoveIndices(int totalLength, int[] indices, int count) {
 		}
 	}
 

@@ -57,7 +57,7 @@ namespace App.WinForms.Internal
 			base.SetLength(length + count);
 		}
 
-		internal override void SetRange(int totalLength, int start, int count) {
+		internal override void RemoveRange(int totalLength, int start, int count) {
 			source.RemoveRowsAt(totalLength, start, count);
 		}
 
@@ -65,7 +65,7 @@ namespace App.WinForms.Internal
 		/// Removes the rows at the ascending indices, last first, so the earlier indices stay
 		/// valid.
 		/// </summary>
-		internal override void SetIndices(int totalLength, int[] indices, int count) {
+		internal override void RemoveIndices(int totalLength, int[] indices, int count) {
 			for (int index = count - 1; index >= 0; --index) {
 				source.RemoveRowsAt(totalLength, indices[index], 1);
 				--totalLength;

@@ -849,7 +849,7 @@ namespace App.WinForms.Internal
 
 			ActiveFilters.MoveBit( targetOffset, sourceOffset );
 
-			if ( rowHeights != null ) rowHeights.Delete( targetOffset, sourceOffset );
+			if ( rowHeights != null ) rowHeights.MoveItem( targetOffset, sourceOffset );
 			if ( Selection != null ) Selection.MoveBit( targetOffset, sourceOffset );
 			if ( objectCache != null ) objectCache.OnRangeChanged( target, source );
 
@@ -1069,7 +1069,7 @@ namespace App.WinForms.Internal
 
 			if ( objectCache != null )
 			{
-				objectCache.SetRange(
+				objectCache.RemoveRange(
 					rowCount,
 					start,
 					count
@@ -1078,7 +1078,7 @@ namespace App.WinForms.Internal
 
 			if ( rowCache != null )
 			{
-				rowCache.SetRange(
+				rowCache.RemoveRange(
 					rowCount,
 					start,
 					count
@@ -1125,7 +1125,7 @@ namespace App.WinForms.Internal
 				if ( checkStates != null && checkStates.RemoveRange( rowCount, start, count ) ) _changes |= ListRowStateChangedFlags.CheckState;
 
 				if ( ActiveFilters.RemoveRange( rowCount, start, count ) ) _changes |= ListRowStateChangedFlags.FilteredRows;
-				if ( rowHeights != null ) rowHeights.Fill( rowCount, start, count );
+				if ( rowHeights != null ) rowHeights.RemoveRange( rowCount, start, count );
 				if ( Selection != null && Selection.RemoveRange( rowCount, start, count ) ) _changes |= ListRowStateChangedFlags.SelectedRows;
 
 				// finally, remove the rows from the column collection
@@ -1196,7 +1196,7 @@ namespace App.WinForms.Internal
 
 			if ( ActiveFilters.RemoveRange( rowCount, offset, 1 ) ) _changes |= ListRowStateChangedFlags.FilteredRows;
 
-			if ( rowHeights != null ) rowHeights.Fill( rowCount, offset, 1 );
+			if ( rowHeights != null ) rowHeights.RemoveRange( rowCount, offset, 1 );
 
 			if ( Selection != null && Selection.RemoveRange( rowCount, offset, 1 ) ) _changes |= ListRowStateChangedFlags.SelectedRows;
 
@@ -1247,7 +1247,7 @@ namespace App.WinForms.Internal
 
 			if ( ActiveFilters.RemoveIndices( rowCount, _offsets, count ) ) _changes |= ListRowStateChangedFlags.FilteredRows;
 
-			if ( rowHeights != null ) rowHeights.CopyFrom( rowCount, _offsets, count );
+			if ( rowHeights != null ) rowHeights.RemoveIndices( rowCount, _offsets, count );
 
 			if ( Selection != null && Selection.RemoveIndices( rowCount, _offsets, count ) ) _changes |= ListRowStateChangedFlags.SelectedRows;
 
