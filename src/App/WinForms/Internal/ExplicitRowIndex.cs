@@ -172,7 +172,7 @@ namespace App.WinForms.Internal
 		/// count rows were inserted at data index row; they are shown from display position row
 		/// on, and the rows after them move down by count.
 		/// </summary>
-		public void SetSpan (int row, int count)
+		public void InsertRows (int row, int count)
 			{
 			this.EnsureCapacity (this.Count + count);
 
@@ -200,7 +200,7 @@ namespace App.WinForms.Internal
 		/// The row shown at display position source was moved in the data to the index of the row
 		/// shown at target, the rows between sliding by one, and is now shown at target.
 		/// </summary>
-		public void SetSpanWithLength (int rowCount, int target, int source)
+		public void MoveRow (int rowCount, int target, int source)
 			{
 			this.Extend (rowCount);
 
@@ -234,7 +234,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Shows the row at display position source at target instead; the data is unchanged.
 		/// </summary>
-		public void MoveSpan (int rowCount, int target, int source)
+		public void MoveDisplayPosition (int rowCount, int target, int source)
 			{
 			this.Extend (rowCount);
 			this.Move (source, target);
@@ -245,7 +245,7 @@ namespace App.WinForms.Internal
 		/// The rows shown at count display positions from position were removed from the data;
 		/// the rows after each of them move up.
 		/// </summary>
-		public void ExtendSpan (int position, int count)
+		public void RemoveRows (int position, int count)
 			{
 			bool[]	removed = new bool [this.Count];
 

@@ -7,10 +7,10 @@ namespace App.WinForms.Internal
 	/// </summary>
 	internal interface ISpanLayout : IOffsetProvider
 	{
-		void SetSpan(int index, int value);
-		void SetSpanWithLength(int index, int start, int length);
-		void MoveSpan(int index, int source, int target);
-		void ExtendSpan(int index, int value);
+		void InsertRows(int row, int count);
+		void MoveRow(int rowCount, int target, int source);
+		void MoveDisplayPosition(int rowCount, int target, int source);
+		void RemoveRows(int position, int count);
 		/// <summary>
 		/// Number of leading display positions the layout maps; every later position shows the row
 		/// of the same index. GetCount() is the same number.

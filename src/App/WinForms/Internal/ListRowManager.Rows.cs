@@ -725,7 +725,7 @@ namespace App.WinForms.Internal
 					columnCollection.SetRowOrder( displayOrder );
 				}
 
-				displayOrder.SetSpan( row, count );
+				displayOrder.InsertRows( row, count );
 			}
 
 			columnCollection.InsertRows( row, count );
@@ -866,7 +866,7 @@ namespace App.WinForms.Internal
 					columnCollection.SetRowOrder( displayOrder );
 				}
 
-				displayOrder.SetSpanWithLength( rowCount, target, source );
+				displayOrder.MoveRow( rowCount, target, source );
 			}
 
 			columnCollection.MoveRow( targetOffset, sourceOffset );
@@ -976,7 +976,7 @@ namespace App.WinForms.Internal
 				}
 			}
 
-			displayOrder.MoveSpan(
+			displayOrder.MoveDisplayPosition(
 				rowCount,
 				target,
 				source
@@ -1203,7 +1203,7 @@ namespace App.WinForms.Internal
 			IdentityRowIndex _identity = displayOrder as IdentityRowIndex;
 			if ( _identity == null )
 			{
-				displayOrder.ExtendSpan(
+				displayOrder.RemoveRows(
 					row,
 					1
 					);
@@ -1254,7 +1254,7 @@ namespace App.WinForms.Internal
 			IdentityRowIndex _identity = displayOrder as IdentityRowIndex;
 			if ( _identity == null )
 			{
-				displayOrder.ExtendSpan( start, count );
+				displayOrder.RemoveRows( start, count );
 			}
 			else
 			{
