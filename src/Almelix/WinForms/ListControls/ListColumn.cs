@@ -2060,7 +2060,7 @@ namespace Almelix.WinForms.ListControls
 					tempComparer = new CultureStringCellComparer(dataView, dataSource.compareOptions, dataSource.culture);
 				// Loads the search string as the fixed side of the comparer, the same way
 				// GetCursorForValue does for typed values.
-				tempComparer.Add(value);
+				tempComparer.SetSearchValue(value);
 
 				switch (compareMethod) {
 				case CompareMethod.CompareLessThan: {

@@ -32,11 +32,11 @@ namespace App.WinForms.Internal
 			}
 
 
-		public abstract int CountRows (int leftRow, int rightRow);
+		public abstract int CompareRows (int leftRow, int rightRow);
 
-		public abstract int d (int row);
+		public abstract int CompareToSearchValue (int row);
 
-		public abstract void Add (object value);
+		public abstract void SetSearchValue (object value);
 
 
 		public void MoveToKeyAfter (int index)
@@ -71,13 +71,13 @@ namespace App.WinForms.Internal
 			}
 
 
-		public override int CountRows (int leftRow, int rightRow)
+		public override int CompareRows (int leftRow, int rightRow)
 			{
 			return Math.Sign (this.Compare (this.Values[leftRow], this.Values[rightRow]));
 			}
 
 
-		public override int d (int row)
+		public override int CompareToSearchValue (int row)
 			{
 			T	key = this.Keys == null ? this.Key : this.Keys[this.Current];
 
@@ -85,7 +85,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public override void Add (object value)
+		public override void SetSearchValue (object value)
 			{
 			if (value is T)
 				{

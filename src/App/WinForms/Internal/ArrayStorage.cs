@@ -170,7 +170,7 @@ namespace App.WinForms.Internal
 			if ((this.flags & 8702) != 0)
 			{
 				IRowBuffer buffer = base.CreateComparer(this.Values, null);
-				buffer.Add(value);
+				buffer.SetSearchValue(value);
 				return buffer;
 			}
 			return base.GetCursorForValue(hitFlags, value);

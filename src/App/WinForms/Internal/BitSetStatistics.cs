@@ -147,7 +147,7 @@ namespace App.WinForms.Internal
 		}
 		/// <summary>
 		/// Returns the value of the longest run of equal neighbours in sort order, found when
-		/// CountRows between two rows is zero. Returns null when no value repeats.
+		/// CompareRows between two rows is zero. Returns null when no value repeats.
 		/// </summary>
 		internal static object ModeValue(int rowCount, int low, int high, ISpanLayout layout, IOffsetProvider offsets, ColumnBase column, IRowSource rows, IVisibilityTest test)
 		{
@@ -185,7 +185,7 @@ namespace App.WinForms.Internal
 							runRow = row;
 							runLength = 1;
 						}
-						else if (buffer.CountRows(runRow, row) == 0)
+						else if (buffer.CompareRows(runRow, row) == 0)
 						{
 							runLength++;
 						}
@@ -441,7 +441,7 @@ namespace App.WinForms.Internal
 						{
 							runs = 1;
 						}
-						else if (buffer.CountRows(previousRow, row) != 0)
+						else if (buffer.CompareRows(previousRow, row) != 0)
 						{
 							runs++;
 						}

@@ -42,17 +42,17 @@ namespace App.WinForms.Internal
 			return -1;
 			}
 
-		int IRowBuffer.d (int row)
+		int IRowBuffer.CompareToSearchValue (int row)
 			{
 			return this.CompareToNull (row);
 			}
 
-		int IRowBuffer.CountRows (int leftRow, int rightRow)
+		int IRowBuffer.CompareRows (int leftRow, int rightRow)
 			{
 			return 0;
 			}
 
-		void IRowBuffer.Add (object value)
+		void IRowBuffer.SetSearchValue (object value)
 			{
 			}
 

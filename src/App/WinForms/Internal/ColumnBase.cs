@@ -281,7 +281,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       }
       // Value4 is removed so a DateTime search value is compared as a DateTime, not as ticks.
       IRowBuffer cursor = this.CreateCursor(options & ~HitTestFlags.Value4);
-      cursor.Add(value);
+      cursor.SetSearchValue(value);
       return cursor;
    }
 
@@ -1040,7 +1040,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       for (int row = 0; row < this.length && found != maxCount; row++)
       {
          // A nonzero result means this row differs from the last distinct one.
-         if (cursor.CountRows(order.GetOffset(row), order.GetOffset(previous)) != 0)
+         if (cursor.CompareRows(order.GetOffset(row), order.GetOffset(previous)) != 0)
          {
             if (found == capacity)
             {
@@ -1188,7 +1188,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
                previousText = text;
                previousRow = row;
             }
-            else if (cursor.CountRows(order.GetOffset(row), order.GetOffset(previousRow)) != 0)
+            else if (cursor.CompareRows(order.GetOffset(row), order.GetOffset(previousRow)) != 0)
             {
                text = source.GetText(order.GetOffset(row));
                // In the value-ordered path, null or empty text is skipped after the first entry,

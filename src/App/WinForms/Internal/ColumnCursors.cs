@@ -38,7 +38,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public int CountRows (int leftRow, int rightRow)
+		public int CompareRows (int leftRow, int rightRow)
 			{
 			if (this.Nulls.IsSet (leftRow))
 				{
@@ -50,11 +50,11 @@ namespace App.WinForms.Internal
 				return 1;
 				}
 
-			return this.Inner.CountRows (leftRow, rightRow);
+			return this.Inner.CompareRows (leftRow, rightRow);
 			}
 
 
-		public int d (int row)
+		public int CompareToSearchValue (int row)
 			{
 			if (this.ValueIsDBNull)
 				{
@@ -66,17 +66,17 @@ namespace App.WinForms.Internal
 				return 1;
 				}
 
-			return this.Inner.d (row);
+			return this.Inner.CompareToSearchValue (row);
 			}
 
 
-		public void Add (object value)
+		public void SetSearchValue (object value)
 			{
 			this.ValueIsDBNull = Convert.IsDBNull (value);
 
 			if (!this.ValueIsDBNull)
 				{
-				this.Inner.Add (value);
+				this.Inner.SetSearchValue (value);
 				}
 			}
 
@@ -135,28 +135,29 @@ namespace App.WinForms.Internal
 			}
 
 
-		public int CountRows (int leftRow, int rightRow)
+		public int CompareRows (int leftRow, int rightRow)
 			{
-			return this.Cursor.CountRows (leftRow, rightRow);
+			return this.Cursor.CompareRows (leftRow, rightRow);
 			}
 
 
-		public int d (int row)
+		public int CompareToSearchValue (int row)
 			{
-			// The value is read only when it is first compared, so h never reads past the end.
+			// The value is read only when it is first compared, so MoveToKeyAfter never reads past
+			// the end.
 			if (this.Loaded != this.Current)
 				{
-				this.Cursor.Add (this.GetKey (this.Current));
+				this.Cursor.SetSearchValue (this.GetKey (this.Current));
 				this.Loaded = this.Current;
 				}
 
-			return this.Cursor.d (row);
+			return this.Cursor.CompareToSearchValue (row);
 			}
 
 
-		public void Add (object value)
+		public void SetSearchValue (object value)
 			{
-			this.Cursor.Add (value);
+			this.Cursor.SetSearchValue (value);
 			this.Loaded = this.Current;
 			}
 
@@ -250,11 +251,11 @@ namespace App.WinForms.Internal
 			}
 
 
-		public int CountRows (int leftRow, int rightRow)
+		public int CompareRows (int leftRow, int rightRow)
 			{
 			for (int index = 0; index < this.Count; ++index)
 				{
-				int	result = this.Cursors[index].CountRows (leftRow, rightRow);
+				int	result = this.Cursors[index].CompareRows (leftRow, rightRow);
 
 				if (result != 0)
 					{
@@ -266,11 +267,11 @@ namespace App.WinForms.Internal
 			}
 
 
-		public int d (int row)
+		public int CompareToSearchValue (int row)
 			{
 			for (int index = 0; index < this.Count; ++index)
 				{
-				int	result = this.Cursors[index].d (row);
+				int	result = this.Cursors[index].CompareToSearchValue (row);
 
 				if (result != 0)
 					{
@@ -285,7 +286,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Each key cursor is given its own search value before the cursors are combined.
 		/// </summary>
-		public void Add (object value)
+		public void SetSearchValue (object value)
 			{
 			}
 
@@ -302,7 +303,8 @@ namespace App.WinForms.Internal
 
 	/// <summary>
 	/// Sorts rows by a CompareRowsCallback, which is given each data row with its display
-	/// position. It has no search value, so d reports that rows cannot be ordered (-2).
+	/// position. It has no search value, so CompareToSearchValue reports that rows cannot be
+	/// ordered (-2).
 	/// </summary>
 	internal sealed class RowCallbackCursor : IRowBuffer
 		{
@@ -322,19 +324,19 @@ namespace App.WinForms.Internal
 			}
 
 
-		public int CountRows (int leftRow, int rightRow)
+		public int CompareRows (int leftRow, int rightRow)
 			{
 			return this.Callback (leftRow, this.Layout.IndexOf (leftRow), rightRow, this.Layout.IndexOf (rightRow));
 			}
 
 
-		public int d (int row)
+		public int CompareToSearchValue (int row)
 			{
 			return -2;
 			}
 
 
-		public void Add (object value)
+		public void SetSearchValue (object value)
 			{
 			}
 
@@ -368,19 +370,19 @@ namespace App.WinForms.Internal
 			}
 
 
-		public int CountRows (int leftRow, int rightRow)
+		public int CompareRows (int leftRow, int rightRow)
 			{
 			return this.Callback (this.Source.GetRowValue (leftRow), this.Source.GetRowValue (rightRow));
 			}
 
 
-		public int d (int row)
+		public int CompareToSearchValue (int row)
 			{
 			return this.Callback (this.Value, this.Source.GetRowValue (row));
 			}
 
 
-		public void Add (object value)
+		public void SetSearchValue (object value)
 			{
 			this.Value = value;
 			}

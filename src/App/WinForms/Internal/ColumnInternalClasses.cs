@@ -340,7 +340,7 @@ namespace App.WinForms.Internal
 				}
 			}
 			IRowBuffer buffer = base.CreateComparer(values, null);
-			buffer.Add(value);
+			buffer.SetSearchValue(value);
 			return buffer;
 		}
 	

@@ -59,13 +59,13 @@ namespace App.WinForms.Internal
 			}
 
 
-		int IRowBuffer.d (int row)
+		int IRowBuffer.CompareToSearchValue (int row)
 			{
 			return this.CompareToComparable (row);
 			}
 
 
-		public virtual int CountRows (int leftRow, int rightRow)
+		public virtual int CompareRows (int leftRow, int rightRow)
 			{
 			System.IComparable	left;
 
@@ -112,7 +112,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public virtual void Add (object value)
+		public virtual void SetSearchValue (object value)
 			{
 			this.ComparableValue = value as System.IComparable;
 			}

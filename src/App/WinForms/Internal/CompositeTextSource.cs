@@ -31,7 +31,7 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 	/// Despite its name, this returns the text height measured for the row, after markup is removed
 	/// in formatted text mode.
 	/// </summary>
-	internal override int CompareRows(int index, TextMetrics metrics)
+	internal override int MeasureHeight(int index, TextMetrics metrics)
 	{
 		string text = this.GetText(index);
 		int itemLength;
@@ -56,10 +56,9 @@ internal sealed class CompositeTextSource : DefaultItemSource, ISearchMatcher
 	}
 
 	/// <summary>
-	/// Despite its name, this returns the text width measured for the row, treated the same way as
-	/// the height.
+	/// Returns the text width measured for the row, treated the same way as the height.
 	/// </summary>
-	internal override int GetSortOrder(int index, TextMetrics metrics)
+	internal override int MeasureWidth(int index, TextMetrics metrics)
 	{
 		string text = this.GetText(index);
 		int itemLength;

@@ -16,11 +16,11 @@ namespace App.WinForms.Internal
 		internal virtual void Reset()
 		{
 		}
-		internal virtual int GetSortOrder(int row, TextMetrics metrics)
+		internal virtual int MeasureWidth(int row, TextMetrics metrics)
 		{
 			return 0;
 		}
-		internal virtual int CompareRows(int row, TextMetrics metrics)
+		internal virtual int MeasureHeight(int row, TextMetrics metrics)
 		{
 			return 0;
 		}

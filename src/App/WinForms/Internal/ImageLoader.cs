@@ -39,7 +39,7 @@ namespace App.WinForms.Internal
             }
         }
 
-        internal override int CompareRows(int row, App.WinForms.Internal.TextMetrics metrics)
+        internal override int MeasureHeight(int row, App.WinForms.Internal.TextMetrics metrics)
         {
             Image image = this.LoadImage(row);
             if (image == null)
@@ -51,7 +51,7 @@ namespace App.WinForms.Internal
             return height;
         }
 
-        internal override int GetSortOrder(int row, App.WinForms.Internal.TextMetrics metrics)
+        internal override int MeasureWidth(int row, App.WinForms.Internal.TextMetrics metrics)
         {
             Image image = this.LoadImage(row);
             if (image == null)

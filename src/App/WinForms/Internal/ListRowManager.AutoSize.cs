@@ -631,7 +631,7 @@ namespace App.WinForms.Internal
 							break;
 					}
 
-					width = System.Math.Max( width, source.GetSortOrder( ((IOffsetProvider) layout).GetOffset( first ), metrics ) );
+					width = System.Math.Max( width, source.MeasureWidth( ((IOffsetProvider) layout).GetOffset( first ), metrics ) );
 
 					// The loop stops as soon as the limit is exceeded, so a long list is not
 					// measured past the point where the result is known.
@@ -1022,7 +1022,7 @@ namespace App.WinForms.Internal
 			{
 				for ( int slot = 0, row = firstRow ; row <= lastRow ; row++, slot++ )
 				{
-					int height = padding + source.CompareRows( ((IOffsetProvider) displayOrder).GetOffset( row ), ciMeasureInfo );
+					int height = padding + source.MeasureHeight( ((IOffsetProvider) displayOrder).GetOffset( row ), ciMeasureInfo );
 
 					if ( maxHeight == -1 )
 						heights[slot] = System.Math.Max( minHeight, System.Math.Max( heights[slot], height ) );

@@ -60,7 +60,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public override int CountRows (int leftRow, int rightRow)
+		public override int CompareRows (int leftRow, int rightRow)
 			{
 			object left;
 
@@ -124,7 +124,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public override void Add (object value)
+		public override void SetSearchValue (object value)
 			{
 			this.ValueIsDBNull = Convert.IsDBNull (value);
 			this.ComparableValue = this.ValueIsDBNull ? null : value as System.IComparable;

@@ -80,7 +80,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		public override int CountRows (int leftRow, int rightRow)
+		public override int CompareRows (int leftRow, int rightRow)
 			{
 			object left;
 
@@ -172,9 +172,9 @@ namespace App.WinForms.Internal
 			}
 
 
-		public override void Add (object value)
+		public override void SetSearchValue (object value)
 			{
-			base.Add (value);
+			base.SetSearchValue (value);
 			this.ValueIsDBNull = Convert.IsDBNull (value);
 			}
 		}

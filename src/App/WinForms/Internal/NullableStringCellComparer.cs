@@ -42,7 +42,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		int IRowBuffer.d (int row)
+		int IRowBuffer.CompareToSearchValue (int row)
 			{
 			object	value = this.Source.GetRowValue (row);
 
@@ -90,7 +90,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		int IRowBuffer.CountRows (int leftRow, int rightRow)
+		int IRowBuffer.CompareRows (int leftRow, int rightRow)
 			{
 			object	left;
 
@@ -181,7 +181,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		void IRowBuffer.Add (object value)
+		void IRowBuffer.SetSearchValue (object value)
 			{
 			this.ValueIsDBNull = Convert.IsDBNull (value);
 

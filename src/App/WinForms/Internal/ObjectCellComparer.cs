@@ -88,13 +88,13 @@ namespace App.WinForms.Internal
 			}
 
 
-		int IRowBuffer.d (int row)
+		int IRowBuffer.CompareToSearchValue (int row)
 			{
 			return this.CompareToValue (row);
 			}
 
 
-		public virtual int CountRows (int leftRow, int rightRow)
+		public virtual int CompareRows (int leftRow, int rightRow)
 			{
 			object left;
 
@@ -172,7 +172,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Sets the search value used by CompareToValue and caches its comparable form and type.
 		/// </summary>
-		public virtual void Add (object value)
+		public virtual void SetSearchValue (object value)
 			{
 			this.Value = value;
 			this.ValueComparable = value as System.IComparable;

@@ -21,7 +21,7 @@ namespace App.WinForms.Internal
 
 		public bool IsVisible (int row)
 			{
-			return this.Cursor.d (row) == (int) this.Result;
+			return this.Cursor.CompareToSearchValue (row) == (int) this.Result;
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace App.WinForms.Internal
 
 		public bool IsVisible (int row)
 			{
-			int	comparison = this.Cursor.d (row);
+			int	comparison = this.Cursor.CompareToSearchValue (row);
 
 			return comparison == 0 || comparison == (int) this.Result;
 			}
@@ -64,7 +64,7 @@ namespace App.WinForms.Internal
 
 		public bool IsVisible (int row)
 			{
-			return this.Cursor.d (row) != 0;
+			return this.Cursor.CompareToSearchValue (row) != 0;
 			}
 		}
 

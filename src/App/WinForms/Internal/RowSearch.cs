@@ -240,7 +240,7 @@ namespace App.WinForms.Internal
 				// This form of the midpoint avoids the overflow that (low + high) / 2 could hit.
 				int	middle = low + (high - low)/2;
 
-				int comparison = comparer.d (offsets.GetOffset (middle));
+				int comparison = comparer.CompareToSearchValue (offsets.GetOffset (middle));
 
 				switch (comparison)
 					{
@@ -339,7 +339,7 @@ namespace App.WinForms.Internal
 			{
 			while (position > 0)
 				{
-				int	comparison = comparer.d (offsets.GetOffset (position - 1));
+				int	comparison = comparer.CompareToSearchValue (offsets.GetOffset (position - 1));
 
 				switch (comparison)
 					{
@@ -412,7 +412,7 @@ namespace App.WinForms.Internal
 
 			while (position < lastPosition)
 				{
-				int	comparison = comparer.d (offsets.GetOffset (position + 1));
+				int	comparison = comparer.CompareToSearchValue (offsets.GetOffset (position + 1));
 
 				switch (comparison)
 					{
@@ -607,7 +607,7 @@ namespace App.WinForms.Internal
 					{
 					for (; start > limit; --start)
 						{
-						if (comparer.d (start) == 0)
+						if (comparer.CompareToSearchValue (start) == 0)
 							{
 							return start;
 							}
@@ -617,7 +617,7 @@ namespace App.WinForms.Internal
 					{
 					while (start > limit)
 						{
-						if (comparer.d (layout.GetOffset (start)) == 0)
+						if (comparer.CompareToSearchValue (layout.GetOffset (start)) == 0)
 							{
 							return start;
 							}
@@ -634,7 +634,7 @@ namespace App.WinForms.Internal
 					{
 					for (; start < limit; ++start)
 						{
-						if (comparer.d (start) == 0)
+						if (comparer.CompareToSearchValue (start) == 0)
 							{
 							return start;
 							}
@@ -644,7 +644,7 @@ namespace App.WinForms.Internal
 					{
 					while (start < limit)
 						{
-						if (comparer.d (layout.GetOffset (start)) == 0)
+						if (comparer.CompareToSearchValue (layout.GetOffset (start)) == 0)
 							{
 							return start;
 							}
@@ -752,12 +752,12 @@ namespace App.WinForms.Internal
 				{
 				int quarter = count/4;
 
-				if (comparer.CountRows (quarter, quarter * 2) > 0)
+				if (comparer.CompareRows (quarter, quarter * 2) > 0)
 					{
 					return false;
 					}
 
-				if (comparer.CountRows (quarter * 3, count - 1) > 0)
+				if (comparer.CompareRows (quarter * 3, count - 1) > 0)
 					{
 					return false;
 					}
@@ -765,7 +765,7 @@ namespace App.WinForms.Internal
 
 			for (int index = 1; index < count; ++index)
 				{
-				if (comparer.CountRows (index - 1, index) > 0)
+				if (comparer.CompareRows (index - 1, index) > 0)
 					{
 					return false;
 					}
@@ -853,7 +853,7 @@ namespace App.WinForms.Internal
 			{
 			// The direction is set by the first pair. Equal or unorderable neighbours (0 or -2)
 			// mean the rows are not strictly sorted.
-			int	direction = comparer.CountRows (0, 1);
+			int	direction = comparer.CompareRows (0, 1);
 
 			if (direction != -1 && direction != 1)
 				{
@@ -865,12 +865,12 @@ namespace App.WinForms.Internal
 				{
 				int quarter = count/4;
 
-				if (comparer.CountRows (quarter, quarter * 2) != direction)
+				if (comparer.CompareRows (quarter, quarter * 2) != direction)
 					{
 					return ImageState.Disabled;
 					}
 
-				if (comparer.CountRows (quarter * 3, count - 1) != direction)
+				if (comparer.CompareRows (quarter * 3, count - 1) != direction)
 					{
 					return ImageState.Disabled;
 					}
@@ -879,7 +879,7 @@ namespace App.WinForms.Internal
 			// The pair (0,1) is already checked, so the loop starts at 2.
 			for (int index = 2; index < count; ++index)
 				{
-				if (comparer.CountRows (index - 1, index) != direction)
+				if (comparer.CompareRows (index - 1, index) != direction)
 					{
 					return ImageState.Disabled;
 					}
@@ -897,7 +897,7 @@ namespace App.WinForms.Internal
 
 		private static ImageState GetSortStateWithOffsets (int count, IRowBuffer comparer, IOffsetProvider offsets)
 			{
-			int	direction = comparer.CountRows (offsets.GetOffset (0), offsets.GetOffset (1));
+			int	direction = comparer.CompareRows (offsets.GetOffset (0), offsets.GetOffset (1));
 
 			if (direction != -1 && direction != 1)
 				{
@@ -909,12 +909,12 @@ namespace App.WinForms.Internal
 				{
 				int quarter = count/4;
 
-				if (comparer.CountRows (offsets.GetOffset (quarter), offsets.GetOffset (quarter * 2)) != direction)
+				if (comparer.CompareRows (offsets.GetOffset (quarter), offsets.GetOffset (quarter * 2)) != direction)
 					{
 					return ImageState.Disabled;
 					}
 
-				if (comparer.CountRows (offsets.GetOffset (quarter * 3), offsets.GetOffset (count - 1)) != direction)
+				if (comparer.CompareRows (offsets.GetOffset (quarter * 3), offsets.GetOffset (count - 1)) != direction)
 					{
 					return ImageState.Disabled;
 					}
@@ -922,7 +922,7 @@ namespace App.WinForms.Internal
 
 			for (int index = 2; index < count; ++index)
 				{
-				if (comparer.CountRows (offsets.GetOffset (index - 1), offsets.GetOffset (index)) != direction)
+				if (comparer.CompareRows (offsets.GetOffset (index - 1), offsets.GetOffset (index)) != direction)
 					{
 					return ImageState.Disabled;
 					}
@@ -1026,7 +1026,7 @@ namespace App.WinForms.Internal
 
 			// Merging is needed only when the last item on the left is out of order with the first
 			// on the right.
-			if (comparer.CountRows (indices[middle - 1], indices[middle]) == direction)
+			if (comparer.CompareRows (indices[middle - 1], indices[middle]) == direction)
 				{
 				// Larger halves use a longer gallop stride.
 				if (length <= 18)
@@ -1072,7 +1072,7 @@ namespace App.WinForms.Internal
 
 			int		output = left;
 
-			int		comparison = comparer.CountRows (leftValue, rightValue);
+			int		comparison = comparer.CompareRows (leftValue, rightValue);
 
 			int		run = 0;
 
@@ -1094,7 +1094,7 @@ namespace App.WinForms.Internal
 
 					leftValue = indices[left];
 
-					comparison = comparer.CountRows (leftValue, rightValue);
+					comparison = comparer.CompareRows (leftValue, rightValue);
 
 					// leftMark stops repeated galloping over a stretch already probed.
 					if (comparison != direction && left > leftMark)
@@ -1103,7 +1103,7 @@ namespace App.WinForms.Internal
 
 						while (probe < middle)
 							{
-							if (comparer.CountRows (indices[probe], rightValue) == direction)
+							if (comparer.CompareRows (indices[probe], rightValue) == direction)
 								{
 								break;
 								}
@@ -1156,7 +1156,7 @@ namespace App.WinForms.Internal
 
 					rightValue = indices[right];
 
-					comparison = comparer.CountRows (leftValue, rightValue);
+					comparison = comparer.CompareRows (leftValue, rightValue);
 
 					if (comparison == direction && right > rightMark)
 						{
@@ -1164,7 +1164,7 @@ namespace App.WinForms.Internal
 
 						while (probe < end)
 							{
-							if (comparer.CountRows (leftValue, indices[probe]) != direction)
+							if (comparer.CompareRows (leftValue, indices[probe]) != direction)
 								{
 								break;
 								}
@@ -1221,7 +1221,7 @@ namespace App.WinForms.Internal
 			int first = indices[start];
 			int second = indices[start + 1];
 
-			if (comparer.CountRows (first, second) == direction)
+			if (comparer.CompareRows (first, second) == direction)
 				{
 				indices[start] = second;
 				indices[start + 1] = first;
@@ -1240,7 +1240,7 @@ namespace App.WinForms.Internal
 			int	second = indices[secondIndex];
 			int	third = indices[thirdIndex];
 
-			if (comparer.CountRows (second, third) == direction)
+			if (comparer.CompareRows (second, third) == direction)
 				{
 				indices[secondIndex] = third;
 				indices[thirdIndex] = second;
@@ -1252,13 +1252,13 @@ namespace App.WinForms.Internal
 
 			int	first = indices[start];
 
-			if (comparer.CountRows (first, second) == direction)
+			if (comparer.CompareRows (first, second) == direction)
 				{
 				indices[start] = second;
 				indices[secondIndex] = first;
 
 
-				if (comparer.CountRows (first, third) == direction)
+				if (comparer.CompareRows (first, third) == direction)
 					{
 					indices[secondIndex] = third;
 					indices[thirdIndex] = first;

@@ -40,7 +40,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		int IRowBuffer.d (int row)
+		int IRowBuffer.CompareToSearchValue (int row)
 			{
 			string	value = this.Source.GetText (row);
 
@@ -49,7 +49,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		int IRowBuffer.CountRows (int leftRow, int rightRow)
+		int IRowBuffer.CompareRows (int leftRow, int rightRow)
 			{
 			string	left;
 
@@ -110,7 +110,7 @@ namespace App.WinForms.Internal
 			}
 
 
-		void IRowBuffer.Add (object value)
+		void IRowBuffer.SetSearchValue (object value)
 			{
 			this.Value = value as string;
 			}

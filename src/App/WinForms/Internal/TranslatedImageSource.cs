@@ -19,7 +19,7 @@ internal sealed class TranslatedImageSource : DefaultItemSource
 	/// <summary>
 	/// Despite its name, this returns the pixel height of the translated image for the row.
 	/// </summary>
-	internal override int CompareRows(int index, TextMetrics metrics)
+	internal override int MeasureHeight(int index, TextMetrics metrics)
 	{
 		return PaintHelpers.GetImageHeight(this.LoadImage(index));
 	}
@@ -27,7 +27,7 @@ internal sealed class TranslatedImageSource : DefaultItemSource
 	/// <summary>
 	/// Despite its name, this returns the pixel width of the translated image for the row.
 	/// </summary>
-	internal override int GetSortOrder(int index, TextMetrics metrics)
+	internal override int MeasureWidth(int index, TextMetrics metrics)
 	{
 		return PaintHelpers.GetImageWidth(this.LoadImage(index));
 	}
