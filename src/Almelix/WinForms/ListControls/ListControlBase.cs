@@ -158,7 +158,7 @@ namespace Almelix.WinForms.ListControls
 
 		internal override bool IsLayoutReadyCore()
 		{
-			return rowManager != null && rowManager.BoundRow();
+			return rowManager != null && rowManager.IsLaidOut();
 		}
 
 		/// <summary>
@@ -369,7 +369,7 @@ namespace Almelix.WinForms.ListControls
 		[AttributeProvider(typeof(IListSource))]
 		public object DataSource
 		{
-			get { return rowManager.CurrentHitTest2(); }
+			get { return rowManager.GetDataSource(); }
 			set { rowManager.SetDataSource(value); }
 		}
 

@@ -58,7 +58,7 @@ namespace App.WinForms.Internal
 			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
 			// Bounds are reported only for a displayed list with columns and a visible item.
 			// Everything else yields Rectangle.Empty, which GetState treats as invisible.
-			if (almelixListControlBase.BoundRow())
+			if (almelixListControlBase.IsLaidOut())
 			{
 				Control ctl = almelixListControlBase.GetHostControl();
 				if (((ctl != null) && (almelixListControlBase.Columns.GetCount() > 0)) && (almelixListControlBase.GetItemVisibility(this.column.Index, this.rowIndex) == Visibility.Visible))
@@ -133,11 +133,11 @@ namespace App.WinForms.Internal
 		internal override object HitTest(Point point)
 		{
 			ListRowManager almelixListControlBase = this.rowAccessible.RowManager;
-			if (!almelixListControlBase.BoundRow())
+			if (!almelixListControlBase.IsLaidOut())
 			{
 				return null;
 			}
-			ListHitTest almelixListHitTest = almelixListControlBase.HitTest2(point);
+			ListHitTest almelixListHitTest = almelixListControlBase.HitTestScreenPoint(point);
 			// The hit counts only if it falls in the rows region on this exact row and column.
 			if ((almelixListHitTest.Region == ListRegion.ListRows) && ((almelixListHitTest.MouseRow == this.rowIndex) && (almelixListHitTest.MouseCol == this.column.Index)))
 			{
@@ -184,7 +184,7 @@ namespace App.WinForms.Internal
 			AccessibleStates states = AccessibleStates.None;
 			// When the list is not displayed or has no columns, the whole cell is reported as
 			// invisible.
-			if (almelixListControlBase.BoundRow() && ((almelixListControlBase.GetHostControl() != null) && (almelixListControlBase.Columns.GetCount() > 0)))
+			if (almelixListControlBase.IsLaidOut() && ((almelixListControlBase.GetHostControl() != null) && (almelixListControlBase.Columns.GetCount() > 0)))
 			{
 				Visibility visibility = almelixListControlBase.GetItemVisibility(this.column.Index, this.rowIndex);
 				switch (visibility)
@@ -318,7 +318,7 @@ namespace App.WinForms.Internal
 						case AccessibleNavigation.LastChild:
 							return null;
 					}
-					if (!almelixListControlBase.BoundRow())
+					if (!almelixListControlBase.IsLaidOut())
 					{
 						return null;
 					}

@@ -90,7 +90,7 @@ namespace App.WinForms.Internal
 			ComboLayoutHelper state = combo.GetOrCreateComboHelper();
 			// An unbound helper has no layout, so the bounds stay empty and GetState then reports
 			// the element as invisible.
-			if (state.BoundRow())
+			if (state.IsLaidOut())
 			{
 				System.Drawing.Rectangle bounds;
 				if (childId == 0)
@@ -183,11 +183,11 @@ namespace App.WinForms.Internal
 		internal override object HitTestObject(System.Drawing.Point point)
 		{
 			ComboLayoutHelper state = this.ComboState;
-			if (!state.BoundRow())
+			if (!state.IsLaidOut())
 			{
 				return null;
 			}
-			Almelix.WinForms.ListControls.ListHitTest hit = state.HitTest2(point);
+			Almelix.WinForms.ListControls.ListHitTest hit = state.HitTestScreenPoint(point);
 			switch (hit.Region)
 			{
 				// Any hit in the drop-down list area is reported as the list child, without going

@@ -70,9 +70,9 @@ namespace App.WinForms.Internal
 		{
 			itCombo owner = parent.Combo;
 			ComboLayoutHelper list = owner.GetOrCreateComboHelper();
-			// Without a bound row there is no layout to measure, so every element reports an empty
+			// Before the combo is laid out there is nothing to measure, so every element reports an empty
 			// rectangle.
-			if ( list.BoundRow() )
+			if ( list.IsLaidOut() )
 			{
 				Rectangle bounds;
 				switch ( element )
@@ -138,13 +138,13 @@ namespace App.WinForms.Internal
 		internal override object HitTest(Point point)
 		{
 			ComboLayoutHelper c = parent.ComboState;
-			// With no bound row the buttons have no bounds, so no point can hit them.
-			if ( !c.BoundRow() )
+			// Before the combo is laid out the buttons have no bounds, so no point can hit them.
+			if ( !c.IsLaidOut() )
 				return null;
 
 			// The returned IDs match GetAccessibleElement, with 1 for the up button and 2 for the
 			// down button; any other element returns null.
-			ListHitTest info = c.HitTest2( point );
+			ListHitTest info = c.HitTestScreenPoint( point );
 			switch ( info.Element )
 			{
 				case ListElement.UpButton:
@@ -204,8 +204,8 @@ namespace App.WinForms.Internal
 			if ( owner.ReadOnly )
 				states |= AccessibleStates.Unavailable;
 
-			// Visibility follows GetLocation, so an element with no bounds, for example with no
-			// bound row, is reported invisible.
+			// Visibility follows GetLocation, so an element with no bounds, for example before the
+			// combo is laid out, is reported invisible.
 			if ( this.GetLocation( childID, element, itemID ).IsEmpty )
 				states |= AccessibleStates.Invisible;
 

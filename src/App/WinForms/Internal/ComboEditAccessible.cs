@@ -37,7 +37,7 @@ namespace App.WinForms.Internal
 		{
 			Almelix.WinForms.ListControls.itCombo combo = this.comboAccessible.Combo;
 			ComboLayoutHelper state = combo.GetOrCreateComboHelper();
-			if (state.BoundRow())
+			if (state.IsLaidOut())
 			{
 				System.Drawing.Rectangle bounds = state.EditTextBounds;
 				if (!bounds.IsEmpty)
@@ -56,12 +56,12 @@ namespace App.WinForms.Internal
 		internal override object HitTestObject(System.Drawing.Point point)
 		{
 			ComboLayoutHelper state = this.comboAccessible.ComboState;
-			if (!state.BoundRow())
+			if (!state.IsLaidOut())
 			{
 				return null;
 			}
 			// Only a hit on the edit text counts; any other point inside the combo returns null.
-			if (state.HitTest2(point).Element == Almelix.WinForms.ListControls.ListElement.EditText)
+			if (state.HitTestScreenPoint(point).Element == Almelix.WinForms.ListControls.ListElement.EditText)
 			{
 				return 0;
 			}

@@ -232,7 +232,7 @@ namespace App.WinForms.Internal {
         protected override void ListIndexChanged() {
             this.ClearTypeAhead();
             this.SyncTextFromSelection();
-            this.AllowUserSort();
+            this.InvalidateItems();
         }
 
         internal string EditFormat {
@@ -248,7 +248,7 @@ namespace App.WinForms.Internal {
                     Properties.Remove(ComponentKey.EditFormatPattern);
                     this.ClearTypeAhead();
                     this.SyncTextFromSelection();
-                    this.AllowUserSort();
+                    this.InvalidateItems();
                 }
             }
         }
@@ -350,7 +350,7 @@ namespace App.WinForms.Internal {
         }
 
         private bool CanDropDown() {
-            if (dropDownStyle == ComboBoxStyle.Simple || this.UpDown || !this.BoundRow() || !owner.Enabled || !owner.Focused) {
+            if (dropDownStyle == ComboBoxStyle.Simple || this.UpDown || !this.IsLaidOut() || !owner.Enabled || !owner.Focused) {
                 return false;
             }
             return true;
@@ -1556,8 +1556,8 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal override ListHitTest HitTest2(Point screenPoint) {
-            if (!this.BoundRow()) {
+        internal override ListHitTest HitTestScreenPoint(Point screenPoint) {
+            if (!this.IsLaidOut()) {
                 return new ListHitTest(ListRegion.None);
             }
             return this.HitTestCore(screenPoint);
@@ -1755,11 +1755,11 @@ namespace App.WinForms.Internal {
             owner.OnEditMemberChanged(EventArgs.Empty);
         }
 
-        internal override void AllowUserSort() {
+        internal override void InvalidateItems() {
             if (editTextBounds.Width > 0) {
                 owner.PlaceBounds(editTextBounds);
             }
-            base.AllowUserSort();
+            base.InvalidateItems();
         }
 
         internal override void FocusRectVisible() {

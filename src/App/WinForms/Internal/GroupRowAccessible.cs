@@ -26,11 +26,10 @@ namespace App.WinForms.Internal
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
 
 			ListRowManager ht = base.RowManager;
-			// Bounds are only given for a bound row with the column headers shown and a nonzero
-			// group header height. At least one
-			// column and a hosting control are also needed. Otherwise the row is treated as
-			// off-screen.
-			if (ht.BoundRow() && ht.GetColumnHeaders() && ht.GetGroupHeaderHeight() != 0)
+			// Bounds are only given once the list is laid out, with the column headers shown and a
+			// nonzero group header height. At least one column and a hosting control are also
+			// needed. Otherwise the row is treated as off-screen.
+			if (ht.IsLaidOut() && ht.GetColumnHeaders() && ht.GetGroupHeaderHeight() != 0)
 			{
 				Control ia;
 				if ((ia = ht.GetHostControl()) != null && ht.Columns.GetCount() > 0)
@@ -62,9 +61,9 @@ namespace App.WinForms.Internal
 		internal override object HitTest(Point A_0)
 		{
 			ListRowManager ht = base.RowManager;
-			if (!ht.BoundRow())
+			if (!ht.IsLaidOut())
 				return null;
-			ListHitTest ia = ht.HitTest2(A_0);
+			ListHitTest ia = ht.HitTestScreenPoint(A_0);
 			// Only hits inside the group header row map to a column cell; any other region returns
 			// null, which the caller reports as S_FALSE.
 			if (ia.Region == ListRegion.GroupHeaderRow)

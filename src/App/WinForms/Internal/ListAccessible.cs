@@ -55,7 +55,7 @@ namespace App.WinForms.Internal
 				throw new System.Runtime.InteropServices.COMException(null, -2147024809);
 			}
 			ListRowManager rows = this.Rows;
-			if (rows.BoundRow())
+			if (rows.IsLaidOut())
 			{
 				System.Windows.Forms.Control control;
 				if ((control = rows.GetHostControl()) != null)
@@ -156,11 +156,11 @@ namespace App.WinForms.Internal
 		internal override object HitTestObject(System.Drawing.Point point)
 		{
 			ListRowManager rows = this.Rows;
-			if (!rows.BoundRow())
+			if (!rows.IsLaidOut())
 			{
 				return null;
 			}
-			Almelix.WinForms.ListControls.ListHitTest hit = rows.HitTest2(point);
+			Almelix.WinForms.ListControls.ListHitTest hit = rows.HitTestScreenPoint(point);
 			switch (hit.Region)
 			{
 				case ListRegion.GroupHeaderRow:

@@ -67,9 +67,9 @@ namespace App.WinForms.Internal
 		{
 			ListRowManager rowManager = ((ListAccessibleBase) owner).RowManager;
 
-			// Bounds are only computed when a row is bound, the column headers are shown and the
-			// header height is non-zero; in every other state the header reports an empty rectangle.
-			if (rowManager.BoundRow() && rowManager.GetColumnHeaders() &&
+			// Bounds are only computed when the list is laid out, the column headers are shown and
+			// the header height is non-zero; in every other state the header reports an empty rectangle.
+			if (rowManager.IsLaidOut() && rowManager.GetColumnHeaders() &&
 				rowManager.GetHeaderHeight() != 0)
 			{
 				Control control = rowManager.GetHostControl();
@@ -165,10 +165,10 @@ namespace App.WinForms.Internal
 		{
 			ListRowManager rowManager = ((ListAccessibleBase) owner).RowManager;
 
-			if (rowManager.BoundRow() == false)
+			if (rowManager.IsLaidOut() == false)
 				return null;
 
-			ListHitTest hit = rowManager.HitTest2(p);
+			ListHitTest hit = rowManager.HitTestScreenPoint(p);
 
 			if (hit.Region == ListRegion.HeaderRow && hit.MouseCol == column.Index)
 				return GetChild(hit.Element);
@@ -209,7 +209,7 @@ namespace App.WinForms.Internal
 
 			// If any precondition for layout fails the header is reported invisible, matching
 			// GetLocation returning an empty rectangle in the same cases.
-			if (rowManager.BoundRow() && rowManager.GetHostControl() != null && rowManager.Columns.Count > 0 &&
+			if (rowManager.IsLaidOut() && rowManager.GetHostControl() != null && rowManager.Columns.Count > 0 &&
 				rowManager.GetColumnHeaders() && rowManager.GetHeaderHeight() != 0)
 			{
 				switch (rowManager.GetCellVisibility(column.Index))
@@ -345,7 +345,7 @@ namespace App.WinForms.Internal
 					case System.Windows.Forms.AccessibleNavigation.LastChild:
 						return null;
 					default:
-						if (rowManager.BoundRow() == false)
+						if (rowManager.IsLaidOut() == false)
 							return null;
 						return FindNavigationTarget(dir, childId);
 				}

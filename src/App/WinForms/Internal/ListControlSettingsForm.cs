@@ -801,7 +801,7 @@ internal sealed class ListControlSettingsForm : Form
 		else
 		{
 			ListRowManager rowManager = m_listControl.GetRowManager();
-			rowManager.ApplyDataSource(rowManager.GetDataMember(), rowManager.CurrentHitTest2(), true, true, true, true, false);
+			rowManager.ApplyDataSource(rowManager.GetDataMember(), rowManager.GetDataSource(), true, true, true, true, false);
 		}
 		UpdateFormLayout();
 

@@ -85,7 +85,7 @@ namespace App.WinForms.Internal
 		internal override Rectangle GetLocation(int childId, AccessibleElement element, int index)
 		{
 			ListRowManager rows = this.List.RowManager;
-			if (rows.BoundRow() && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
+			if (rows.IsLaidOut() && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
 			{
 				Control control = rows.GetHostControl();
 				if (control != null && rows.Columns.VisibleCount > 0 && rows.GetColumnVisibility(this.ListColumn.Index) == Visibility.Visible)
@@ -205,16 +205,16 @@ namespace App.WinForms.Internal
 
 		/// <summary>
 		/// Returns a child index for a point on this column's group header, 0 for the header
-		/// itself, or null when the point lies elsewhere or no row is bound.
+		/// itself, or null when the point lies elsewhere or the list is not laid out.
 		/// </summary>
 		internal override object HitTest(Point point)
 		{
 			ListRowManager rows = this.List.RowManager;
-			if (!rows.BoundRow())
+			if (!rows.IsLaidOut())
 			{
 				return null;
 			}
-			ListHitTest hitTest = rows.HitTest2(point);
+			ListHitTest hitTest = rows.HitTestScreenPoint(point);
 			if (hitTest.Region == ListRegion.GroupHeaderRow && hitTest.MouseCol == this.ListColumn.Index)
 			{
 				return this.GetChildIndex(hitTest.Element);
@@ -255,7 +255,7 @@ namespace App.WinForms.Internal
 			AccessibleStates states = AccessibleStates.None;
 			// Outside this row state the whole header reports Invisible, matching GetLocation, which
 			// then returns empty.
-			if (rows.BoundRow() && rows.GetHostControl() != null && rows.Columns.VisibleCount > 0 && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
+			if (rows.IsLaidOut() && rows.GetHostControl() != null && rows.Columns.VisibleCount > 0 && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
 			{
 				switch (rows.GetColumnVisibility(this.ListColumn.Index))
 				{
@@ -405,7 +405,7 @@ namespace App.WinForms.Internal
 				}
 				default:
 				{
-					if (rows.BoundRow())
+					if (rows.IsLaidOut())
 					{
 						return base.FindNavigationTarget(navigation, childId);
 					}

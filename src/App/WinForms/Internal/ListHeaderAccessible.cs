@@ -63,7 +63,7 @@ namespace App.WinForms.Internal
          // The header has a location only when the control is shown, the column headers are shown
          // and the header height is not zero; in every other case it reports an empty rectangle, which GetState
          // reads as invisible.
-         if ( rows.BoundRow() && rows.GetColumnHeaders() && rows.GetHeaderHeight() != 0 )
+         if ( rows.IsLaidOut() && rows.GetColumnHeaders() && rows.GetHeaderHeight() != 0 )
          {
             // Get the hosting control.
 
@@ -102,11 +102,11 @@ namespace App.WinForms.Internal
       {
          ListRowManager  rows = RowManager;
 
-         if ( !rows.BoundRow() )
+         if ( !rows.IsLaidOut() )
             return null;
 
          // Only points inside the header row resolve to a header; anything else gives null.
-         ListHitTest  hit = rows.HitTest2( pt );
+         ListHitTest  hit = rows.HitTestScreenPoint( pt );
 
          // Not in a header?
 

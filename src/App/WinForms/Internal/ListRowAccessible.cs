@@ -58,7 +58,7 @@ namespace App.WinForms.Internal
 
          ListRowManager  rows = RowManager;
 
-         if ( rows.BoundRow() )
+         if ( rows.IsLaidOut() )
          {
             Control  host = rows.GetHostControl();
 
@@ -116,12 +116,12 @@ namespace App.WinForms.Internal
          ListControlBase  control = ListControl;
          ListRowManager  rows = control.GetRowManager();
 
-         if ( !rows.BoundRow() )
+         if ( !rows.IsLaidOut() )
             return null;
 
          // A point resolves to a cell only when it falls in this row's area; other rows, headers
          // and scroll bars give null.
-         ListHitTest  hit = rows.HitTest2( pt );
+         ListHitTest  hit = rows.HitTestScreenPoint( pt );
 
          // Only cells of this row are children.
 
@@ -168,7 +168,7 @@ namespace App.WinForms.Internal
          AccessibleStates  states = AccessibleStates.None;
 
          // Without a host or columns the row is not laid out, so it is only marked invisible.
-         if ( rows.BoundRow() && rows.GetHostControl() != null && rows.Columns.GetCount() > 0 )
+         if ( rows.IsLaidOut() && rows.GetHostControl() != null && rows.Columns.GetCount() > 0 )
          {
             switch ( rows.GetGroupVisibility( rowIndex ) )
             {

@@ -1146,7 +1146,7 @@ namespace App.WinForms.Internal
 					Array.Clear(this.RowLayouts, 0, this.columnCollection.count);
 					this.ArrangeColumns();
 					this.HorizontalScrollBar.SetPosition(this.SumHeightsBeforeScroll());
-					if (this.BoundRow())
+					if (this.IsLaidOut())
 					{
 						this.UpdateHotTracking(SortOrder.First);
 					}
@@ -1192,7 +1192,7 @@ namespace App.WinForms.Internal
 						}
 					}
 					this.VerticalScrollBar.SetPosition(position);
-					if (this.BoundRow())
+					if (this.IsLaidOut())
 					{
 						this.UpdateHotTracking(SortOrder.Fifth);
 					}

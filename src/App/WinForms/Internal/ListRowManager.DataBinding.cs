@@ -64,7 +64,7 @@ namespace App.WinForms.Internal {
         }
 
         internal void ImportFromString(string items, string fieldSeparator, string rowSeparator, ImportSettings[] settings) {
-            if (CurrentHitTest2() != null) {
+            if (GetDataSource() != null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.NotWhenBoundMsg));
             }
             columnCollection.CheckUnbound();
@@ -85,7 +85,7 @@ namespace App.WinForms.Internal {
         }
 
         internal void ImportFromReader(TextReader textReader, string fieldSeparator, string rowSeparator, ImportSettings[] settings) {
-            if (CurrentHitTest2() != null) {
+            if (GetDataSource() != null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.NotWhenBoundMsg));
             }
             columnCollection.CheckUnbound();
@@ -516,7 +516,7 @@ namespace App.WinForms.Internal {
 
         internal void SetDataMember(string value) {
             if (!string.Equals(GetDataMember(), value)) {
-                object dataSource = CurrentHitTest2();
+                object dataSource = GetDataSource();
                 if (dataSource == null) {
                     Properties.SetObject(ComponentKey.DataMember, value);
                     owner.OnDataMemberChanged(EventArgs.Empty);
@@ -529,12 +529,12 @@ namespace App.WinForms.Internal {
             }
         }
 
-        internal object CurrentHitTest2() {
+        internal object GetDataSource() {
             return Properties.GetObject(ComponentKey.DataSource);
         }
 
         internal void SetDataSource(object value) {
-            if (CurrentHitTest2() != value) {
+            if (GetDataSource() != value) {
                 string dataMember;
                 // Setting the source to null also clears the data member.
                 if (value == null) {
@@ -547,7 +547,7 @@ namespace App.WinForms.Internal {
         }
 
         internal void RebindColumn(int index, int boundIndex) {
-            object dataSource = CurrentHitTest2();
+            object dataSource = GetDataSource();
             if (dataSource == null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ControlNotBoundMsg));
             }
@@ -617,7 +617,7 @@ namespace App.WinForms.Internal {
         }
 
         internal void BindColumnByName(int index, string boundName) {
-            object dataSource = CurrentHitTest2();
+            object dataSource = GetDataSource();
             if (dataSource == null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ControlNotBoundMsg));
             }
@@ -686,7 +686,7 @@ namespace App.WinForms.Internal {
         }
 
         internal void ClearBindings() {
-            if (CurrentHitTest2() == null) {
+            if (GetDataSource() == null) {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ControlNotBoundMsg));
             }
             DetachSource(true);
@@ -756,7 +756,7 @@ namespace App.WinForms.Internal {
             }
             bool applied;
             bool memberChanged = !suppressMemberChanged && !string.Equals(GetDataMember(), dataMember);
-            bool sourceChanged = !suppressSourceChanged && !(CurrentHitTest2() == dataSource);
+            bool sourceChanged = !suppressSourceChanged && !(GetDataSource() == dataSource);
             try {
                 // Painting and this state flag are turned off for the whole rebind. The finally
                 // block turns them back on even when binding throws.

@@ -570,9 +570,9 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Takes screen coordinates, which are converted to client coordinates before testing.
 		/// </summary>
-		internal virtual ListHitTest HitTest2(Point p)
+		internal virtual ListHitTest HitTestScreenPoint(Point p)
 		{
-			if (!BoundRow())
+			if (!IsLaidOut())
 			{
 				return new ListHitTest(ListRegion.None);
 			}

@@ -76,7 +76,7 @@ namespace App.WinForms.Internal
 				}
 
 				// Now go ahead and invalidate the row again.
-				this.AllowUserSort();
+				this.InvalidateItems();
 
 				return;
 			}
@@ -179,7 +179,7 @@ namespace App.WinForms.Internal
 			{
 				// Since we got a find on this row, update the 'current' cell that is the basis for future find events.
 				if (bIsTypeAheadFind)
-					this.AllowUserSort();
+					this.InvalidateItems();
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace App.WinForms.Internal
 		/// <returns>true if the character was processed.</returns>
 		internal virtual bool ProcessShortcutKey(Keys keyData)
 		{
-			if (!this.BoundRow())
+			if (!this.IsLaidOut())
 				return false;
 
 			Shortcut shortcut = (Shortcut)keyData;
@@ -1011,7 +1011,7 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// Invalidates the bounds of the current item.
 		/// </summary>
-		internal virtual void AllowUserSort()
+		internal virtual void InvalidateItems()
 		{
 			if (this.ItemBounds.Width > 0)
 				this.owner.InvalidateRegion(this.ItemBounds);

@@ -272,7 +272,7 @@ namespace App.WinForms.Internal
             return ;
         }
 
-        internal bool BoundRow()
+        internal bool IsLaidOut()
         {
             return (stateFlags & 0x20) != 0;
         }
@@ -314,7 +314,7 @@ namespace App.WinForms.Internal
                 {
                     owner.SetBounds(0, 0, ListBounds.Width, ListBounds.Height, BoundsSpecified.Size);
                 }
-                // Marks the layout as valid. ResetLayout and BoundRow test this bit.
+                // Marks the layout as valid. ResetLayout and IsLaidOut test this bit.
                 stateFlags |= 32;
             }
             finally

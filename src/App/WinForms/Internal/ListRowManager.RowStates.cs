@@ -218,14 +218,14 @@ namespace App.WinForms.Internal
             case ListChangedType.Reset:
                 // A reset keeps the current column shape. The third flag stays false here, unlike
                 // the property-descriptor cases below.
-                this.ApplyDataSource(this.GetDataMember(), this.CurrentHitTest2(), true, true, false, false, false);
+                this.ApplyDataSource(this.GetDataMember(), this.GetDataSource(), true, true, false, false, false);
                 break;
 
             case ListChangedType.PropertyDescriptorAdded:
             case ListChangedType.PropertyDescriptorDeleted:
             case ListChangedType.PropertyDescriptorChanged:
                 // The shape of the list has changed, we need to reset it all.
-                this.ApplyDataSource(this.GetDataMember(), this.CurrentHitTest2(), true, true, true, false, false);
+                this.ApplyDataSource(this.GetDataMember(), this.GetDataSource(), true, true, true, false, false);
                 break;
             }
         }
@@ -291,7 +291,7 @@ namespace App.WinForms.Internal
         /// </summary>
         private void OnSourceInitialized(object sender, EventArgs e)
         {
-            this.ApplyDataSource(this.GetDataMember(), this.CurrentHitTest2(), true, true, true, false, false);
+            this.ApplyDataSource(this.GetDataMember(), this.GetDataSource(), true, true, true, false, false);
         }
 
         private void OnValidating(object sender, CancelEventArgs e)
@@ -307,7 +307,7 @@ namespace App.WinForms.Internal
         {
             if (!this.IsHeaderVisible())
             {
-                object dataSource = this.CurrentHitTest2();
+                object dataSource = this.GetDataSource();
                 if (dataSource != null)
                 {
                     this.ApplyDataSource(this.GetDataMember(), dataSource, true, true, false, false, false);
@@ -335,7 +335,7 @@ namespace App.WinForms.Internal
             break;
 
             case SimpleTabularDataSourceChangedType.Reset:
-                this.ApplyDataSource(this.GetDataMember(), this.CurrentHitTest2(), true, true, false, false, false);
+                this.ApplyDataSource(this.GetDataMember(), this.GetDataSource(), true, true, false, false, false);
                 break;
 
             case SimpleTabularDataSourceChangedType.RowMoved:
@@ -518,7 +518,7 @@ namespace App.WinForms.Internal
 			if ( this.Properties.TryRemove( ComponentKey.TypeAheadRow ) )
 			{
 				this.Properties.Remove( ComponentKey.TypeAheadText );
-				this.AllowUserSort();
+				this.InvalidateItems();
 			}
 		}
 

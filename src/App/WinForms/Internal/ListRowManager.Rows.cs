@@ -252,7 +252,7 @@ namespace App.WinForms.Internal
 
 		internal void EnsureReady()
 		{
-			if ( !BoundRow() )
+			if ( !IsLaidOut() )
 			{
 				throw new InvalidOperationException(
 					ImageResources.GetString( ResourceKeys.ControlNotReadyMsg )

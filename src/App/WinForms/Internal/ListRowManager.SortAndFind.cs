@@ -54,7 +54,7 @@ namespace App.WinForms.Internal {
 				string path;
 
 				field = BindingInfo2.BindingField;
-				if (ArgumentGuard.HasText(field) && this.CurrentHitTest2() != null) {
+				if (ArgumentGuard.HasText(field) && this.GetDataSource() != null) {
 					path = BindingInfo2.BindingPath;
 					if (!ArgumentGuard.HasText(dataMember)) {
 						dataMember = null;
@@ -76,7 +76,7 @@ namespace App.WinForms.Internal {
 				}
 
 				field = BindingInfo.BindingField;
-				if (ArgumentGuard.HasText(field) && this.CurrentHitTest2() != null) {
+				if (ArgumentGuard.HasText(field) && this.GetDataSource() != null) {
 					path = BindingInfo.BindingPath;
 					if (!ArgumentGuard.HasText(dataMember)) {
 						dataMember = null;

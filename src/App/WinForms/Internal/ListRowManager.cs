@@ -503,7 +503,7 @@ namespace App.WinForms.Internal
 		protected virtual void ListIndexChanged()
 		{
 			this.ClearTypeAhead();
-			this.AllowUserSort();
+			this.InvalidateItems();
 		}
 		#endregion
 		#endregion
@@ -516,7 +516,7 @@ namespace App.WinForms.Internal
 			set
 			{
 				if (this.Properties.SetEnum(ComponentKey.AutoFindIndicator, value, 1))
-					this.AllowUserSort();
+					this.InvalidateItems();
 			}
 		}
 		#endregion
@@ -543,7 +543,7 @@ namespace App.WinForms.Internal
 					this.ClearTypeAhead();
 					this.RebindBoundColumns();
 					this.OnBindingMemberChanged();
-					this.AllowUserSort();
+					this.InvalidateItems();
 				}
 			}
 		}

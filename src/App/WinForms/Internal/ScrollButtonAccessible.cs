@@ -103,7 +103,7 @@ namespace App.WinForms.Internal
          // reads that as invisible.
          ListRowManager  rows = owner.Rows;
 
-         if ( rows.BoundRow() )
+         if ( rows.IsLaidOut() )
          {
             // Get the hosting control.
 
@@ -178,12 +178,12 @@ namespace App.WinForms.Internal
          ListRowManager  rows = owner.Rows;
 
          // A hidden control hits nothing; null tells the client no object is at the point.
-         if ( !rows.BoundRow() )
+         if ( !rows.IsLaidOut() )
             return null;
 
          // Converts point into a ListRegion.
 
-         ListHitTest  hit = rows.HitTest2( pt );
+         ListHitTest  hit = rows.HitTestScreenPoint( pt );
 
          // Not in this scroll bar?
 
@@ -341,7 +341,7 @@ namespace App.WinForms.Internal
          }
 
          // Moves between parts are resolved only while the control is shown.
-         if ( !owner.Rows.BoundRow() )
+         if ( !owner.Rows.IsLaidOut() )
             return null;
 
          return FindNavigationTarget( nav, varChild );
