@@ -54,7 +54,7 @@ namespace Almelix.WinForms.ListControls
         internalLayout.EnsureReady();
 
         // When CurrentRow is -1 there is no top row, so no bottom row can be partial.
-        if (internalLayout.CurrentRow() == -1)
+        if (internalLayout.GetTopRow() == -1)
           return false;
 
         return internalLayout.CanScrollVertically();
@@ -457,14 +457,14 @@ namespace Almelix.WinForms.ListControls
       {
         ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();        
-        return internalLayout.CurrentRow();
+        return internalLayout.GetTopRow();
       }
       set
       {
         ListRowManager internalLayout = m_listControl.GetRowManager();
         internalLayout.EnsureReady();
-        // Setting TopRow moves the current row. MaxTopRow gives the largest value allowed.
-        internalLayout.SetCurrentRow(value);
+        // Setting TopRow scrolls the rows. MaxTopRow gives the largest value allowed.
+        internalLayout.SetTopRow(value);
       }
     }
 

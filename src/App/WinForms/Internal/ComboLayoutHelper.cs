@@ -444,7 +444,7 @@ namespace App.WinForms.Internal {
                         row = this.GetLastVisibleRow(0, 1);
                     }
                     changed = this.SetCurrentRowCore(row);
-                    this.ApplyCurrentRow(this.GetScrollTargetRow(row));
+                    this.ApplyTopRow(this.GetScrollTargetRow(row));
                     if (changed) {
                         owner.ReportChange((ListContentChangedEventArgs)null, ListRowStateChangedFlags.CurrentRow, false, false);
                     }

@@ -37,7 +37,7 @@ namespace App.WinForms.Internal
 				// or the list itself (0) when there is no current row.
 				if (rows.GetFocusMode() == ScrollMode.Auto)
 				{
-					int row = rows.CurrentRow2();
+					int row = rows.CurrentRow();
 					if (row != -1)
 					{
 						return rows.GetCachedItem(this, row);

@@ -314,8 +314,8 @@ namespace App.WinForms.Internal
 
             // The range runs from the current row to this row in either order; current row 7 and
             // this row 3 give rows 3 to 7.
-            int  first = Math.Min( rows.CurrentRow2(), rowIndex );
-            int  last = Math.Max( rows.CurrentRow2(), rowIndex );
+            int  first = Math.Min( rows.CurrentRow(), rowIndex );
+            int  last = Math.Max( rows.CurrentRow(), rowIndex );
             // Add selects the range and Remove deselects it; with neither or both set, the range
             // copies the current row's selected state.
             AccessibleSelection  change = selection & ( AccessibleSelection.AddSelection | AccessibleSelection.RemoveSelection );
@@ -325,7 +325,7 @@ namespace App.WinForms.Internal
             else if ( change == AccessibleSelection.RemoveSelection )
                rows.SetRangeSelected( first, last, false );
             else
-               rows.SetRangeSelected( first, last, rows.IsRowSelected( rows.CurrentRow2() ) );
+               rows.SetRangeSelected( first, last, rows.IsRowSelected( rows.CurrentRow() ) );
          }
          else if ( rows.SelectionMode == SelectionMode.MultiSimple || rows.SelectionMode == SelectionMode.MultiExtended )
          {

@@ -936,7 +936,7 @@ namespace App.WinForms.Internal
 					}
 					if (row != this.firstVisibleRow)
 					{
-						this.ApplyCurrentRow(row);
+						this.ApplyTopRow(row);
 					}
 				}
 				else
@@ -1068,13 +1068,13 @@ namespace App.WinForms.Internal
 					throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.RowHiddenMsg));
 
 				case Visibility.OffScreen:
-					this.ApplyCurrentRow(this.GetScrollTargetRow(row));
+					this.ApplyTopRow(this.GetScrollTargetRow(row));
 					break;
 
 				case Visibility.Visible:
 					if ((row == this.lastVisibleRow) && this.CanScrollVertically())
 					{
-						this.ApplyCurrentRow(this.GetScrollTargetRow(row));
+						this.ApplyTopRow(this.GetScrollTargetRow(row));
 					}
 					break;
 			}
@@ -1087,32 +1087,32 @@ namespace App.WinForms.Internal
 			{
 				if ((this.selectedIndex != -1) && !this.IsRowHidden(this.selectedIndex))
 				{
-					this.ApplyCurrentRow(this.GetScrollTargetRow(this.selectedIndex));
+					this.ApplyTopRow(this.GetScrollTargetRow(this.selectedIndex));
 				}
 				else
 				{
 					if ((this.GetFocusedRow() != -1) && !this.IsRowHidden(this.GetFocusedRow()))
 					{
-						this.ApplyCurrentRow(this.GetScrollTargetRow(this.GetFocusedRow()));
+						this.ApplyTopRow(this.GetScrollTargetRow(this.GetFocusedRow()));
 					}
 				}
 			}
 		}
 
 
-		internal int CurrentRow()
+		internal int GetTopRow()
 		{
 			return this.firstVisibleRow;
 		}
 
 
-		internal void SetCurrentRow(int value)
+		internal void SetTopRow(int value)
 		{
 			if ((value < 0) || (value >= this.rowCount))
 			{
 				throw new ArgumentOutOfRangeException("value");
 			}
-			this.ApplyCurrentRow(value);
+			this.ApplyTopRow(value);
 		}
 
 		/// <summary>
@@ -1159,7 +1159,7 @@ namespace App.WinForms.Internal
 		/// bottomRowSeed keeps the row as requested. The row actually used is moved past hidden
 		/// rows and kept between Anchor and lastCol.
 		/// </summary>
-		protected void ApplyCurrentRow(int row)
+		protected void ApplyTopRow(int row)
 		{
 			this.bottomRowSeed = row;
 			if (this.Anchor != -1)

@@ -1107,7 +1107,7 @@ namespace App.WinForms.Internal
 			// The current row is set before scrolling, and selection is updated after it. When
 			// ReadOnly is true, only focus and a current-row notification are sent.
 			bool currentChanged = SetCurrentRowCore(newRow);
-			ApplyCurrentRow(scrollRow);
+			ApplyTopRow(scrollRow);
 			if (!ReadOnly)
 			{
 				ChangeRowSelection(newRow, false, false, ListUserAction.KeyDown, '\0', keyData, false, currentChanged);

@@ -161,7 +161,7 @@ namespace App.WinForms.Internal
 
 			// If using .NET Control.SelectedIndex then select this new current row 
 			// and cancel selected rows (still current - will remain active).
-			this.ApplyCurrentRow(firstRowToProc);
+			this.ApplyTopRow(firstRowToProc);
 
 			if (!this.ReadOnly)
 				this.ChangeRowSelection(iRowNewCur, bMultiMode, !bMultiMode, userAction, keyChar, modifiers, bSpaceInMultiExtended, bRowChanged);

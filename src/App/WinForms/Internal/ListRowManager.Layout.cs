@@ -794,7 +794,7 @@ namespace App.WinForms.Internal
             bool showButton = false;
             ListColumn listColumn = columnCollection.items[column];
             int lineThickness = 0;
-            if (row == CurrentRow2() && listColumn.CellButton != null && owner.Focused)
+            if (row == CurrentRow() && listColumn.CellButton != null && owner.Focused)
             {
                 showButton = true;
             }

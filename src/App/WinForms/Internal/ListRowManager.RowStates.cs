@@ -257,7 +257,7 @@ namespace App.WinForms.Internal
                 // Scrolling is only done when there is both a current row and an anchor.
                 if (cp != -1 && Anchor != -1)
                 {
-                    ApplyCurrentRow(GetScrollTargetRow(cp));
+                    ApplyTopRow(GetScrollTargetRow(cp));
                 }
 
                 // Fire the list content change event even though the content hasn't changed.
@@ -272,7 +272,7 @@ namespace App.WinForms.Internal
                 this.FocusRectVisible();
                 if (cp != -1 && Anchor != -1)
                 {
-                    ApplyCurrentRow(GetScrollTargetRow(cp));
+                    ApplyTopRow(GetScrollTargetRow(cp));
                 }
             }
         }

@@ -590,7 +590,7 @@ namespace App.WinForms.Internal
 		/// The index of the row that contains the current item
 		/// in the current row view.
 		/// </summary>
-		internal int CurrentRow2()
+		internal int CurrentRow()
 		{
 			return anchorIndex;
 		}
@@ -615,7 +615,7 @@ namespace App.WinForms.Internal
 				value = anchorIndex;
 				if ( value != -1 && Anchor != -1 )
 				{
-					this.ApplyCurrentRow(
+					this.ApplyTopRow(
 						this.GetScrollTargetRow( value )
 						);
 				}
@@ -1431,7 +1431,7 @@ namespace App.WinForms.Internal
 					row = anchorIndex;
 					if ( row != -1 && Anchor != -1 )
 					{
-						this.ApplyCurrentRow(
+						this.ApplyTopRow(
 							this.GetScrollTargetRow( row )
 							);
 					}
