@@ -742,7 +742,7 @@ namespace Almelix.WinForms.Common
             stateFlags &= ~0x1000;
         }
 
-        internal bool IsDesignTimeInitialized()
+        internal bool IsDesignMode()
         {
             // Once design mode has been seen, the 0x20 bit remembers it for later calls.
             if ((stateFlags & 0x20) != 0) return true;

@@ -2165,7 +2165,6 @@ namespace Almelix.WinForms.ListControls
 		internal TextFormatSpec GetHeaderTextFormat() {return headerFormatSettings;}
 		internal TextFormatSpec GetItemTextFormat() {return itemFormatSettings;}
 		internal UserResizing GetUserResizing() {return InternalUserResizing;}
-		internal bool HasHeaderShortcuts() {return InternalHasButtons;}
 		internal void SetAutoSizedWidth(int width) {InternalSetWidth(width);}
 
 		/// <summary>

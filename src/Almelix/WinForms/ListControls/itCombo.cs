@@ -504,10 +504,10 @@ namespace Almelix.WinForms.ListControls
          }
          set
          {
-            // Setting Text throws whenever IsDesignTimeInitialized returns true. ResetText and
+            // Setting Text throws whenever IsDesignMode returns true. ResetText and
             // ShouldSerializeText both check the same condition so that they never reach this
             // throw.
-            if (IsDesignTimeInitialized())
+            if (IsDesignMode())
             {
                throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ReadOnlyAtDesignTimeMsg));
             }
@@ -526,7 +526,7 @@ namespace Almelix.WinForms.ListControls
       public override void ResetText()
       {
          // Does nothing at design time; the setter would throw there.
-         if (!IsDesignTimeInitialized())
+         if (!IsDesignMode())
          {
             Text = (string)null;
          }
@@ -537,7 +537,7 @@ namespace Almelix.WinForms.ListControls
       {
          // Never serialized at design time. Otherwise only text that ArgumentGuard.IsNotBlank
          // accepts is written out.
-         if (IsDesignTimeInitialized())
+         if (IsDesignMode())
          {
             return false;
          }

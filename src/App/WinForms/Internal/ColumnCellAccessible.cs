@@ -406,7 +406,7 @@ namespace App.WinForms.Internal
 				// nothing to wrap to, and null is returned.
 				if (i != -1)
 				{
-					int num3 = almelixListColumnControl.GetLastVisibleRow(this.rowIndex - 1, 1);
+					int num3 = almelixListColumnControl.FindNthVisibleRow(this.rowIndex - 1, 1);
 					if (num3 != -1)
 					{
 						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num3);
@@ -425,7 +425,7 @@ namespace App.WinForms.Internal
 			// by asking for the nearest displayable row from rowIndex + 1.
 			if (((almelixListColumnControl.Columns.GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex < (almelixListColumnControl.TotalRows() - 1)))
 			{
-				int num = almelixListColumnControl.GetLastVisibleRow(this.rowIndex + 1, 1);
+				int num = almelixListColumnControl.FindNthVisibleRow(this.rowIndex + 1, 1);
 				if (num != -1)
 				{
 					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num);
@@ -471,7 +471,7 @@ namespace App.WinForms.Internal
 				// So this check only guards the single-column path.
 				if (i != -1)
 				{
-					int num3 = almelixListColumnControl.GetLastVisibleRow(this.rowIndex + 1, 1);
+					int num3 = almelixListColumnControl.FindNthVisibleRow(this.rowIndex + 1, 1);
 					if (num3 != -1)
 					{
 						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num3);
@@ -490,7 +490,7 @@ namespace App.WinForms.Internal
 			// rowIndex - 1 is used.
 			if (((almelixListColumnControl.Columns.GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex > 0))
 			{
-				int num = almelixListColumnControl.GetLastVisibleRow(this.rowIndex - 1, 1);
+				int num = almelixListColumnControl.FindNthVisibleRow(this.rowIndex - 1, 1);
 				if (num != -1)
 				{
 					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num);

@@ -436,12 +436,12 @@ namespace App.WinForms.Internal {
                 int row;
                 bool changed;
                 // Before showing, the current row is set to the selection, or to the first row
-                // from GetLastVisibleRow when nothing is selected, and scrolled into view. The
+                // from FindNthVisibleRow when nothing is selected, and scrolled into view. The
                 // change event fires only if the current row changed.
                 if (this.GetHiddenRowCount() > 0) {
                     row = selectedIndex;
                     if (row == -1) {
-                        row = this.GetLastVisibleRow(0, 1);
+                        row = this.FindNthVisibleRow(0, 1);
                     }
                     changed = this.SetCurrentRowCore(row);
                     this.ApplyTopRow(this.GetScrollTargetRow(row));
@@ -1019,7 +1019,7 @@ namespace App.WinForms.Internal {
             }
             ListHitTest hot = HitTest;
             ElementState state = ElementState.Normal;
-            bool designMode = owner.IsDesignTimeInitialized();
+            bool designMode = owner.IsDesignMode();
             if (paintManager.elementStateValue == ElementState.Disabled) {
                 state = ElementState.Disabled;
             }
@@ -1038,7 +1038,7 @@ namespace App.WinForms.Internal {
                 }
                 paintManager.DispatchDrawComboEditImage(new DrawImageArgs(paintManager, graphics, bounds, state, this.EditImage, ImageRenderMethod.MiddleCenterBestFit));
             }
-            if (dropDownStyle == ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized()) {
+            if (dropDownStyle == ComboBoxStyle.DropDownList || owner.IsDesignMode()) {
                 bounds = editContentBounds;
                 if (bounds.Width > 0 && clip.IntersectsWith(bounds)) {
                     IEditState editState = this.EditState;
@@ -1176,7 +1176,7 @@ namespace App.WinForms.Internal {
         /// unfocused and ArgumentGuard.HasText(value text) is false.
         /// </summary>
         private bool IsCueTextVisible() {
-            if (dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized() || ArgumentGuard.HasText(this.EditState.CueText) || owner.Focused) {
+            if (dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignMode() || ArgumentGuard.HasText(this.EditState.CueText) || owner.Focused) {
                 return false;
             }
             return true;
@@ -1187,7 +1187,7 @@ namespace App.WinForms.Internal {
         /// and while the list is open.
         /// </summary>
         private bool IsSelectionHighlighted() {
-            if ((stateFlags & 64) != 0 || dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized() || !owner.Focused || this.DroppedDown) {
+            if ((stateFlags & 64) != 0 || dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignMode() || !owner.Focused || this.DroppedDown) {
                 return false;
             }
             return true;
@@ -1492,7 +1492,7 @@ namespace App.WinForms.Internal {
                 // DropDownList and design mode draw the text themselves. The edit state is copied
                 // into a snapshot before the box is disposed, and focus goes back to the owner so
                 // it is not lost with the box.
-                if (style == ComboBoxStyle.DropDownList || owner.IsDesignTimeInitialized()) {
+                if (style == ComboBoxStyle.DropDownList || owner.IsDesignMode()) {
                     if (editBox != null) {
                         editStateSnapshot = new EditStateSnapshot(editBox);
                         if (editBox.Focused) {
@@ -3084,7 +3084,7 @@ namespace App.WinForms.Internal {
             }
 
             private bool IsShowingText() {
-                if (ArgumentGuard.HasText(text) || combo.IsDesignTimeInitialized() || this.Focused) {
+                if (ArgumentGuard.HasText(text) || combo.IsDesignMode() || this.Focused) {
                     return true;
                 }
                 return false;

@@ -108,9 +108,9 @@ namespace App.WinForms.Internal
 		internal override int ChildCount()
 		{
 			Almelix.WinForms.ListControls.ListControlBase list = this.ListControl;
-			// Returns 0 when IsDesignTimeInitialized is true, and GetElement then rejects every
+			// Returns 0 when IsDesignMode is true, and GetElement then rejects every
 			// child id.
-			if (list.IsDesignTimeInitialized())
+			if (list.IsDesignMode())
 			{
 				return 0;
 			}
@@ -384,7 +384,7 @@ namespace App.WinForms.Internal
 			}
 			childId = checked(childId - 1);
 			Almelix.WinForms.ListControls.ListControlBase list = this.ListControl;
-			if (list.IsDesignTimeInitialized())
+			if (list.IsDesignMode())
 			{
 				throw new System.Runtime.InteropServices.COMException(null, -2147024809);
 			}
@@ -473,7 +473,7 @@ namespace App.WinForms.Internal
 				{
 					if (row == -1)
 					{
-						row = rows.GetLastVisibleRow(0, 1);
+						row = rows.FindNthVisibleRow(0, 1);
 					}
 					else if (row == checked(rows.TotalRows() - 1))
 					{
@@ -481,7 +481,7 @@ namespace App.WinForms.Internal
 					}
 					else
 					{
-						row = rows.GetLastVisibleRow(checked(row + 1), 1);
+						row = rows.FindNthVisibleRow(checked(row + 1), 1);
 					}
 					if (row != -1)
 					{
@@ -520,7 +520,7 @@ namespace App.WinForms.Internal
 			{
 				if (row == -1)
 				{
-					row = rows.GetFirstVisibleRow(checked(rows.TotalRows() - 1), 1);
+					row = rows.FindNthVisibleRowBackward(checked(rows.TotalRows() - 1), 1);
 				}
 				else if (row == 0)
 				{
@@ -528,7 +528,7 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					row = rows.GetFirstVisibleRow(checked(row - 1), 1);
+					row = rows.FindNthVisibleRowBackward(checked(row - 1), 1);
 				}
 				if (row != -1)
 				{

@@ -888,14 +888,14 @@ namespace App.WinForms.Internal
 							// scrolling stops at the top.
 							if (this.firstVisibleRow > this.Anchor)
 							{
-								row = this.GetFirstVisibleRow(checked(this.firstVisibleRow - 1), value);
+								row = this.FindNthVisibleRowBackward(checked(this.firstVisibleRow - 1), value);
 							}
 							break;
 
 						case ScrollEventType.SmallIncrement:
 							if (this.firstVisibleRow < this.lastCol)
 							{
-								row = this.GetLastVisibleRow(checked(this.firstVisibleRow + 1), value);
+								row = this.FindNthVisibleRow(checked(this.firstVisibleRow + 1), value);
 							}
 							break;
 
@@ -929,7 +929,7 @@ namespace App.WinForms.Internal
 								}
 								else
 								{
-									row = this.GetLastVisibleRow(this.Anchor, checked(value + 1));
+									row = this.FindNthVisibleRow(this.Anchor, checked(value + 1));
 								}
 							}
 							break;
@@ -1166,7 +1166,7 @@ namespace App.WinForms.Internal
 			{
 				if (this.IsRowHidden(row))
 				{
-					row = this.GetLastVisibleRow(row, 1);
+					row = this.FindNthVisibleRow(row, 1);
 				}
 				row = ArgumentGuard.Clamp(this.Anchor, this.lastCol, row);
 				if (this.firstVisibleRow != row)

@@ -721,7 +721,7 @@ namespace App.WinForms.Internal {
                 Flags |= 0x4000;
                 return;
             }
-            if (!owner.IsDesignTimeInitialized() || MessageBox.Show(ImageResources.GetString(ResourceKeys.RetainLayoutMsg4), owner.GetProductTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, 0) == DialogResult.Yes) {
+            if (!owner.IsDesignMode() || MessageBox.Show(ImageResources.GetString(ResourceKeys.RetainLayoutMsg4), owner.GetProductTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, 0) == DialogResult.Yes) {
                 Flags &= ~0x4000;
             }
         }
@@ -792,7 +792,7 @@ namespace App.WinForms.Internal {
         /// </summary>
         private bool ApplyDataSourceCore(string dataMember, object dataSource, IList list, IListSource listSource, ISimpleTabularDataSource tabular, bool force, bool discardLayout, bool prompt, bool memberChanged, bool sourceChanged) {
             CurrencyManager manager = null;
-            bool designMode = owner.IsDesignTimeInitialized();
+            bool designMode = owner.IsDesignMode();
             bool sameManager = false;
             int count = 0;
             bool retainLayout = false;

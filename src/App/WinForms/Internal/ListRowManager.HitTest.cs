@@ -750,7 +750,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		internal virtual void UpdateHotTracking(SortOrder change)
 		{
-			if (owner.IsDesignTimeInitialized())
+			if (owner.IsDesignMode())
 			{
 				HitTest = new ListHitTest(ListRegion.None);
 				CurrentHitTest = HitTest;
@@ -1057,7 +1057,7 @@ namespace App.WinForms.Internal
 
 			// lastRowIndex is the last row that is not hidden. Paging results are clamped between
 			// Anchor and this row.
-			int lastRowIndex = GetFirstVisibleRow(checked(rowCount - 1), 1);
+			int lastRowIndex = FindNthVisibleRowBackward(checked(rowCount - 1), 1);
 			int currentRow = GetFocusedRow();
 			int newRow = currentRow;
 			int scrollRow = firstVisibleRow;
@@ -1074,7 +1074,7 @@ namespace App.WinForms.Internal
 					}
 					else if (keyCode == System.Windows.Forms.Keys.Up)
 					{
-						newRow = GetFirstVisibleRow(checked(currentRow - 1), 1);
+						newRow = FindNthVisibleRowBackward(checked(currentRow - 1), 1);
 						scrollRow = GetScrollTargetRow(newRow);
 					}
 					else
@@ -1094,7 +1094,7 @@ namespace App.WinForms.Internal
 					}
 					else if (keyCode == System.Windows.Forms.Keys.Down)
 					{
-						newRow = GetLastVisibleRow(checked(currentRow + 1), 1);
+						newRow = FindNthVisibleRow(checked(currentRow + 1), 1);
 						scrollRow = GetScrollTargetRow(newRow);
 					}
 					else

@@ -245,7 +245,7 @@ namespace App.WinForms.Internal
 					}
 				}
 
-				if (column.HasHeaderShortcuts())
+				if (column.InternalHasButtons)
 				{
 					if (this.GetCellVisibility(i) == Common.Visibility.Visible)
 					{

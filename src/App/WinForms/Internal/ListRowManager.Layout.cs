@@ -365,7 +365,7 @@ namespace App.WinForms.Internal
                 }
             }
             int columnCount = columnCollection.count;
-            bool designMode = owner.IsDesignTimeInitialized();
+            bool designMode = owner.IsDesignMode();
             int previousStart;
             // ContentWidth -1 means there is no usable width, so no horizontal window is computed.
             if (ContentWidth == -1)
@@ -435,13 +435,13 @@ namespace App.WinForms.Internal
             {
                 // Anchor is the first shown row and lastCol the highest row the view may start at.
                 // The saved top row is clamped between them, and a hidden row is skipped forward.
-                Anchor = GetLastVisibleRow(0, 1);
+                Anchor = FindNthVisibleRow(0, 1);
                 lastCol = FindLastRowFromEnd();
                 bottomRowSeed = ArgumentGuard.Clamp(0, checked(rowCount - 1), bottomRowSeed);
                 firstVisibleRow = ArgumentGuard.Clamp(Anchor, lastCol, bottomRowSeed);
                 if (IsRowHidden(firstVisibleRow))
                 {
-                    firstVisibleRow = GetLastVisibleRow(firstVisibleRow, 1);
+                    firstVisibleRow = FindNthVisibleRow(firstVisibleRow, 1);
                 }
                 lastVisibleRow = GetRowEndFrom(firstVisibleRow);
             }
@@ -520,7 +520,7 @@ namespace App.WinForms.Internal
                 rows = checked((height - 1) / (RowHeight * ColumnSetRows) + 1);
                 if (HasNoRows())
                 {
-                    return GetLastVisibleRow(startRow, rows);
+                    return FindNthVisibleRow(startRow, rows);
                 }
                 return checked(Math.Min(rowCount - 1, startRow + rows - 1));
             }
@@ -531,7 +531,7 @@ namespace App.WinForms.Internal
                 // found is the answer.
                 if (row != startRow)
                 {
-                    row = GetLastVisibleRow(row, 1);
+                    row = FindNthVisibleRow(row, 1);
                     if (row == -1)
                     {
                         return lastFound;
@@ -618,7 +618,7 @@ namespace App.WinForms.Internal
                 rows = Math.Max(height / checked(RowHeight * ColumnSetRows), 1);
                 if (HasNoRows())
                 {
-                    return GetFirstVisibleRow(checked(rowCount - 1), rows);
+                    return FindNthVisibleRowBackward(checked(rowCount - 1), rows);
                 }
                 // Example: 20 rows, 5 per page gives top row 15, never less than Anchor.
                 return Math.Max(Anchor, checked(rowCount - 1 - rows + 1));
@@ -626,7 +626,7 @@ namespace App.WinForms.Internal
             int candidate = -1;
             for (int row = rowCount - 1; row >= Anchor; row--)
             {
-                row = GetFirstVisibleRow(row, 1);
+                row = FindNthVisibleRowBackward(row, 1);
                 if (row == -1)
                 {
                     return candidate;
@@ -686,7 +686,7 @@ namespace App.WinForms.Internal
         protected int GetScrollTargetRow(int row)
         {
             int target = firstVisibleRow;
-            int lastRowIndex = GetFirstVisibleRow(checked(rowCount - 1), 1);
+            int lastRowIndex = FindNthVisibleRowBackward(checked(rowCount - 1), 1);
             if (row != firstVisibleRow)
             {
                 if (row <= Anchor)
@@ -703,12 +703,12 @@ namespace App.WinForms.Internal
                 }
                 else if (row > lastVisibleRow)
                 {
-                    target = GetLastVisibleRow(row, 2);
+                    target = FindNthVisibleRow(row, 2);
                     target = Math.Max(Anchor, FindPreviousRowFromTop(target));
                 }
                 else if (row == lastVisibleRow && CanScrollVertically() && firstVisibleRow < lastCol)
                 {
-                    target = GetLastVisibleRow(firstVisibleRow, 2);
+                    target = FindNthVisibleRow(firstVisibleRow, 2);
                 }
             }
             return target;
@@ -762,7 +762,7 @@ namespace App.WinForms.Internal
                 {
                     if (current != firstVisibleRow && current != lastVisibleRow)
                     {
-                        current = GetLastVisibleRow(current, 1);
+                        current = FindNthVisibleRow(current, 1);
                         if (current == row)
                         {
                             break;
@@ -832,7 +832,7 @@ namespace App.WinForms.Internal
                 {
                     if (current != firstVisibleRow && current != lastVisibleRow)
                     {
-                        current = GetLastVisibleRow(current, 1);
+                        current = FindNthVisibleRow(current, 1);
                         if (current == row)
                         {
                             break;
@@ -1172,7 +1172,7 @@ namespace App.WinForms.Internal
                         offset = checked(point.Y - ItemBounds.Y);
                         for (index = firstVisibleRow; index < row; index++)
                         {
-                            index = GetLastVisibleRow(index, 1);
+                            index = FindNthVisibleRow(index, 1);
                             if (index < row)
                             {
                                 checked { offset -= GetRowHeight(index) * ColumnSetRows; }
@@ -1208,7 +1208,7 @@ namespace App.WinForms.Internal
                     int top = ItemBounds.Y;
                     for (row = firstVisibleRow; row <= lastVisibleRow; row++)
                     {
-                        row = GetLastVisibleRow(row, 1);
+                        row = FindNthVisibleRow(row, 1);
                         if (row == -1)
                         {
                             return -1;
@@ -1233,12 +1233,12 @@ namespace App.WinForms.Internal
                     return firstVisibleRow;
                 }
                 // The band index is compared with the number of shown rows. Hidden rows are then
-                // skipped by GetLastVisibleRow.
+                // skipped by FindNthVisibleRow.
                 if (row >= checked(lastVisibleRow - firstVisibleRow + 1 - CountVisibleRows(firstVisibleRow, lastVisibleRow)))
                 {
                     return -1;
                 }
-                return GetLastVisibleRow(firstVisibleRow, checked(row + 1));
+                return FindNthVisibleRow(firstVisibleRow, checked(row + 1));
             }
             if (checked(RowHeight * ColumnSetRows) >= ItemBounds.Height)
             {
@@ -1269,7 +1269,7 @@ namespace App.WinForms.Internal
                 {
                     if (row != firstVisibleRow && row != lastVisibleRow)
                     {
-                        row = GetLastVisibleRow(row, 1);
+                        row = FindNthVisibleRow(row, 1);
                     }
                     height -= GetRowHeight(row) * ColumnSetRows;
                 }
@@ -1400,7 +1400,7 @@ namespace App.WinForms.Internal
                 int counted = 0;
                 for (int row = 0; row < rowCount; row++)
                 {
-                    row = GetLastVisibleRow(row, 1);
+                    row = FindNthVisibleRow(row, 1);
                     if (row == -1)
                     {
                         return false;
@@ -1441,7 +1441,7 @@ namespace App.WinForms.Internal
                     row++;
                     for (; row < rowCount; row++)
                     {
-                        row = GetLastVisibleRow(row, 1);
+                        row = FindNthVisibleRow(row, 1);
                         if (row == -1)
                         {
                             return rowCount - 1;
@@ -1464,7 +1464,7 @@ namespace App.WinForms.Internal
                     return rowCount - 1;
                 }
                 pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * ColumnSetRows), 1);
-                row = GetLastVisibleRow(checked(row + 1), pageRows);
+                row = FindNthVisibleRow(checked(row + 1), pageRows);
                 if (row == -1)
                 {
                     return rowCount - 1;
@@ -1543,7 +1543,7 @@ namespace App.WinForms.Internal
                     row--;
                     for (; row >= 0; row--)
                     {
-                        row = GetFirstVisibleRow(row, 1);
+                        row = FindNthVisibleRowBackward(row, 1);
                         if (row == -1)
                         {
                             return 0;
@@ -1566,7 +1566,7 @@ namespace App.WinForms.Internal
                     return 0;
                 }
                 pageRows = Math.Max(ItemBounds.Height / checked(RowHeight * ColumnSetRows), 1);
-                row = GetFirstVisibleRow(checked(row - 1), pageRows);
+                row = FindNthVisibleRowBackward(checked(row - 1), pageRows);
                 if (row == -1)
                 {
                     return 0;

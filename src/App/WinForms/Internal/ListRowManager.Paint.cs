@@ -181,14 +181,14 @@ namespace App.WinForms.Internal
 			if (customSelectRowEvent)
 			{
 				// array2 holds the real row index for each painted position, starting with
-				// firstRow and stepping with GetLastVisibleRow from the previous one.
+				// firstRow and stepping with FindNthVisibleRow from the previous one.
 				array2 = ArgumentGuard.RentIntArray(num7, false);
 				array2[0] = firstRow;
 				var num8 = firstRow;
 				var i = 1;
 				while (i < num7)
 				{
-					num8 = this.GetLastVisibleRow(num8 + 1, 1);
+					num8 = this.FindNthVisibleRow(num8 + 1, 1);
 					array2[i] = num8;
 					checked { ++i; }
 				}
@@ -608,7 +608,7 @@ namespace App.WinForms.Internal
 			{
 				return;
 			}
-			var flag = this.owner.IsDesignTimeInitialized();
+			var flag = this.owner.IsDesignMode();
 			Region region = null;
 			// With no active row only the caption is drawn.
 			if (this.ContentWidth == -1)

@@ -1419,7 +1419,7 @@ namespace App.WinForms.Internal
 				int row = selectedIndex;
 				if ( row == -1 )
 				{
-					row = GetLastVisibleRow( 0, 1 );
+					row = FindNthVisibleRow( 0, 1 );
 				}
 
 				if ( SetCurrentRowCore( row ) )

@@ -545,7 +545,7 @@ namespace App.WinForms.Internal {
 			return false;
 		}
 
-		internal int GetLastVisibleRow(int startRow, int count) {
+		internal int FindNthVisibleRow(int startRow, int count) {
 			int filteredCount = ActiveFilters.Count();
 			if (rowHeights == null) {
 				if (filteredCount == 0) {
@@ -561,7 +561,7 @@ namespace App.WinForms.Internal {
 			return rowHeights.FindUsedExcluding(startRow, count, RowHeight == 0, displayOrder, ActiveFilters);
 		}
 
-		internal int GetFirstVisibleRow(int startRow, int count) {
+		internal int FindNthVisibleRowBackward(int startRow, int count) {
 			int filteredCount = ActiveFilters.Count();
 			if (rowHeights == null) {
 				if (filteredCount == 0) {
