@@ -1018,7 +1018,7 @@ namespace Almelix.WinForms.ListControls
          base.Repaint();
       }
 
-      internal void PlaceBounds(Rectangle clipRect)
+      internal void InvalidateRegionDirect(Rectangle clipRect)
       {
          // Likewise calls base directly, bypassing the InvalidateRegion override.
          base.InvalidateRegion(clipRect);

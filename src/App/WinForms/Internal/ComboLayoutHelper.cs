@@ -72,7 +72,7 @@ namespace App.WinForms.Internal {
                     // In DropDownList the placeholder is painted by PaintCombo, so the area is
                     // repainted only while the placeholder is showing.
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsCueTextVisible()) {
-                        owner.PlaceBounds(editContentBounds);
+                        owner.InvalidateRegionDirect(editContentBounds);
                     }
                 }
             }
@@ -87,7 +87,7 @@ namespace App.WinForms.Internal {
                 if (state.CueTextColor != value) {
                     state.CueTextColor = value;
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsCueTextVisible()) {
-                        owner.PlaceBounds(editContentBounds);
+                        owner.InvalidateRegionDirect(editContentBounds);
                     }
                 }
             }
@@ -121,7 +121,7 @@ namespace App.WinForms.Internal {
                     // Highlight colours are seen only while IsSelectionHighlighted is true, so
                     // only then is a repaint needed.
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsSelectionHighlighted()) {
-                        owner.PlaceBounds(editContentBounds);
+                        owner.InvalidateRegionDirect(editContentBounds);
                     }
                 }
             }
@@ -135,7 +135,7 @@ namespace App.WinForms.Internal {
                 if (this.EditHighlightForeColor != value) {
                     Properties.SetColor(ComponentKey.EditHighlightForeColor, value, SystemColors.HighlightText);
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsSelectionHighlighted()) {
-                        owner.PlaceBounds(editContentBounds);
+                        owner.InvalidateRegionDirect(editContentBounds);
                     }
                 }
             }
@@ -162,7 +162,7 @@ namespace App.WinForms.Internal {
                     state.CueText = value;
                     owner.HandleTextChanged(EventArgs.Empty);
                     this.SyncSelectionFromText(ListUserAction.None, '\0', Keys.None);
-                    owner.PlaceBounds(editTextBounds);
+                    owner.InvalidateRegionDirect(editTextBounds);
                 }
             }
         }
@@ -1757,7 +1757,7 @@ namespace App.WinForms.Internal {
 
         internal override void InvalidateItems() {
             if (editTextBounds.Width > 0) {
-                owner.PlaceBounds(editTextBounds);
+                owner.InvalidateRegionDirect(editTextBounds);
             }
             base.InvalidateItems();
         }
@@ -2077,7 +2077,7 @@ namespace App.WinForms.Internal {
                     }
                 }
                 // List areas and combo areas are repainted through different calls
-                // (InvalidateRegion and PlaceBounds). The union is used only when both rectangles
+                // (InvalidateRegion and InvalidateRegionDirect). The union is used only when both rectangles
                 // lie on the same surface.
                 if (oldInList == newInList) {
                     if (oldBounds.IsEmpty) {
@@ -2091,7 +2091,7 @@ namespace App.WinForms.Internal {
                             owner.InvalidateRegion(oldBounds);
                         }
                         else {
-                            owner.PlaceBounds(oldBounds);
+                            owner.InvalidateRegionDirect(oldBounds);
                         }
                     }
                 }
@@ -2101,7 +2101,7 @@ namespace App.WinForms.Internal {
                             owner.InvalidateRegion(oldBounds);
                         }
                         else {
-                            owner.PlaceBounds(oldBounds);
+                            owner.InvalidateRegionDirect(oldBounds);
                         }
                     }
                     if (!newBounds.IsEmpty) {
@@ -2109,7 +2109,7 @@ namespace App.WinForms.Internal {
                             owner.InvalidateRegion(newBounds);
                         }
                         else {
-                            owner.PlaceBounds(newBounds);
+                            owner.InvalidateRegionDirect(newBounds);
                         }
                     }
                 }
@@ -2564,7 +2564,7 @@ namespace App.WinForms.Internal {
                     editBox.ClearNativeState();
                 }
                 if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0) {
-                    owner.PlaceBounds(editContentBounds);
+                    owner.InvalidateRegionDirect(editContentBounds);
                 }
                 owner.HandleTextChanged(EventArgs.Empty);
             }

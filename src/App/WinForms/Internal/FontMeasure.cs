@@ -59,10 +59,10 @@ namespace App.WinForms.Internal
 		/// <summary>
 		/// The colour scheme of the visual style, or Invalid when the renderers know none for it.
 		/// </summary>
-		internal static GridRegion GetThemeRegion()
+		internal static ThemeColorScheme GetThemeRegion()
 		{
-			GridRegion region = NativeMethods.QueryHeaderRegion();
-			return region == GridRegion.Default ? GridRegion.Invalid : region;
+			ThemeColorScheme region = NativeMethods.QueryHeaderRegion();
+			return region == ThemeColorScheme.Default ? ThemeColorScheme.Invalid : region;
 		}
 	}
 }

@@ -31,8 +31,8 @@ namespace App.WinForms.Internal
     internal GradientMarginMenuItemRenderer()
       : base( false )
     {
-      GridRegion region = FontMeasure.GetThemeRegion();
-      if( region != GridRegion.Invalid )
+      ThemeColorScheme region = FontMeasure.GetThemeRegion();
+      if( region != ThemeColorScheme.Invalid )
       {
         ApplyColorScheme( region );
         return;
@@ -151,7 +151,7 @@ namespace App.WinForms.Internal
     /// CheckFillColor and CheckPressedFillColor come only from the shared block below or from the
     /// Fourth branch.
     /// </summary>
-    private void ApplyColorScheme( GridRegion region )
+    private void ApplyColorScheme( ThemeColorScheme region )
     {
       IconColor = Color.Black;
       NormalTextColor = Color.Black;
@@ -159,7 +159,7 @@ namespace App.WinForms.Internal
 
       switch( region )
       {
-        case GridRegion.First:
+        case ThemeColorScheme.First:
           ItemBackColor = Color.FromArgb( 246, 246, 246 );
           DisabledCheckBorderColor = Color.Blue;
           CheckBorderColor = Color.Blue;
@@ -169,7 +169,7 @@ namespace App.WinForms.Internal
           sidebarGradientColor = Color.FromArgb( 135, 173, 228 );
           break;
 
-        case GridRegion.Second:
+        case ThemeColorScheme.Second:
           ItemBackColor = Color.FromArgb( 244, 244, 238 );
           DisabledCheckBorderColor = Color.FromArgb( 63, 93, 56 );
           CheckBorderColor = Color.FromArgb( 63, 93, 56 );
@@ -179,7 +179,7 @@ namespace App.WinForms.Internal
           sidebarGradientColor = Color.FromArgb( 184, 199, 146 );
           break;
 
-        case GridRegion.Third:
+        case ThemeColorScheme.Third:
           ItemBackColor = Color.FromArgb( 253, 250, 255 );
           DisabledCheckBorderColor = Color.FromArgb( 75, 75, 111 );
           CheckBorderColor = Color.FromArgb( 75, 75, 111 );
@@ -189,7 +189,7 @@ namespace App.WinForms.Internal
           sidebarGradientColor = Color.FromArgb( 159, 157, 185 );
           break;
 
-        case GridRegion.Fourth:
+        case ThemeColorScheme.Fourth:
           ItemBackColor = Color.FromArgb( 252, 252, 252 );
           HoverBackColor = Color.FromArgb( 194, 207, 229 );
           CheckFillColor = Color.FromArgb( 226, 229, 238 );

@@ -862,7 +862,7 @@ namespace App.WinForms.Internal
 		/// Maps a scroll-bar action to a target position; only VerticalScrollBar and HorizontalScrollBar
 		/// are handled, and any other cache is ignored.
 		/// </summary>
-		internal void ScrollByEvent(ListItemCache scrollBar, ScrollEventType scrollType, int value)
+		internal void ScrollByEvent(ListScrollBar scrollBar, ScrollEventType scrollType, int value)
 		{
 			if (scrollBar != null)
 			{

@@ -722,7 +722,7 @@ namespace App.WinForms.Internal
 		/// Scrolls over one page based on the specified relative scroll bar.
 		/// </summary>
 		/// <param name="scrollBar">Relative scroll bar.</param>
-		private void PerformScrollAction(ListItemCache scrollBar)
+		private void PerformScrollAction(ListScrollBar scrollBar)
 		{
 			if (this.HitTest != this.CurrentHitTest)
 				return;

@@ -476,11 +476,11 @@ namespace App.WinForms.Internal
                 {
                     position = 0;
                 }
-                VerticalScrollBar = new ListItemCache(theme, ref VerticalScrollBounds, true, false, pageSize, maximum, position);
+                VerticalScrollBar = new ListScrollBar(theme, ref VerticalScrollBounds, true, false, pageSize, maximum, position);
             }
             else
             {
-                VerticalScrollBar = new ListItemCache(theme, ref VerticalScrollBounds, true, false, 0, 0, 0);
+                VerticalScrollBar = new ListScrollBar(theme, ref VerticalScrollBounds, true, false, 0, 0, 0);
             }
             if (HorizontalScrollBounds.Width <= 0)
             {
@@ -488,11 +488,11 @@ namespace App.WinForms.Internal
             }
             else if (!designMode && (lastRow > anchorRow2 || (LastGroupIndex != -1 && ColumnWidths[LastGroupIndex] > ContentWidth)))
             {
-                HorizontalScrollBar = new ListItemCache(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), SumVisibleHeights(), SumHeightsToEnd(), SumHeightsBeforeScroll());
+                HorizontalScrollBar = new ListScrollBar(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), SumVisibleHeights(), SumHeightsToEnd(), SumHeightsBeforeScroll());
             }
             else
             {
-                HorizontalScrollBar = new ListItemCache(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), 0, 0, 0);
+                HorizontalScrollBar = new ListScrollBar(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), 0, 0, 0);
             }
             if (designMode)
             {
@@ -1360,7 +1360,7 @@ namespace App.WinForms.Internal
             return total;
         }
 
-        internal ListItemCache GetHorizontalScrollBar()
+        internal ListScrollBar GetHorizontalScrollBar()
         {
             return HorizontalScrollBar;
         }
@@ -1421,7 +1421,7 @@ namespace App.WinForms.Internal
             return rowCount > available / checked(RowHeight * ColumnSetRows);
         }
 
-        internal ListItemCache GetVerticalScrollBar()
+        internal ListScrollBar GetVerticalScrollBar()
         {
             return VerticalScrollBar;
         }

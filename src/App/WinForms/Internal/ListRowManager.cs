@@ -11,10 +11,10 @@ namespace App.WinForms.Internal
 	
 	internal partial class ListRowManager
 	{
-		protected ListItemCache HorizontalScrollBar;
+		protected ListScrollBar HorizontalScrollBar;
 		private ListControlBase owner;
 		protected Timer RefreshTimer;
-		protected ListItemCache VerticalScrollBar;
+		protected ListScrollBar VerticalScrollBar;
 		protected ListColumnCollection columnCollection;
 		private CheckStateStore checkStates;
 		protected BitSet ActiveFilters;

@@ -248,24 +248,24 @@ namespace App.WinForms.Internal
 		/// silver and Fourth for Royale. Default when visual styles are off or the style is
 		/// another one.
 		/// </summary>
-		internal static GridRegion QueryHeaderRegion()
+		internal static ThemeColorScheme QueryHeaderRegion()
 		{
 			StringBuilder fileName = new StringBuilder(260);
 			StringBuilder colorName = new StringBuilder(260);
 			if (!Application.RenderWithVisualStyles || GetCurrentThemeName(fileName, fileName.Capacity, colorName, colorName.Capacity, null, 0) != 0)
-				return GridRegion.Default;
+				return ThemeColorScheme.Default;
 			string file = Path.GetFileName(fileName.ToString());
 			if (string.Equals(file, "royale.msstyles", StringComparison.OrdinalIgnoreCase))
-				return GridRegion.Fourth;
+				return ThemeColorScheme.Fourth;
 			if (!string.Equals(file, "luna.msstyles", StringComparison.OrdinalIgnoreCase))
-				return GridRegion.Default;
+				return ThemeColorScheme.Default;
 			switch (colorName.ToString())
 			{
-				case "NormalColor": return GridRegion.First;
-				case "HomeStead": return GridRegion.Second;
-				case "Metallic": return GridRegion.Third;
+				case "NormalColor": return ThemeColorScheme.First;
+				case "HomeStead": return ThemeColorScheme.Second;
+				case "Metallic": return ThemeColorScheme.Third;
 			}
-			return GridRegion.Default;
+			return ThemeColorScheme.Default;
 		}
 
 		#endregion

@@ -68,7 +68,7 @@ namespace App.WinForms.Internal
          ThrowIfUnavailable( varChild, ae, param );
 
          ListRowManager  rows = owner.Rows;
-         ListItemCache  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
+         ListScrollBar  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
 
          // No scroll bar of this orientation exists, so the call returns S_FALSE and nothing
          // scrolls.
@@ -111,7 +111,7 @@ namespace App.WinForms.Internal
 
             if ( host != null )
             {
-               ListItemCache  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
+               ListScrollBar  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
 
                if ( scrollBar != null )
                {
@@ -239,7 +239,7 @@ namespace App.WinForms.Internal
          // Determine whether scrollbar is relevant.
 
          ListRowManager  rows = owner.Rows;
-         ListItemCache  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
+         ListScrollBar  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
          AccessibleStates  states = AccessibleStates.None;
 
          // A zero scroll range means there is nothing to scroll, so every part is shown as
@@ -269,7 +269,7 @@ namespace App.WinForms.Internal
          if ( varChild == 0 ) // the scroll bar itself
          {
             ListRowManager  rows = owner.Rows;
-            ListItemCache  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
+            ListScrollBar  scrollBar = vertical ? rows.GetVerticalScrollBar() : rows.GetHorizontalScrollBar();
 
             if ( scrollBar == null )
                return ArgumentGuard.GetScrollPositionText( 0 );

@@ -25,14 +25,14 @@ internal sealed class ThemedRenderer : ThemeProviderBase
     private bool hasTransparentImages;
     private Size horizontalGripperSize;
     private Size verticalGripperSize;
-    private GridRegion headerRegion;
+    private ThemeColorScheme headerRegion;
 
     /// <summary>
     ///  Initializes a new instance of the <see cref='ThemedRenderer'/> class.
     /// </summary>
     private ThemedRenderer()
     {
-        headerRegion = GridRegion.Invalid;
+        headerRegion = ThemeColorScheme.Invalid;
         classicRenderer = ClassicRenderer.Instance;
         // One slot per cached color index used in GetThemeColor, 0 to 15.
         themeColors = new Color[16];
@@ -226,7 +226,7 @@ internal sealed class ThemedRenderer : ThemeProviderBase
         if (args.CustomStyleFlag)
         {
             // The header region is queried once and kept until system colors change.
-            if (headerRegion == GridRegion.Invalid)
+            if (headerRegion == ThemeColorScheme.Invalid)
             {
                 headerRegion = NativeMethods.QueryHeaderRegion();
             }
@@ -719,7 +719,7 @@ internal sealed class ThemedRenderer : ThemeProviderBase
         horizontalGripperSize = Size.Empty;
         verticalGripperSize = Size.Empty;
         classicRenderer.SystemColorsChanged();
-        headerRegion = GridRegion.Invalid;
+        headerRegion = ThemeColorScheme.Invalid;
     }
 
     public override void SystemThemeChanged() => SystemColorsChanged();

@@ -2,7 +2,7 @@
 
 namespace App.WinForms.Internal
 {
-	internal enum GridRegion
+	internal enum ThemeColorScheme
 	{
 		/// <summary>
 		/// Default is zero, so a default-initialised field means Default.

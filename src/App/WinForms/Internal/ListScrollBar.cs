@@ -13,7 +13,7 @@ namespace App.WinForms.Internal
 	/// In right-to-left layout a horizontal bar runs from right to left: its first arrow stays on
 	/// the left, and position 0 puts the thumb on the right.
 	/// </summary>
-	internal sealed class ListItemCache
+	internal sealed class ListScrollBar
 	{
 		/// <summary>
 		/// The highest position; MaxPosition and ScrollRange give the same value.
@@ -33,7 +33,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private int grip;
 
-		internal ListItemCache(ThemeManager theme, ref Rectangle bounds, bool vertical, bool rightToLeft, int pageSize, int maximum, int position)
+		internal ListScrollBar(ThemeManager theme, ref Rectangle bounds, bool vertical, bool rightToLeft, int pageSize, int maximum, int position)
 		{
 			this.bounds = bounds;
 			this.vertical = vertical;
