@@ -2077,8 +2077,8 @@ namespace App.WinForms.Internal {
                     }
                 }
                 // List areas and combo areas are repainted through different calls
-                // (InvalidateRegion and InvalidateRegionDirect). The union is used only when both rectangles
-                // lie on the same surface.
+                // (InvalidateRegion and InvalidateRegionDirect). The union is used only when both
+                // rectangles lie on the same surface.
                 if (oldInList == newInList) {
                     if (oldBounds.IsEmpty) {
                         oldBounds = newBounds;
