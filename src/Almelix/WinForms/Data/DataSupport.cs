@@ -271,8 +271,6 @@ namespace Almelix.WinForms.Data {
 			char[] chBuf = Interlocked.Exchange(ref _charBuf, null);
 			if (chBuf == null) {
 				chBuf = new char[256];
-			} else {
-				_charBuf = null;
 			}
 
 			int segstart = 0;
