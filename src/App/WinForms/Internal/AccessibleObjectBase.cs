@@ -52,74 +52,74 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		void IAccessible.accDoDefaultAction(object A_0)
+		void IAccessible.accDoDefaultAction(object varChild)
 		{
-			int ht;
-			AccessibleElement id;
-			int ia;
+			int childId;
+			AccessibleElement element;
+			int index;
 
 			// Every IAccessible entry point follows this order: parse the child id, resolve its
 			// element, then dispatch to the overridable method. The -1 passed by ref is a slot
 			// that GetAccessibleElement may fill with a sub-index.
-			ht	= AccessibleObjectBase.ToChildId(A_0);
-			ia	= -1;
-			id	= this.GetAccessibleElement(ht, ref ia);
-			this.DoDefaultAction(ht, id, ia);
+			childId	= AccessibleObjectBase.ToChildId(varChild);
+			index	= -1;
+			element	= this.GetAccessibleElement(childId, ref index);
+			this.DoDefaultAction(childId, element, index);
 		}
 
 		object IAccessible.accFocus
 		{
 			get
 			{
-				object ht = this.ToVariant(this.FocusedChild);
-				if (ht == null)
+				object result = this.ToVariant(this.FocusedChild);
+				if (result == null)
 					throw new COMException(null, S_FALSE);
-				return ht;
+				return result;
 			}
 		}
 
-		object IAccessible.accHitTest(int A_0, int A_1)
+		object IAccessible.accHitTest(int xLeft, int yTop)
 		{
-			object ht = this.ToVariant(this.HitTest(new Point(A_0, A_1)));
-			if (ht == null)
+			object result = this.ToVariant(this.HitTest(new Point(xLeft, yTop)));
+			if (result == null)
 				throw new COMException(null, S_FALSE);
-			return ht;
+			return result;
 		}
 
-		void IAccessible.accLocation(out int A_0, out int A_1, out int A_2, out int A_3, object A_4)
+		void IAccessible.accLocation(out int pxLeft, out int pyTop, out int pcxWidth, out int pcyHeight, object varChild)
 		{
-			A_0 = 0;
-			A_1 = 0;
-			A_2 = 0;
-			A_3 = 0;
+			pxLeft = 0;
+			pyTop = 0;
+			pcxWidth = 0;
+			pcyHeight = 0;
 
-			int ht;
-			AccessibleElement id;
-			int ia;
+			int childId;
+			AccessibleElement element;
+			int index;
 
-			ht	= AccessibleObjectBase.ToChildId(A_4);
-			ia	= -1;
-			id	= this.GetAccessibleElement(ht, ref ia);
-			Rectangle ib = this.GetLocation(ht, id, ia);
+			childId	= AccessibleObjectBase.ToChildId(varChild);
+			index	= -1;
+			element	= this.GetAccessibleElement(childId, ref index);
+			Rectangle bounds = this.GetLocation(childId, element, index);
 
-			A_0 = ib.X;
-			A_1 = ib.Y;
-			A_2 = ib.Width;
-			A_3 = ib.Height;
+			pxLeft = bounds.X;
+			pyTop = bounds.Y;
+			pcxWidth = bounds.Width;
+			pcyHeight = bounds.Height;
 		}
 
-		object IAccessible.accNavigate(int A_0, object A_1)
+		object IAccessible.accNavigate(int navDir, object varStart)
 		{
-			AccessibleNavigation ht = (AccessibleNavigation)A_0;
-			AccessibleObjectBase.ValidateNavigation(ht);
+			AccessibleNavigation navigation = (AccessibleNavigation)navDir;
+			AccessibleObjectBase.ValidateNavigation(navigation);
 
-			int ia = AccessibleObjectBase.ToChildId(A_1);
-			int id = -1;
-			AccessibleElement ib = this.GetAccessibleElement(ia, ref id);
-			object ic = this.ToVariant(this.Navigate(ia, ib, id, ht));
-			if (ic == null)
+			int childId = AccessibleObjectBase.ToChildId(varStart);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			object result = this.ToVariant(this.Navigate(childId, element, index, navigation));
+			if (result == null)
 				throw new COMException(null, S_FALSE);
-			return ic;
+			return result;
 		}
 
 		object IAccessible.accParent
@@ -128,22 +128,22 @@ namespace App.WinForms.Internal
 			{
 				// Returning itself as parent would give a client an endless loop when walking up
 				// the tree, so that case is reported as S_FALSE (no parent).
-				IAccessible ht = this.ParentAccessible;
-				if (ht != null && !object.ReferenceEquals(ht, this))
-					return ht;
+				IAccessible parent = this.ParentAccessible;
+				if (parent != null && !object.ReferenceEquals(parent, this))
+					return parent;
 				throw new COMException(null, S_FALSE);
 			}
 		}
 
-		void IAccessible.accSelect(int A_0, object A_1)
+		void IAccessible.accSelect(int flagsSelect, object varChild)
 		{
-			AccessibleSelection ht = (AccessibleSelection)A_0;
-			AccessibleObjectBase.ValidateSelection(ht);
+			AccessibleSelection selection = (AccessibleSelection)flagsSelect;
+			AccessibleObjectBase.ValidateSelection(selection);
 
-			int ia = AccessibleObjectBase.ToChildId(A_1);
-			int id = -1;
-			AccessibleElement ib = this.GetAccessibleElement(ia, ref id);
-			this.Select(ia, ib, id, ht);
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			this.Select(childId, element, index, selection);
 		}
 
 		object IAccessible.accSelection
@@ -154,129 +154,129 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		object IAccessible.get_accChild(object A_0)
+		object IAccessible.get_accChild(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
+			int childId = AccessibleObjectBase.ToChildId(varChild);
 			// Child id 0 means the object itself, which is not a child, so asking for child 0 is
 			// an invalid argument, not an empty result.
-			if (ht == 0)
+			if (childId == 0)
 				throw new COMException(null, E_INVALIDARG);
 
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			IAccessible ib = this.GetChild(ht, id, ia);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			IAccessible child = this.GetChild(childId, element, index);
 			// Returning null or this tells the client the child is a simple element addressed by
 			// its id, not a separate object. That is done with S_FALSE.
-			if (ib != null && !object.ReferenceEquals(ib, this))
-				return ib;
+			if (child != null && !object.ReferenceEquals(child, this))
+				return child;
 			throw new COMException(null, S_FALSE);
 		}
 
-		string IAccessible.get_accDefaultAction(object A_0)
+		string IAccessible.get_accDefaultAction(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			string ib = this.GetDefaultAction(ht, id, ia);
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			string defaultAction = this.GetDefaultAction(childId, element, index);
 			// A null or empty string is reported as S_FALSE, "no value", and never returned as an
 			// empty string.
-			if (!ArgumentGuard.IsNotEmpty(ib))
+			if (!ArgumentGuard.IsNotEmpty(defaultAction))
 				throw new COMException(null, S_FALSE);
-			return ib;
+			return defaultAction;
 		}
 
-		string IAccessible.get_accDescription(object A_0)
+		string IAccessible.get_accDescription(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			string ib = this.GetDescription(ht, id, ia);
-			if (!ArgumentGuard.IsNotEmpty(ib))
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			string description = this.GetDescription(childId, element, index);
+			if (!ArgumentGuard.IsNotEmpty(description))
 				throw new COMException(null, S_FALSE);
-			return ib;
+			return description;
 		}
 
-		string IAccessible.get_accHelp(object A_0)
+		string IAccessible.get_accHelp(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
+			int childId = AccessibleObjectBase.ToChildId(varChild);
 			// Ids above ChildCount give E_INVALIDARG. Valid ids give DISP_E_MEMBERNOTFOUND because
 			// help is not supported.
-			if (ht > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		int IAccessible.get_accHelpTopic(out string A_0, object A_1)
+		int IAccessible.get_accHelpTopic(out string pszHelpFile, object varChild)
 		{
-			A_0 = null;
+			pszHelpFile = null;
 
-			int ht = AccessibleObjectBase.ToChildId(A_1);
-			if (ht > this.ChildCount())
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		string IAccessible.get_accKeyboardShortcut(object A_0)
+		string IAccessible.get_accKeyboardShortcut(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			string ib = this.GetKeyboardShortcut(ht, id, ia);
-			if (!ArgumentGuard.IsNotEmpty(ib))
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			string shortcut = this.GetKeyboardShortcut(childId, element, index);
+			if (!ArgumentGuard.IsNotEmpty(shortcut))
 				throw new COMException(null, S_FALSE);
-			return ib;
+			return shortcut;
 		}
 
-		string IAccessible.get_accName(object A_0)
+		string IAccessible.get_accName(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			string ib = this.GetName(ht, id, ia);
-			if (!ArgumentGuard.IsNotEmpty(ib))
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			string name = this.GetName(childId, element, index);
+			if (!ArgumentGuard.IsNotEmpty(name))
 				throw new COMException(null, S_FALSE);
-			return ib;
+			return name;
 		}
 
-		object IAccessible.get_accRole(object A_0)
+		object IAccessible.get_accRole(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			return (int)this.GetRole(ht, id, ia);
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			return (int)this.GetRole(childId, element, index);
 		}
 
-		object IAccessible.get_accState(object A_0)
+		object IAccessible.get_accState(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			return (int)this.GetState(ht, id, ia);
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			return (int)this.GetState(childId, element, index);
 		}
 
-		string IAccessible.get_accValue(object A_0)
+		string IAccessible.get_accValue(object varChild)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			int ia = -1;
-			AccessibleElement id = this.GetAccessibleElement(ht, ref ia);
-			string ib = this.GetValue(ht, id, ia);
-			if (!ArgumentGuard.IsNotEmpty(ib))
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			int index = -1;
+			AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+			string value = this.GetValue(childId, element, index);
+			if (!ArgumentGuard.IsNotEmpty(value))
 				throw new COMException(null, S_FALSE);
-			return ib;
+			return value;
 		}
 
-		void IAccessible.set_accName(object A_0, string A_1)
+		void IAccessible.set_accName(object varChild, string pszName)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			if (ht > this.ChildCount())
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		void IAccessible.set_accValue(object A_0, string A_1)
+		void IAccessible.set_accValue(object varChild, string pszValue)
 		{
-			int ht = AccessibleObjectBase.ToChildId(A_0);
-			if (ht > this.ChildCount())
+			int childId = AccessibleObjectBase.ToChildId(varChild);
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
@@ -286,65 +286,65 @@ namespace App.WinForms.Internal
 		/// id, this object becomes child id 0 (self), and any other IAccessible is returned as is.
 		/// Anything else yields null, which callers turn into S_FALSE.
 		/// </summary>
-		private object ToVariant(object A_0)
+		private object ToVariant(object result)
 		{
-			if (A_0 == null)
+			if (result == null)
 				return null;
-			if (A_0 is int)
-				return (int)A_0;
-			if (object.ReferenceEquals(A_0, this))
+			if (result is int)
+				return (int)result;
+			if (object.ReferenceEquals(result, this))
 				return (int)0;
-			return A_0 as IAccessible;
+			return result as IAccessible;
 		}
 
 		/// <summary>
 		/// A missing child id counts as 0, meaning the object itself. A non-int or negative value
 		/// is rejected with E_INVALIDARG; an upper bound is left to each member.
 		/// </summary>
-		internal static int ToChildId(object A_0)
+		internal static int ToChildId(object varChild)
 		{
-			if (A_0 == null)
+			if (varChild == null)
 				return (int)0;
 
-			int ht;
-			if (!(A_0 is int) || (ht = (int)A_0) < 0)
+			int childId;
+			if (!(varChild is int) || (childId = (int)varChild) < 0)
 				throw new COMException(null, E_INVALIDARG);
-			return ht;
+			return childId;
 		}
 
 		/// <summary>
 		/// Base members that report ids above ChildCount as invalid, otherwise
 		/// DISP_E_MEMBERNOTFOUND; subclasses override the ones they support.
 		/// </summary>
-		internal virtual void DoDefaultAction(int A_0, AccessibleElement A_1, int A_2)
+		internal virtual void DoDefaultAction(int childId, AccessibleElement element, int index)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
 		/// <summary>
-		/// Maps a child id to its element kind and writes the element-level index to A_1, which
+		/// Maps a child id to its element kind and writes the element-level index to index, which
 		/// callers seed with -1. Ids past the last child throw E_INVALIDARG.
 		/// </summary>
-		internal abstract AccessibleElement GetAccessibleElement(int A_0, ref int A_1);
+		internal abstract AccessibleElement GetAccessibleElement(int childId, ref int index);
 
 		/// <summary>
 		/// Screen bounds of the element; Rectangle.Empty when it is not shown.
 		/// </summary>
-		internal abstract Rectangle GetLocation(int A_0, AccessibleElement A_1, int A_2);
+		internal abstract Rectangle GetLocation(int childId, AccessibleElement element, int index);
 
-		internal abstract string GetName(int A_0, AccessibleElement A_1, int A_2);
+		internal abstract string GetName(int childId, AccessibleElement element, int index);
 
-		internal abstract AccessibleRole GetRole(int A_0, AccessibleElement A_1, int A_2);
+		internal abstract AccessibleRole GetRole(int childId, AccessibleElement element, int index);
 
-		internal abstract AccessibleStates GetState(int A_0, AccessibleElement A_1, int A_2);
+		internal abstract AccessibleStates GetState(int childId, AccessibleElement element, int index);
 
 		/// <summary>
 		/// Returns null, this, an int child id or another accessible object; ToVariant accepts
 		/// all four.
 		/// </summary>
-		internal abstract object HitTest(Point A_0);
+		internal abstract object HitTest(Point point);
 
 		/// <summary>
 		/// The accessible parent (IAccessible.accParent).
@@ -359,9 +359,9 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal virtual IAccessible GetChild(int A_0, AccessibleElement A_1, int A_2)
+		internal virtual IAccessible GetChild(int childId, AccessibleElement element, int index)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			return null;
 		}
@@ -371,44 +371,44 @@ namespace App.WinForms.Internal
 			return (int)0;
 		}
 
-		internal virtual string GetDefaultAction(int A_0, AccessibleElement A_1, int A_2)
+		internal virtual string GetDefaultAction(int childId, AccessibleElement element, int index)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		internal virtual string GetDescription(int A_0, AccessibleElement A_1, int A_2)
+		internal virtual string GetDescription(int childId, AccessibleElement element, int index)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		internal virtual string GetKeyboardShortcut(int A_0, AccessibleElement A_1, int A_2)
+		internal virtual string GetKeyboardShortcut(int childId, AccessibleElement element, int index)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		internal virtual string GetValue(int A_0, AccessibleElement A_1, int A_2)
+		internal virtual string GetValue(int childId, AccessibleElement element, int index)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		internal virtual object Navigate(int A_0, AccessibleElement A_1, int A_2, AccessibleNavigation A_3)
+		internal virtual object Navigate(int childId, AccessibleElement element, int index, AccessibleNavigation navigation)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
 
-		internal virtual void Select(int A_0, AccessibleElement A_1, int A_2, AccessibleSelection A_3)
+		internal virtual void Select(int childId, AccessibleElement element, int index, AccessibleSelection selection)
 		{
-			if (A_0 > this.ChildCount())
+			if (childId > this.ChildCount())
 				throw new COMException(null, E_INVALIDARG);
 			throw new COMException(null, DISP_E_MEMBERNOTFOUND);
 		}
@@ -433,14 +433,14 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		void NativeMethods.IEnumVariant.Clone(NativeMethods.IEnumVariant[] A_0)
+		void NativeMethods.IEnumVariant.Clone(NativeMethods.IEnumVariant[] ppenum)
 		{
-			this.Enumerator.Clone(A_0);
+			this.Enumerator.Clone(ppenum);
 		}
 
-		int NativeMethods.IEnumVariant.Next(int A_0, IntPtr A_1, int[] A_2)
+		int NativeMethods.IEnumVariant.Next(int celt, IntPtr rgvar, int[] pceltFetched)
 		{
-			return this.Enumerator.Next(A_0, A_1, A_2);
+			return this.Enumerator.Next(celt, rgvar, pceltFetched);
 		}
 
 		void NativeMethods.IEnumVariant.Reset()
@@ -448,117 +448,117 @@ namespace App.WinForms.Internal
 			this.Enumerator.Reset();
 		}
 
-		void NativeMethods.IEnumVariant.Skip(int A_0)
+		void NativeMethods.IEnumVariant.Skip(int celt)
 		{
-			this.Enumerator.Skip(A_0);
+			this.Enumerator.Skip(celt);
 		}
 
-		int NativeMethods.IEnumVariantCloner.ContextSensitiveHelp(int A_0)
+		int NativeMethods.IEnumVariantCloner.ContextSensitiveHelp(int fEnterMode)
 		{
 			// These calls forward to an inner object reached through native interfaces, so
 			// unmanaged-code permission is demanded before passing through.
 			ArgumentGuard.GetUnmanagedCodePermission().Demand();
 
-			NativeMethods.IEnumVariantCloner ht = this.InnerAccessibleObject as NativeMethods.IEnumVariantCloner;
-			if (ht != null)
-				return ht.ContextSensitiveHelp(A_0);
+			NativeMethods.IEnumVariantCloner inner = this.InnerAccessibleObject as NativeMethods.IEnumVariantCloner;
+			if (inner != null)
+				return inner.ContextSensitiveHelp(fEnterMode);
 			return E_FAIL;
 		}
 
-		int NativeMethods.IEnumVariantCloner.GetWindow(out IntPtr A_0)
+		int NativeMethods.IEnumVariantCloner.GetWindow(out IntPtr hwnd)
 		{
 			ArgumentGuard.GetUnmanagedCodePermission().Demand();
 
-			NativeMethods.IEnumVariantCloner ht = this.InnerAccessibleObject as NativeMethods.IEnumVariantCloner;
-			if (ht != null)
-				return ht.GetWindow(out A_0);
-			A_0 = IntPtr.Zero;
+			NativeMethods.IEnumVariantCloner inner = this.InnerAccessibleObject as NativeMethods.IEnumVariantCloner;
+			if (inner != null)
+				return inner.GetWindow(out hwnd);
+			hwnd = IntPtr.Zero;
 			return E_FAIL;
 		}
 
-		FieldInfo IReflect.GetField(string A_0, BindingFlags A_1)
+		FieldInfo IReflect.GetField(string name, BindingFlags bindingAttr)
 		{
-			return reflectType.GetField(A_0, A_1);
+			return reflectType.GetField(name, bindingAttr);
 		}
 
-		FieldInfo[] IReflect.GetFields(BindingFlags A_0)
+		FieldInfo[] IReflect.GetFields(BindingFlags bindingAttr)
 		{
-			return reflectType.GetFields(A_0);
+			return reflectType.GetFields(bindingAttr);
 		}
 
-		MemberInfo[] IReflect.GetMember(string A_0, BindingFlags A_1)
+		MemberInfo[] IReflect.GetMember(string name, BindingFlags bindingAttr)
 		{
-			return reflectType.GetMember(A_0, A_1);
+			return reflectType.GetMember(name, bindingAttr);
 		}
 
-		MemberInfo[] IReflect.GetMembers(BindingFlags A_0)
+		MemberInfo[] IReflect.GetMembers(BindingFlags bindingAttr)
 		{
-			return reflectType.GetMembers(A_0);
+			return reflectType.GetMembers(bindingAttr);
 		}
 
-		MethodInfo IReflect.GetMethod(string A_0, BindingFlags A_1)
+		MethodInfo IReflect.GetMethod(string name, BindingFlags bindingAttr)
 		{
-			return reflectType.GetMethod(A_0, A_1);
+			return reflectType.GetMethod(name, bindingAttr);
 		}
 
-		MethodInfo IReflect.GetMethod(string A_0, BindingFlags A_1, Binder A_2, Type[] A_3, ParameterModifier[] A_4)
+		MethodInfo IReflect.GetMethod(string name, BindingFlags bindingAttr, Binder binder, Type[] types, ParameterModifier[] modifiers)
 		{
-			return reflectType.GetMethod(A_0, A_1, A_2, A_3, A_4);
+			return reflectType.GetMethod(name, bindingAttr, binder, types, modifiers);
 		}
 
-		MethodInfo[] IReflect.GetMethods(BindingFlags A_0)
+		MethodInfo[] IReflect.GetMethods(BindingFlags bindingAttr)
 		{
-			return reflectType.GetMethods(A_0);
+			return reflectType.GetMethods(bindingAttr);
 		}
 
-		PropertyInfo[] IReflect.GetProperties(BindingFlags A_0)
+		PropertyInfo[] IReflect.GetProperties(BindingFlags bindingAttr)
 		{
-			return reflectType.GetProperties(A_0);
+			return reflectType.GetProperties(bindingAttr);
 		}
 
-		PropertyInfo IReflect.GetProperty(string A_0, BindingFlags A_1)
+		PropertyInfo IReflect.GetProperty(string name, BindingFlags bindingAttr)
 		{
-			return reflectType.GetProperty(A_0, A_1);
+			return reflectType.GetProperty(name, bindingAttr);
 		}
 
-		PropertyInfo IReflect.GetProperty(string A_0, BindingFlags A_1, Binder A_2, Type A_3, Type[] A_4, ParameterModifier[] A_5)
+		PropertyInfo IReflect.GetProperty(string name, BindingFlags bindingAttr, Binder binder, Type returnType, Type[] types, ParameterModifier[] modifiers)
 		{
-			return reflectType.GetProperty(A_0, A_1, A_2, A_3, A_4, A_5);
+			return reflectType.GetProperty(name, bindingAttr, binder, returnType, types, modifiers);
 		}
 
-		object IReflect.InvokeMember(string A_0, BindingFlags A_1, Binder A_2, object A_3, object[] A_4, ParameterModifier[] A_5, CultureInfo A_6, string[] A_7)
+		object IReflect.InvokeMember(string name, BindingFlags invokeAttr, Binder binder, object target, object[] args, ParameterModifier[] modifiers, CultureInfo culture, string[] namedParameters)
 		{
 			// An empty argument array for a property whose getter takes parameters (accName,
 			// accRole, and so on, which take a child id) is filled with one 0 per parameter. The
 			// call then resolves against the object itself instead of failing on an argument-count
 			// mismatch.
-			if (A_4 != null && A_4.Length == 0)
+			if (args != null && args.Length == 0)
 			{
-				MemberInfo[] ht = reflectType.GetMember(A_0);
-				if (ht != null && ht.Length > 0)
+				MemberInfo[] members = reflectType.GetMember(name);
+				if (members != null && members.Length > 0)
 				{
-					PropertyInfo ia = ht[0] as PropertyInfo;
-					if (ia != null)
+					PropertyInfo property = members[0] as PropertyInfo;
+					if (property != null)
 					{
-						MethodInfo id = ia.GetGetMethod();
-						if (id != null)
+						MethodInfo getter = property.GetGetMethod();
+						if (getter != null)
 						{
-							ParameterInfo[] ib = id.GetParameters();
-							if (ib != null)
+							ParameterInfo[] parameters = getter.GetParameters();
+							if (parameters != null)
 							{
-								int ic = ib.Length;
-								if (ic > 0)
+								int parameterCount = parameters.Length;
+								if (parameterCount > 0)
 								{
-									A_4 = new object[ic];
-									for (int ie = 0; ie < ic; ie = checked(ie + 1))
-										A_4[ie] = (int)0;
+									args = new object[parameterCount];
+									for (int i = 0; i < parameterCount; i = checked(i + 1))
+										args[i] = (int)0;
 								}
 							}
 						}
 					}
 				}
 			}
-			return reflectType.InvokeMember(A_0, A_1, A_2, A_3, A_4, A_5, A_6, A_7);
+			return reflectType.InvokeMember(name, invokeAttr, binder, target, args, modifiers, culture, namedParameters);
 		}
 
 		Type IReflect.UnderlyingSystemType
@@ -569,36 +569,36 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal void ThrowIfUnavailable(int A_0, AccessibleElement A_1, int A_2)
+		internal void ThrowIfUnavailable(int childId, AccessibleElement element, int index)
 		{
 			// Elements that are unavailable, read-only or invisible cannot be acted on, so the
 			// caller gets S_FALSE.
-			if ((this.GetState(A_0, A_1, A_2) & (AccessibleStates.Unavailable | AccessibleStates.ReadOnly | AccessibleStates.Invisible)) != 0)
+			if ((this.GetState(childId, element, index) & (AccessibleStates.Unavailable | AccessibleStates.ReadOnly | AccessibleStates.Invisible)) != 0)
 				throw new COMException(null, S_FALSE);
 		}
 
 		/// <summary>
-		/// Steps from child A_1 in the given direction and skips children with an empty location.
+		/// Steps from childId in the given direction and skips children with an empty location.
 		/// It returns the first visible id, or null at either end. Backward steps stop at 1, so 0
 		/// (self) is never a target.
 		/// </summary>
-		internal object FindNavigationTarget(AccessibleNavigation A_0, int A_1)
+		internal object FindNavigationTarget(AccessibleNavigation navigation, int childId)
 		{
-			switch (A_0)
+			switch (navigation)
 			{
 				case AccessibleNavigation.Up:
 				case AccessibleNavigation.Left:
 				case AccessibleNavigation.Previous:
 				{
-					A_1 = checked(A_1 - 1);
-					while (A_1 >= 1)
+					childId = checked(childId - 1);
+					while (childId >= 1)
 					{
-						int ht					= -1;
-						AccessibleElement id	= this.GetAccessibleElement(A_1, ref ht);
-						Rectangle ia			= this.GetLocation(A_1, id, ht);
-						if (!ia.IsEmpty)
-							return A_1;
-						A_1 = checked(A_1 - 1);
+						int index					= -1;
+						AccessibleElement element	= this.GetAccessibleElement(childId, ref index);
+						Rectangle bounds			= this.GetLocation(childId, element, index);
+						if (!bounds.IsEmpty)
+							return childId;
+						childId = checked(childId - 1);
 					}
 					return null;
 				}
@@ -606,16 +606,16 @@ namespace App.WinForms.Internal
 				case AccessibleNavigation.Right:
 				case AccessibleNavigation.Next:
 				{
-					A_1 = checked(A_1 + 1);
-					int ht = this.ChildCount();
-					while (A_1 <= ht)
+					childId = checked(childId + 1);
+					int childCount = this.ChildCount();
+					while (childId <= childCount)
 					{
-						int ia = -1;
-						AccessibleElement id = this.GetAccessibleElement(A_1, ref ia);
-						Rectangle ib = this.GetLocation(A_1, id, ia);
-						if (!ib.IsEmpty)
-							return A_1;
-						A_1 = checked(A_1 + 1);
+						int index = -1;
+						AccessibleElement element = this.GetAccessibleElement(childId, ref index);
+						Rectangle bounds = this.GetLocation(childId, element, index);
+						if (!bounds.IsEmpty)
+							return childId;
+						childId = checked(childId + 1);
 					}
 					return null;
 				}
@@ -638,10 +638,10 @@ namespace App.WinForms.Internal
 		 * Utility method for checking whether a navigation direction value is one of the
 		 * value valid in this context.
 		 */
-		internal static void ValidateNavigation(AccessibleNavigation A_0)
+		internal static void ValidateNavigation(AccessibleNavigation navigation)
 		{
-			int ht = (int)A_0;
-			if (ht < (int)AccessibleNavigation.Up || ht > (int)AccessibleNavigation.LastChild)
+			int value = (int)navigation;
+			if (value < (int)AccessibleNavigation.Up || value > (int)AccessibleNavigation.LastChild)
 				throw new COMException(null, E_INVALIDARG);
 		}
 
@@ -649,23 +649,23 @@ namespace App.WinForms.Internal
 		 * Utility method for checking whether a selection flag is one of the value valid
 		 * in this context.
 		 */
-		internal static void ValidateSelection(AccessibleSelection A_0)
+		internal static void ValidateSelection(AccessibleSelection selection)
 		{
 			// Any bit outside the five known selection flags makes the whole request invalid. Zero
 			// (None) passes.
-			if ((A_0 & ~(AccessibleSelection.TakeFocus | AccessibleSelection.TakeSelection | AccessibleSelection.ExtendSelection | AccessibleSelection.AddSelection | AccessibleSelection.RemoveSelection)) != AccessibleSelection.None)
+			if ((selection & ~(AccessibleSelection.TakeFocus | AccessibleSelection.TakeSelection | AccessibleSelection.ExtendSelection | AccessibleSelection.AddSelection | AccessibleSelection.RemoveSelection)) != AccessibleSelection.None)
 				throw new COMException(null, E_INVALIDARG);
 		}
 
 		/*
 		 * Clears the focusable flag from states that are unavailable, busy or invisible.
 		 */
-		internal static AccessibleStates NormalizeStates(AccessibleStates A_0)
+		internal static AccessibleStates NormalizeStates(AccessibleStates states)
 		{
 			// An element that cannot receive input must not be reported as focusable.
-			if ((A_0 & (AccessibleStates.Unavailable | AccessibleStates.Busy | AccessibleStates.Invisible)) != AccessibleStates.None)
-				A_0 &= ~AccessibleStates.Focusable;
-			return A_0;
+			if ((states & (AccessibleStates.Unavailable | AccessibleStates.Busy | AccessibleStates.Invisible)) != AccessibleStates.None)
+				states &= ~AccessibleStates.Focusable;
+			return states;
 		}
 
 		private sealed class EnumVariant : NativeMethods.IEnumVariant
@@ -673,39 +673,39 @@ namespace App.WinForms.Internal
 			private AccessibleObjectBase owner;
 			private int currentIndex;
 
-			public EnumVariant(AccessibleObjectBase A_0)
+			public EnumVariant(AccessibleObjectBase owner)
 			{
-				this.owner = A_0;
+				this.owner = owner;
 			}
 
-			public EnumVariant(AccessibleObjectBase A_0, int A_1)
+			public EnumVariant(AccessibleObjectBase owner, int currentIndex)
 			{
-				this.owner = A_0;
-				this.currentIndex = A_1;
+				this.owner = owner;
+				this.currentIndex = currentIndex;
 			}
 
-			void NativeMethods.IEnumVariant.Clone(NativeMethods.IEnumVariant[] A_0)
+			void NativeMethods.IEnumVariant.Clone(NativeMethods.IEnumVariant[] ppenum)
 			{
-				A_0[0] = new AccessibleObjectBase.EnumVariant(this.owner, this.currentIndex);
+				ppenum[0] = new AccessibleObjectBase.EnumVariant(this.owner, this.currentIndex);
 			}
 
-			private static IntPtr GetVariantAddress(IntPtr A_0, int A_1)
+			private static IntPtr GetVariantAddress(IntPtr baseAddress, int slot)
 			{
 				// Each slot is one native VARIANT: 8 bytes of header plus two pointer-sized words,
 				// so 16 bytes in a 32-bit process and 24 in a 64-bit one. With 24-byte slots, slot
-				// 3 starts at A_0 + 72.
-				int ht = checked(8 + IntPtr.Size * 2);
-				return (IntPtr)checked((long)A_0 + A_1 * ht);
+				// 3 starts at baseAddress + 72.
+				int slotSize = checked(8 + IntPtr.Size * 2);
+				return (IntPtr)checked((long)baseAddress + slot * slotSize);
 			}
 
-			int NativeMethods.IEnumVariant.Next(int A_0, IntPtr A_1, int[] A_2)
+			int NativeMethods.IEnumVariant.Next(int celt, IntPtr rgvar, int[] pceltFetched)
 			{
-				int ht;
-				if ((ht = this.owner.ChildCount()) >= 0)
-					this.FetchChildren(A_0, A_1, A_2, ht);
+				int childCount;
+				if ((childCount = this.owner.ChildCount()) >= 0)
+					this.FetchChildren(celt, rgvar, pceltFetched, childCount);
 				// This returns S_FALSE (1) when fewer items were fetched than asked for, as
 				// IEnumVARIANT requires; asking for 5 with 3 children left gives 3 fetched and 1.
-				if (A_2[0] != A_0)
+				if (pceltFetched[0] != celt)
 					return 1;
 				return 0;
 			}
@@ -714,22 +714,22 @@ namespace App.WinForms.Internal
 			 * Enumerates at most the requested number of child ids following the current
 			 * position and stores the number actually fetched.
 			 */
-			private void FetchChildren(int A_0, IntPtr A_1, int[] A_2, int A_3)
+			private void FetchChildren(int celt, IntPtr rgvar, int[] pceltFetched, int childCount)
 			{
 				// Stops at the requested count or at the last child. It pre-increments
 				// currentIndex, so the ids handed out run from 1 to ChildCount and never include
 				// 0, the object itself.
-				int ht;
+				int fetched;
 				for	(
-						ht = 0;
-						ht < A_0 && this.currentIndex < A_3;
-						ht = checked(ht + 1)
+						fetched = 0;
+						fetched < celt && this.currentIndex < childCount;
+						fetched = checked(fetched + 1)
 					)
 				{
 					this.currentIndex = checked(this.currentIndex + 1);
-					Marshal.GetNativeVariantForObject(this.currentIndex, AccessibleObjectBase.EnumVariant.GetVariantAddress(A_1, ht));
+					Marshal.GetNativeVariantForObject(this.currentIndex, AccessibleObjectBase.EnumVariant.GetVariantAddress(rgvar, fetched));
 				}
-				A_2[0] = ht;
+				pceltFetched[0] = fetched;
 			}
 
 			void NativeMethods.IEnumVariant.Reset()
@@ -737,9 +737,9 @@ namespace App.WinForms.Internal
 				this.currentIndex = 0;
 			}
 
-			void NativeMethods.IEnumVariant.Skip(int A_0)
+			void NativeMethods.IEnumVariant.Skip(int celt)
 			{
-				this.currentIndex = checked(this.currentIndex + A_0);
+				this.currentIndex = checked(this.currentIndex + celt);
 			}
 		}
 	}

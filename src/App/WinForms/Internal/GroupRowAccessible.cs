@@ -12,7 +12,7 @@ namespace App.WinForms.Internal
 	 */
 	internal sealed class GroupRowAccessible : ListAccessibleBase
 	{
-		internal GroupRowAccessible(ListAccessible A_0) : base(A_0)
+		internal GroupRowAccessible(ListAccessible owner) : base(owner)
 		{
 		}
 
@@ -20,33 +20,33 @@ namespace App.WinForms.Internal
          * Gets the location of the visible portion of the group header row, if any.
          * (IAccessible method implementation.)
          */
-		internal override Rectangle GetLocation(int A_0, Almelix.WinForms.Common.AccessibleElement A_1, int A_2)
+		internal override Rectangle GetLocation(int childId, Almelix.WinForms.Common.AccessibleElement element, int index)
 		{
-			if (A_0 != 0)
+			if (childId != 0)
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
 
-			ListRowManager ht = base.RowManager;
+			ListRowManager rows = base.RowManager;
 			// Bounds are only given once the list is laid out, with the column headers shown and a
 			// nonzero group header height. At least one column and a hosting control are also
 			// needed. Otherwise the row is treated as off-screen.
-			if (ht.IsLaidOut() && ht.GetColumnHeaders() && ht.GetGroupHeaderHeight() != 0)
+			if (rows.IsLaidOut() && rows.GetColumnHeaders() && rows.GetGroupHeaderHeight() != 0)
 			{
-				Control ia;
-				if ((ia = ht.GetHostControl()) != null && ht.Columns.GetCount() > 0)
+				Control control;
+				if ((control = rows.GetHostControl()) != null && rows.Columns.GetCount() > 0)
 				{
-					System.Drawing.Rectangle id = ht.GetGroupHeaderBounds();
-					if (!id.IsEmpty)
-						return ia.RectangleToScreen(id);
+					System.Drawing.Rectangle bounds = rows.GetGroupHeaderBounds();
+					if (!bounds.IsEmpty)
+						return control.RectangleToScreen(bounds);
 				}
 			}
 			return Rectangle.Empty;
 		}
 
-		internal override IAccessible GetChild(int A_0, Almelix.WinForms.Common.AccessibleElement A_1, int A_2)
+		internal override IAccessible GetChild(int childId, Almelix.WinForms.Common.AccessibleElement element, int index)
 		{
 			// Child ids are 1-based, so child 1 is column 0. Range checking comes from
 			// GetAccessibleElement, which runs first in the entry points.
-			return base.Columns.GetColumn(checked(A_0 - 1)).GetAccessibleObject(this);
+			return base.Columns.GetColumn(checked(childId - 1)).GetAccessibleObject(this);
 		}
 
 		internal override int ChildCount()
@@ -58,16 +58,16 @@ namespace App.WinForms.Internal
 		 * Retrieves the object at the specified location, if any.
 		 * (IAccessible method implementation.)
 		 */
-		internal override object HitTest(Point A_0)
+		internal override object HitTest(Point point)
 		{
-			ListRowManager ht = base.RowManager;
-			if (!ht.IsLaidOut())
+			ListRowManager rows = base.RowManager;
+			if (!rows.IsLaidOut())
 				return null;
-			ListHitTest ia = ht.HitTestScreenPoint(A_0);
+			ListHitTest hitTest = rows.HitTestScreenPoint(point);
 			// Only hits inside the group header row map to a column cell; any other region returns
 			// null, which the caller reports as S_FALSE.
-			if (ia.Region == ListRegion.GroupHeaderRow)
-				return ht.GetColumn(ia.MouseCol).GetAccessibleObject(this);
+			if (hitTest.Region == ListRegion.GroupHeaderRow)
+				return rows.GetColumn(hitTest.MouseCol).GetAccessibleObject(this);
 			return null;
 		}
 
@@ -76,25 +76,25 @@ namespace App.WinForms.Internal
 		 * group header row. Returns null if there is no target for the specified flag.
 		 * (IAccessible method implementation.)
 		 */
-		internal override object Navigate(int A_0, Almelix.WinForms.Common.AccessibleElement A_1, int A_2, AccessibleNavigation A_3)
+		internal override object Navigate(int childId, Almelix.WinForms.Common.AccessibleElement element, int index, AccessibleNavigation navigation)
 		{
-			if (A_0 != 0)
+			if (childId != 0)
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
-			switch (A_3)
+			switch (navigation)
 			{
 				case AccessibleNavigation.FirstChild:
 				{
-					ListColumnCollection ia = base.Columns;
-					if (ia.GetCount() > 0)
-						return ia.GetColumn(0).GetAccessibleObject(this);
+					ListColumnCollection columns = base.Columns;
+					if (columns.GetCount() > 0)
+						return columns.GetColumn(0).GetAccessibleObject(this);
 					return null;
 				}
 				case AccessibleNavigation.LastChild:
 				{
-					ListColumnCollection ia			= base.Columns;
-					int id							= ia.GetCount();
-					if (id > 0)
-						return ia.GetColumn(checked(id - 1)).GetAccessibleObject(this);
+					ListColumnCollection columns			= base.Columns;
+					int columnCount							= columns.GetCount();
+					if (columnCount > 0)
+						return columns.GetColumn(checked(columnCount - 1)).GetAccessibleObject(this);
 					return null;
 				}
 				case AccessibleNavigation.Next:
@@ -109,13 +109,13 @@ namespace App.WinForms.Internal
          * Gets the element for the specified child id: the group header row itself for
          * id 0, otherwise a group header cell. Throws if the id is out of range.
          */
-		internal override Almelix.WinForms.Common.AccessibleElement GetAccessibleElement(int A_0, ref int A_1)
+		internal override Almelix.WinForms.Common.AccessibleElement GetAccessibleElement(int childId, ref int index)
 		{
-			if (A_0 == 0)
+			if (childId == 0)
 				return Almelix.WinForms.Common.AccessibleElement.GroupHeaderRow;
 			// Ids from 1 to the column count are header cells; larger ids are rejected here before
 			// any member uses them.
-			if (A_0 > base.Columns.GetCount())
+			if (childId > base.Columns.GetCount())
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
 			return Almelix.WinForms.Common.AccessibleElement.GroupHeader;
 		}
@@ -124,20 +124,20 @@ namespace App.WinForms.Internal
 		 * Gets the name of the group header row.
 		 * (IAccessible method implementation)
 		 */
-		internal override string GetName(int A_0, Almelix.WinForms.Common.AccessibleElement A_1, int A_2)
+		internal override string GetName(int childId, Almelix.WinForms.Common.AccessibleElement element, int index)
 		{
-			if (A_0 != 0)
+			if (childId != 0)
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
-			return base.ParentList.ProvideName(A_1, -1, -1);
+			return base.ParentList.ProvideName(element, -1, -1);
 		}
 
 		/*
 		 * Gets the accessibility role for the control or the item whose acc. object is this.
 		 * (IAccessible method implementation.)
 		 */
-		internal override AccessibleRole GetRole(int A_0, Almelix.WinForms.Common.AccessibleElement A_1, int A_2)
+		internal override AccessibleRole GetRole(int childId, Almelix.WinForms.Common.AccessibleElement element, int index)
 		{
-			if (A_0 != 0)
+			if (childId != 0)
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
 			return AccessibleRole.Row;
 		}
@@ -146,17 +146,17 @@ namespace App.WinForms.Internal
 		 * Gets the accessibility state for the control or the item whose acc. object is this.
 		 * (IAccessible method implementation.)
 		 */
-		internal override AccessibleStates GetState(int A_0, Almelix.WinForms.Common.AccessibleElement A_1, int A_2)
+		internal override AccessibleStates GetState(int childId, Almelix.WinForms.Common.AccessibleElement element, int index)
 		{
-			if (A_0 != 0)
+			if (childId != 0)
 				throw new COMException(null, AccessibleObjectBase.E_INVALIDARG);
-			AccessibleStates ht = AccessibleStates.None;
+			AccessibleStates states = AccessibleStates.None;
 
 			// An empty location is the same as the row not being shown, so visibility follows
 			// GetLocation.
-			if (this.GetLocation(A_0, A_1, A_2).IsEmpty)
-				ht |= AccessibleStates.Invisible;
-			return AccessibleObjectBase.NormalizeStates(ht);
+			if (this.GetLocation(childId, element, index).IsEmpty)
+				states |= AccessibleStates.Invisible;
+			return AccessibleObjectBase.NormalizeStates(states);
 		}
 	}
 }
