@@ -12,28 +12,28 @@ namespace App.WinForms.Internal
 
 internal partial class ListRowManager
 {
-private void ApplyColumnFilter(int A_0, string A_1, ListUserAction A_2, char A_3, Keys A_4)
+private void ApplyColumnFilter(int columnIndex, string pattern, ListUserAction action, char keyChar, Keys keyData)
 {
-ListColumn ht;
+ListColumn column;
 
-	ht = this.columnCollection.items[A_0];
+	column = this.columnCollection.items[columnIndex];
 
-ColumnFilterCollection ia;
+ColumnFilterCollection filters;
 
-	ia=ht.ColumnFilters;
+	filters=column.ColumnFilters;
 
 	// Any existing filters on the column are replaced, so after this the column holds exactly one
 	// filter.
-	ia.Clear();
+	filters.Clear();
 
-	ia.Add(new ColumnFilter(A_1,true));
-	ht.ColumnFiltersInUse=true;
+	filters.Add(new ColumnFilter(pattern,true));
+	column.ColumnFiltersInUse=true;
 
-	this.ApplyColumnFilters(A_2,A_3,A_4);
+	this.ApplyColumnFilters(action,keyChar,keyData);
 	return;
 }
 
-	internal void ShowHeaderFilterMenu(int A_0)
+	internal void ShowHeaderFilterMenu(int columnIndex)
 {
 	this.EnsureRows();
 
@@ -42,12 +42,12 @@ ColumnFilterCollection ia;
 	// Preconditions in order: rows ready, control ready, index in range, and the column has a
 	// filter button. Only then is header visibility checked, so each failure raises its own
 	// message.
-	this.ValidateColumnBounds(A_0);
+	this.ValidateColumnBounds(columnIndex);
 
-	if(this.columnCollection.items[A_0].HeaderFilterButton==null)
+	if(this.columnCollection.items[columnIndex].HeaderFilterButton==null)
 		throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ShowHeaderFilterButtonMenuMsg));
 
-	switch(this.GetCellVisibility(A_0))
+	switch(this.GetCellVisibility(columnIndex))
 	{
 		case Visibility.Hidden:
 			throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.HeaderHiddenMsg));
@@ -56,10 +56,10 @@ ColumnFilterCollection ia;
 			throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.HeaderOffScreenMsg));
 
 		default:
-ListHeaderLayout @if;
-			@if=GetHeaderLayout(A_0);
+ListHeaderLayout headerLayout;
+			headerLayout=GetHeaderLayout(columnIndex);
 
-			this.ShowFilterMenu(A_0,@if.ToggleFilterBounds,@if.FilterMenuBounds);
+			this.ShowFilterMenu(columnIndex,headerLayout.ToggleFilterBounds,headerLayout.FilterMenuBounds);
 
 			break;
 	}
@@ -67,35 +67,35 @@ ListHeaderLayout @if;
 	return;
 }
 
-private void ShowFilterMenu(int A_0, Rectangle A_1, Rectangle A_2)
+private void ShowFilterMenu(int columnIndex, Rectangle toggleBounds, Rectangle menuBounds)
 {
-ListColumn ht;
+ListColumn column;
 
-	ht=this.columnCollection.items[A_0];
+	column=this.columnCollection.items[columnIndex];
 
-OwnerDrawContextMenu ia;
-	ia=null;
+OwnerDrawContextMenu menu;
+	menu=null;
 
-PaintManager id;
+PaintManager paintManager;
 
-	id=((ThemedControlBase)this.owner).CreatePaintManager(ElementState.Normal);
+	paintManager=((ThemedControlBase)this.owner).CreatePaintManager(ElementState.Normal);
 
-HeaderFilterButton @if;
+HeaderFilterButton filterButton;
 
-	@if=ht.HeaderFilterButton;
+	filterButton=column.HeaderFilterButton;
 
-CustomMenu @in;
-string[] @is;
+CustomMenu customMenu;
+string[] cachedStrings;
 
-	switch(@if.menuSourceValue)
+	switch(filterButton.menuSourceValue)
 	{
 		case FilterButtonMenuSource.CustomMenu:
-			@in=@if.customMenuValue;
+			customMenu=filterButton.customMenuValue;
 
-			if(@in!=null)
+			if(customMenu!=null)
 			{
-				if(@in.Count>0)
-					ia=new OwnerDrawContextMenu(id,@in);
+				if(customMenu.Count>0)
+					menu=new OwnerDrawContextMenu(paintManager,customMenu);
 			}
 
 			break;
@@ -104,37 +104,37 @@ string[] @is;
 		case FilterButtonMenuSource.StaticStringArray:
 			// Strings cached on the button are reused. When none are cached, up to 100 unique
 			// values are read once and stored, so later openings skip the scan.
-			@is=@if.staticStrings;
+			cachedStrings=filterButton.staticStrings;
 
-			if(@is==null)
+			if(cachedStrings==null)
 			{
-				@is=ht.GetUniqueStrings(100,true);
+				cachedStrings=column.GetUniqueStrings(100,true);
 
-				@if.staticStrings=@is;
+				filterButton.staticStrings=cachedStrings;
 			}
 
-			if(@is!=null)
+			if(cachedStrings!=null)
 			{
-				if(@is.Length > 0)
-					ia=new OwnerDrawContextMenu(id,A_0,@is,new EventHandler(this.OnUniqueFilterMenuItemClick));
+				if(cachedStrings.Length > 0)
+					menu=new OwnerDrawContextMenu(paintManager,columnIndex,cachedStrings,new EventHandler(this.OnUniqueFilterMenuItemClick));
 			}
 
 			break;
 
 		case FilterButtonMenuSource.UniqueList:
-string[] on;
+string[] uniqueStrings;
 			// Unlike the static source, the unique list is rebuilt on every opening and never
 			// cached.
-			on=ht.GetUniqueStrings(100,true);
+			uniqueStrings=column.GetUniqueStrings(100,true);
 
-			if(on!=null)
+			if(uniqueStrings!=null)
 			{
-				if(on.Length>0)
+				if(uniqueStrings.Length>0)
 				{
-					ia=new OwnerDrawContextMenu(id,A_0,on,new EventHandler(this.OnUniqueFilterMenuItemClick));
+					menu=new OwnerDrawContextMenu(paintManager,columnIndex,uniqueStrings,new EventHandler(this.OnUniqueFilterMenuItemClick));
 
-					ArgumentGuard.ReturnArray(on);
-					on=null;
+					ArgumentGuard.ReturnArray(uniqueStrings);
+					uniqueStrings=null;
 				}
 			}
 
@@ -142,85 +142,85 @@ string[] on;
 	}
 
 	// An empty or absent menu source shows nothing and does not throw.
-	if(ia==null)
+	if(menu==null)
 		return;
 
-int or;
+int menuWidth;
 
-Control pm;
-	pm=this.GetHostControl();
+Control host;
+	host=this.GetHostControl();
 
-Graphics tm;
-	tm=pm.CreateGraphics();
+Graphics graphics;
+	graphics=host.CreateGraphics();
 
 	// The graphics object is used only to measure the menu width and is disposed even when
 	// measuring throws.
 	try
 	{
-		or=ia.GetMenuWidth(tm);
+		menuWidth=menu.GetMenuWidth(graphics);
 	}
 	finally
 	{
-		if(tm!=null)
-			((IDisposable)tm).Dispose();
+		if(graphics!=null)
+			((IDisposable)graphics).Dispose();
 	}
 
-Point @add;
-int @and, bdv, bdw;
+Point location;
+int left, right, top;
 
-	if(A_1.Width>0&&A_2.Width>0)
+	if(toggleBounds.Width>0&&menuBounds.Width>0)
 	{
-		@and=Math.Min(A_1.X,A_2.X);
-		bdv=Math.Max(A_1.Right,A_2.Right);
+		left=Math.Min(toggleBounds.X,menuBounds.X);
+		right=Math.Max(toggleBounds.Right,menuBounds.Right);
 
-		bdw=Math.Max(A_1.Bottom,A_2.Bottom);
+		top=Math.Max(toggleBounds.Bottom,menuBounds.Bottom);
 		// Both rectangles give the menu span: leftmost left edge to rightmost right edge, and one
 		// pixel below the lower bottom so the menu opens just under the header.
-		bdw=checked(bdw+1);
+		top=checked(top+1);
 	}
-	else if(A_1.Width>0)
+	else if(toggleBounds.Width>0)
 	{
-		@and=A_1.X;
+		left=toggleBounds.X;
 
-		bdv=A_1.Right;
+		right=toggleBounds.Right;
 
-		bdw=checked(A_1.Bottom+1);
+		top=checked(toggleBounds.Bottom+1);
 	}
-	else if(A_2.Width>0)
+	else if(menuBounds.Width>0)
 	{
-		@and=A_2.X;
+		left=menuBounds.X;
 
-		bdv=A_2.Right;
+		right=menuBounds.Right;
 
-		bdw=checked(A_2.Bottom+1);
+		top=checked(menuBounds.Bottom+1);
 	}
 	else
 	{
 		// With no toggle or menu rectangle there is no header area to anchor to, so the menu opens
 		// at the current cursor in host client coordinates.
-		@add=this.GetCursorPosition();
+		location=this.GetCursorPosition();
 
-		ia.Show(pm,@add);
+		menu.Show(host,location);
 		return;
 	}
 
-	@add=new Point(@and,bdw);
+	location=new Point(left,top);
 
 	// The left and right edges are converted to screen coordinates one at a time, because the fit
 	// test below is against the screen working area.
-	@add=pm.PointToScreen(@add);
+	location=host.PointToScreen(location);
 
-	@and=@add.X;
+	left=location.X;
 
-	@add.X=bdv;
-	@add.Y=bdw;
+	location.X=right;
+	location.Y=top;
 
-	@add=pm.PointToScreen(@add);
+	location=host.PointToScreen(location);
 
-	bdv=@add.X;
+	right=location.X;
 
-Rectangle bdx;
-	bdx=Screen.FromControl(pm).WorkingArea;
+Rectangle workingArea;
+	workingArea=Screen.FromControl(host).WorkingArea;
 
 	if(this.IsRightToLeft()==true)
 	{
@@ -228,36 +228,36 @@ Rectangle bdx;
 		// start left of zero, it falls back to the left edge, or is centred on the working area
 		// when the left edge would also overflow. For example, width 1000 and menu 300 give X =
 		// 350.
-		@add.X=checked(bdv-or);
+		location.X=checked(right-menuWidth);
 
-		if(@add.X<0)
+		if(location.X<0)
 		{
-			if(checked(@and+or)>bdx.Width)
-				@add.X=checked(bdx.Width-or)/2;
+			if(checked(left+menuWidth)>workingArea.Width)
+				location.X=checked(workingArea.Width-menuWidth)/2;
 			else
-				@add.X=@and;
+				location.X=left;
 		}
 	}
 	else
 	{
-		@add.X=@and;
+		location.X=left;
 
 		// Left-to-right aligns to the left edge first and only right-aligns or centres when the
 		// menu would run past the working area width. Note that the test uses the working area's
 		// Width and not its Right.
-		if(checked(@and+or)>bdx.Width)
+		if(checked(left+menuWidth)>workingArea.Width)
 		{
-			if(checked(bdv-or)<0)
-				@add.X=checked(bdx.Width-or)/2;
+			if(checked(right-menuWidth)<0)
+				location.X=checked(workingArea.Width-menuWidth)/2;
 			else
-				@add.X=checked(bdv-or);
+				location.X=checked(right-menuWidth);
 		}
 	}
 
 	// Show takes client coordinates, so the chosen screen point is converted back to the host.
-	@add=pm.PointToClient(@add);
+	location=host.PointToClient(location);
 
-	ia.Show(pm,@add);
+	menu.Show(host,location);
 	return;
 }
 
@@ -269,11 +269,11 @@ Rectangle bdx;
 	return((this.Flags&256)==0);
 }
 
-	internal void SetFilterEnabled(bool A_0)
+	internal void SetFilterEnabled(bool enabled)
 {
-	if(this.GetFilterEnabled()!=A_0)
+	if(this.GetFilterEnabled()!=enabled)
 	{
-		if(A_0==true)
+		if(enabled==true)
 		{
 			// Only re-enabling asks the owner for a layout pass. Disabling just sets the bit.
 			this.Flags&=~256;
@@ -293,115 +293,115 @@ Rectangle bdx;
 private Rectangle GetButtonBounds()
 {
 
-Rectangle ht;
+Rectangle bounds;
 
 	// With no item area, the button area is the client area minus the bands taken from the top,
 	// minus the bottom band and the scroll strip. In right-to-left the strip is on the left, so X
 	// also moves right.
 	if(ItemBounds.Height>0)
-		ht=this.ItemBounds;
+		bounds=this.ItemBounds;
 	else
 	{
-		ht=this.ClientArea;
+		bounds=this.ClientArea;
 
 		if(this.GroupHeaderBounds.Height>0)
 		{
-			ht.Y=checked(ht.Y+GroupHeaderBounds.Height);
-			ht.Height=checked(ht.Height-GroupHeaderBounds.Height);
+			bounds.Y=checked(bounds.Y+GroupHeaderBounds.Height);
+			bounds.Height=checked(bounds.Height-GroupHeaderBounds.Height);
 		}
 
 		if(this.ColumnHeaderBounds.Height>0)
 		{
-			ht.Y=checked(ht.Y+ColumnHeaderBounds.Height);
-			ht.Height=checked(ht.Height-ColumnHeaderBounds.Height);
+			bounds.Y=checked(bounds.Y+ColumnHeaderBounds.Height);
+			bounds.Height=checked(bounds.Height-ColumnHeaderBounds.Height);
 		}
 
 		if(this.HorizontalScrollBounds.Height>0)
-			ht.Height=checked(ht.Height-HorizontalScrollBounds.Height);
+			bounds.Height=checked(bounds.Height-HorizontalScrollBounds.Height);
 
 		if(this.VerticalScrollBounds.Width>0)
 		{
-			ht.Width=checked(ht.Width-VerticalScrollBounds.Width);
+			bounds.Width=checked(bounds.Width-VerticalScrollBounds.Width);
 
 			if(this.IsRightToLeft()==true)
-				ht.X=checked(ht.X+VerticalScrollBounds.Width);
+				bounds.X=checked(bounds.X+VerticalScrollBounds.Width);
 		}
 	}
 
-	return ht;
+	return bounds;
 }
 
 private void LayoutDesignerButton()
 {
-Button ht;
+Button button;
 
-	ht = this.Properties.GetObject(ComponentKey.ActionButton) as Button;
+	button = this.Properties.GetObject(ComponentKey.ActionButton) as Button;
 
-Rectangle ia;
+Rectangle bounds;
 
-	ia = GetButtonBounds();
+	bounds = GetButtonBounds();
 
-	if(ia.Width > 0 && ia.Height > 0)
+	if(bounds.Width > 0 && bounds.Height > 0)
 	{
-		if(ia.Width > 4 && ia.Height > 4)
-			ia.Inflate(-4, -4);
+		if(bounds.Width > 4 && bounds.Height > 4)
+			bounds.Inflate(-4, -4);
 
 		// The button is fixed at 100 by 24, anchored bottom-left inside a 4-pixel inset. It is
 		// placed only when one default row plus 24 fits. Otherwise an existing button collapses to
 		// an empty rectangle, and no new one is created.
-		if(ia.Height >= checked(this.DefaultRowHeight + 24) && ia.Width >= 100)
+		if(bounds.Height >= checked(this.DefaultRowHeight + 24) && bounds.Width >= 100)
 		{
-			ia = checked(Rectangle.FromLTRB(ia.X, ia.Bottom - 24, ia.X + 100, ia.Bottom));
+			bounds = checked(Rectangle.FromLTRB(bounds.X, bounds.Bottom - 24, bounds.X + 100, bounds.Bottom));
 		}
 		else
 		{
 			// A zero or negative area falls through with the bounds unchanged, so the button is
 			// still created or moved.
-			if(ht == null)
+			if(button == null)
 				return;
 
-			ia = Rectangle.Empty;
+			bounds = Rectangle.Empty;
 		}
 	}
 
-bool id;
+bool created;
 
-	id = false;
+	created = false;
 
-	if(ht == null)
+	if(button == null)
 	{
-		ht = new Button();
-		ht.Cursor = Cursors.Arrow;
-		ht.FlatStyle = FlatStyle.System;
-		ht.Font = new Font("Verdana", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((System.Byte)0));
+		button = new Button();
+		button.Cursor = Cursors.Arrow;
+		button.FlatStyle = FlatStyle.System;
+		button.Font = new Font("Verdana", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((System.Byte)0));
 		
-		ht.Size = new Size(100, 24);
+		button.Size = new Size(100, 24);
 
-		ht.Text = ImageResources.GetString(ResourceKeys.DesignerVerb);
+		button.Text = ImageResources.GetString(ResourceKeys.DesignerVerb);
 
-		this.Properties.SetObject(ComponentKey.ActionButton, ht);
+		this.Properties.SetObject(ComponentKey.ActionButton, button);
 
-		id = true;
+		created = true;
 	}
 
-	ht.SetBounds(ia.X, ia.Y, ia.Width, ia.Height);
+	button.SetBounds(bounds.X, bounds.Y, bounds.Width, bounds.Height);
 
 	// The click handler is attached only when the button is first created, so repeated layouts
 	// never subscribe it twice.
-	if(id)
+	if(created)
 	{
 		this.owner.SuspendLayoutBase();
 
 		try
 		{
-			this.owner.Controls.Add(ht);
+			this.owner.Controls.Add(button);
 		}
 		finally
 		{
 			this.owner.ResumeLayoutBase();
 		}
 
-		ht.Click += new EventHandler(this.owner.OnSettingsVerbClick);
+		button.Click += new EventHandler(this.owner.OnSettingsVerbClick);
 	}
 
 	return;
@@ -432,13 +432,13 @@ bool id;
 
 	private Point GetCursorPosition()
 {
-Control ht;
-	ht = this.GetHostControl();
+Control host;
+	host = this.GetHostControl();
 
-	if(ht == null)
+	if(host == null)
 		return Point.Empty;
 
-	return(ht.PointToClient(Control.MousePosition));
+	return(host.PointToClient(Control.MousePosition));
 }
 
 	internal virtual Control GetHostControl()
@@ -454,19 +454,19 @@ protected virtual void OnBindingMemberChanged()
 
 internal virtual void FocusRectVisible() {}
 
-protected virtual void OnSelectionChanged(ISpanLayout A_0, ISpanLayout A_1) {}
+protected virtual void OnSelectionChanged(ISpanLayout newLayout, ISpanLayout oldLayout) {}
 
 protected virtual void OnRowsReversed() {}
 
-protected virtual void OnColumnResized(int A_0, int A_1) {}
+protected virtual void OnColumnResized(int index, int count) {}
 
-protected virtual void OnIndexChanged(int A_0, int A_1) {}
+protected virtual void OnIndexChanged(int newIndex, int oldIndex) {}
 
-protected virtual void OnRangeChanged(int A_0, int A_1) {}
+protected virtual void OnRangeChanged(int start, int count) {}
 
-internal virtual void HandleUserAction(ListUserAction A_0)
+internal virtual void HandleUserAction(ListUserAction action)
 {
-	if(A_0!=ListUserAction.AutoFindKeyPress)
+	if(action!=ListUserAction.AutoFindKeyPress)
 		this.ClearTypeAhead();
 
 	if(ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
@@ -476,17 +476,17 @@ internal virtual void HandleUserAction(ListUserAction A_0)
 	}
 	else
 	{
-int ht;
-		ht=this.BoundCol;
+int boundColumnIndex;
+		boundColumnIndex=this.BoundCol;
 
-		if(ht>=0&&ht<this.columnCollection.count)
+		if(boundColumnIndex>=0&&boundColumnIndex<this.columnCollection.count)
 			this.owner.OnBoundItemChanged(EventArgs.Empty);
 	}
 
 	return;
 }
 
-protected virtual void OnColumnChanged(int A_0) {}
+protected virtual void OnColumnChanged(int index) {}
 
 	protected virtual bool IsListStyle()
 {
@@ -495,98 +495,98 @@ protected virtual void OnColumnChanged(int A_0) {}
 
 protected void UpdateHitTestAndTooltip()
 {
-bool ht;
+bool layoutDeferred;
 
 	// When layout is not deferred, handlers stored on the owner are invoked directly. Otherwise
 	// the owner's On methods raise the events.
-	ht=this.owner.IsLayoutDeferred();
+	layoutDeferred=this.owner.IsLayoutDeferred();
 
-ListHitTestChangedEventArgs ia;
-ListHitTestChangedEventHandler id;
+ListHitTestChangedEventArgs hitTestArgs;
+ListHitTestChangedEventHandler hitTestHandler;
 
-	if(ht==false)
+	if(layoutDeferred==false)
 	{
-		id=((ThemedControlBase)this.owner).GetHandler(HandlerKey.HitTestChanged) as ListHitTestChangedEventHandler;
+		hitTestHandler=((ThemedControlBase)this.owner).GetHandler(HandlerKey.HitTestChanged) as ListHitTestChangedEventHandler;
 
-		if(id!=null)
+		if(hitTestHandler!=null)
 		{
-			ia=new ListHitTestChangedEventArgs(this.HitTest);
-			id(this.owner,ia);
-			id=null;
+			hitTestArgs=new ListHitTestChangedEventArgs(this.HitTest);
+			hitTestHandler(this.owner,hitTestArgs);
+			hitTestHandler=null;
 		}
 	}
 	else
 	{
-		ia=new ListHitTestChangedEventArgs(this.HitTest);
-		this.owner.OnHitTestChanged(ia);
+		hitTestArgs=new ListHitTestChangedEventArgs(this.HitTest);
+		this.owner.OnHitTestChanged(hitTestArgs);
 	}
 
-string jo;
-	jo=null;
+string tooltipText;
+	tooltipText=null;
 
-SetListTooltipEventArgs @in;
-	@in=null;
+SetListTooltipEventArgs tooltipArgs;
+	tooltipArgs=null;
 
 	// Tooltips are computed only while no mouse button is held. During a drag the tooltip is set
 	// to null.
 	if(Control.MouseButtons==MouseButtons.None)
 	{
-		jo=this.GetTooltipText();
+		tooltipText=this.GetTooltipText();
 
 	// SetTooltip event.
 
-		if(ht==false)
+		if(layoutDeferred==false)
 		{
-			SetListTooltipEventHandler @if;
+			SetListTooltipEventHandler tooltipHandler;
 
-			@if = ((ThemedControlBase)this.owner).GetHandler(HandlerKey.SetTooltip) as SetListTooltipEventHandler;
+			tooltipHandler = ((ThemedControlBase)this.owner).GetHandler(HandlerKey.SetTooltip) as SetListTooltipEventHandler;
 
-			if(@if!=null)
+			if(tooltipHandler!=null)
 			{
-				@in = new SetListTooltipEventArgs(this.HitTest);
+				tooltipArgs = new SetListTooltipEventArgs(this.HitTest);
 
-				if(jo != null)
-					@in.tooltipText = jo;
+				if(tooltipText != null)
+					tooltipArgs.tooltipText = tooltipText;
 
-				@if(this.owner,@in);
-				@if=null;
+				tooltipHandler(this.owner,tooltipArgs);
+				tooltipHandler=null;
 			}
 		}
 		else
 		{
-			@in = new SetListTooltipEventArgs(this.HitTest);
+			tooltipArgs = new SetListTooltipEventArgs(this.HitTest);
 
-			if(jo!=null)
-				@in.tooltipText=jo;
+			if(tooltipText!=null)
+				tooltipArgs.tooltipText=tooltipText;
 
-			this.owner.OnSetTooltip(@in);
+			this.owner.OnSetTooltip(tooltipArgs);
 		}
 	}
 
 	// A handler may replace the tooltip text, and its value wins over the computed one.
-	if(@in != null)
+	if(tooltipArgs != null)
 	{
-		if(@in.tooltipText != jo)
-			jo = @in.tooltipText;
+		if(tooltipArgs.tooltipText != tooltipText)
+			tooltipText = tooltipArgs.tooltipText;
 	}
 
-	this.SetTooltip(jo);
+	this.SetTooltip(tooltipText);
 	return;
 }
 
-	internal SortState GetColumnFilterState(ListColumn A_0)
+	internal SortState GetColumnFilterState(ListColumn column)
 {
 	if(this.rowCount > 0)
 	{
-ColumnFilterCollection ht;
-		ht=A_0.InternalColumnFilters;
+ColumnFilterCollection filters;
+		filters=column.InternalColumnFilters;
 
-		if(ht!=null&&ht.Count>0)
+		if(filters!=null&&filters.Count>0)
 		{
 			// SortState is reused to mean filter state here: Descending means filters exist and
 			// are in use, Ascending means they exist but are not applied, and Unsorted means there
 			// are no rows or no filters.
-			if(this.ActiveFilters.Count()>0&&A_0.ColumnFiltersInUse==true)
+			if(this.ActiveFilters.Count()>0&&column.ColumnFiltersInUse==true)
 				return SortState.Descending;
 
 			return SortState.Ascending;
@@ -598,59 +598,59 @@ ColumnFilterCollection ht;
 
 private string GetTooltipText()
 {
-ListColumnCollection ht;
+ListColumnCollection columns;
 
-	ht=this.columnCollection;
+	columns=this.columnCollection;
 
-ListGroupHeaderSettings ia;
-ShowHideButton id;
-ListColumn @if;
-ShowHideButton @in;
-SortState @is;
+ListGroupHeaderSettings groupSettings;
+ShowHideButton groupShowHideButton;
+ListColumn column;
+ShowHideButton columnShowHideButton;
+SortState filterState;
 
 	switch(this.HitTest.Region)
 	{
 		case ListRegion.GroupHeaderRow:
 			// Without group column indexes, group header settings come from column 0.
 			if(this.GroupColumnIndexes==null)
-				ia=ht.items[0].GroupHeaderSettings;
+				groupSettings=columns.items[0].GroupHeaderSettings;
 			else
-				ia=ht.items[this.GroupColumnIndexes[this.HitTest.MouseCol]].GroupHeaderSettings;
+				groupSettings=columns.items[this.GroupColumnIndexes[this.HitTest.MouseCol]].GroupHeaderSettings;
 
-			if(ia==null)
+			if(groupSettings==null)
 				return null;
 
-ListElement @or;
-			@or=this.HitTest.Element;
+ListElement element;
+			element=this.HitTest.Element;
 
-			switch(@or)
+			switch(element)
 			{
 				case ListElement.HeaderButton1:
-					return ia.Button1.TooltipText;
+					return groupSettings.Button1.TooltipText;
 
 				case ListElement.HeaderButton2:
-					return ia.Button2.TooltipText;
+					return groupSettings.Button2.TooltipText;
 
 				case ListElement.HeaderButton3:
-					return ia.Button3.TooltipText;
+					return groupSettings.Button3.TooltipText;
 
 				case ListElement.HeaderButton4:
-					return ia.Button4.TooltipText;
+					return groupSettings.Button4.TooltipText;
 
 				case ListElement.ShowHideButton:
-					id=ia.ShowHideButton;
+					groupShowHideButton=groupSettings.ShowHideButton;
 
-					if(id.hiddenFlag==true)
-						return id.ShowTooltipText;
+					if(groupShowHideButton.hiddenFlag==true)
+						return groupShowHideButton.ShowTooltipText;
 
-					return id.HideTooltipText;
+					return groupShowHideButton.HideTooltipText;
 			}
 
 			break;
 
 
 		case ListRegion.HeaderRow:
-			@if=ht.items[this.HitTest.MouseCol];
+			column=columns.items[this.HitTest.MouseCol];
 
 			switch(this.HitTest.Element)
 			{
@@ -665,33 +665,33 @@ ListElement @or;
 
 				case ListElement.None:
 				case ListElement.Content:
-					return @if.HeaderTooltipText;
+					return column.HeaderTooltipText;
 
 				case ListElement.HeaderButton1:
-					return @if.HeaderButton1.TooltipText;
+					return column.HeaderButton1.TooltipText;
 
 				case ListElement.HeaderButton2:
-					return @if.HeaderButton2.TooltipText;
+					return column.HeaderButton2.TooltipText;
 
 				case ListElement.FilterBySelectionButton:
-					return@if.HeaderFilterBySelectionButton.TooltipText;
+					return column.HeaderFilterBySelectionButton.TooltipText;
 
 				case ListElement.ShowHideButton:
-					@in=@if.ShowHideButton;
+					columnShowHideButton=column.ShowHideButton;
 
-					if(@in.hiddenFlag==true)
-						return @in.ShowTooltipText;
+					if(columnShowHideButton.hiddenFlag==true)
+						return columnShowHideButton.ShowTooltipText;
 
-					return @in.HideTooltipText;
+					return columnShowHideButton.HideTooltipText;
 
 				case ListElement.ToggleFilterButton:
-					@is=GetColumnFilterState(@if);
+					filterState=GetColumnFilterState(column);
 
-					if(@is==SortState.Ascending)
-						return@if.HeaderFilterButton.ApplyFilterTooltipText;
+					if(filterState==SortState.Ascending)
+						return column.HeaderFilterButton.ApplyFilterTooltipText;
 
-					if(@is==SortState.Descending)
-						return@if.HeaderFilterButton.RemoveFilterTooltipText;
+					if(filterState==SortState.Descending)
+						return column.HeaderFilterButton.RemoveFilterTooltipText;
 
 					break;
 			}
@@ -700,7 +700,7 @@ ListElement @or;
 
 		case ListRegion.ListRows:
 			if(this.HitTest.Element==ListElement.CellButton)
-				return ht.items[this.HitTest.MouseCol].CellButton.TooltipText;
+				return columns.items[this.HitTest.MouseCol].CellButton.TooltipText;
 
 			break;
 	}
@@ -708,167 +708,167 @@ ListElement @or;
 	return null;
 }
 
-	protected virtual void SetTooltip(string A_0)
+	protected virtual void SetTooltip(string text)
 {
-	((ThemedControlBase)this.owner).SetToolTipText(this.owner,A_0);
+	((ThemedControlBase)this.owner).SetToolTipText(this.owner,text);
 	return;
 }
 
-private IVisibilityTest BuildFindMatchers(FindInfo[] A_0)
+private IVisibilityTest BuildFindMatchers(FindInfo[] findInfos)
 {
-int ht;
-	ht = A_0.Length;
+int count;
+	count = findInfos.Length;
 
-IVisibilityTest[] ia;
-	ia = new IVisibilityTest[ht];
+IVisibilityTest[] matchers;
+	matchers = new IVisibilityTest[count];
 
-	for(int id = 0; id < ht; id++)
+	for(int i = 0; i < count; i++)
 	{
-FindInfo @if;
-	@if = A_0[id];
+FindInfo findInfo;
+	findInfo = findInfos[i];
 
-ListColumn @in;
+ListColumn column;
 
-	@in = this.columnCollection.items[((ColInfo)@if).colIndex];
+	column = this.columnCollection.items[((ColInfo)findInfo).colIndex];
 
-		switch(@if.filterType)
+		switch(findInfo.filterType)
 		{
 			case FindMatchInfoType.Compare:
-				ia[id] = @in.InternalCreateComparer(@if.CompareTo,@if.CompareMethod);
+				matchers[i] = column.InternalCreateComparer(findInfo.CompareTo,findInfo.CompareMethod);
 				break;
 
 			case FindMatchInfoType.CompareString:
-				ia[id] = @in.InternalCreateComparer(@if.CompareToString,@if.CompareMethod,@if.CompareUIText);
+				matchers[i] = column.InternalCreateComparer(findInfo.CompareToString,findInfo.CompareMethod,findInfo.CompareUIText);
 				break;
 
 			case FindMatchInfoType.Regex:
-				ia[id] = @in.InternalCreateComparer(@if.Regex,@if.CompareUIText);
+				matchers[i] = column.InternalCreateComparer(findInfo.Regex,findInfo.CompareUIText);
 				break;
 
 			case FindMatchInfoType.RegularExpression:
-				ia[id] = @in.InternalCreateComparer(@if.RegularExpression,@if.CompareUIText);
+				matchers[i] = column.InternalCreateComparer(findInfo.RegularExpression,findInfo.CompareUIText);
 				break;
 
 			case FindMatchInfoType.MatchItemCallback:
-MatchInfo is1;
+MatchInfo matchInfo;
 
-			is1=((object)@if) as MatchInfo;
-				ia[id] = @in.InternalCreateComparer(is1.MatchItemCallback);
+			matchInfo=((object)findInfo) as MatchInfo;
+				matchers[i] = column.InternalCreateComparer(matchInfo.MatchItemCallback);
 				break;
 		}
 	}
 
 	// A single condition is returned as is. Several are wrapped in a composite matcher. An empty
 	// array still produces a composite with zero entries.
-	if(ht == 1)
-		return ia[0];
+	if(count == 1)
+		return matchers[0];
 
-	return(new CompositeRowMatcher(ht,ia));
+	return(new CompositeRowMatcher(count,matchers));
 }
 
-	internal string GetHeaderText(int A_0, ListColumn A_1)
+	internal string GetHeaderText(int columnIndex, ListColumn column)
 {
-string ht;
+string mergeFormat;
 
 	// Unmerged columns, and merged ones without a merge format, return their own text. Content
 	// types other than these two fall through to the merge path.
-	if(this.ItemIndexes==null||this.ItemIndexes[A_0]==0)
+	if(this.ItemIndexes==null||this.ItemIndexes[columnIndex]==0)
 	{
-		if(A_1.HeaderContentType==ContentType.Text)
-			return A_1.HeaderText;
+		if(column.HeaderContentType==ContentType.Text)
+			return column.HeaderText;
 
-		if(A_1.HeaderContentType==ContentType.StringTranslationList)
-			return A_1.InternalGetText();
+		if(column.HeaderContentType==ContentType.StringTranslationList)
+			return column.InternalGetText();
 	}
 
-	ht=A_1.ShowHideButton.HeaderMergeFormat;
+	mergeFormat=column.ShowHideButton.HeaderMergeFormat;
 
-	if(!ArgumentGuard.HasText(ht))
+	if(!ArgumentGuard.HasText(mergeFormat))
 	{
-		if(A_1.HeaderContentType==ContentType.Text)
-			return A_1.HeaderText;
+		if(column.HeaderContentType==ContentType.Text)
+			return column.HeaderText;
 
-		if(A_1.HeaderContentType==ContentType.StringTranslationList)
-			return A_1.InternalGetText();
+		if(column.HeaderContentType==ContentType.StringTranslationList)
+			return column.InternalGetText();
 	}
 
-int ia;
-	ia=this.ItemIndexes[A_0];
+int mergedCount;
+	mergedCount=this.ItemIndexes[columnIndex];
 
-string[] id;
+string[] texts;
 	// A merge span of n covers this column plus the next n columns. Their texts fill format slots
 	// {0}..{n}, so a span of 2 with format "{0} {1} {2}" joins three headers. The result is then
 	// unescaped.
-	id=new string[checked(ia+1)];
+	texts=new string[checked(mergedCount+1)];
 
-	for(int @if=0; @if<=ia; @if=checked(@if+1))
+	for(int i=0; i<=mergedCount; i=checked(i+1))
 	{
-ListColumn @in;
+ListColumn textColumn;
 
-		if(@if>0)
-			@in=this.columnCollection.items[checked(A_0+@if)];
+		if(i>0)
+			textColumn=this.columnCollection.items[checked(columnIndex+i)];
 		else
-			@in=A_1;
+			textColumn=column;
 
-		A_1=@in;
+		column=textColumn;
 
-		if(@in.HeaderContentType==ContentType.Text)
-			id[@if]=@in.HeaderText;
-		else if(@in.HeaderContentType==ContentType.StringTranslationList)
-			id[@if]=@in.InternalGetText();
+		if(textColumn.HeaderContentType==ContentType.Text)
+			texts[i]=textColumn.HeaderText;
+		else if(textColumn.HeaderContentType==ContentType.StringTranslationList)
+			texts[i]=textColumn.InternalGetText();
 	}
 
-	return Regex.Unescape(string.Format(ArgumentGuard.InvariantCulture,ht,(object[])id));
+	return Regex.Unescape(string.Format(ArgumentGuard.InvariantCulture,mergeFormat,(object[])texts));
 }
 
-	internal string GetItemText(int A_0, ListColumn A_1, int A_2)
+	internal string GetItemText(int columnIndex, ListColumn column, int row)
 {
-string ht;
+string mergeFormat;
 
-	if(this.ItemIndexes==null||this.ItemIndexes[A_0]==0)
+	if(this.ItemIndexes==null||this.ItemIndexes[columnIndex]==0)
 	{
-		if(A_1.ItemContentType==ContentType.Text||A_1.ItemContentType==ContentType.StringTranslationList)
-			return A_1.GetString(A_2,true);
+		if(column.ItemContentType==ContentType.Text||column.ItemContentType==ContentType.StringTranslationList)
+			return column.GetString(row,true);
 	}
 
-	ht=A_1.ShowHideButton.ItemMergeFormat;
+	mergeFormat=column.ShowHideButton.ItemMergeFormat;
 
-	if(!ArgumentGuard.HasText(ht))
+	if(!ArgumentGuard.HasText(mergeFormat))
 	{
-		if(A_1.ItemContentType==ContentType.Text||A_1.ItemContentType==ContentType.StringTranslationList)
-			return A_1.GetString(A_2,true);
+		if(column.ItemContentType==ContentType.Text||column.ItemContentType==ContentType.StringTranslationList)
+			return column.GetString(row,true);
 	}
 
-int ia;
-	ia=this.ItemIndexes[A_0];
+int mergedCount;
+	mergedCount=this.ItemIndexes[columnIndex];
 
-string[] id;
-	id=new string[checked(ia+1)];
+string[] texts;
+	texts=new string[checked(mergedCount+1)];
 
-	for(int @if=0; @if<=ia; @if=checked(@if+1))
+	for(int i=0; i<=mergedCount; i=checked(i+1))
 	{
-		if(@if>0)
-			A_1=this.columnCollection.items[checked(A_0+@if)];
+		if(i>0)
+			column=this.columnCollection.items[checked(columnIndex+i)];
 
-		if(A_1.ItemContentType==ContentType.Text||A_1.ItemContentType==ContentType.StringTranslationList)
-			id[@if]=A_1.GetString(A_2,true);
+		if(column.ItemContentType==ContentType.Text||column.ItemContentType==ContentType.StringTranslationList)
+			texts[i]=column.GetString(row,true);
 	}
 
-	return Regex.Unescape(string.Format(ArgumentGuard.InvariantCulture,ht,(object[])id));
+	return Regex.Unescape(string.Format(ArgumentGuard.InvariantCulture,mergeFormat,(object[])texts));
 }
 
-private void SetDisplayStyle(ComponentKey A_0, DisplayStyle A_1)
+private void SetDisplayStyle(ComponentKey key, DisplayStyle style)
 {
-DisplayStyle ht;
-	ht=this.Properties.GetObject(A_0) as DisplayStyle;
+DisplayStyle oldStyle;
+	oldStyle=this.Properties.GetObject(key) as DisplayStyle;
 
 	// A reference-equal style is a no-op, which avoids moving the change handler and repainting.
-	if((object)ht==(object)A_1)
+	if((object)oldStyle==(object)style)
 		return;
 
-	DisplayStyle.SetEventHandler(ht,A_1,new EventHandler(this.HandleStyleChanged));
+	DisplayStyle.SetEventHandler(oldStyle,style,new EventHandler(this.HandleStyleChanged));
 
-	this.Properties.SetObject(A_0,A_1);
+	this.Properties.SetObject(key,style);
 
 	if(this.ItemBounds.Width>0&&this.HasHiddenRows())
 		((ThemedControlBase)this.owner).InvalidateRegion(this.ItemBounds);

@@ -15,186 +15,186 @@ namespace App.WinForms.Internal
 		#region CreateList
 
 		/// <summary>
-		/// Builds one layout per column slot from StartRow up to the trimmed count; A_0 comes back
+		/// Builds one layout per slot from StartRow up to the trimmed count; slotCount comes back
 		/// as that count, so callers index the result with (column - StartRow). Slots that are not
 		/// drawn stay null in the returned array.
 		/// </summary>
-		private ColumnLayout[] CreateRowLayouts(ref int A_0)
+		private ColumnLayout[] CreateRowLayouts(ref int slotCount)
 		{
 			var listColumnCollection = this.columnCollection;
-			A_0 = listColumnCollection.ItemCount;
-			var num = this.ColumnSetRows;
-			// num2 is 1 only when more than one row band is stacked per data row (ColumnSetRows
+			slotCount = listColumnCollection.ItemCount;
+			var bandCount = this.ColumnSetRows;
+			// stackedMode is 1 only when more than one band is stacked per data row (ColumnSetRows
 			// above 1); that switches how visibility is decided below.
-			var num2 = num > 1 ? 1 : 0;
-			var num3 = this.StartRow;
-			var num4 = this.LastGroupIndex;
-			int num6;
-			var array2 = this.ColumnWidths;
+			var stackedMode = bandCount > 1 ? 1 : 0;
+			var firstSlot = this.StartRow;
+			var lastGroupSlot = this.LastGroupIndex;
+			int slot;
+			var columnIndexes = this.ColumnWidths;
 			// The rented flag array marks which column slots will get a layout; it is handed back
 			// before returning.
-			var array3 = (bool[])ArgumentGuard.RentArray(typeof(bool), A_0);
-			if (num2 == 0)
+			var markedSlots = (bool[])ArgumentGuard.RentArray(typeof(bool), slotCount);
+			if (stackedMode == 0)
 			{
-				num6 = num3;
-				while (num6 < A_0)
+				slot = firstSlot;
+				while (slot < slotCount)
 				{
 					// With a single band, a slot is drawn only if it lies at or before
 					// LastGroupIndex and has a column index other than -1.
-					if (num6 <= num4 && array2[num6] != -1)
+					if (slot <= lastGroupSlot && columnIndexes[slot] != -1)
 					{
-						array3[num6] = true;
+						markedSlots[slot] = true;
 					}
-					checked { ++num6; }
+					checked { ++slot; }
 				}
 			}
 			else
 			{
-				num6 = num3;
-				while (num6 < A_0)
+				slot = firstSlot;
+				while (slot < slotCount)
 				{
 					// With stacked bands, a slot is drawn when the row it maps to lies at or
 					// before LastGroupIndex and it spans at least one band.
-					if (this.RowIndexes[num6] <= num4 && this.RowSpans[num6] > 0)
+					if (this.RowIndexes[slot] <= lastGroupSlot && this.RowSpans[slot] > 0)
 					{
-						array3[num6] = true;
+						markedSlots[slot] = true;
 					}
-					checked { ++num6; }
+					checked { ++slot; }
 				}
 			}
-			// Trims trailing slots past LastGroupIndex that were not marked, so A_0 shrinks; for
-			// example with 10 slots, LastGroupIndex 6 and only slot 8 marked beyond it, A_0 ends
+			// Trims trailing unmarked slots past LastGroupIndex, so slotCount shrinks; for
+			// example: 10 slots, LastGroupIndex 6 and only slot 8 marked beyond it, slotCount ends
 			// at 9.
-			num6 = A_0 - 1;
-			while (num6 > num4)
+			slot = slotCount - 1;
+			while (slot > lastGroupSlot)
 			{
-				if (array3[num6])
+				if (markedSlots[slot])
 				{
 					break;
 				}
-				A_0--;
-				checked { --num6; }
+				slotCount--;
+				checked { --slot; }
 			}
 			var selectThisRow = this.CheckedList;
-			var num7 = 0;
-			var flag = num2 == 1;
-			var color = flag ? this.HighlightColor : Color.Empty;
-			var lineStyle = (LineStyle)(flag ? (int)this.HeaderLineStyle : 0);
-			var color2 = this.SelectionBackColor;
-			var lineStyle2 = this.CellLineStyle;
-			// Sized A_0 - StartRow after trimming; with StartRow 2 and A_0 9 this holds 7 entries,
+			var mergedCount = 0;
+			var stacked = stackedMode == 1;
+			var innerLineColor = stacked ? this.HighlightColor : Color.Empty;
+			var innerLineStyle = (LineStyle)(stacked ? (int)this.HeaderLineStyle : 0);
+			var defaultLineColor = this.SelectionBackColor;
+			var defaultLineStyle = this.CellLineStyle;
+			// Sized slotCount - StartRow after trimming; StartRow 2, slotCount 9 give 7 entries,
 			// and slot j lands at j - 2.
-			var array4 = (ColumnLayout[])ArgumentGuard.RentArray(typeof(ColumnLayout), checked(A_0 - num3));
-			num6 = num3;
-			while (num6 < A_0)
+			var layouts = (ColumnLayout[])ArgumentGuard.RentArray(typeof(ColumnLayout), checked(slotCount - firstSlot));
+			slot = firstSlot;
+			while (slot < slotCount)
 			{
-				if (array3[num6])
+				if (markedSlots[slot])
 				{
 					if (this.ItemIndexes != null)
 					{
-						num7 = this.ItemIndexes[num6];
+						mergedCount = this.ItemIndexes[slot];
 					}
-					var flag2 = array2[num6] != -1;
+					var ownRow = columnIndexes[slot] != -1;
 					// A slot takes the header colour and line style only in stacked mode when
 					// bands remain below it; for example ColumnSetRows 3, span 1, offset 1 leaves
 					// 1 band, so it qualifies.
-					var flag3 = flag && num - this.RowSpans[num6] - this.RowOffsets[num6] > 0;
+					var innerBand = stacked && bandCount - this.RowSpans[slot] - this.RowOffsets[slot] > 0;
 					PixelSpan listSubItemRectangles;
-					Color color3;
-					LineStyle lineStyle3;
-					if (flag3)
+					Color slotLineColor;
+					LineStyle slotLineStyle;
+					if (innerBand)
 					{
-						color3 = color;
-						lineStyle3 = lineStyle;
+						slotLineColor = innerLineColor;
+						slotLineStyle = innerLineStyle;
 					}
 					else
 					{
-						color3 = color2;
-						lineStyle3 = lineStyle2;
+						slotLineColor = defaultLineColor;
+						slotLineStyle = defaultLineStyle;
 					}
-					if (flag2)
+					if (ownRow)
 					{
 						// Slots with their own column index use their own span; the rest borrow
 						// the span of the slot named in RowIndexes.
-						listSubItemRectangles = this.RowLayouts[num6];
+						listSubItemRectangles = this.RowLayouts[slot];
 					}
 					else
 					{
-						listSubItemRectangles = this.RowLayouts[this.RowIndexes[num6]];
+						listSubItemRectangles = this.RowLayouts[this.RowIndexes[slot]];
 					}
-					var listDisplayInfo = new ColumnLayout(listColumnCollection.ItemArray[num6], listColumnCollection, num7, listColumnCollection.ItemArray[num6].CellButton != null, color3, lineStyle3, flag2, flag3, listSubItemRectangles);
-					array4[num6 - num3] = listDisplayInfo;
+					var listDisplayInfo = new ColumnLayout(listColumnCollection.ItemArray[slot], listColumnCollection, mergedCount, listColumnCollection.ItemArray[slot].CellButton != null, slotLineColor, slotLineStyle, ownRow, innerBand, listSubItemRectangles);
+					layouts[slot - firstSlot] = listDisplayInfo;
 				}
-				checked { ++num6; }
+				checked { ++slot; }
 			}
-			ArgumentGuard.ReturnArray(array3);
-			return array4;
+			ArgumentGuard.ReturnArray(markedSlots);
+			return layouts;
 		}
 
 		/// <summary>
-		/// Paints the visible data rows inside the clip A_2, one row at a time and column by
+		/// Paints the visible data rows inside clipRect, one row at a time and column by
 		/// column, raising the draw-item and row-complete events as enabled.
 		/// </summary>
-		private void PaintRows(PaintManager A_0, Graphics A_1, Rectangle A_2)
+		private void PaintRows(PaintManager paintManager, Graphics graphics, Rectangle clipRect)
 		{
 			var listControl = this.owner;
-			var num = this.ColumnSetRows;
-			var oneRow = num > 1;
-			var num2 = this.StartRow;
+			var bandCount = this.ColumnSetRows;
+			var oneRow = bandCount > 1;
+			var firstSlot = this.StartRow;
 			var firstRow = this.firstVisibleRow;
 			var lastRow = this.lastVisibleRow;
-			var num4 = 0;
-			var array = this.CreateRowLayouts(ref num4);
-			var altA = this.ErrorStyle;
-			DisplayStyle altA2 = null;
-			var a2 = this.SelectedStyle;
+			var slotCount = 0;
+			var layouts = this.CreateRowLayouts(ref slotCount);
+			var alternateStyle = this.ErrorStyle;
+			DisplayStyle rowHotStyle = null;
+			var defaultStyle = this.SelectedStyle;
 			DisplayStyle pressedStyle = null;
 			// Auto-find highlighting applies only with focus, an editable list and a non-standard
 			// find method, and it needs both a current column and a stored auto-find row; if
 			// either is -1 it is turned off.
-			var flag = A_0.focusedValue && this.IsEditable && this.AutoFindMethod != ListAutoFindMethod.Standard;
-			var num5 = -1;
-			var num6 = -1;
-			if (flag)
+			var autoFindActive = paintManager.focusedValue && this.IsEditable && this.AutoFindMethod != ListAutoFindMethod.Standard;
+			var autoFindColumn = -1;
+			var autoFindRow = -1;
+			if (autoFindActive)
 			{
-				num5 = this.CurrentIndex;
-				if (num5 == -1)
+				autoFindColumn = this.CurrentIndex;
+				if (autoFindColumn == -1)
 				{
-					flag = false;
+					autoFindActive = false;
 				}
 				else
 				{
-					num6 = this.Properties.GetInt(ComponentKey.TypeAheadRow, -1);
-					if (num6 == -1)
+					autoFindRow = this.Properties.GetInt(ComponentKey.TypeAheadRow, -1);
+					if (autoFindRow == -1)
 					{
-						num5 = -1;
-						flag = false;
+						autoFindColumn = -1;
+						autoFindActive = false;
 					}
 				}
 			}
-			// num7 is the number of rows to paint: the visible range minus the count returned by
+			// paintRowCount is how many rows to paint: the visible range minus the count from
 			// CountVisibleRows. When it differs from the full range, rows are skipped and their
-			// indexes are collected in array2.
-			var num7 = checked(lastRow - firstRow + 1 - this.CountVisibleRows(firstRow, lastRow));
-			var customSelectRowEvent = num7 != checked(lastRow - firstRow + 1);
-			int[] array2 = null;
+			// indexes are collected in paintedRows.
+			var paintRowCount = checked(lastRow - firstRow + 1 - this.CountVisibleRows(firstRow, lastRow));
+			var customSelectRowEvent = paintRowCount != checked(lastRow - firstRow + 1);
+			int[] paintedRows = null;
 			if (customSelectRowEvent)
 			{
-				// array2 holds the real row index for each painted position, starting with
+				// paintedRows holds the real row index for each painted position, starting with
 				// firstRow and stepping with FindNthVisibleRow from the previous one.
-				array2 = ArgumentGuard.RentIntArray(num7, false);
-				array2[0] = firstRow;
-				var num8 = firstRow;
+				paintedRows = ArgumentGuard.RentIntArray(paintRowCount, false);
+				paintedRows[0] = firstRow;
+				var row = firstRow;
 				var i = 1;
-				while (i < num7)
+				while (i < paintRowCount)
 				{
-					num8 = this.FindNthVisibleRow(num8 + 1, 1);
-					array2[i] = num8;
+					row = this.FindNthVisibleRow(row + 1, 1);
+					paintedRows[i] = row;
 					checked { ++i; }
 				}
 			}
 			int focusableStyle;
-			if (A_0.focusedValue)
+			if (paintManager.focusedValue)
 			{
 				focusableStyle = this.GetFocusedRow();
 			}
@@ -204,7 +204,7 @@ namespace App.WinForms.Internal
 			}
 			// Uses the default index when one is set and ReadOnly is false; otherwise the
 			// selected index marks the selected row.
-			var num9 = this.GetDefaultIndex() != -1 && !this.ReadOnly ? this.GetDefaultIndex() : this.selectedIndex;
+			var markedRow = this.GetDefaultIndex() != -1 && !this.ReadOnly ? this.GetDefaultIndex() : this.selectedIndex;
 			var invokeDrawItem = (this.Flags & 64) != 0;
 			var rowPaintComplete = invokeDrawItem;
 			DrawListItemEventHandler drawListItemEventHandler = null;
@@ -226,13 +226,13 @@ namespace App.WinForms.Internal
 				}
 			}
 			var customMeasureItem = this.rowHeights != null;
-			var num10 = this.RowHeight;
+			var bandHeight = this.RowHeight;
 			var bounds = this.ItemBounds;
 			// A fixed height is set once only for single-band rows of uniform height; per-row
 			// heights or stacked bands are recomputed for each row in the loop.
 			if (!(customMeasureItem || oneRow))
 			{
-				bounds.Height = num10;
+				bounds.Height = bandHeight;
 			}
 			else
 			{
@@ -240,48 +240,48 @@ namespace App.WinForms.Internal
 			}
 			// When the clip covers the whole item area every cell is painted; otherwise the column
 			// range is narrowed and each row is tested against the clip.
-			var intersectionTest = !A_2.Contains(this.ItemBounds);
+			var intersectionTest = !clipRect.Contains(this.ItemBounds);
 			ColumnLayout displayInfo2;
 			int rowDataIndex;
 			// Starts the alternate-row parity from the distance to Anchor; it is flipped before
 			// each row, so the first row is alternate when that distance is odd.
-			var flag2 = checked(firstRow - this.Anchor) % 2 == 0;
+			var evenFromAnchor = checked(firstRow - this.Anchor) % 2 == 0;
 			var selectThisRow = false;
-			var elementState = ElementState.Normal;
-			var elementState2 = ElementState.Normal;
-			var elementState3 = ElementState.Normal;
-			var elementState4 = ElementState.Normal;
-			var flag3 = flag2;
-			var num11 = this.ItemBounds.Bottom;
-			var num12 = num2;
-			// lastColumn is the last slot index; the two scans below shrink [num12, lastColumn] to
+			var columnState = ElementState.Normal;
+			var rowState = ElementState.Normal;
+			var cellState = ElementState.Normal;
+			var hotState = ElementState.Normal;
+			var alternate = evenFromAnchor;
+			var itemBottom = this.ItemBounds.Bottom;
+			var firstColumn = firstSlot;
+			// lastColumn is the last slot; two scans below shrink [firstColumn, lastColumn] to
 			// the first and last layouts whose span overlaps the clip.
-			var lastColumn = checked(num4 - 1);
+			var lastColumn = checked(slotCount - 1);
 			Rectangle listRowBounds;
-			if (intersectionTest && lastColumn > num12)
+			if (intersectionTest && lastColumn > firstColumn)
 			{
-				for (var j = num12; j <= lastColumn; j++)
+				for (var j = firstColumn; j <= lastColumn; j++)
 				{
-					displayInfo2 = array[j - num2];
+					displayInfo2 = layouts[j - firstSlot];
 					if (displayInfo2 != null)
 					{
 						var listFindItemCacheKey = displayInfo2.Span;
-						if (listFindItemCacheKey.Overlaps(ref A_2))
+						if (listFindItemCacheKey.Overlaps(ref clipRect))
 						{
-							num12 = j;
+							firstColumn = j;
 							break;
 						}
 					}
 				}
-				if (lastColumn > num12)
+				if (lastColumn > firstColumn)
 				{
-					for (var j = lastColumn; j >= num12; j--)
+					for (var j = lastColumn; j >= firstColumn; j--)
 					{
-						displayInfo2 = array[j - num2];
+						displayInfo2 = layouts[j - firstSlot];
 						if (displayInfo2 != null)
 						{
 							var listFindItemCacheKey2 = displayInfo2.Span;
-							if (listFindItemCacheKey2.Overlaps(ref A_2))
+							if (listFindItemCacheKey2.Overlaps(ref clipRect))
 							{
 								lastColumn = j;
 								break;
@@ -290,38 +290,38 @@ namespace App.WinForms.Internal
 					}
 				}
 			}
-			var j2 = 0;
-			while (j2 < num7)
+			var paintIndex = 0;
+			while (paintIndex < paintRowCount)
 			{
-				flag3 = !flag3;
+				alternate = !alternate;
 				if (customSelectRowEvent)
 				{
-					rowDataIndex = array2[j2];
+					rowDataIndex = paintedRows[paintIndex];
 				}
 				else
 				{
-					rowDataIndex = checked(firstRow + j2);
+					rowDataIndex = checked(firstRow + paintIndex);
 				}
 				if (customMeasureItem)
 				{
-					num10 = this.GetRowHeight(rowDataIndex);
+					bandHeight = this.GetRowHeight(rowDataIndex);
 					// Stacked rows are the row height times the band count; for example height 18
 					// with 3 bands gives 54.
-					bounds.Height = checked(num10 * num);
+					bounds.Height = checked(bandHeight * bandCount);
 				}
 				else if (oneRow)
 				{
-					bounds.Height = checked(num10 * num);
+					bounds.Height = checked(bandHeight * bandCount);
 				}
-				if (intersectionTest && !A_2.IntersectsWith(bounds))
+				if (intersectionTest && !clipRect.IntersectsWith(bounds))
 				{
 					// Rows run top to bottom, so once a row starts at or below the clip bottom no
 					// later row can be visible; the rented arrays are returned before leaving
 					// early.
-					if (bounds.Y >= A_2.Bottom)
+					if (bounds.Y >= clipRect.Bottom)
 					{
-						ArgumentGuard.ReturnArray(array);
-						ArgumentGuard.ReturnArray(array2);
+						ArgumentGuard.ReturnArray(layouts);
+						ArgumentGuard.ReturnArray(paintedRows);
 						return;
 					}
 					// Rows outside the clip still advance Y so later rows keep their positions.
@@ -329,24 +329,24 @@ namespace App.WinForms.Internal
 				}
 				else
 				{
-					var num13 = ((IOffsetProvider)this.displayOrder).GetOffset(rowDataIndex);
+					var dataOffset = ((IOffsetProvider)this.displayOrder).GetOffset(rowDataIndex);
 					switch (this.selectionMode)
 					{
 					case System.Windows.Forms.SelectionMode.One:
-						selectThisRow = rowDataIndex == num9;
+						selectThisRow = rowDataIndex == markedRow;
 						break;
 					case System.Windows.Forms.SelectionMode.None:
 						break;
 					default:
 						// In multi-select modes a row is selected if it is the marked row or its
 						// offset bit is set in Selection.
-						selectThisRow = rowDataIndex == num9 || this.Selection.IsSet(num13);
+						selectThisRow = rowDataIndex == markedRow || this.Selection.IsSet(dataOffset);
 						break;
 					}
-					int j = num12;
+					int j = firstColumn;
 					while (j <= lastColumn)
 					{
-						displayInfo2 = array[checked(j - num2)];
+						displayInfo2 = layouts[checked(j - firstSlot)];
 						if (displayInfo2 != null)
 						{
 							listRowBounds = displayInfo2.Span.ToRectangle(bounds.Y);
@@ -354,85 +354,85 @@ namespace App.WinForms.Internal
 							{
 								// A slot that borrows another row's span is moved down by its band
 								// offset, one row height per band.
-								listRowBounds.Y = checked(listRowBounds.Y + num10 * this.RowOffsets[j]);
+								listRowBounds.Y = checked(listRowBounds.Y + bandHeight * this.RowOffsets[j]);
 							}
 							if (!oneRow)
 							{
-								listRowBounds.Height = num10;
+								listRowBounds.Height = bandHeight;
 							}
 							else
 							{
-								listRowBounds.Height = checked(num10 * this.RowSpans[j]);
+								listRowBounds.Height = checked(bandHeight * this.RowSpans[j]);
 							}
-							if (!intersectionTest || A_2.IntersectsWith(listRowBounds))
+							if (!intersectionTest || clipRect.IntersectsWith(listRowBounds))
 							{
 								var levelIndex = displayInfo2.IndentLevel;
 								// An indented cell in the last visible row that reaches the item
 								// bottom is drawn with no indent; group columns keep theirs.
-								if (levelIndex > 0 && rowDataIndex == lastRow && !displayInfo2.IsGroupColumn() && listRowBounds.Bottom >= num11)
+								if (levelIndex > 0 && rowDataIndex == lastRow && !displayInfo2.IsGroupColumn() && listRowBounds.Bottom >= itemBottom)
 								{
 									levelIndex = 0;
 								}
-								this.LayoutItem((ThemeManager)A_0, listRowBounds, ref displayInfo2.ItemLayout, displayInfo2.LayoutProvider, j, rowDataIndex, levelIndex, displayInfo2.SubItemIndex, displayInfo2.ShowsFocus() && rowDataIndex == focusableStyle, displayInfo2.HasCheckBox());
-								this.HitTest.GetElementStates(ListRegion.ListRows, A_0.elementStateValue == ElementState.Disabled, j, rowDataIndex, this.CurrentHitTest, ref elementState, ref elementState2, ref elementState3, ref elementState4);
-								var logicalDrawInfo = new ThemedTextStyle(A_0, displayInfo2.BaseTextStyle, displayInfo2.TextFormat);
-								bool flag4;
-								if (elementState3 == ElementState.Disabled)
+								this.LayoutItem((ThemeManager)paintManager, listRowBounds, ref displayInfo2.ItemLayout, displayInfo2.LayoutProvider, j, rowDataIndex, levelIndex, displayInfo2.SubItemIndex, displayInfo2.ShowsFocus() && rowDataIndex == focusableStyle, displayInfo2.HasCheckBox());
+								this.HitTest.GetElementStates(ListRegion.ListRows, paintManager.elementStateValue == ElementState.Disabled, j, rowDataIndex, this.CurrentHitTest, ref columnState, ref rowState, ref cellState, ref hotState);
+								var logicalDrawInfo = new ThemedTextStyle(paintManager, displayInfo2.BaseTextStyle, displayInfo2.TextFormat);
+								bool applyForeColor;
+								if (cellState == ElementState.Disabled)
 								{
 									logicalDrawInfo.TextColor = SystemColors.GrayText;
-									flag4 = false;
+									applyForeColor = false;
 								}
 								else
 								{
-									flag4 = true;
+									applyForeColor = true;
 								}
 								// Styles are layered in order: base, column, alternate, selected,
 								// row hot or pressed, then cell hot or pressed; later ones
 								// override earlier, so reordering changes the look.
-								logicalDrawInfo.ApplyDisplayStyle(a2, flag4);
-								logicalDrawInfo.ApplyDisplayStyle(displayInfo2.ItemStyle, flag4);
-								if (flag3)
+								logicalDrawInfo.ApplyDisplayStyle(defaultStyle, applyForeColor);
+								logicalDrawInfo.ApplyDisplayStyle(displayInfo2.ItemStyle, applyForeColor);
+								if (alternate)
 								{
-									logicalDrawInfo.ApplyDisplayStyle(altA, flag4);
-									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.AlternateStyle, flag4);
+									logicalDrawInfo.ApplyDisplayStyle(alternateStyle, applyForeColor);
+									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.AlternateStyle, applyForeColor);
 								}
 								if (selectThisRow)
 								{
-									logicalDrawInfo.ApplyDisplayStyle(this.SelectedRowStyle, flag4);
-									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.SelectedStyle, flag4);
+									logicalDrawInfo.ApplyDisplayStyle(this.SelectedRowStyle, applyForeColor);
+									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.SelectedStyle, applyForeColor);
 								}
 								// The row hot and pressed styles are read on first use and reused
 								// for the other cells.
-								if (elementState2 == ElementState.Hot)
+								if (rowState == ElementState.Hot)
 								{
-									if (altA2 == null)
+									if (rowHotStyle == null)
 									{
-										altA2 = this.Style;
+										rowHotStyle = this.Style;
 									}
-									logicalDrawInfo.ApplyDisplayStyle(altA2, flag4);
+									logicalDrawInfo.ApplyDisplayStyle(rowHotStyle, applyForeColor);
 								}
-								else if (elementState2 == ElementState.Pressed)
+								else if (rowState == ElementState.Pressed)
 								{
 									if (pressedStyle == null)
 									{
 										pressedStyle = this.BaseStyle;
 									}
-									logicalDrawInfo.ApplyDisplayStyle(pressedStyle, flag4);
+									logicalDrawInfo.ApplyDisplayStyle(pressedStyle, applyForeColor);
 								}
-								if (elementState3 == ElementState.Hot)
+								if (cellState == ElementState.Hot)
 								{
-									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.HotStyle, flag4);
+									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.HotStyle, applyForeColor);
 								}
-								else if (elementState3 == ElementState.Pressed)
+								else if (cellState == ElementState.Pressed)
 								{
-									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.PressedStyle, flag4);
+									logicalDrawInfo.ApplyDisplayStyle(displayInfo2.PressedStyle, applyForeColor);
 								}
 								try
 								{
 									CheckState defaultCheckState;
 									if (displayInfo2.HasCheckBox())
 									{
-										defaultCheckState = this.checkStates.GetState(num13);
+										defaultCheckState = this.checkStates.GetState(dataOffset);
 									}
 									else
 									{
@@ -443,20 +443,20 @@ namespace App.WinForms.Internal
 									var autoFindIndicator = AutoFindIndicator.None;
 									// Only the cell at the auto-find column and row gets match
 									// text; matchOffset is the matched length minus one.
-									if (flag && j == num5 && rowDataIndex == num6 && displayInfo2.GetValueSource() != null)
+									if (autoFindActive && j == autoFindColumn && rowDataIndex == autoFindRow && displayInfo2.GetValueSource() != null)
 									{
-										value = displayInfo2.GetValueSource().GetText(num13);
+										value = displayInfo2.GetValueSource().GetText(dataOffset);
 										if (value != null)
 										{
-											var num14 = 0;
-											if (this.MatchPrefix(value, ref num14))
+											var matchLength = 0;
+											if (this.MatchPrefix(value, ref matchLength))
 											{
 												autoFindIndicator = this.AutoFindIndicator;
-												matchOffset = checked(num14 - 1);
+												matchOffset = checked(matchLength - 1);
 											}
 										}
 									}
-									var paintItem = new DrawListItemEventArgs(A_0, A_1, logicalDrawInfo, displayInfo2, elementState3, elementState, elementState2, this.HitTest.Element, elementState4, flag3, selectThisRow, defaultCheckState, autoFindIndicator, matchOffset, value);
+									var paintItem = new DrawListItemEventArgs(paintManager, graphics, logicalDrawInfo, displayInfo2, cellState, columnState, rowState, this.HitTest.Element, hotState, alternate, selectThisRow, defaultCheckState, autoFindIndicator, matchOffset, value);
 									// When auto-find already fetched text the value is left as is;
 									// otherwise the content type picks whether check state, image
 									// or text is loaded.
@@ -465,14 +465,14 @@ namespace App.WinForms.Internal
 										switch (displayInfo2.ContentType)
 										{
 										case ContentType.CheckBox:
-											paintItem.CheckState = displayInfo2.GetValueSource().GetCheckState(num13);
+											paintItem.CheckState = displayInfo2.GetValueSource().GetCheckState(dataOffset);
 											break;
 										case ContentType.Image:
 										case ContentType.ImageTranslationList:
-											paintItem.ItemImage = displayInfo2.GetValueSource().GetImage(num13);
+											paintItem.ItemImage = displayInfo2.GetValueSource().GetImage(dataOffset);
 											break;
 										default:
-											paintItem.ItemText = displayInfo2.GetValueSource().GetText(num13);
+											paintItem.ItemText = displayInfo2.GetValueSource().GetText(dataOffset);
 											break;
 										}
 									}
@@ -515,39 +515,39 @@ namespace App.WinForms.Internal
 					if (drawFocusRect && this.ShowKeyboardCues)
 					{
 						// The row focus rectangle is drawn after all cells so it stays on top.
-						A_0.DispatchDrawFocusRectangle(new DrawRectangleArgs(A_0, A_1, bounds), false);
+						paintManager.DispatchDrawFocusRectangle(new DrawRectangleArgs(paintManager, graphics, bounds), false);
 					}
 					if (rowPaintComplete)
 					{
 						int previousIcon;
 						// Neighbour indexes are -1 at the visible ends; with skipped rows they
-						// come from array2 so they name the real adjacent painted rows.
+						// come from paintedRows so they name the real adjacent painted rows.
 						if (rowDataIndex == firstRow)
 						{
 							previousIcon = -1;
 						}
-						else if (array2 == null)
+						else if (paintedRows == null)
 						{
 							previousIcon = checked(rowDataIndex - 1);
 						}
 						else
 						{
-							previousIcon = array2[checked(j2 - 1)];
+							previousIcon = paintedRows[checked(paintIndex - 1)];
 						}
 						int nextIcon;
 						if (rowDataIndex == lastRow)
 						{
 							nextIcon = -1;
 						}
-						else if (array2 == null)
+						else if (paintedRows == null)
 						{
 							nextIcon = checked(rowDataIndex + 1);
 						}
 						else
 						{
-							nextIcon = array2[checked(j2 + 1)];
+							nextIcon = paintedRows[checked(paintIndex + 1)];
 						}
-						var rowPaintComplete2 = new ListRowPaintCompleteEventArgs(A_0, A_1, bounds, rowDataIndex, previousIcon, nextIcon, flag3, drawFocusRect, selectThisRow, elementState2);
+						var rowPaintComplete2 = new ListRowPaintCompleteEventArgs(paintManager, graphics, bounds, rowDataIndex, previousIcon, nextIcon, alternate, drawFocusRect, selectThisRow, rowState);
 						if (listRowPaintCompleteEventHandler == null)
 						{
 							listControl.OnRowPaintComplete(rowPaintComplete2);
@@ -559,34 +559,34 @@ namespace App.WinForms.Internal
 					}
 					bounds.Y = checked(bounds.Y + bounds.Height);
 				}
-				checked { ++j2; }
+				checked { ++paintIndex; }
 			}
-			ArgumentGuard.ReturnArray(array);
-			ArgumentGuard.ReturnArray(array2);
+			ArgumentGuard.ReturnArray(layouts);
+			ArgumentGuard.ReturnArray(paintedRows);
 		}
 
-		private void OnFilterButtonClick(FilterButtonClickEventArgs A_0)
+		private void OnFilterButtonClick(FilterButtonClickEventArgs e)
 		{
 			// The selected text is escaped and anchored so the filter matches the whole value
 			// exactly, not as a pattern or substring; an empty cell has no text and filters by
 			// empty text.
-			this.ApplyColumnFilter(A_0.ColumnIndex, "^" + Regex.Escape(A_0.SelectedText ?? string.Empty) + "$", ListUserAction.FilterBySelectionButton, '\0', Keys.None);
+			this.ApplyColumnFilter(e.ColumnIndex, "^" + Regex.Escape(e.SelectedText ?? string.Empty) + "$", ListUserAction.FilterBySelectionButton, '\0', Keys.None);
 		}
 
 		/// <summary>
 		/// Invoked when the user clicks on a menu item in the filter menu that represents a unique row value.
 		/// </summary>
-		private void OnUniqueFilterMenuItemClick(object A_0, EventArgs A_1)
+		private void OnUniqueFilterMenuItemClick(object sender, EventArgs e)
 		{
 			// Handlers may cancel the filter; the menu's parent is disposed either way.
-			var rlist = A_0 as IndexedMenuItem;
-			var menuItemClickEventArgs = new MenuItemClickEventArgs(rlist.itemId, rlist.Text);
+			var menuItem = sender as IndexedMenuItem;
+			var menuItemClickEventArgs = new MenuItemClickEventArgs(menuItem.itemId, menuItem.Text);
 			this.owner.OnUniqueFilterMenuItemClick(menuItemClickEventArgs);
 			if (!menuItemClickEventArgs.Cancel)
 			{
-				this.ApplyColumnFilter(rlist.ResourceId, "^" + Regex.Escape(rlist.Text) + "$", ListUserAction.UniqueFilterMenuItem, '\0', Keys.None);
+				this.ApplyColumnFilter(menuItem.ResourceId, "^" + Regex.Escape(menuItem.Text) + "$", ListUserAction.UniqueFilterMenuItem, '\0', Keys.None);
 			}
-			rlist.Parent.Dispose();
+			menuItem.Parent.Dispose();
 		}
 		#endregion
 
@@ -595,96 +595,96 @@ namespace App.WinForms.Internal
 
 		/// <summary>
 		/// Draws the border first, then caption, or group area, headers and rows, then the two
-		/// scroll areas and the corner between them. A_3 is reused as a scratch rectangle.
+		/// scroll areas and the corner between them. bounds is reused as a scratch rectangle.
 		/// </summary>
-		private void PaintArea(Graphics A_0, PaintManager A_1, ref Rectangle A_2, ref Rectangle A_3)
+		private void PaintArea(Graphics graphics, PaintManager paintManager, ref Rectangle clipRect, ref Rectangle bounds)
 		{
 			var listBorderStyle = this.GetBorderStyle();
 			if (listBorderStyle != System.Windows.Forms.BorderStyle.None)
 			{
-				A_1.DispatchDrawBorder(new DrawBorderArgs(A_1, A_0, A_3, listBorderStyle), false);
+				paintManager.DispatchDrawBorder(new DrawBorderArgs(paintManager, graphics, bounds, listBorderStyle), false);
 			}
-			if (!this.ClientArea.IntersectsWith(A_2))
+			if (!this.ClientArea.IntersectsWith(clipRect))
 			{
 				return;
 			}
-			var flag = this.owner.IsDesignMode();
+			var designMode = this.owner.IsDesignMode();
 			Region region = null;
 			// With no active row only the caption is drawn.
 			if (this.ContentWidth == -1)
 			{
-				this.PaintCaption(A_1, A_0, A_2, flag);
+				this.PaintCaption(paintManager, graphics, clipRect, designMode);
 			}
 			else
 			{
 				if (this.GroupHeaderBounds.Width > 0)
 				{
-					this.PaintGroupArea(A_1, A_0, A_2);
+					this.PaintGroupArea(paintManager, graphics, clipRect);
 				}
 				if (this.ColumnHeaderBounds.Width > 0)
 				{
-					this.PaintHeaderArea(A_1, A_0, A_2);
+					this.PaintHeaderArea(paintManager, graphics, clipRect);
 				}
-				if (flag)
+				if (designMode)
 				{
-					this.PaintCaption(A_1, A_0, A_2, true);
+					this.PaintCaption(paintManager, graphics, clipRect, true);
 				}
 				else if (this.firstVisibleRow != -1 && this.ItemBounds.Height > 0)
 				{
-					A_3 = this.ItemBounds;
-					if (A_3.IntersectsWith(A_2))
+					bounds = this.ItemBounds;
+					if (bounds.IntersectsWith(clipRect))
 					{
 						// The clip is narrowed to the item area while painting rows and restored
 						// afterwards, or reset if there was none.
-						region = A_0.Clip;
-						A_0.SetClip(A_3, System.Drawing.Drawing2D.CombineMode.Replace);
+						region = graphics.Clip;
+						graphics.SetClip(bounds, System.Drawing.Drawing2D.CombineMode.Replace);
 						try
 						{
-							this.PaintRows(A_1, A_0, A_2);
+							this.PaintRows(paintManager, graphics, clipRect);
 						}
 						finally
 						{
 							if (region == null)
 							{
-								A_0.ResetClip();
+								graphics.ResetClip();
 							}
 							else
 							{
-								A_0.SetClip(region, System.Drawing.Drawing2D.CombineMode.Replace);
+								graphics.SetClip(region, System.Drawing.Drawing2D.CombineMode.Replace);
 							}
 							region = null;
 						}
 					}
 				}
 			}
-			A_3 = this.VerticalScrollBounds;
-			if (A_3.Width > 0)
+			bounds = this.VerticalScrollBounds;
+			if (bounds.Width > 0)
 			{
-				this.PaintFilterRow(A_1, A_0, A_2);
+				this.PaintFilterRow(paintManager, graphics, clipRect);
 			}
 			if (this.HorizontalScrollBounds.Width > 0)
 			{
-				this.PaintFooter(A_1, A_0, A_2);
+				this.PaintFooter(paintManager, graphics, clipRect);
 			}
-			if (A_3.Width > 0 && this.HorizontalScrollBounds.Height > 0)
+			if (bounds.Width > 0 && this.HorizontalScrollBounds.Height > 0)
 			{
 				// Fills the corner from the bottom of the auto-scroll area down to the bottom
 				// area's bottom.
-				A_3 = Rectangle.FromLTRB(A_3.X, A_3.Bottom, A_3.Right, this.HorizontalScrollBounds.Bottom);
-				if (A_3.IntersectsWith(A_2))
+				bounds = Rectangle.FromLTRB(bounds.X, bounds.Bottom, bounds.Right, this.HorizontalScrollBounds.Bottom);
+				if (bounds.IntersectsWith(clipRect))
 				{
-					A_0.FillRectangle(SystemBrushes.Control, A_3);
+					graphics.FillRectangle(SystemBrushes.Control, bounds);
 				}
 			}
 		}
-		private void PaintCaption(PaintManager A_0, Graphics A_1, Rectangle A_2, bool A_3)
+		private void PaintCaption(PaintManager paintManager, Graphics graphics, Rectangle clipRect, bool designMode)
 		{
 			var headerTwoBounds = this.GetButtonBounds();
-			if (!headerTwoBounds.IntersectsWith(A_2))
+			if (!headerTwoBounds.IntersectsWith(clipRect))
 			{
 				return;
 			}
-			if (A_3)
+			if (designMode)
 			{
 				var comboLayout = this as ComboLayoutHelper;
 				if (comboLayout != null && (int)comboLayout.DropDownStyle == 0)
@@ -699,123 +699,123 @@ namespace App.WinForms.Internal
 				}
 				if (headerTwoBounds.Width > 1 && headerTwoBounds.Height > 1)
 				{
-					A_0.RenderText(A_1, ref headerTwoBounds, new TextStyle(A_0.Font, A_0.foreColorValue, TextFormatSpec.WordBreakTextFormat, TextRenderMethod.Default), this.owner.Name);
+					paintManager.RenderText(graphics, ref headerTwoBounds, new TextStyle(paintManager.Font, paintManager.foreColorValue, TextFormatSpec.WordBreakTextFormat, TextRenderMethod.Default), this.owner.Name);
 				}
 			}
 		}
-		private void PaintFooter(PaintManager A_0, Graphics A_1, Rectangle A_2)
+		private void PaintFooter(PaintManager paintManager, Graphics graphics, Rectangle clipRect)
 		{
 			var vExtButtonRectangle = this.HorizontalScrollBounds;
-			if (!vExtButtonRectangle.IntersectsWith(A_2))
+			if (!vExtButtonRectangle.IntersectsWith(clipRect))
 			{
 				return;
 			}
 			// Each area clips to its overlap with the invalid rectangle and restores the prior
 			// clip in finally.
-			vExtButtonRectangle.Intersect(A_2);
-			var clip = A_1.Clip;
-			A_1.SetClip(vExtButtonRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
+			vExtButtonRectangle.Intersect(clipRect);
+			var clip = graphics.Clip;
+			graphics.SetClip(vExtButtonRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
 			try
 			{
-				A_0.DispatchDrawScrollBar(this.HorizontalScrollBar.CreateDrawArgs(A_0, A_1, ref vExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
+				paintManager.DispatchDrawScrollBar(this.HorizontalScrollBar.CreateDrawArgs(paintManager, graphics, ref vExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
 			}
 			finally
 			{
 				if (clip == null)
 				{
-					A_1.ResetClip();
+					graphics.ResetClip();
 				}
 				else
 				{
-					A_1.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
+					graphics.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
 				}
 			}
 		}
-		private void PaintFilterRow(PaintManager A_0, Graphics A_1, Rectangle A_2)
+		private void PaintFilterRow(PaintManager paintManager, Graphics graphics, Rectangle clipRect)
 		{
 			var hExtButtonRectangle = this.VerticalScrollBounds;
-			if (!hExtButtonRectangle.IntersectsWith(A_2))
+			if (!hExtButtonRectangle.IntersectsWith(clipRect))
 			{
 				return;
 			}
-			hExtButtonRectangle.Intersect(A_2);
-			var clip = A_1.Clip;
-			A_1.SetClip(hExtButtonRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
+			hExtButtonRectangle.Intersect(clipRect);
+			var clip = graphics.Clip;
+			graphics.SetClip(hExtButtonRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
 			try
 			{
-				A_0.DispatchDrawScrollBar(this.VerticalScrollBar.CreateDrawArgs(A_0, A_1, ref hExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
+				paintManager.DispatchDrawScrollBar(this.VerticalScrollBar.CreateDrawArgs(paintManager, graphics, ref hExtButtonRectangle, ref this.HitTest, ref this.CurrentHitTest));
 			}
 			finally
 			{
 				if (clip == null)
 				{
-					A_1.ResetClip();
+					graphics.ResetClip();
 				}
 				else
 				{
-					A_1.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
+					graphics.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
 				}
 			}
 		}
-		private void PaintGroupArea(PaintManager A_0, Graphics A_1, Rectangle A_2)
+		private void PaintGroupArea(PaintManager paintManager, Graphics graphics, Rectangle clipRect)
 		{
 			var allHVExtRectangle = this.GroupHeaderBounds;
-			if (!allHVExtRectangle.IntersectsWith(A_2))
+			if (!allHVExtRectangle.IntersectsWith(clipRect))
 			{
 				return;
 			}
-			allHVExtRectangle.Intersect(A_2);
-			var clip = A_1.Clip;
-			A_1.SetClip(allHVExtRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
+			allHVExtRectangle.Intersect(clipRect);
+			var clip = graphics.Clip;
+			graphics.SetClip(allHVExtRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
 			try
 			{
-				this.PaintGroups(A_0, A_1, allHVExtRectangle);
+				this.PaintGroups(paintManager, graphics, allHVExtRectangle);
 			}
 			finally
 			{
 				if (clip == null)
 				{
-					A_1.ResetClip();
+					graphics.ResetClip();
 				}
 				else
 				{
-					A_1.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
+					graphics.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
 				}
 			}
 		}
-		private void PaintGroups(PaintManager A_0, Graphics A_1, Rectangle A_2)
+		private void PaintGroups(PaintManager paintManager, Graphics graphics, Rectangle clipRect)
 		{
-			var num = 0;
+			var groupColumnIndex = 0;
 			// Draws one group header per run of equal group indexes among slots with a column
 			// index; the final run, or group 0 when none are set, is drawn after the loop.
 			if (this.GroupColumnIndexes != null)
 			{
-				num = this.GroupColumnIndexes[this.StartRow];
+				groupColumnIndex = this.GroupColumnIndexes[this.StartRow];
 				for (var i = this.StartRow; i <= this.LastGroupIndex; i++)
 				{
-					if (this.GroupColumnIndexes[i] != num && this.ColumnWidths[i] != -1)
+					if (this.GroupColumnIndexes[i] != groupColumnIndex && this.ColumnWidths[i] != -1)
 					{
-						this.PaintGroupHeader(A_0, A_1, A_2, num);
-						num = this.GroupColumnIndexes[i];
+						this.PaintGroupHeader(paintManager, graphics, clipRect, groupColumnIndex);
+						groupColumnIndex = this.GroupColumnIndexes[i];
 					}
 				}
 			}
-			this.PaintGroupHeader(A_0, A_1, A_2, num);
+			this.PaintGroupHeader(paintManager, graphics, clipRect, groupColumnIndex);
 		}
-		private void PaintGroupHeader(PaintManager A_0, Graphics A_1, Rectangle A_2, int A_3)
+		private void PaintGroupHeader(PaintManager paintManager, Graphics graphics, Rectangle clipRect, int columnIndex)
 		{
 			ListGroupHeaderLayout rectanglesObjects = null;
-			this.LayoutGroupHeader((ThemeManager)A_0, ref rectanglesObjects, A_3);
-			if (!A_2.IntersectsWith(rectanglesObjects.bounds))
+			this.LayoutGroupHeader((ThemeManager)paintManager, ref rectanglesObjects, columnIndex);
+			if (!clipRect.IntersectsWith(rectanglesObjects.bounds))
 			{
 				return;
 			}
-			var listColumn = this.columnCollection.ItemArray[A_3];
-			var normal = ElementState.Normal;
-			var normal2 = ElementState.Normal;
-			var normal3 = ElementState.Normal;
-			var normal4 = ElementState.Normal;
-			this.HitTest.GetElementStates(ListRegion.GroupHeaderRow, A_0.elementStateValue == ElementState.Disabled, A_3, -1, this.CurrentHitTest, ref normal, ref normal2, ref normal3, ref normal4);
+			var listColumn = this.columnCollection.ItemArray[columnIndex];
+			var columnState = ElementState.Normal;
+			var rowState = ElementState.Normal;
+			var cellState = ElementState.Normal;
+			var hotState = ElementState.Normal;
+			this.HitTest.GetElementStates(ListRegion.GroupHeaderRow, paintManager.elementStateValue == ElementState.Disabled, columnIndex, -1, this.CurrentHitTest, ref columnState, ref rowState, ref cellState, ref hotState);
 			var listGroupHeaderSettings = listColumn.GroupHeaderSettings;
 			if (listGroupHeaderSettings == null)
 			{
@@ -823,20 +823,20 @@ namespace App.WinForms.Internal
 			}
 			// Hot or pressed on the content or no element falls back to normal when the behaviour
 			// value is 0.
-			if (normal3 == ElementState.Hot || normal3 == ElementState.Pressed)
+			if (cellState == ElementState.Hot || cellState == ElementState.Pressed)
 			{
 				if (this.HitTest.Element == ListElement.Content || (int)this.HitTest.Element == 0)
 				{
 					if ((int)listGroupHeaderSettings.Behavior == 0)
 					{
-						normal3 = ElementState.Normal;
+						cellState = ElementState.Normal;
 					}
 				}
 			}
-			var color = A_0.GetThemeColor(ThemeColor.GroupHeaderText, normal3);
+			var color = paintManager.GetThemeColor(ThemeColor.GroupHeaderText, cellState);
 			var headerCardRectangle = listGroupHeaderSettings.GetFormat();
-			var textStyle = new TextStyle(A_0.GroupHeaderFont, color, headerCardRectangle, listGroupHeaderSettings.TextRenderMethod);
-			var paintItem = new DrawListGroupHeaderEventArgs(A_0, A_1, textStyle, listGroupHeaderSettings, rectanglesObjects, normal3, normal, normal2, this.HitTest.Element, normal4);
+			var textStyle = new TextStyle(paintManager.GroupHeaderFont, color, headerCardRectangle, listGroupHeaderSettings.TextRenderMethod);
+			var paintItem = new DrawListGroupHeaderEventArgs(paintManager, graphics, textStyle, listGroupHeaderSettings, rectanglesObjects, cellState, columnState, rowState, this.HitTest.Element, hotState);
 			var customPaintProvider = listColumn.CustomPaintProvider;
 			if (customPaintProvider != null)
 			{
@@ -851,39 +851,39 @@ namespace App.WinForms.Internal
 				paintItem.Draw();
 			}
 		}
-		private void PaintHeaderArea(PaintManager A_0, Graphics A_1, Rectangle A_2)
+		private void PaintHeaderArea(PaintManager paintManager, Graphics graphics, Rectangle clipRect)
 		{
 			var allHVExtRectangle = this.ColumnHeaderBounds;
-			if (!allHVExtRectangle.IntersectsWith(A_2))
+			if (!allHVExtRectangle.IntersectsWith(clipRect))
 			{
 				return;
 			}
-			allHVExtRectangle.Intersect(A_2);
-			var clip = A_1.Clip;
-			A_1.SetClip(allHVExtRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
+			allHVExtRectangle.Intersect(clipRect);
+			var clip = graphics.Clip;
+			graphics.SetClip(allHVExtRectangle, System.Drawing.Drawing2D.CombineMode.Replace);
 			try
 			{
-				this.PaintHeaders(A_0, A_1, allHVExtRectangle);
+				this.PaintHeaders(paintManager, graphics, allHVExtRectangle);
 			}
 			finally
 			{
 				if (clip == null)
 				{
-					A_1.ResetClip();
+					graphics.ResetClip();
 				}
 				else
 				{
-					A_1.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
+					graphics.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Replace);
 				}
 			}
 		}
-		private void PaintHeaders(PaintManager A_0, Graphics A_1, Rectangle A_2)
+		private void PaintHeaders(PaintManager paintManager, Graphics graphics, Rectangle clipRect)
 		{
 			var listColumnCollection = this.columnCollection;
 			var rowPaintSettings = ElementState.Normal;
-			var elementState = ElementState.Normal;
-			var normal = ElementState.Normal;
-			var normal2 = ElementState.Normal;
+			var rowState = ElementState.Normal;
+			var cellState = ElementState.Normal;
+			var hotState = ElementState.Normal;
 			ListHeaderLayout listHeaderLayout = null;
 			var checkState = CheckState.Indeterminate;
 			Image image = null;
@@ -904,17 +904,17 @@ namespace App.WinForms.Internal
 					break;
 				}
 				var listColumn = listColumnCollection.ItemArray[i];
-				this.LayoutHeader((ThemeManager)A_0, ref listHeaderLayout, i, listColumn);
-				if (A_2.IntersectsWith(listHeaderLayout.bounds))
+				this.LayoutHeader((ThemeManager)paintManager, ref listHeaderLayout, i, listColumn);
+				if (clipRect.IntersectsWith(listHeaderLayout.bounds))
 				{
-					this.HitTest.GetElementStates(ListRegion.HeaderRow, A_0.elementStateValue == ElementState.Disabled, i, -1, this.CurrentHitTest, ref rowPaintSettings, ref elementState, ref normal, ref normal2);
-					if (normal == ElementState.Hot || normal == ElementState.Pressed)
+					this.HitTest.GetElementStates(ListRegion.HeaderRow, paintManager.elementStateValue == ElementState.Disabled, i, -1, this.CurrentHitTest, ref rowPaintSettings, ref rowState, ref cellState, ref hotState);
+					if (cellState == ElementState.Hot || cellState == ElementState.Pressed)
 					{
 						if (this.HitTest.Element == ListElement.Content || (int)this.HitTest.Element == 0)
 						{
 							if ((int)listColumn.HeaderBehavior == 0)
 							{
-								normal = ElementState.Normal;
+								cellState = ElementState.Normal;
 							}
 						}
 					}
@@ -935,8 +935,8 @@ namespace App.WinForms.Internal
 						}
 						associatedFilterIconShown = this.selectedIndex != -1 && listColumn.HeaderFilterBySelectionButton != null;
 					}
-					var color = A_0.GetThemeColor(ThemeColor.HeaderText, normal);
-					var textStyle = new TextStyle(A_0.HeaderFont, color, listColumn.GetHeaderFormat(), listColumn.HeaderTextRenderMethod);
+					var color = paintManager.GetThemeColor(ThemeColor.HeaderText, cellState);
+					var textStyle = new TextStyle(paintManager.HeaderFont, color, listColumn.GetHeaderFormat(), listColumn.HeaderTextRenderMethod);
 					switch (listColumn.HeaderContentType)
 					{
 					case ContentType.CheckBox:
@@ -961,7 +961,7 @@ namespace App.WinForms.Internal
 					{
 						headerOrientation = System.Windows.Forms.Orientation.Vertical;
 					}
-					var paintItem = new DrawListHeaderEventArgs(A_0, A_1, textStyle, listColumn, listHeaderLayout, normal, rowPaintSettings, elementState, checkState, image, value, this.HitTest.Element, normal2, associatedHeaderButtonVisible, isAssociatedHeaderButtonLast, associatedHeaderButtonShown, associatedFilterIconShown, headerOrientation);
+					var paintItem = new DrawListHeaderEventArgs(paintManager, graphics, textStyle, listColumn, listHeaderLayout, cellState, rowPaintSettings, rowState, checkState, image, value, this.HitTest.Element, hotState, associatedHeaderButtonVisible, isAssociatedHeaderButtonLast, associatedHeaderButtonShown, associatedFilterIconShown, headerOrientation);
 					var customPaintProvider = listColumn.CustomPaintProvider;
 					if (customPaintProvider != null)
 					{
@@ -985,10 +985,10 @@ namespace App.WinForms.Internal
 		}
 
 		/// <summary>
-		/// Moves the column resize marker: A_1 is the previous marker position; the old marker is
+		/// Moves the column resize marker: oldPosition is the previous position; the old marker is
 		/// erased and the new one drawn where they fall inside the area.
 		/// </summary>
-		private void PaintColumnMarker(Graphics A_0, int A_1)
+		private void PaintColumnMarker(Graphics graphics, int oldPosition)
 		{
 			var origin = this.Properties.GetInt(ComponentKey.ColumnResizeOrigin, -1);
 			if (origin == -1)
@@ -1019,9 +1019,9 @@ namespace App.WinForms.Internal
 				position = checked(left + columnWidth + (position - origin) - 3);
 				position = Math.Max(position, left);
 			}
-			if (position != A_1)
+			if (position != oldPosition)
 			{
-				eraseOld = A_1 >= area.X && A_1 < area.Right;
+				eraseOld = oldPosition >= area.X && oldPosition < area.Right;
 				drawNew = position >= area.X && position < area.Right && cursor.Y >= area.Y && cursor.Y < area.Bottom;
 			}
 			if (!(eraseOld | drawNew))
@@ -1038,13 +1038,13 @@ namespace App.WinForms.Internal
 				{
 					// The marker is at most 3 pixels wide and trimmed at the area edge; in
 					// right-to-left it extends leftward from the position.
-					width = Math.Min(checked(A_1 - area.X + 1), 3);
-					oldMarker = new Rectangle(checked(A_1 - width + 1), area.Y, width, area.Height);
+					width = Math.Min(checked(oldPosition - area.X + 1), 3);
+					oldMarker = new Rectangle(checked(oldPosition - width + 1), area.Y, width, area.Height);
 				}
 				else
 				{
-					width = Math.Min(3, checked(area.Right - A_1));
-					oldMarker = new Rectangle(A_1, area.Y, width, area.Height);
+					width = Math.Min(3, checked(area.Right - oldPosition));
+					oldMarker = new Rectangle(oldPosition, area.Y, width, area.Height);
 				}
 			}
 			if (drawNew)
@@ -1061,11 +1061,11 @@ namespace App.WinForms.Internal
 				}
 			}
 			// Without a Graphics the host control's window handle is used for drawing.
-			if (A_0 == null)
+			if (graphics == null)
 			{
 				handle = this.GetHostControl().Handle;
 			}
-			PaintHelpers.DrawDitheredRegions(A_0, handle, eraseOld, drawNew, ref oldMarker, ref newMarker);
+			PaintHelpers.DrawDitheredRegions(graphics, handle, eraseOld, drawNew, ref oldMarker, ref newMarker);
 			// The drawn position is stored so the next call can erase it; it is removed when
 			// nothing new was drawn.
 			if (drawNew)
@@ -1076,7 +1076,7 @@ namespace App.WinForms.Internal
 			this.Properties.Remove(ComponentKey.ColumnResizeMarker);
 		}
 
-		private void PaintRowMarker(Graphics A_0, int A_1)
+		private void PaintRowMarker(Graphics graphics, int oldPosition)
 		{
 			var origin = this.Properties.GetInt(ComponentKey.RowResizeOrigin, -1);
 			if (origin == -1)
@@ -1099,9 +1099,9 @@ namespace App.WinForms.Internal
 			}
 			position = checked(top + rowHeight * span + (position - origin) - 3);
 			position = Math.Max(position, top);
-			if (position != A_1)
+			if (position != oldPosition)
 			{
-				eraseOld = A_1 >= area.Y && A_1 < area.Bottom;
+				eraseOld = oldPosition >= area.Y && oldPosition < area.Bottom;
 				drawNew = position >= area.Y && position < area.Bottom && cursor.X >= area.X && cursor.X < area.Right;
 			}
 			if (!(eraseOld | drawNew))
@@ -1114,19 +1114,19 @@ namespace App.WinForms.Internal
 			int height;
 			if (eraseOld)
 			{
-				height = Math.Min(3, checked(area.Bottom - A_1));
-				oldMarker = new Rectangle(area.X, A_1, area.Width, height);
+				height = Math.Min(3, checked(area.Bottom - oldPosition));
+				oldMarker = new Rectangle(area.X, oldPosition, area.Width, height);
 			}
 			if (drawNew)
 			{
 				height = Math.Min(3, checked(area.Bottom - position));
 				newMarker = new Rectangle(area.X, position, area.Width, height);
 			}
-			if (A_0 == null)
+			if (graphics == null)
 			{
 				handle = this.GetHostControl().Handle;
 			}
-			PaintHelpers.DrawDitheredRegions(A_0, handle, eraseOld, drawNew, ref oldMarker, ref newMarker);
+			PaintHelpers.DrawDitheredRegions(graphics, handle, eraseOld, drawNew, ref oldMarker, ref newMarker);
 			if (drawNew)
 			{
 				this.Properties.SetInt(ComponentKey.RowResizeMarker, position, -1);
