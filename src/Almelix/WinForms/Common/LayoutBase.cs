@@ -185,7 +185,7 @@ namespace Almelix.WinForms.Common
             if (anchor.Width >= sz.Width)
             {
                 layout.Size = sz;
-                int num;
+                int taken;
                 switch (align)
                 {
                     case ContentAlignment.TopLeft:
@@ -197,16 +197,16 @@ namespace Almelix.WinForms.Common
                         // Each placed item consumes its width plus the spacing, capped at what
                         // remains. For example, anchor X=0, W=50 with sz W=16 and spacing 4 leaves
                         // the anchor at X=20, W=30.
-                        num = Math.Min(anchor.Width, sz.Width + spacing);
-                        anchor.X += num;
-                        anchor.Width -= num;
+                        taken = Math.Min(anchor.Width, sz.Width + spacing);
+                        anchor.X += taken;
+                        anchor.Width -= taken;
                         break;
                     default:
                         // Center and right alignments both place the item at the right edge and
                         // shrink the anchor from that side. Center is not centered horizontally.
                         layout.X += (anchor.Right - sz.Width);
-                        num = Math.Min(anchor.Width, sz.Width + spacing);
-                        anchor.Width -= num;
+                        taken = Math.Min(anchor.Width, sz.Width + spacing);
+                        anchor.Width -= taken;
                         break;
                 }
 

@@ -118,23 +118,23 @@ namespace Almelix.WinForms.Drawing {
 		/// <returns></returns>
 		public string TagSubstring(string text, int startIndex, int length) {
 			ArgumentGuard.NotNull(text, "text");
-			var num = text.Length;
+			var textLength = text.Length;
 			// An empty text always throws, because no startIndex is valid for it.
-			if (startIndex < 0 || startIndex >= num) {
+			if (startIndex < 0 || startIndex >= textLength) {
 				throw new ArgumentOutOfRangeException("startIndex");
 			}
 			// A length of -1 means tag everything from startIndex to the end of the text.
 			if (length == -1) {
-				length = num - startIndex;
+				length = textLength - startIndex;
 			}
 			ArgumentGuard.NotNegative(length, "length");
-			if (startIndex + length > num) {
+			if (startIndex + length > textLength) {
 				throw new ArgumentOutOfRangeException("length");
 			}
 			if (flags != FormattedTextFlags.None) {
 				// The 40 is only an initial capacity for the added tags; the builder grows if they
 				// are longer.
-				StringBuilder whole = new StringBuilder(num + 40);
+				StringBuilder whole = new StringBuilder(textLength + 40);
 				if (startIndex > 0) {
 					whole.Append(text.Substring(0, startIndex));
 				}
@@ -142,8 +142,8 @@ namespace Almelix.WinForms.Drawing {
 				whole.Append(text.Substring(startIndex, length));
 				whole.Append(EndTag);
 				int endLen = (startIndex + length);
-				if (endLen < num) {
-					whole.Append(text.Substring(startIndex + length, num - (startIndex + length)));
+				if (endLen < textLength) {
+					whole.Append(text.Substring(startIndex + length, textLength - (startIndex + length)));
 				}
 				return whole.ToString();
 			}

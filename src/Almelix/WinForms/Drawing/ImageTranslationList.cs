@@ -58,8 +58,8 @@ namespace Almelix.WinForms.Drawing {
 			// called.
 			if (this.itemCount > 0) {
 				if (disposeImages) {
-					var num = this.itemCount - 1;
-					for (var i = 0; i <= num; i++) {
+					var last = this.itemCount - 1;
+					for (var i = 0; i <= last; i++) {
 						// The images are disposed before the list is cleared, because afterwards
 						// they can no longer be reached by index.
 						this[i].Dispose();
@@ -84,8 +84,8 @@ namespace Almelix.WinForms.Drawing {
 			// The clone uses the default constructor, so the compare options and culture of the
 			// source list are not carried over.
 			var collection = new ImageTranslationList();
-			var num = this.itemCount - 1;
-			for (var i = 0; i <= num; i++) {
+			var last = this.itemCount - 1;
+			for (var i = 0; i <= last; i++) {
 				// Each image is cloned, so the copy owns separate Image objects, and disposing one
 				// list's images does not affect the other.
 				collection.Add(this.GetKey(i), this[i].Clone() as Image);
@@ -148,8 +148,8 @@ namespace Almelix.WinForms.Drawing {
 			w.Write(this.itemCount);
 			if (this.itemCount > 0) {
 				var items = this.items;
-				var num2 = this.itemCount - 1;
-				for (var i = 0; i <= num2; i++) {
+				var last = this.itemCount - 1;
+				for (var i = 0; i <= last; i++) {
 					w.Write(items[i].Key);
 					// The length is written first so the reader knows how many bytes belong to
 					// this image.
@@ -171,8 +171,8 @@ namespace Almelix.WinForms.Drawing {
 			this.itemCount = r.ReadInt32();
 			if (this.itemCount > 0) {
 				var items = new TranslationListItem[this.itemCount];
-				var num2 = this.itemCount - 1;
-				for (var i = 0; i <= num2; i++) {
+				var last = this.itemCount - 1;
+				for (var i = 0; i <= last; i++) {
 					var key = r.ReadString();
 					var len = r.ReadInt32();
 					// ReadBytes can return fewer bytes than asked for if the stream is short, and

@@ -65,8 +65,8 @@ namespace Almelix.WinForms.Drawing {
 			// The clone gets default compare options; the strings themselves are shared, because
 			// strings are immutable.
 			var collection = new StringTranslationList();
-			var num = this.itemCount - 1;
-			for (var i = 0; i <= num; i++) {
+			var last = this.itemCount - 1;
+			for (var i = 0; i <= last; i++) {
 				collection.Add(this.GetKey(i), this[i]);
 			}
 			return collection;
@@ -129,8 +129,8 @@ namespace Almelix.WinForms.Drawing {
 			w.Write(this.itemCount);
 			if (this.itemCount > 0) {
 				var items = this.items;
-				var num2 = this.itemCount - 1;
-				for (var i = 0; i <= num2; i++) {
+				var last = this.itemCount - 1;
+				for (var i = 0; i <= last; i++) {
 					w.Write(items[i].Key);
 					// BinaryWriter.Write(string) throws on null, so every item must hold a
 					// non-null string.
@@ -145,8 +145,8 @@ namespace Almelix.WinForms.Drawing {
 			this.itemCount = r.ReadInt32();
 			if (this.itemCount > 0) {
 				var items = new TranslationListItem[this.itemCount];
-				var num2 = this.itemCount - 1;
-				for (var i = 0; i <= num2; i++) {
+				var last = this.itemCount - 1;
+				for (var i = 0; i <= last; i++) {
 					// Arguments are evaluated left to right, so the first ReadString is the key
 					// and the second is the value.
 					items[i] = new TranslationListItem(r.ReadString(), r.ReadString());

@@ -1051,7 +1051,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
                {
                   capacity = System.Math.Min(capacity, maxCount);
                }
-               result = (object[]) ArgumentGuard.ResizeArray((Array) result, capacity);
+               result = (object[]) ArgumentGuard.ResizeArray(result, capacity);
             }
             result[found] = this.GetValue(order.GetOffset(row));
             found++;
@@ -1072,8 +1072,8 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       if (capacity > found)
       {
          object[] trimmed = (object[]) ArgumentGuard.CreateArray(typeof(object), found);
-         Array.Copy((Array) result, 0, (Array) trimmed, 0, found);
-         ArgumentGuard.ReleaseArray((Array) result);
+         Array.Copy(result, 0, trimmed, 0, found);
+         ArgumentGuard.ReleaseArray(result);
          return trimmed;
       }
       return result;
@@ -1152,7 +1152,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
                   {
                      capacity = System.Math.Min(capacity, maxCount);
                   }
-                  result = (string[]) ArgumentGuard.ResizeArray((Array) result, capacity);
+                  result = (string[]) ArgumentGuard.ResizeArray(result, capacity);
                }
                result[found] = text;
                found++;
@@ -1202,7 +1202,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
                      {
                         capacity = System.Math.Min(capacity, maxCount);
                      }
-                     result = (string[]) ArgumentGuard.ResizeArray((Array) result, capacity);
+                     result = (string[]) ArgumentGuard.ResizeArray(result, capacity);
                   }
                   result[found] = text;
                   found++;
@@ -1232,8 +1232,8 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       if (capacity > found)
       {
          string[] trimmed = (string[]) ArgumentGuard.CreateArray(ArgumentGuard.StringType, found);
-         Array.Copy((Array) result, 0, (Array) trimmed, 0, found);
-         ArgumentGuard.ReleaseArray((Array) result);
+         Array.Copy(result, 0, trimmed, 0, found);
+         ArgumentGuard.ReleaseArray(result);
          return trimmed;
       }
       return result;

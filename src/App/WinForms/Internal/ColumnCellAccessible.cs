@@ -406,11 +406,11 @@ namespace App.WinForms.Internal
 				// nothing to wrap to, and null is returned.
 				if (i != -1)
 				{
-					int num3 = almelixListColumnControl.FindNthVisibleRow(this.rowIndex - 1, 1);
-					if (num3 != -1)
+					int otherRow = almelixListColumnControl.FindNthVisibleRow(this.rowIndex - 1, 1);
+					if (otherRow != -1)
 					{
-						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num3);
-						return almelixListColumnControl.GetColumn(i).GetAccessibleObject(adapter, num3);
+						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, otherRow);
+						return almelixListColumnControl.GetColumn(i).GetAccessibleObject(adapter, otherRow);
 					}
 				}
 			}
@@ -425,11 +425,11 @@ namespace App.WinForms.Internal
 			// by asking for the nearest displayable row from rowIndex + 1.
 			if (((almelixListColumnControl.Columns.GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex < (almelixListColumnControl.TotalRows() - 1)))
 			{
-				int num = almelixListColumnControl.FindNthVisibleRow(this.rowIndex + 1, 1);
-				if (num != -1)
+				int otherRow = almelixListColumnControl.FindNthVisibleRow(this.rowIndex + 1, 1);
+				if (otherRow != -1)
 				{
-					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num);
-					return this.column.GetAccessibleObject(adapter, num);
+					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, otherRow);
+					return this.column.GetAccessibleObject(adapter, otherRow);
 				}
 			}
 			return null;
@@ -471,11 +471,11 @@ namespace App.WinForms.Internal
 				// So this check only guards the single-column path.
 				if (i != -1)
 				{
-					int num3 = almelixListColumnControl.FindNthVisibleRow(this.rowIndex + 1, 1);
-					if (num3 != -1)
+					int otherRow = almelixListColumnControl.FindNthVisibleRow(this.rowIndex + 1, 1);
+					if (otherRow != -1)
 					{
-						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num3);
-						return almelixListColumnControl.GetColumn(i).GetAccessibleObject(adapter, num3);
+						ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, otherRow);
+						return almelixListColumnControl.GetColumn(i).GetAccessibleObject(adapter, otherRow);
 					}
 				}
 			}
@@ -490,11 +490,11 @@ namespace App.WinForms.Internal
 			// rowIndex - 1 is used.
 			if (((almelixListColumnControl.Columns.GetCount() > 0) && (almelixListColumnControl.TotalRows() > 0)) && (this.rowIndex > 0))
 			{
-				int num = almelixListColumnControl.FindNthVisibleRow(this.rowIndex - 1, 1);
-				if (num != -1)
+				int otherRow = almelixListColumnControl.FindNthVisibleRow(this.rowIndex - 1, 1);
+				if (otherRow != -1)
 				{
-					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, num);
-					return this.column.GetAccessibleObject(adapter, num);
+					ListRowAccessible adapter = almelixListColumnControl.GetCachedItem(this.rowAccessible.ParentList, otherRow);
+					return this.column.GetAccessibleObject(adapter, otherRow);
 				}
 			}
 			return null;

@@ -162,7 +162,7 @@ Graphics graphics;
 	finally
 	{
 		if(graphics!=null)
-			((IDisposable)graphics).Dispose();
+			graphics.Dispose();
 	}
 
 Point location;

@@ -1053,7 +1053,7 @@ namespace App.WinForms.Internal {
 			if (ColumnSetRows > 1) {
 				this.AssignColumnSets(count, last, spans);
 			}
-			ArgumentGuard.ReturnArray((Array)spans);
+			ArgumentGuard.ReturnArray(spans);
 			return;
 		}
 	}

@@ -331,7 +331,7 @@ namespace App.WinForms.Internal
 			{
 				if (graphicsPath != null)
 				{
-					((IDisposable)graphicsPath).Dispose();
+					graphicsPath.Dispose();
 				}
 			}
 		}

@@ -76,14 +76,14 @@ namespace App.WinForms.Internal
 			// rounded gradient highlight.
 			if (state == Almelix.WinForms.Drawing.ElementState.Normal || state == Almelix.WinForms.Drawing.ElementState.Disabled)
 			{
-				int num = args.SidebarRectangleValue.Width;
+				int sidebarWidth = args.SidebarRectangleValue.Width;
 				// The sidebar sits at the left in left-to-right layout, so the item fill starts
 				// after it; in right-to-left only the width shrinks.
 				if (!rightToLeft)
 				{
-					rectangle.X += num;
+					rectangle.X += sidebarWidth;
 				}
-				rectangle.Width -= num;
+				rectangle.Width -= sidebarWidth;
 				graphics.FillRectangle(paintManager.SolidBrushFromCache(ItemBackColor), rectangle);
 				rectangle = args.SidebarRectangleValue;
 				// One pixel is kept free for the border line drawn below, on the inner edge of the
@@ -122,7 +122,7 @@ namespace App.WinForms.Internal
 				{
 					// The full height is kept so the bottom half gets the remainder; for a height
 					// of 21, the top takes 10 rows and the bottom 11.
-					int num = rectangle.Height;
+					int fullHeight = rectangle.Height;
 					rectangle.Height /= 2;
 					// The brush rectangle is shifted up one pixel and the fill rectangle moved
 					// back, so the gradient starts one row above the filled area.
@@ -137,11 +137,11 @@ namespace App.WinForms.Internal
 					{
 						if (linearGradientBrush != null)
 						{
-							((IDisposable)linearGradientBrush).Dispose();
+							linearGradientBrush.Dispose();
 						}
 					}
 					rectangle.Y += rectangle.Height;
-					rectangle.Height = num - rectangle.Height;
+					rectangle.Height = fullHeight - rectangle.Height;
 					rectangle.Offset(0, -1);
 					linearGradientBrush = new LinearGradientBrush(rectangle, highlightBottomStartColor, highlightBottomEndColor, 90f);
 					try
@@ -153,7 +153,7 @@ namespace App.WinForms.Internal
 					{
 						if (linearGradientBrush != null)
 						{
-							((IDisposable)linearGradientBrush).Dispose();
+							linearGradientBrush.Dispose();
 						}
 					}
 				}
@@ -178,7 +178,7 @@ namespace App.WinForms.Internal
 			{
 				if (graphicsPath != null)
 				{
-					((IDisposable)graphicsPath).Dispose();
+					graphicsPath.Dispose();
 				}
 			}
 		}
