@@ -1149,7 +1149,7 @@ namespace Almelix.WinForms.ListControls
          }
       }
 
-      internal ComboLayoutHelper aus()
+      internal ComboLayoutHelper GetComboHelper()
       {
          // The drop-down paints the list through the helper.
          return _impl;

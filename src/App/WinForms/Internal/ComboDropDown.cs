@@ -157,14 +157,14 @@ namespace App.WinForms.Internal
             // Both paint steps are skipped until the combo reports it is ready, leaving the area
             // unpainted.
             if (combo.IsReadyToPaint())
-                combo.aus().PaintBackgroundImage(e);
+                combo.GetComboHelper().PaintBackgroundImage(e);
         }
 
         protected override void OnPaint(PaintEventArgs e)
         {
             invalidatePending = false;
             if (combo.IsReadyToPaint())
-                combo.aus().PaintRowsArea(e);
+                combo.GetComboHelper().PaintRowsArea(e);
         }
 
         protected override void WndProc(ref Message m)

@@ -690,14 +690,14 @@ namespace App.WinForms.Internal {
                 throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ControlNotBoundMsg));
             }
             DetachSource(true);
-            if (ActiveColumn != null) {
+            if (BoundMemberColumn != null) {
                 // The active and bound column indexes are saved in the property store before the
                 // column references are cleared. Note that the bound column's index is stored
                 // without the -1 default argument that the active column uses.
-                Properties.SetInt(ComponentKey.ActiveColumnIndex, ActiveColumn.Index, -1);
-                ActiveColumn = null;
+                Properties.SetInt(ComponentKey.ActiveColumnIndex, BoundMemberColumn.Index, -1);
+                BoundMemberColumn = null;
             }
-            BindingInfo2 = new BindingMemberInfo(null);
+            BoundMemberInfo = new BindingMemberInfo(null);
             if (BoundColumn != null) {
                 Properties.SetInt(ComponentKey.BoundColumnIndex, BoundColumn.Index);
                 BoundColumn = null;
@@ -972,7 +972,7 @@ namespace App.WinForms.Internal {
                     ResetPendingState();
                 }
             }
-            ActiveColumn = null;
+            BoundMemberColumn = null;
             BoundColumn = null;
             Properties.SetObject(ComponentKey.DataMember, dataMember);
             Properties.SetObject(ComponentKey.DataSource, dataSource);

@@ -469,9 +469,9 @@ internal virtual void HandleUserAction(ListUserAction action)
 	if(action!=ListUserAction.AutoFindKeyPress)
 		this.ClearTypeAhead();
 
-	if(ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
+	if(ArgumentGuard.HasText(this.BoundMemberInfo.BindingMember))
 	{
-		if(this.ActiveColumn!=null)
+		if(this.BoundMemberColumn!=null)
 			this.owner.OnBoundItemChanged(EventArgs.Empty);
 	}
 	else

@@ -466,8 +466,8 @@ namespace App.WinForms.Internal
 				anchorIndex = -1;
 			}
 
-			ActiveColumn = null;
-			BindingInfo2 = new SysWF.BindingMemberInfo( null );
+			BoundMemberColumn = null;
+			BoundMemberInfo = new SysWF.BindingMemberInfo( null );
 			BoundColumn = null;
 			BindingInfo = new SysWF.BindingMemberInfo( null );
 

@@ -24,12 +24,12 @@ namespace App.WinForms.Internal {
 		}
 
 		internal void ClearBoundColumn(ListColumn column) {
-			if (ActiveColumn == column) {
+			if (BoundMemberColumn == column) {
 				// Each binding is cleared only when it refers to this column, so clearing one
 				// column leaves the other binding in place.
 				Properties.SetInt(ComponentKey.ActiveColumnIndex, column.Index, -1);
-				ActiveColumn = null;
-				BindingInfo2 = new BindingMemberInfo(null);
+				BoundMemberColumn = null;
+				BoundMemberInfo = new BindingMemberInfo(null);
 			}
 
 			if (BoundColumn == column) {
@@ -42,9 +42,9 @@ namespace App.WinForms.Internal {
 		}
 
 		internal void RebindBoundColumns() {
-			ListColumn previous = ActiveColumn;
+			ListColumn previous = BoundMemberColumn;
 
-			ActiveColumn = null;
+			BoundMemberColumn = null;
 			BoundColumn = null;
 
 			try {
@@ -53,9 +53,9 @@ namespace App.WinForms.Internal {
 				string field;
 				string path;
 
-				field = BindingInfo2.BindingField;
+				field = BoundMemberInfo.BindingField;
 				if (ArgumentGuard.HasText(field) && this.GetDataSource() != null) {
-					path = BindingInfo2.BindingPath;
+					path = BoundMemberInfo.BindingPath;
 					if (!ArgumentGuard.HasText(dataMember)) {
 						dataMember = null;
 					}
@@ -68,7 +68,7 @@ namespace App.WinForms.Internal {
 						for (int i = 0; i < columns.count; i++) {
 							ListColumn column = columns[i];
 							if (string.CompareOrdinal(column.BoundName, field) == 0) {
-								ActiveColumn = column;
+								BoundMemberColumn = column;
 								break;
 							}
 						}
@@ -97,8 +97,8 @@ namespace App.WinForms.Internal {
 			}
 			finally {
 				// The changed event fires from finally, so it is raised even if matching throws.
-				// It fires only when ActiveColumn differs from its value before the call.
-				if (ActiveColumn != previous) {
+				// It fires only when BoundMemberColumn differs from its value before the call.
+				if (BoundMemberColumn != previous) {
 					owner.OnBoundItemChanged(EventArgs.Empty);
 				}
 			}

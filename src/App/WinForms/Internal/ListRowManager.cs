@@ -30,8 +30,8 @@ namespace App.WinForms.Internal
 		private DisplayStyle SelectedRowStyle;
 		protected ListColumn BoundColumn;
 		protected BindingMemberInfo BindingInfo;
-		protected ListColumn ActiveColumn;
-		protected BindingMemberInfo BindingInfo2;
+		protected ListColumn BoundMemberColumn;
+		protected BindingMemberInfo BoundMemberInfo;
 		protected Rectangle ListBounds;
 		private int DefaultRowHeight;
 		private int GroupHeaderHeight;
@@ -918,13 +918,13 @@ namespace App.WinForms.Internal
 		{
 			get
 			{
-				if (ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
+				if (ArgumentGuard.HasText(this.BoundMemberInfo.BindingMember))
 					return -1;
 				return this.Properties.GetInt(ComponentKey.BoundRow, -1);
 			}
 			set
 			{
-				if (ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
+				if (ArgumentGuard.HasText(this.BoundMemberInfo.BindingMember))
 				{
 					if (value == -1)
 						return;
@@ -945,17 +945,17 @@ namespace App.WinForms.Internal
 		{
 			get
 			{
-				if (ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
-					return BindingInfo2.BindingMember;
+				if (ArgumentGuard.HasText(this.BoundMemberInfo.BindingMember))
+					return BoundMemberInfo.BindingMember;
 				return null;
 			}
 			set
 			{
 				BindingMemberInfo newInfo = new BindingMemberInfo(value);
-				if (!newInfo.Equals(BindingInfo2))
+				if (!newInfo.Equals(BoundMemberInfo))
 				{
 					this.Properties.Remove(ComponentKey.BoundRow);
-					this.BindingInfo2 = newInfo;
+					this.BoundMemberInfo = newInfo;
 					this.RebindBoundColumns();
 					this.owner.OnBoundMemberChanged(EventArgs.Empty);
 				}
@@ -966,8 +966,8 @@ namespace App.WinForms.Internal
 		#region SelectedValue Property
 		/// <summary>
 		/// The value is read from the selected row of a column chosen in one of two ways:
-		/// ActiveColumn when BoundMember is set, otherwise the column at BoundCol. It is null when
-		/// nothing is selected or BoundCol is outside 0..count-1.
+		/// BoundMemberColumn when BoundMember is set, otherwise the column at BoundCol. It is null
+		/// when nothing is selected or BoundCol is outside 0..count-1.
 		/// </summary>
 		internal object SelectedValue
 		{
@@ -975,10 +975,10 @@ namespace App.WinForms.Internal
 			{
 				if (this.selectedIndex != -1)
 				{
-					if (ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
+					if (ArgumentGuard.HasText(this.BoundMemberInfo.BindingMember))
 					{
-						if (ActiveColumn != null)
-							return ActiveColumn[this.selectedIndex];
+						if (BoundMemberColumn != null)
+							return BoundMemberColumn[this.selectedIndex];
 						return null;
 					}
 					int boundRow = this.BoundCol;
@@ -995,13 +995,13 @@ namespace App.WinForms.Internal
 			{
 				if (selectionMode != SelectionMode.None)
 				{
-					if (ArgumentGuard.HasText(this.BindingInfo2.BindingMember))
+					if (ArgumentGuard.HasText(this.BoundMemberInfo.BindingMember))
 					{
-						if (ActiveColumn != null)
+						if (BoundMemberColumn != null)
 						{
 							int si = -1;
 							if (rowCount > 0)
-								si = ActiveColumn.IndexOf(value);
+								si = BoundMemberColumn.IndexOf(value);
 							if (this.selectedIndex != si)
 								this.SelectRowWithKeys(si, ListUserAction.None, '\0', Keys.None, true);
 						}
