@@ -438,7 +438,7 @@ namespace App.WinForms.Internal {
                 // Before showing, the current row is set to the selection, or to the first row
                 // from FindNthVisibleRow when nothing is selected, and scrolled into view. The
                 // change event fires only if the current row changed.
-                if (this.GetHiddenRowCount() > 0) {
+                if (this.GetShownRowCount() > 0) {
                     row = selectedIndex;
                     if (row == -1) {
                         row = this.FindNthVisibleRow(0, 1);
@@ -1328,7 +1328,7 @@ namespace App.WinForms.Internal {
                     listSize = new Size(dropDownWidth, 0);
                     listTop = 0;
                     // A drop-down list shows at least one row.
-                    listRows = ArgumentGuard.Clamp(1, this.GetListRows(), this.GetHiddenRowCount());
+                    listRows = ArgumentGuard.Clamp(1, this.GetListRows(), this.GetShownRowCount());
                 }
                 this.ApplyBounds(listSize, autoSize, fixedWidth, listRows, minWidth, listTop);
                 if (autoSize) {

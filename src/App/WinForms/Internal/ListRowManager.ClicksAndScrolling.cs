@@ -396,7 +396,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				if (this.StartRow != -1)
+				if (this.leftColumn != -1)
 				{
 					if (this.HorizontalScrollBar != null)
 					{
@@ -631,7 +631,7 @@ namespace App.WinForms.Internal
 					first = row;
 					last = anchor;
 				}
-				if (this.CountVisibleRows(first, last) > 0)
+				if (this.CountHiddenRows(first, last) > 0)
 				{
 					anchor = first;
 					while (anchor <= last)
@@ -819,7 +819,7 @@ namespace App.WinForms.Internal
 
 		internal int LeftColumn()
 		{
-			return this.StartRow;
+			return this.leftColumn;
 		}
 
 		internal void SetLeftColumn(int value)
@@ -835,26 +835,26 @@ namespace App.WinForms.Internal
 
 
 		/// <summary>
-		/// Returns lastRow.
+		/// Returns lastScrollableColumn.
 		/// </summary>
 		internal int LastColumn()
 		{
-			return this.lastRow;
+			return this.lastScrollableColumn;
 		}
 
 
 		/// <summary>
-		/// Returns lastCol.
+		/// Returns lastTopRow.
 		/// </summary>
 		internal int LastRow()
 		{
-			return this.lastCol;
+			return this.lastTopRow;
 		}
 
 
 		internal int RightColumn()
 		{
-			return this.LastGroupIndex;
+			return this.lastVisibleColumn;
 		}
 
 
@@ -876,47 +876,47 @@ namespace App.WinForms.Internal
 					switch (type)
 					{
 						case ScrollEventType.First:
-							row = this.Anchor;
+							row = this.firstShownRow;
 							break;
 
 						case ScrollEventType.Last:
-							row = this.lastCol;
+							row = this.lastTopRow;
 							break;
 
 						case ScrollEventType.SmallDecrement:
-							// Steps back only while the first visible row is past Anchor, so
+							// Steps back only while the top row is past firstShownRow, so
 							// scrolling stops at the top.
-							if (this.firstVisibleRow > this.Anchor)
+							if (this.firstVisibleRow > this.firstShownRow)
 							{
 								row = this.FindNthVisibleRowBackward(checked(this.firstVisibleRow - 1), value);
 							}
 							break;
 
 						case ScrollEventType.SmallIncrement:
-							if (this.firstVisibleRow < this.lastCol)
+							if (this.firstVisibleRow < this.lastTopRow)
 							{
 								row = this.FindNthVisibleRow(checked(this.firstVisibleRow + 1), value);
 							}
 							break;
 
 						case ScrollEventType.LargeDecrement:
-							if (this.firstVisibleRow > this.Anchor)
+							if (this.firstVisibleRow > this.firstShownRow)
 							{
-								row = ArgumentGuard.Clamp(this.Anchor, this.lastCol, this.FindPreviousRowFromTop(this.firstVisibleRow));
+								row = ArgumentGuard.Clamp(this.firstShownRow, this.lastTopRow, this.FindPreviousRowFromTop(this.firstVisibleRow));
 							}
 							break;
 
 						case ScrollEventType.LargeIncrement:
-							if (this.firstVisibleRow < this.lastCol)
+							if (this.firstVisibleRow < this.lastTopRow)
 							{
-								row = ArgumentGuard.Clamp(this.Anchor, this.lastCol, this.FindNextRow(this.firstVisibleRow));
+								row = ArgumentGuard.Clamp(this.firstShownRow, this.lastTopRow, this.FindNextRow(this.firstVisibleRow));
 							}
 							break;
 
 						case ScrollEventType.ThumbTrack:
 							if (value == 0)
 							{
-								row = this.Anchor;
+								row = this.firstShownRow;
 							}
 							else
 							{
@@ -925,11 +925,11 @@ namespace App.WinForms.Internal
 								// rows.
 								if (value == scrollBar.maxPosition)
 								{
-									row = this.lastCol;
+									row = this.lastTopRow;
 								}
 								else
 								{
-									row = this.FindNthVisibleRow(this.Anchor, checked(value + 1));
+									row = this.FindNthVisibleRow(this.firstShownRow, checked(value + 1));
 								}
 							}
 							break;
@@ -943,80 +943,80 @@ namespace App.WinForms.Internal
 				{
 					if (scrollBar == this.HorizontalScrollBar)
 					{
-						row = this.StartRow;
+						row = this.leftColumn;
 						offset = 0;
 						type = scrollType;
 						switch (type)
 						{
 							case ScrollEventType.First:
-								row = this.anchorRow2;
+								row = this.firstScrollableColumn;
 								break;
 
 							case ScrollEventType.Last:
 								// At the last position a further step can still move within the
-								// current row's offset through FindRowStart.
-								if (this.StartRow < this.lastRow)
+								// current column's offset through FindColumnAtOffset.
+								if (this.leftColumn < this.lastScrollableColumn)
 								{
-									row = this.lastRow;
+									row = this.lastScrollableColumn;
 								}
 								else
 								{
-									if ((this.anchorRow2 != -1) && (this.StartRow == this.lastRow))
+									if ((this.firstScrollableColumn != -1) && (this.leftColumn == this.lastScrollableColumn))
 									{
-										this.FindRowStart(scrollBar.maxPosition, ref row, ref offset);
+										this.FindColumnAtOffset(scrollBar.maxPosition, ref row, ref offset);
 									}
 								}
 								break;
 
 							case ScrollEventType.SmallDecrement:
-								if (this.StartRow > this.anchorRow2)
+								if (this.leftColumn > this.firstScrollableColumn)
 								{
-									row = this.FindPreviousRow(checked(this.StartRow - 1));
+									row = this.FindPreviousSlottedColumn(checked(this.leftColumn - 1));
 								}
 								break;
 
 							case ScrollEventType.SmallIncrement:
-								if (this.StartRow < this.lastRow)
+								if (this.leftColumn < this.lastScrollableColumn)
 								{
-									row = this.FindNthRowFrom(checked(this.StartRow + 1), 1);
+									row = this.FindNthColumnFrom(checked(this.leftColumn + 1), 1);
 								}
 								else
 								{
-									if ((this.anchorRow2 != -1) && (this.StartRow == this.lastRow))
+									if ((this.firstScrollableColumn != -1) && (this.leftColumn == this.lastScrollableColumn))
 									{
-										this.FindRowStart(scrollBar.maxPosition, ref row, ref offset);
+										this.FindColumnAtOffset(scrollBar.maxPosition, ref row, ref offset);
 									}
 								}
 								break;
 
 							case ScrollEventType.LargeDecrement:
-								if (this.StartRow > this.anchorRow2)
+								if (this.leftColumn > this.firstScrollableColumn)
 								{
-									row = this.FindPreviousScrollRow();
+									row = this.FindPageLeftColumn();
 								}
 								break;
 
 							case ScrollEventType.LargeIncrement:
-								if (this.StartRow < this.lastRow)
+								if (this.leftColumn < this.lastScrollableColumn)
 								{
-									row = this.FindScrollEndRow();
+									row = this.FindPageRightColumn();
 								}
 								else
 								{
-									if ((this.anchorRow2 != -1) && (this.StartRow == this.lastRow))
+									if ((this.firstScrollableColumn != -1) && (this.leftColumn == this.lastScrollableColumn))
 									{
-										this.FindRowStart(scrollBar.maxPosition, ref row, ref offset);
+										this.FindColumnAtOffset(scrollBar.maxPosition, ref row, ref offset);
 									}
 								}
 								break;
 
 							case ScrollEventType.ThumbTrack:
-								this.FindRowStart(value, ref row, ref offset);
+								this.FindColumnAtOffset(value, ref row, ref offset);
 								break;
 						}
-						// Layout is rebuilt only when the start row or the offset actually
+						// Layout is rebuilt only when the left column or the offset actually
 						// changes.
-						if ((row != this.StartRow) || (offset != this.anchorIndex2))
+						if ((row != this.leftColumn) || (offset != this.leftColumnOffset))
 						{
 							this.ApplyLeftColumn(row, offset);
 						}
@@ -1034,24 +1034,24 @@ namespace App.WinForms.Internal
 					throw new InvalidOperationException(ImageResources.GetString(ResourceKeys.ColHiddenMsg));
 
 				case Visibility.OffScreen:
-					column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
+					column = ArgumentGuard.Clamp(this.firstScrollableColumn, this.lastScrollableColumn, column);
 					this.ApplyLeftColumn(column, 0);
 					break;
 
 				case Visibility.Visible:
 					if (this.ColumnSetRows == 1)
 					{
-						if ((column == this.LastGroupIndex) && this.LastColLeftIsPartial())
+						if ((column == this.lastVisibleColumn) && this.LastColLeftIsPartial())
 						{
-							column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
+							column = ArgumentGuard.Clamp(this.firstScrollableColumn, this.lastScrollableColumn, column);
 							this.ApplyLeftColumn(column, 0);
 						}
 					}
 					else
 					{
-						if ((this.RowIndexes[column] == this.LastGroupIndex) && this.LastColLeftIsPartial())
+						if ((this.SetStartColumns[column] == this.lastVisibleColumn) && this.LastColLeftIsPartial())
 						{
-							column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
+							column = ArgumentGuard.Clamp(this.firstScrollableColumn, this.lastScrollableColumn, column);
 							this.ApplyLeftColumn(column, 0);
 						}
 					}
@@ -1083,7 +1083,7 @@ namespace App.WinForms.Internal
 
 		internal void ScrollToFocusedRow()
 		{
-			if (this.Anchor != -1)
+			if (this.firstShownRow != -1)
 			{
 				if ((this.selectedIndex != -1) && !this.IsRowHidden(this.selectedIndex))
 				{
@@ -1121,31 +1121,31 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private void ApplyLeftColumn(int column, int offset)
 		{
-			this.anchorRow = offset;
-			this.pivotRow = column;
-			if (this.anchorRow2 != -1)
+			this.requestedLeftOffset = offset;
+			this.requestedLeftColumn = column;
+			if (this.firstScrollableColumn != -1)
 			{
-				column = ArgumentGuard.Clamp(this.anchorRow2, this.lastRow, column);
+				column = ArgumentGuard.Clamp(this.firstScrollableColumn, this.lastScrollableColumn, column);
 				// An entry of -1 means the column can't be used as a start, so the next one found
-				// by FindNthRowFrom is used.
+				// by FindNthColumnFrom is used.
 				if (this.ColumnWidths[column] == -1)
 				{
-					column = this.FindNthRowFrom(column, 1);
+					column = this.FindNthColumnFrom(column, 1);
 				}
 				if (offset >= this.ColumnWidths[column])
 				{
 					offset = 0;
 				}
-				if ((column != this.StartRow) || (offset != this.anchorIndex2))
+				if ((column != this.leftColumn) || (offset != this.leftColumnOffset))
 				{
-					this.anchorIndex2 = offset;
-					this.StartRow = column;
-					this.LastGroupIndex = this.FindVisibleEndRow(this.StartRow);
-					// Cached row layouts are cleared before ArrangeColumns so that no stale
+					this.leftColumnOffset = offset;
+					this.leftColumn = column;
+					this.lastVisibleColumn = this.FindVisibleEndColumn(this.leftColumn);
+					// Cached column spans are cleared before ArrangeColumns so that no stale
 					// positions from the old scroll are reused.
-					Array.Clear(this.RowLayouts, 0, this.columnCollection.count);
+					Array.Clear(this.ColumnSpans, 0, this.columnCollection.count);
 					this.ArrangeColumns();
-					this.HorizontalScrollBar.SetPosition(this.SumHeightsBeforeScroll());
+					this.HorizontalScrollBar.SetPosition(this.SumWidthsBeforeScroll());
 					if (this.IsLaidOut())
 					{
 						this.UpdateHotTracking(SortOrder.First);
@@ -1156,39 +1156,39 @@ namespace App.WinForms.Internal
 
 
 		/// <summary>
-		/// bottomRowSeed keeps the row as requested. The row actually used is moved past hidden
-		/// rows and kept between Anchor and lastCol.
+		/// requestedTopRow keeps the row as requested. The row actually used is moved past hidden
+		/// rows and kept between firstShownRow and lastTopRow.
 		/// </summary>
 		protected void ApplyTopRow(int row)
 		{
-			this.bottomRowSeed = row;
-			if (this.Anchor != -1)
+			this.requestedTopRow = row;
+			if (this.firstShownRow != -1)
 			{
 				if (this.IsRowHidden(row))
 				{
 					row = this.FindNthVisibleRow(row, 1);
 				}
-				row = ArgumentGuard.Clamp(this.Anchor, this.lastCol, row);
+				row = ArgumentGuard.Clamp(this.firstShownRow, this.lastTopRow, row);
 				if (this.firstVisibleRow != row)
 				{
 					int position;
 					this.firstVisibleRow = row;
 					this.lastVisibleRow = this.GetRowEndFrom(this.firstVisibleRow);
-					if (this.firstVisibleRow == this.Anchor)
+					if (this.firstVisibleRow == this.firstShownRow)
 					{
 						position = 0;
 					}
 					else
 					{
-						if (this.firstVisibleRow == this.lastCol)
+						if (this.firstVisibleRow == this.lastTopRow)
 						{
 							position = this.VerticalScrollBar.maxPosition;
 						}
 						else
 						{
 							// The scroll-bar position is the row distance minus the count returned
-							// by CountVisibleRows in that span.
-							position = checked((this.firstVisibleRow - this.Anchor) - this.CountVisibleRows(this.Anchor, this.firstVisibleRow));
+							// by CountHiddenRows in that span.
+							position = checked((this.firstVisibleRow - this.firstShownRow) - this.CountHiddenRows(this.firstShownRow, this.firstVisibleRow));
 						}
 					}
 					this.VerticalScrollBar.SetPosition(position);

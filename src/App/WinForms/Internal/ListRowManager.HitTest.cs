@@ -20,10 +20,10 @@ namespace App.WinForms.Internal
 				// every earlier visible column. A width of -1 marks a hidden column and adds
 				// nothing.
 				layoutBounds.Width = 0;
-				for (int i = StartRow; i <= LastGroupIndex; i++)
+				for (int i = leftColumn; i <= lastVisibleColumn; i++)
 				{
 					// The walk stops at the first column with a higher group id, so group ids must
-					// never decrease from StartRow to LastGroupIndex.
+					// never decrease from leftColumn to lastVisibleColumn.
 					if (GroupColumnIndexes[i] < columnIndex)
 					{
 						if (ColumnWidths[i] != -1)
@@ -46,14 +46,14 @@ namespace App.WinForms.Internal
 
 				// The last group takes whatever space is left up to the right edge of the band, so
 				// the headers always fill the full width.
-				if (columnIndex == GroupColumnIndexes[LastGroupIndex])
+				if (columnIndex == GroupColumnIndexes[lastVisibleColumn])
 				{
 					layoutBounds.Width = checked(layoutBounds.Width + (GroupHeaderBounds.Right - layoutBounds.Right));
 				}
 
 				// Mirroring only matters when there is more than one column. With a single column
 				// the rectangle already spans the band.
-				if (LastGroupIndex > StartRow && IsRightToLeft())
+				if (lastVisibleColumn > leftColumn && IsRightToLeft())
 				{
 					PaintHelpers.MirrorRectangleInPlace(ref layoutBounds, GroupHeaderBounds.X, GroupHeaderBounds.Right);
 				}
@@ -111,11 +111,11 @@ namespace App.WinForms.Internal
 			Rectangle layoutBounds;
 
 			// A column with its own width (not -1) starts at the top of the header band. A column
-			// with width -1 is stacked inside the column at RowIndexes, RowOffsets header rows
+			// with width -1 sits in the column at SetStartColumns, RowOffsets header rows
 			// down.
 			if (ColumnWidths[columnIndex] != -1)
 			{
-				layoutBounds = RowLayouts[columnIndex].ToRectangle(ColumnHeaderBounds.Y);
+				layoutBounds = ColumnSpans[columnIndex].ToRectangle(ColumnHeaderBounds.Y);
 
 				// With a single header row the cell is one FooterHeight tall whatever its span.
 				// Otherwise it is FooterHeight times RowSpans, for example 20 * 2 = 40.
@@ -130,7 +130,7 @@ namespace App.WinForms.Internal
 			}
 			else
 			{
-				layoutBounds = RowLayouts[RowIndexes[columnIndex]].ToRectangle(ColumnHeaderBounds.Y);
+				layoutBounds = ColumnSpans[SetStartColumns[columnIndex]].ToRectangle(ColumnHeaderBounds.Y);
 				layoutBounds.Y = checked(layoutBounds.Y + FooterHeight * RowOffsets[columnIndex]);
 				layoutBounds.Height = checked(FooterHeight * RowSpans[columnIndex]);
 			}
@@ -262,15 +262,15 @@ namespace App.WinForms.Internal
 				viewportContentEnd = ColumnHeaderBounds.Right;
 			}
 
-			// anchorIndex2 is the horizontal scroll offset, so the first column may start left of
+			// leftColumnOffset is the scroll offset, so the first column may start left of
 			// the viewport.
-			int columnX = checked(viewportContentStart - anchorIndex2);
+			int columnX = checked(viewportContentStart - leftColumnOffset);
 
-			for (int i = StartRow; i <= LastGroupIndex; i++)
+			for (int i = leftColumn; i <= lastVisibleColumn; i++)
 			{
 				if (ColumnWidths[i] != -1)
 				{
-					RowLayouts[i].SetRange(columnX, ColumnWidths[i]);
+					ColumnSpans[i].SetRange(columnX, ColumnWidths[i]);
 					columnX = checked(columnX + ColumnWidths[i]);
 				}
 			}
@@ -281,41 +281,41 @@ namespace App.WinForms.Internal
 			{
 				int firstMovableColumn = GetFrozenColumnCount();
 
-				// The last column is excluded here (the check is < LastGroupIndex), so it never
+				// The last column is excluded here (the check is < lastVisibleColumn), so it never
 				// counts as the firstMovableColumn to widen. That case falls through to simply
 				// extending its end.
 				if (firstMovableColumn != -1 
-						&& firstMovableColumn >= StartRow && firstMovableColumn < LastGroupIndex 
+						&& firstMovableColumn >= leftColumn && firstMovableColumn < lastVisibleColumn 
 						&& ColumnWidths[firstMovableColumn] != -1)
 				{
-					// This reads RowLayouts[LastGroupIndex].end, so the last column must be
+					// This reads ColumnSpans[lastVisibleColumn].end, so the last column must be
 					// visible. A -1 width leaves its range unset by the loop above.
-					int blankWidth = checked(viewportContentEnd - RowLayouts[LastGroupIndex].end);
+					int blankWidth = checked(viewportContentEnd - ColumnSpans[lastVisibleColumn].end);
 					ColumnWidths[firstMovableColumn] = checked(ColumnWidths[firstMovableColumn] + blankWidth);
 
-					RowLayouts[firstMovableColumn].end = checked(RowLayouts[firstMovableColumn].end + blankWidth);
+					ColumnSpans[firstMovableColumn].end = checked(ColumnSpans[firstMovableColumn].end + blankWidth);
 
-					for (int i = checked(firstMovableColumn + 1); i <= LastGroupIndex; i = checked(i + 1))
+					for (int i = checked(firstMovableColumn + 1); i <= lastVisibleColumn; i = checked(i + 1))
 					{
 						if (ColumnWidths[i] != -1)
 						{
-							RowLayouts[i].Shift(blankWidth);
+							ColumnSpans[i].Shift(blankWidth);
 						}
 					}
 				}
 				else
 				{
-					RowLayouts[LastGroupIndex].end = viewportContentEnd;
+					ColumnSpans[lastVisibleColumn].end = viewportContentEnd;
 				}
 			}
 
-			if (LastGroupIndex > StartRow && IsRightToLeft())
+			if (lastVisibleColumn > leftColumn && IsRightToLeft())
 			{
-				for (int i = StartRow; i <= LastGroupIndex; i++)
+				for (int i = leftColumn; i <= lastVisibleColumn; i++)
 				{
 					if (ColumnWidths[i] != -1)
 					{
-						RowLayouts[i].Mirror(viewportContentStart, viewportContentEnd);
+						ColumnSpans[i].Mirror(viewportContentStart, viewportContentEnd);
 					}
 				}
 			}
@@ -328,7 +328,7 @@ namespace App.WinForms.Internal
 		/// </summary>
 		private void LayoutScrollBars(bool causedByColumns, bool causedByRows)
 		{
-			bool hasContent = columnCollection.Count > 0 && HasAnyRow();
+			bool hasContent = columnCollection.Count > 0 && HasAnySlottedColumn();
 			bool hasRows = HasHiddenRows();
 			Rectangle groupheader = Rectangle.Empty;
 			Rectangle header = Rectangle.Empty;
@@ -415,7 +415,7 @@ namespace App.WinForms.Internal
 
 			if (hasContent && !horizontal && availablespace.Width > 0)
 			{
-				horizontal = ExceedsHeight(availablespace.Width);
+				horizontal = ExceedsWidth(availablespace.Width);
 				if (horizontal)
 				{
 					if (causedByRows)
@@ -1024,9 +1024,9 @@ namespace App.WinForms.Internal
 			switch (keyCode)
 			{
 				case System.Windows.Forms.Keys.Left:
-					// Left and Right scroll sideways when editing is allowed and anchorRow2
-					// differs from lastRow. Otherwise they act as Up and Down.
-					if (anchorRow2 != lastRow && CanEditContent())
+					// Left/Right scroll sideways when editing is allowed and firstScrollableColumn
+					// differs from lastScrollableColumn. Otherwise they act as Up and Down.
+					if (firstScrollableColumn != lastScrollableColumn && CanEditContent())
 					{
 						ScrollByEvent(HorizontalScrollBar, System.Windows.Forms.ScrollEventType.SmallDecrement, 1);
 						return true;
@@ -1035,7 +1035,7 @@ namespace App.WinForms.Internal
 					break;
 
 				case System.Windows.Forms.Keys.Right:
-					if (anchorRow2 != lastRow && CanEditContent())
+					if (firstScrollableColumn != lastScrollableColumn && CanEditContent())
 					{
 						ScrollByEvent(HorizontalScrollBar, System.Windows.Forms.ScrollEventType.SmallIncrement, 1);
 						return true;
@@ -1056,7 +1056,7 @@ namespace App.WinForms.Internal
 			}
 
 			// lastRowIndex is the last row that is not hidden. Paging results are clamped between
-			// Anchor and this row.
+			// firstShownRow and this row.
 			int lastRowIndex = FindNthVisibleRowBackward(checked(rowCount - 1), 1);
 			int currentRow = GetFocusedRow();
 			int newRow = currentRow;
@@ -1067,9 +1067,9 @@ namespace App.WinForms.Internal
 				case System.Windows.Forms.Keys.Prior:
 				case System.Windows.Forms.Keys.Home:
 				case System.Windows.Forms.Keys.Up:
-					if (keyCode == System.Windows.Forms.Keys.Home || currentRow <= Anchor)
+					if (keyCode == System.Windows.Forms.Keys.Home || currentRow <= firstShownRow)
 					{
-						newRow = Anchor;
+						newRow = firstShownRow;
 						scrollRow = newRow;
 					}
 					else if (keyCode == System.Windows.Forms.Keys.Up)
@@ -1079,7 +1079,7 @@ namespace App.WinForms.Internal
 					}
 					else
 					{
-						newRow = ArgumentGuard.Clamp(Anchor, lastRowIndex, FindPreviousRowFromTop(currentRow));
+						newRow = ArgumentGuard.Clamp(firstShownRow, lastRowIndex, FindPreviousRowFromTop(currentRow));
 						scrollRow = GetScrollTargetRow(newRow);
 					}
 					break;
@@ -1090,7 +1090,7 @@ namespace App.WinForms.Internal
 					if (keyCode == System.Windows.Forms.Keys.End || currentRow >= lastRowIndex)
 					{
 						newRow = lastRowIndex;
-						scrollRow = lastCol;
+						scrollRow = lastTopRow;
 					}
 					else if (keyCode == System.Windows.Forms.Keys.Down)
 					{
@@ -1099,7 +1099,7 @@ namespace App.WinForms.Internal
 					}
 					else
 					{
-						newRow = ArgumentGuard.Clamp(Anchor, lastRowIndex, FindNextRow(currentRow));
+						newRow = ArgumentGuard.Clamp(firstShownRow, lastRowIndex, FindNextRow(currentRow));
 						scrollRow = GetScrollTargetRow(newRow);
 					}
 					break;

@@ -99,16 +99,16 @@ namespace App.WinForms.Internal
 				bSpaceInMultiExtended = this.CheckedList && this.CheckedListCol >= 0 && this.CheckedListCol < this.columnCollection.Count;
 				if (bMultiMode || bSpaceInMultiExtended)
 				{
-					// If we are not anchored, then user may have been positioned in the middle of a disabled header group.
-					if (Anchor == -1)
+					// With no first shown row, the user may be inside a disabled header group.
+					if (firstShownRow == -1)
 						return;
 
 					// If space key does not have a preceding row selected, the row that had focus before control got 
 					// focus then do not toggle the row with the anchor in it, but always toggle the row with current.
 					// MultiSimple mode handles always starting at current row.
-					if (actionRow < Anchor)
+					if (actionRow < firstShownRow)
 					{
-						iRowNewCur = Anchor;
+						iRowNewCur = firstShownRow;
 						firstRowToProc = iRowNewCur;
 					}
 

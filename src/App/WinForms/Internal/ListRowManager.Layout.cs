@@ -15,7 +15,7 @@ namespace App.WinForms.Internal
         /// <summary>
         /// Groups columns 0..lastColumn into stacked sets of ColumnSetRows rows each. A set starts
         /// at a visible column when the previous set is full or the column has BeginNewColumnSet.
-        /// On return, RowIndexes holds each column's set-start column (-1 if hidden), RowOffsets
+        /// On return, SetStartColumns holds each column's set start (-1 if hidden), RowOffsets
         /// its first row inside the set, and RowSpans how many rows it covers. ColumnWidths is
         /// changed in place: a column that does not start a set becomes -1.
         /// </summary>
@@ -28,7 +28,7 @@ namespace App.WinForms.Internal
             ListColumnCollection columns = columnCollection;
             // The three per-column arrays are replaced on every call. Earlier arrays are not
             // released here; ResetLayout releases them.
-            RowIndexes = ArgumentGuard.RentIntArray(capacity);
+            SetStartColumns = ArgumentGuard.RentIntArray(capacity);
             RowSpans = ArgumentGuard.RentIntArray(capacity);
             RowOffsets = ArgumentGuard.RentIntArray(capacity);
             ListColumn listColumn;
@@ -69,10 +69,10 @@ namespace App.WinForms.Internal
                 }
                 if (ColumnWidths[column] == -1)
                 {
-                    RowIndexes[column] = -1;
+                    SetStartColumns[column] = -1;
                     continue;
                 }
-                RowIndexes[column] = setStart;
+                SetStartColumns[column] = setStart;
                 // This column was stacked under an earlier set start. Marking it -1 makes later
                 // scans treat it as not occupying its own horizontal slot. Its row offset is how
                 // many rows the set has already used. Example: ColumnSetRows 3, remaining 1 gives
@@ -200,10 +200,10 @@ namespace App.WinForms.Internal
             stateFlags &= -33;
             // Each field is set to null before its array is released, so nothing can reach an
             // array that has been handed back.
-            Array array = RowIndexes;
+            Array array = SetStartColumns;
             if (array != null)
             {
-                RowIndexes = null;
+                SetStartColumns = null;
                 ArgumentGuard.ReturnArray(array);
             }
             array = RowSpans;
@@ -242,10 +242,10 @@ namespace App.WinForms.Internal
                 VerticalColumns = null;
                 ArgumentGuard.ReturnArray(array);
             }
-            array = RowLayouts;
+            array = ColumnSpans;
             if (array != null)
             {
-                RowLayouts = null;
+                ColumnSpans = null;
                 ArgumentGuard.ReturnArray(array);
             }
             // -1 is the "no selection / no layout" value that the visibility and bounds code tests
@@ -255,10 +255,10 @@ namespace App.WinForms.Internal
             GroupHeaderHeight = 0;
             FooterHeight = 0;
             RowHeight = 0;
-            lastRow = -1;
-            lastCol = -1;
-            anchorRow2 = -1;
-            Anchor = -1;
+            lastScrollableColumn = -1;
+            lastTopRow = -1;
+            firstScrollableColumn = -1;
+            firstShownRow = -1;
             ListBounds = Rectangle.Empty;
             GroupHeaderBounds = Rectangle.Empty;
             ColumnHeaderBounds = Rectangle.Empty;
@@ -370,58 +370,58 @@ namespace App.WinForms.Internal
             // ContentWidth -1 means there is no usable width, so no horizontal window is computed.
             if (ContentWidth == -1)
             {
-                anchorIndex2 = 0;
-                StartRow = -1;
-                LastGroupIndex = -1;
+                leftColumnOffset = 0;
+                leftColumn = -1;
+                lastVisibleColumn = -1;
             }
             else
             {
-                // anchorRow2 is the first column with its own slot. lastRow is the furthest column
-                // it is still worth scrolling to.
-                anchorRow2 = FindNthRowFrom(0, 1);
-                lastRow = FindLastRowIndex();
+                // firstScrollableColumn is the first column with a slot of its own.
+                // lastScrollableColumn is the furthest column still worth scrolling to.
+                firstScrollableColumn = FindNthColumnFrom(0, 1);
+                lastScrollableColumn = FindLastScrollableColumn();
                 // In design mode the view is pinned to the first slot, with no scroll offset.
                 if (designMode)
                 {
-                    pivotRow = anchorRow2;
-                    StartRow = anchorRow2;
-                    anchorRow = 0;
-                    anchorIndex2 = 0;
+                    requestedLeftColumn = firstScrollableColumn;
+                    leftColumn = firstScrollableColumn;
+                    requestedLeftOffset = 0;
+                    leftColumnOffset = 0;
                 }
                 else
                 {
-                    previousStart = StartRow;
+                    previousStart = leftColumn;
                     // The stored horizontal position is clamped into the current column range. It
                     // is then clamped into the scrollable range, and moved forward if it lands on
                     // a stacked column.
-                    pivotRow = ArgumentGuard.Clamp(0, checked(columnCount - 1), pivotRow);
-                    StartRow = ArgumentGuard.Clamp(anchorRow2, lastRow, pivotRow);
-                    if (ColumnWidths[StartRow] == -1)
+                    requestedLeftColumn = ArgumentGuard.Clamp(0, checked(columnCount - 1), requestedLeftColumn);
+                    leftColumn = ArgumentGuard.Clamp(firstScrollableColumn, lastScrollableColumn, requestedLeftColumn);
+                    if (ColumnWidths[leftColumn] == -1)
                     {
-                        StartRow = FindNthRowFrom(StartRow, 1);
+                        leftColumn = FindNthColumnFrom(leftColumn, 1);
                     }
                     // The pixel offset within the start column is kept only while it still fits
                     // inside that column's width.
-                    if (StartRow == previousStart)
+                    if (leftColumn == previousStart)
                     {
-                        if (anchorRow >= ColumnWidths[StartRow])
+                        if (requestedLeftOffset >= ColumnWidths[leftColumn])
                         {
-                            anchorIndex2 = 0;
+                            leftColumnOffset = 0;
                         }
                         else
                         {
-                            anchorIndex2 = anchorRow;
+                            leftColumnOffset = requestedLeftOffset;
                         }
                     }
                     else
                     {
-                        anchorRow = 0;
-                        anchorIndex2 = 0;
+                        requestedLeftOffset = 0;
+                        leftColumnOffset = 0;
                     }
                 }
-                LastGroupIndex = FindVisibleEndRow(StartRow);
-                // RowLayouts is rebuilt at full column count each pass. ArrangeColumns fills it.
-                RowLayouts = ArgumentGuard.CreateArray(typeof(PixelSpan), columnCount) as PixelSpan[];
+                lastVisibleColumn = FindVisibleEndColumn(leftColumn);
+                // ColumnSpans is rebuilt at full column count each pass. ArrangeColumns fills it.
+                ColumnSpans = ArgumentGuard.CreateArray(typeof(PixelSpan), columnCount) as PixelSpan[];
                 ArrangeColumns();
             }
             // Without vertical room, or in design mode, no row is treated as visible. Both indexes
@@ -433,12 +433,12 @@ namespace App.WinForms.Internal
             }
             else
             {
-                // Anchor is the first shown row and lastCol the highest row the view may start at.
+                // firstShownRow and lastTopRow are the lowest and highest possible top rows.
                 // The saved top row is clamped between them, and a hidden row is skipped forward.
-                Anchor = FindNthVisibleRow(0, 1);
-                lastCol = FindLastRowFromEnd();
-                bottomRowSeed = ArgumentGuard.Clamp(0, checked(rowCount - 1), bottomRowSeed);
-                firstVisibleRow = ArgumentGuard.Clamp(Anchor, lastCol, bottomRowSeed);
+                firstShownRow = FindNthVisibleRow(0, 1);
+                lastTopRow = FindLastRowFromEnd();
+                requestedTopRow = ArgumentGuard.Clamp(0, checked(rowCount - 1), requestedTopRow);
+                firstVisibleRow = ArgumentGuard.Clamp(firstShownRow, lastTopRow, requestedTopRow);
                 if (IsRowHidden(firstVisibleRow))
                 {
                     firstVisibleRow = FindNthVisibleRow(firstVisibleRow, 1);
@@ -452,25 +452,25 @@ namespace App.WinForms.Internal
             {
                 VerticalScrollBar = null;
             }
-            else if (lastCol > Anchor && !designMode)
+            else if (lastTopRow > firstShownRow && !designMode)
             {
                 int pageSize;
                 // Hidden rows are subtracted so the scroll positions count only shown rows.
-                // Example: Anchor 0, lastCol 10 with 2 hidden rows between gives a maximum of 8.
-                int maximum = checked(lastCol - Anchor - CountVisibleRows(Anchor, lastCol));
+                // Example: firstShownRow 0, lastTopRow 10, 2 hidden rows between: a maximum of 8.
+                int maximum = checked(lastTopRow - firstShownRow - CountHiddenRows(firstShownRow, lastTopRow));
                 pageSize = GetRowEndFrom(0);
-                checked { pageSize -= CountVisibleRows(0, pageSize); }
+                checked { pageSize -= CountHiddenRows(0, pageSize); }
                 checked { pageSize += 1; }
                 int position;
                 // The top row is mapped to a scroll position the same way, pinned to the maximum
                 // at the last possible top row.
-                if (firstVisibleRow == lastCol)
+                if (firstVisibleRow == lastTopRow)
                 {
                     position = maximum;
                 }
-                else if (firstVisibleRow > Anchor)
+                else if (firstVisibleRow > firstShownRow)
                 {
-                    position = checked(firstVisibleRow - Anchor - CountVisibleRows(Anchor, firstVisibleRow));
+                    position = checked(firstVisibleRow - firstShownRow - CountHiddenRows(firstShownRow, firstVisibleRow));
                 }
                 else
                 {
@@ -486,9 +486,9 @@ namespace App.WinForms.Internal
             {
                 HorizontalScrollBar = null;
             }
-            else if (!designMode && (lastRow > anchorRow2 || (LastGroupIndex != -1 && ColumnWidths[LastGroupIndex] > ContentWidth)))
+            else if (!designMode && (lastScrollableColumn > firstScrollableColumn || (lastVisibleColumn != -1 && ColumnWidths[lastVisibleColumn] > ContentWidth)))
             {
-                HorizontalScrollBar = new ListScrollBar(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), SumVisibleHeights(), SumHeightsToEnd(), SumHeightsBeforeScroll());
+                HorizontalScrollBar = new ListScrollBar(theme, ref HorizontalScrollBounds, false, IsRightToLeft(), SumFirstPageWidths(), SumWidthsToEnd(), SumWidthsBeforeScroll());
             }
             else
             {
@@ -549,12 +549,12 @@ namespace App.WinForms.Internal
 
         /// <summary>
         /// Converts a pixel offset from the first slot into a column and the offset left within it.
-        /// Stacked columns (-1) take no width. The scan stops at lastRow even if offset remains.
+        /// Stacked columns (-1) add no width. Ends at lastScrollableColumn even if offset remains.
         /// </summary>
-        private void FindRowStart(int offset, ref int column, ref int remainder)
+        private void FindColumnAtOffset(int offset, ref int column, ref int remainder)
         {
-            column = anchorRow2;
-            while (column < lastRow)
+            column = firstScrollableColumn;
+            while (column < lastScrollableColumn)
             {
                 int width = ColumnWidths[column];
                 if (width != -1)
@@ -576,11 +576,11 @@ namespace App.WinForms.Internal
         /// right-hand columns still fill ContentWidth. When a column overflows, the previous column
         /// that fit is preferred.
         /// </summary>
-        private int FindLastRowIndex()
+        private int FindLastScrollableColumn()
         {
             int remaining = ContentWidth;
             int candidate = -1;
-            for (int column = columnCollection.count - 1; column >= anchorRow2; column--)
+            for (int column = columnCollection.count - 1; column >= firstScrollableColumn; column--)
             {
                 if (ColumnWidths[column] != -1)
                 {
@@ -600,12 +600,12 @@ namespace App.WinForms.Internal
                     candidate = column;
                 }
             }
-            return anchorRow2;
+            return firstScrollableColumn;
         }
 
         /// <summary>
         /// Finds the highest top row from which the remaining rows still fill the item area. The
-        /// rule for an overflowing row matches FindLastRowIndex.
+        /// rule for an overflowing row matches FindLastScrollableColumn.
         /// </summary>
         private int FindLastRowFromEnd()
         {
@@ -620,11 +620,11 @@ namespace App.WinForms.Internal
                 {
                     return FindNthVisibleRowBackward(checked(rowCount - 1), rows);
                 }
-                // Example: 20 rows, 5 per page gives top row 15, never less than Anchor.
-                return Math.Max(Anchor, checked(rowCount - 1 - rows + 1));
+                // Example: 20 rows, 5 per page gives top row 15, never less than firstShownRow.
+                return Math.Max(firstShownRow, checked(rowCount - 1 - rows + 1));
             }
             int candidate = -1;
-            for (int row = rowCount - 1; row >= Anchor; row--)
+            for (int row = rowCount - 1; row >= firstShownRow; row--)
             {
                 row = FindNthVisibleRowBackward(row, 1);
                 if (row == -1)
@@ -646,7 +646,7 @@ namespace App.WinForms.Internal
                 }
                 candidate = row;
             }
-            return Anchor;
+            return firstShownRow;
         }
 
         /// <summary>
@@ -654,14 +654,14 @@ namespace App.WinForms.Internal
         /// within the start column. If no column reaches the edge, it returns the last column with
         /// its own slot.
         /// </summary>
-        private int FindVisibleEndRow(int column)
+        private int FindVisibleEndColumn(int column)
         {
             int lastColumn = checked(columnCollection.count - 1);
             if (column == lastColumn)
             {
                 return column;
             }
-            int remaining = checked(ContentWidth + anchorIndex2);
+            int remaining = checked(ContentWidth + leftColumnOffset);
             int candidate = column;
             for (; column <= lastColumn; column++)
             {
@@ -689,24 +689,24 @@ namespace App.WinForms.Internal
             int lastRowIndex = FindNthVisibleRowBackward(checked(rowCount - 1), 1);
             if (row != firstVisibleRow)
             {
-                if (row <= Anchor)
+                if (row <= firstShownRow)
                 {
-                    target = Anchor;
+                    target = firstShownRow;
                 }
                 else if (row >= lastRowIndex)
                 {
-                    target = lastCol;
+                    target = lastTopRow;
                 }
                 else if (row < firstVisibleRow)
                 {
-                    target = Math.Max(Anchor, row);
+                    target = Math.Max(firstShownRow, row);
                 }
                 else if (row > lastVisibleRow)
                 {
                     target = FindNthVisibleRow(row, 2);
-                    target = Math.Max(Anchor, FindPreviousRowFromTop(target));
+                    target = Math.Max(firstShownRow, FindPreviousRowFromTop(target));
                 }
-                else if (row == lastVisibleRow && CanScrollVertically() && firstVisibleRow < lastCol)
+                else if (row == lastVisibleRow && CanScrollVertically() && firstVisibleRow < lastTopRow)
                 {
                     target = FindNthVisibleRow(firstVisibleRow, 2);
                 }
@@ -747,11 +747,11 @@ namespace App.WinForms.Internal
             Rectangle bounds;
             if (ColumnWidths[column] != -1)
             {
-                bounds = RowLayouts[column].ToRectangle(ItemBounds.Y);
+                bounds = ColumnSpans[column].ToRectangle(ItemBounds.Y);
             }
             else
             {
-                bounds = RowLayouts[RowIndexes[column]].ToRectangle(ItemBounds.Y);
+                bounds = ColumnSpans[SetStartColumns[column]].ToRectangle(ItemBounds.Y);
             }
             int current;
             if (HasRowHeights())
@@ -891,7 +891,7 @@ namespace App.WinForms.Internal
             int[] groups = GroupColumnIndexes;
             if (groups == null)
             {
-                if (HasAnyRow())
+                if (HasAnySlottedColumn())
                 {
                     return true;
                 }
@@ -926,11 +926,11 @@ namespace App.WinForms.Internal
 
         /// <summary>
         /// Stacked columns take their horizontal visibility from their set-start column through
-        /// RowIndexes.
+        /// SetStartColumns.
         /// </summary>
         internal Visibility GetRowVisibility(int column)
         {
-            if (StartRow == -1 || ContentWidth == -1)
+            if (leftColumn == -1 || ContentWidth == -1)
             {
                 return Visibility.Hidden;
             }
@@ -940,12 +940,12 @@ namespace App.WinForms.Internal
                 {
                     return Visibility.Hidden;
                 }
-                if (column < StartRow || RowIndexes[column] > LastGroupIndex)
+                if (column < leftColumn || SetStartColumns[column] > lastVisibleColumn)
                 {
                     return Visibility.OffScreen;
                 }
             }
-            else if (column < StartRow || column > LastGroupIndex)
+            else if (column < leftColumn || column > lastVisibleColumn)
             {
                 return Visibility.OffScreen;
             }
@@ -954,14 +954,14 @@ namespace App.WinForms.Internal
 
         internal Visibility GetColumnVisibility(int column)
         {
-            if (StartRow == -1 || GroupHeaderBounds.Width == 0)
+            if (leftColumn == -1 || GroupHeaderBounds.Width == 0)
             {
                 return Visibility.Hidden;
             }
             int[] groups = GroupColumnIndexes;
             if (groups == null)
             {
-                if (HasAnyRow())
+                if (HasAnySlottedColumn())
                 {
                     return Visibility.Visible;
                 }
@@ -969,9 +969,9 @@ namespace App.WinForms.Internal
             }
             int group = groups[column];
             // The repeated range test in the condition is already implied by the loop bounds.
-            for (int index = StartRow; index <= LastGroupIndex; index++)
+            for (int index = leftColumn; index <= lastVisibleColumn; index++)
             {
-                if (groups[index] == group && ColumnWidths[index] != -1 && index >= StartRow && index <= LastGroupIndex)
+                if (groups[index] == group && ColumnWidths[index] != -1 && index >= leftColumn && index <= lastVisibleColumn)
                 {
                     return Visibility.Visible;
                 }
@@ -988,7 +988,7 @@ namespace App.WinForms.Internal
 
         internal Visibility GetCellVisibility(int column)
         {
-            if (StartRow == -1 || ColumnHeaderBounds.Width == 0)
+            if (leftColumn == -1 || ColumnHeaderBounds.Width == 0)
             {
                 return Visibility.Hidden;
             }
@@ -998,12 +998,12 @@ namespace App.WinForms.Internal
                 {
                     return Visibility.Hidden;
                 }
-                if (column < StartRow || RowIndexes[column] > LastGroupIndex)
+                if (column < leftColumn || SetStartColumns[column] > lastVisibleColumn)
                 {
                     return Visibility.OffScreen;
                 }
             }
-            else if (column < StartRow || column > LastGroupIndex)
+            else if (column < leftColumn || column > lastVisibleColumn)
             {
                 return Visibility.OffScreen;
             }
@@ -1012,7 +1012,7 @@ namespace App.WinForms.Internal
 
         internal Visibility GetItemVisibility(int column, int row)
         {
-            if (StartRow == -1 || firstVisibleRow == -1 || ItemBounds.Width == 0)
+            if (leftColumn == -1 || firstVisibleRow == -1 || ItemBounds.Width == 0)
             {
                 return Visibility.Hidden;
             }
@@ -1026,12 +1026,12 @@ namespace App.WinForms.Internal
                 {
                     return Visibility.Hidden;
                 }
-                if (column < StartRow || RowIndexes[column] > LastGroupIndex)
+                if (column < leftColumn || SetStartColumns[column] > lastVisibleColumn)
                 {
                     return Visibility.OffScreen;
                 }
             }
-            else if (column < StartRow || column > LastGroupIndex)
+            else if (column < leftColumn || column > lastVisibleColumn)
             {
                 return Visibility.OffScreen;
             }
@@ -1044,7 +1044,7 @@ namespace App.WinForms.Internal
 
         internal Visibility GetGroupVisibility(int row)
         {
-            if (StartRow == -1 || firstVisibleRow == -1 || ItemBounds.Width == 0)
+            if (leftColumn == -1 || firstVisibleRow == -1 || ItemBounds.Width == 0)
             {
                 return Visibility.Hidden;
             }
@@ -1059,7 +1059,7 @@ namespace App.WinForms.Internal
             return Visibility.Visible;
         }
 
-        private bool HasAnyRow()
+        private bool HasAnySlottedColumn()
         {
             for (int column = 0; column < columnCollection.count; column++)
             {
@@ -1071,7 +1071,7 @@ namespace App.WinForms.Internal
             return false;
         }
 
-        private int FindPreviousRow(int column)
+        private int FindPreviousSlottedColumn(int column)
         {
             for (; column >= 0; column--)
             {
@@ -1083,7 +1083,7 @@ namespace App.WinForms.Internal
             return -1;
         }
 
-        private int FindNthRowFrom(int column, int count)
+        private int FindNthColumnFrom(int column, int count)
         {
             for (; column < columnCollection.count; column++)
             {
@@ -1108,9 +1108,9 @@ namespace App.WinForms.Internal
             int column;
             if (GroupHeaderBounds.Contains(point))
             {
-                for (column = StartRow; column <= LastGroupIndex; column++)
+                for (column = leftColumn; column <= lastVisibleColumn; column++)
                 {
-                    if (RowLayouts[column].Contains(point.X))
+                    if (ColumnSpans[column].Contains(point.X))
                     {
                         if (GroupColumnIndexes == null)
                         {
@@ -1125,9 +1125,9 @@ namespace App.WinForms.Internal
             int index;
             if (ColumnHeaderBounds.Contains(point))
             {
-                for (column = StartRow; column <= LastGroupIndex; column++)
+                for (column = leftColumn; column <= lastVisibleColumn; column++)
                 {
-                    if (RowLayouts[column].Contains(point.X))
+                    if (ColumnSpans[column].Contains(point.X))
                     {
                         if (ColumnSetRows == 1)
                         {
@@ -1151,9 +1151,9 @@ namespace App.WinForms.Internal
                     }
                 }
             }
-            for (column = StartRow; column <= LastGroupIndex; column++)
+            for (column = leftColumn; column <= lastVisibleColumn; column++)
             {
-                if (RowLayouts[column].Contains(point.X))
+                if (ColumnSpans[column].Contains(point.X))
                 {
                     if (ColumnSetRows == 1)
                     {
@@ -1234,7 +1234,7 @@ namespace App.WinForms.Internal
                 }
                 // The band index is compared with the number of shown rows. Hidden rows are then
                 // skipped by FindNthVisibleRow.
-                if (row >= checked(lastVisibleRow - firstVisibleRow + 1 - CountVisibleRows(firstVisibleRow, lastVisibleRow)))
+                if (row >= checked(lastVisibleRow - firstVisibleRow + 1 - CountHiddenRows(firstVisibleRow, lastVisibleRow)))
                 {
                     return -1;
                 }
@@ -1284,12 +1284,12 @@ namespace App.WinForms.Internal
         /// </summary>
         internal bool LastColLeftIsPartial()
         {
-            if (LastGroupIndex == StartRow)
+            if (lastVisibleColumn == leftColumn)
             {
                 return false;
             }
             int remaining = ContentWidth;
-            for (int column = StartRow; column <= LastGroupIndex; column++)
+            for (int column = leftColumn; column <= lastVisibleColumn; column++)
             {
                 if (ColumnWidths[column] != -1)
                 {
@@ -1300,14 +1300,14 @@ namespace App.WinForms.Internal
         }
 
         /// <summary>
-        /// Scroll range: the full widths before lastRow, plus the part of lastRow wider than the
-        /// view.
+        /// Scroll range: the full widths before lastScrollableColumn, plus the part of
+        /// lastScrollableColumn wider than the view.
         /// </summary>
-        private int SumHeightsToEnd()
+        private int SumWidthsToEnd()
         {
             int total = 0;
             int width;
-            for (int column = anchorRow2; column < lastRow; column++)
+            for (int column = firstScrollableColumn; column < lastScrollableColumn; column++)
             {
                 width = ColumnWidths[column];
                 if (width != -1)
@@ -1315,7 +1315,7 @@ namespace App.WinForms.Internal
                     checked { total += width; }
                 }
             }
-            width = ColumnWidths[lastRow];
+            width = ColumnWidths[lastScrollableColumn];
             if (width > ContentWidth)
             {
                 checked { total += width - ContentWidth; }
@@ -1327,10 +1327,10 @@ namespace App.WinForms.Internal
         /// Scroll position: the widths of the columns scrolled past, plus the offset within the
         /// start column.
         /// </summary>
-        private int SumHeightsBeforeScroll()
+        private int SumWidthsBeforeScroll()
         {
             int total = 0;
-            for (int column = anchorRow2; column < StartRow; column++)
+            for (int column = firstScrollableColumn; column < leftColumn; column++)
             {
                 int width = ColumnWidths[column];
                 if (width != -1)
@@ -1338,17 +1338,17 @@ namespace App.WinForms.Internal
                     checked { total += width; }
                 }
             }
-            checked { total += anchorIndex2; }
+            checked { total += leftColumnOffset; }
             return total;
         }
 
         /// <summary>
         /// Page size: the widths of the columns that fit from the first column.
         /// </summary>
-        private int SumVisibleHeights()
+        private int SumFirstPageWidths()
         {
             int total = 0;
-            int endColumn = FindVisibleEndRow(0);
+            int endColumn = FindVisibleEndColumn(0);
             for (int column = 0; column <= endColumn; column++)
             {
                 int width = ColumnWidths[column];
@@ -1368,7 +1368,7 @@ namespace App.WinForms.Internal
         /// <summary>
         /// True as soon as the running width goes past available. Stacked columns take no width.
         /// </summary>
-        private bool ExceedsHeight(int available)
+        private bool ExceedsWidth(int available)
         {
             for (int column = 0; column < columnCollection.count; column++)
             {
@@ -1391,7 +1391,7 @@ namespace App.WinForms.Internal
         /// </summary>
         private bool NeedsScrollbar(int available)
         {
-            if (rowCount == 1 || GetHiddenRowCount() <= 1)
+            if (rowCount == 1 || GetShownRowCount() <= 1)
             {
                 return false;
             }
@@ -1476,18 +1476,18 @@ namespace App.WinForms.Internal
         }
 
         /// <summary>
-        /// Page-left target: the leftmost column from which the columns before StartRow fill one
-        /// view width. The scan stops above anchorRow2, which is the default.
+        /// Page-left target: the leftmost column from which the columns before leftColumn fill one
+        /// view width. The scan stops above firstScrollableColumn, which is the default.
         /// </summary>
-        private int FindPreviousScrollRow()
+        private int FindPageLeftColumn()
         {
-            if (StartRow <= anchorRow2)
+            if (leftColumn <= firstScrollableColumn)
             {
-                return anchorRow2;
+                return firstScrollableColumn;
             }
             int remaining = ContentWidth;
             int candidate = -1;
-            for (int column = StartRow - 1; column > anchorRow2; column--)
+            for (int column = leftColumn - 1; column > firstScrollableColumn; column--)
             {
                 if (ColumnWidths[column] != -1)
                 {
@@ -1507,25 +1507,25 @@ namespace App.WinForms.Internal
                     candidate = column;
                 }
             }
-            return anchorRow2;
+            return firstScrollableColumn;
         }
 
         /// <summary>
         /// Page-right target. When the view overflows, the last visible column becomes the start;
-        /// otherwise the next slotted column does. In both cases the result is capped at lastRow.
+        /// otherwise the next slotted column does. The result is capped at lastScrollableColumn.
         /// </summary>
-        private int FindScrollEndRow()
+        private int FindPageRightColumn()
         {
-            if (StartRow >= lastRow)
+            if (leftColumn >= lastScrollableColumn)
             {
-                return lastRow;
+                return lastScrollableColumn;
             }
             if (LastColLeftIsPartial())
             {
-                return Math.Min(lastRow, LastGroupIndex);
+                return Math.Min(lastScrollableColumn, lastVisibleColumn);
             }
-            int next = FindNthRowFrom(checked(LastGroupIndex + 1), 1);
-            return Math.Min(lastRow, next);
+            int next = FindNthColumnFrom(checked(lastVisibleColumn + 1), 1);
+            return Math.Min(lastScrollableColumn, next);
         }
 
         /// <summary>

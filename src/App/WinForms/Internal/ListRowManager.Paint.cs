@@ -15,11 +15,11 @@ namespace App.WinForms.Internal
 		#region CreateList
 
 		/// <summary>
-		/// Builds one layout per slot from StartRow up to the trimmed count; slotCount comes back
-		/// as that count, so callers index the result with (column - StartRow). Slots that are not
+		/// Builds one layout per slot from leftColumn up to the trimmed count; slotCount is set
+		/// to that count, so callers index it with (column - leftColumn). Slots that are not
 		/// drawn stay null in the returned array.
 		/// </summary>
-		private ColumnLayout[] CreateRowLayouts(ref int slotCount)
+		private ColumnLayout[] CreateColumnLayouts(ref int slotCount)
 		{
 			var listColumnCollection = this.columnCollection;
 			slotCount = listColumnCollection.ItemCount;
@@ -27,8 +27,8 @@ namespace App.WinForms.Internal
 			// stackedMode is 1 only when more than one band is stacked per data row (ColumnSetRows
 			// above 1); that switches how visibility is decided below.
 			var stackedMode = bandCount > 1 ? 1 : 0;
-			var firstSlot = this.StartRow;
-			var lastGroupSlot = this.LastGroupIndex;
+			var firstSlot = this.leftColumn;
+			var lastGroupSlot = this.lastVisibleColumn;
 			int slot;
 			var columnIndexes = this.ColumnWidths;
 			// The rented flag array marks which column slots will get a layout; it is handed back
@@ -40,7 +40,7 @@ namespace App.WinForms.Internal
 				while (slot < slotCount)
 				{
 					// With a single band, a slot is drawn only if it lies at or before
-					// LastGroupIndex and has a column index other than -1.
+					// lastVisibleColumn and has a column index other than -1.
 					if (slot <= lastGroupSlot && columnIndexes[slot] != -1)
 					{
 						markedSlots[slot] = true;
@@ -53,17 +53,17 @@ namespace App.WinForms.Internal
 				slot = firstSlot;
 				while (slot < slotCount)
 				{
-					// With stacked bands, a slot is drawn when the row it maps to lies at or
-					// before LastGroupIndex and it spans at least one band.
-					if (this.RowIndexes[slot] <= lastGroupSlot && this.RowSpans[slot] > 0)
+					// With stacked bands, a slot is drawn when its set-start column lies at or
+					// before lastVisibleColumn and it spans at least one band.
+					if (this.SetStartColumns[slot] <= lastGroupSlot && this.RowSpans[slot] > 0)
 					{
 						markedSlots[slot] = true;
 					}
 					checked { ++slot; }
 				}
 			}
-			// Trims trailing unmarked slots past LastGroupIndex, so slotCount shrinks; for
-			// example: 10 slots, LastGroupIndex 6 and only slot 8 marked beyond it, slotCount ends
+			// Trims trailing unmarked slots past lastVisibleColumn, so slotCount shrinks; for
+			// example: 10 slots, lastVisibleColumn 6, only slot 8 marked past it, slotCount ends
 			// at 9.
 			slot = slotCount - 1;
 			while (slot > lastGroupSlot)
@@ -82,7 +82,7 @@ namespace App.WinForms.Internal
 			var innerLineStyle = (LineStyle)(stacked ? (int)this.HeaderLineStyle : 0);
 			var defaultLineColor = this.SelectionBackColor;
 			var defaultLineStyle = this.CellLineStyle;
-			// Sized slotCount - StartRow after trimming; StartRow 2, slotCount 9 give 7 entries,
+			// Sized slotCount - leftColumn once trimmed; leftColumn 2, slotCount 9 give 7 entries,
 			// and slot j lands at j - 2.
 			var layouts = (ColumnLayout[])ArgumentGuard.RentArray(typeof(ColumnLayout), checked(slotCount - firstSlot));
 			slot = firstSlot;
@@ -115,12 +115,12 @@ namespace App.WinForms.Internal
 					if (ownRow)
 					{
 						// Slots with their own column index use their own span; the rest borrow
-						// the span of the slot named in RowIndexes.
-						listSubItemRectangles = this.RowLayouts[slot];
+						// the span of the slot named in SetStartColumns.
+						listSubItemRectangles = this.ColumnSpans[slot];
 					}
 					else
 					{
-						listSubItemRectangles = this.RowLayouts[this.RowIndexes[slot]];
+						listSubItemRectangles = this.ColumnSpans[this.SetStartColumns[slot]];
 					}
 					var listDisplayInfo = new ColumnLayout(listColumnCollection.ItemArray[slot], listColumnCollection, mergedCount, listColumnCollection.ItemArray[slot].CellButton != null, slotLineColor, slotLineStyle, ownRow, innerBand, listSubItemRectangles);
 					layouts[slot - firstSlot] = listDisplayInfo;
@@ -140,11 +140,11 @@ namespace App.WinForms.Internal
 			var listControl = this.owner;
 			var bandCount = this.ColumnSetRows;
 			var oneRow = bandCount > 1;
-			var firstSlot = this.StartRow;
+			var firstSlot = this.leftColumn;
 			var firstRow = this.firstVisibleRow;
 			var lastRow = this.lastVisibleRow;
 			var slotCount = 0;
-			var layouts = this.CreateRowLayouts(ref slotCount);
+			var layouts = this.CreateColumnLayouts(ref slotCount);
 			var alternateStyle = this.ErrorStyle;
 			DisplayStyle rowHotStyle = null;
 			var defaultStyle = this.SelectedStyle;
@@ -173,9 +173,9 @@ namespace App.WinForms.Internal
 				}
 			}
 			// paintRowCount is how many rows to paint: the visible range minus the count from
-			// CountVisibleRows. When it differs from the full range, rows are skipped and their
+			// CountHiddenRows. When it differs from the full range, rows are skipped and their
 			// indexes are collected in paintedRows.
-			var paintRowCount = checked(lastRow - firstRow + 1 - this.CountVisibleRows(firstRow, lastRow));
+			var paintRowCount = checked(lastRow - firstRow + 1 - this.CountHiddenRows(firstRow, lastRow));
 			var customSelectRowEvent = paintRowCount != checked(lastRow - firstRow + 1);
 			int[] paintedRows = null;
 			if (customSelectRowEvent)
@@ -243,9 +243,9 @@ namespace App.WinForms.Internal
 			var intersectionTest = !clipRect.Contains(this.ItemBounds);
 			ColumnLayout displayInfo2;
 			int rowDataIndex;
-			// Starts the alternate-row parity from the distance to Anchor; it is flipped before
+			// Starts the alternate-row parity from the distance to firstShownRow; it flips before
 			// each row, so the first row is alternate when that distance is odd.
-			var evenFromAnchor = checked(firstRow - this.Anchor) % 2 == 0;
+			var evenFromAnchor = checked(firstRow - this.firstShownRow) % 2 == 0;
 			var selectThisRow = false;
 			var columnState = ElementState.Normal;
 			var rowState = ElementState.Normal;
@@ -790,8 +790,8 @@ namespace App.WinForms.Internal
 			// index; the final run, or group 0 when none are set, is drawn after the loop.
 			if (this.GroupColumnIndexes != null)
 			{
-				groupColumnIndex = this.GroupColumnIndexes[this.StartRow];
-				for (var i = this.StartRow; i <= this.LastGroupIndex; i++)
+				groupColumnIndex = this.GroupColumnIndexes[this.leftColumn];
+				for (var i = this.leftColumn; i <= this.lastVisibleColumn; i++)
 				{
 					if (this.GroupColumnIndexes[i] != groupColumnIndex && this.ColumnWidths[i] != -1)
 					{
@@ -888,18 +888,18 @@ namespace App.WinForms.Internal
 			var checkState = CheckState.Indeterminate;
 			Image image = null;
 			string value = null;
-			for (var i = this.StartRow; i < listColumnCollection.ItemCount; i = checked(i + 1))
+			for (var i = this.leftColumn; i < listColumnCollection.ItemCount; i = checked(i + 1))
 			{
 				if (this.ColumnWidths[i] == -1)
 				{
 					// Slots with no column index are skipped in single-band mode or when they span
-					// no bands; a slot with an index past LastGroupIndex ends the loop.
+					// no bands; a slot with an index past lastVisibleColumn ends the loop.
 					if (this.ColumnSetRows == 1 || this.RowSpans[i] == 0)
 					{
 						continue;
 					}
 				}
-				else if (i > this.LastGroupIndex)
+				else if (i > this.lastVisibleColumn)
 				{
 					break;
 				}

@@ -254,8 +254,8 @@ namespace App.WinForms.Internal
                 anchorIndex = cp;
                 this.FocusRectVisible();
 
-                // Scrolling is only done when there is both a current row and an anchor.
-                if (cp != -1 && Anchor != -1)
+                // Scrolling is only done when there is both a current row and a shown row.
+                if (cp != -1 && firstShownRow != -1)
                 {
                     ApplyTopRow(GetScrollTargetRow(cp));
                 }
@@ -270,7 +270,7 @@ namespace App.WinForms.Internal
             if (this.GetFocusedRow() != cp)
             {
                 this.FocusRectVisible();
-                if (cp != -1 && Anchor != -1)
+                if (cp != -1 && firstShownRow != -1)
                 {
                     ApplyTopRow(GetScrollTargetRow(cp));
                 }

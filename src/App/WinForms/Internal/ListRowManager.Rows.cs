@@ -613,7 +613,7 @@ namespace App.WinForms.Internal
 				this.FocusRectVisible();
 
 				value = anchorIndex;
-				if ( value != -1 && Anchor != -1 )
+				if ( value != -1 && firstShownRow != -1 )
 				{
 					this.ApplyTopRow(
 						this.GetScrollTargetRow( value )
@@ -1414,7 +1414,7 @@ namespace App.WinForms.Internal
 		internal void SelectFirstRow()
 		{
 			// A current row is set only when none exists. The selected row is preferred.
-			if ( this.anchorIndex == -1 && GetHiddenRowCount() > 0 )
+			if ( this.anchorIndex == -1 && GetShownRowCount() > 0 )
 			{
 				int row = selectedIndex;
 				if ( row == -1 )
@@ -1429,7 +1429,7 @@ namespace App.WinForms.Internal
 					this.FocusRectVisible();
 
 					row = anchorIndex;
-					if ( row != -1 && Anchor != -1 )
+					if ( row != -1 && firstShownRow != -1 )
 					{
 						this.ApplyTopRow(
 							this.GetScrollTargetRow( row )

@@ -506,7 +506,7 @@ namespace App.WinForms.Internal {
 			return rowHeights.AnyUsedExcluding(RowHeight == 0, ActiveFilters);
 		}
 
-		private int CountVisibleRows(int firstRow, int lastRow) {
+		private int CountHiddenRows(int firstRow, int lastRow) {
 			int filteredCount = ActiveFilters.Count();
 			// When every row is in the filter set, all rows in the range are counted.
 			if (filteredCount == rowCount) {
@@ -576,10 +576,10 @@ namespace App.WinForms.Internal {
 			return rowHeights.FindUsedBackwardExcluding(startRow, count, RowHeight == 0, displayOrder, ActiveFilters);
 		}
 
-		protected int GetHiddenRowCount() {
+		protected int GetShownRowCount() {
 			if (rowCount > 0) {
 				// Hidden count is total rows minus the visible rows across the full range.
-				return checked(rowCount - CountVisibleRows(0, rowCount - 1));
+				return checked(rowCount - CountHiddenRows(0, rowCount - 1));
 			}
 			return 0;
 		}
@@ -896,13 +896,13 @@ namespace App.WinForms.Internal {
 				RefreshTimer.Enabled = false;
 			}
 			this.ResetLayout();
-			anchorRow = 0;
-			anchorIndex2 = 0;
-			pivotRow = -1;
-			StartRow = -1;
-			bottomRowSeed = -1;
+			requestedLeftOffset = 0;
+			leftColumnOffset = 0;
+			requestedLeftColumn = -1;
+			leftColumn = -1;
+			requestedTopRow = -1;
 			firstVisibleRow = -1;
-			LastGroupIndex = -1;
+			lastVisibleColumn = -1;
 			lastVisibleRow = -1;
 			// The type-ahead, resize and pending state are cleared only when any properties are
 			// stored.

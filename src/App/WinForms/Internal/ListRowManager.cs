@@ -45,30 +45,30 @@ namespace App.WinForms.Internal
 		protected ListHitTest CurrentHitTest;
 		protected Rectangle ItemBounds;
 		protected Rectangle VerticalScrollBounds;
-		private PixelSpan[] RowLayouts;
+		private PixelSpan[] ColumnSpans;
 		protected int[] ColumnWidths;
-		private int[] RowIndexes;
+		private int[] SetStartColumns;
 		private int[] RowSpans;
 		private int[] RowOffsets;
 		private int[] GroupColumnIndexes;
 		protected int[] ItemIndexes;
 		private bool[] VerticalColumns;
-		private int anchorRow;
-		private int anchorIndex2;
+		private int requestedLeftOffset;
+		private int leftColumnOffset;
 		private int ColumnSetRows = 1;
 		private int anchorIndex = -1;
 		protected int selectedIndex = -1;
 		private SelectionMode selectionMode = SelectionMode.One;
 		private int ContentWidth = -1;
-		private int pivotRow = -1;
-		private int bottomRowSeed = -1;
+		private int requestedLeftColumn = -1;
+		private int requestedTopRow = -1;
 		private int lastVisibleRow = -1;
-		private int StartRow = -1;
-		private int lastRow = -1;
-		private int lastCol = -1;
-		private int anchorRow2 = -1;
-		protected int Anchor = -1;
-		private int LastGroupIndex = -1;
+		private int leftColumn = -1;
+		private int lastScrollableColumn = -1;
+		private int lastTopRow = -1;
+		private int firstScrollableColumn = -1;
+		protected int firstShownRow = -1;
+		private int lastVisibleColumn = -1;
 		private int firstVisibleRow = -1;
 	
 		#region ListRowManager() constructor
@@ -154,14 +154,14 @@ namespace App.WinForms.Internal
 			this.SelectedRowStyle = null;
 			this.RefreshTimer = null;
 			this.VerticalScrollBar = null;
-			this.RowIndexes = null;
+			this.SetStartColumns = null;
 			this.RowSpans = null;
 			this.RowOffsets = null;
 			this.ColumnWidths = null;
 			this.GroupColumnIndexes = null;
 			this.ItemIndexes = null;
 			this.VerticalColumns = null;
-			this.RowLayouts = null;
+			this.ColumnSpans = null;
 		}
 		#endregion
 	
