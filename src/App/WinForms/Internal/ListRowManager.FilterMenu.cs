@@ -870,7 +870,7 @@ DisplayStyle oldStyle;
 
 	this.Properties.SetObject(key,style);
 
-	if(this.ItemBounds.Width>0&&this.HasHiddenRows())
+	if(this.ItemBounds.Width>0&&this.HasShownRows())
 		((ThemedControlBase)this.owner).InvalidateRegion(this.ItemBounds);
 
 	return;

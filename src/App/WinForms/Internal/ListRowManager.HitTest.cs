@@ -117,22 +117,22 @@ namespace App.WinForms.Internal
 			{
 				layoutBounds = ColumnSpans[columnIndex].ToRectangle(ColumnHeaderBounds.Y);
 
-				// With a single header row the cell is one FooterHeight tall whatever its span.
-				// Otherwise it is FooterHeight times RowSpans, for example 20 * 2 = 40.
+				// With a single header row the cell is one HeaderRowHeight tall whatever its span.
+				// Otherwise it is HeaderRowHeight times RowSpans, for example 20 * 2 = 40.
 				if (ColumnSetRows == 1)
 				{
-					layoutBounds.Height = FooterHeight;
+					layoutBounds.Height = HeaderRowHeight;
 				}
 				else
 				{
-					layoutBounds.Height = checked(FooterHeight * RowSpans[columnIndex]);
+					layoutBounds.Height = checked(HeaderRowHeight * RowSpans[columnIndex]);
 				}
 			}
 			else
 			{
 				layoutBounds = ColumnSpans[SetStartColumns[columnIndex]].ToRectangle(ColumnHeaderBounds.Y);
-				layoutBounds.Y = checked(layoutBounds.Y + FooterHeight * RowOffsets[columnIndex]);
-				layoutBounds.Height = checked(FooterHeight * RowSpans[columnIndex]);
+				layoutBounds.Y = checked(layoutBounds.Y + HeaderRowHeight * RowOffsets[columnIndex]);
+				layoutBounds.Height = checked(HeaderRowHeight * RowSpans[columnIndex]);
 			}
 
 			IListColumnLayoutProvider provider = column.CustomLayoutProvider;
@@ -329,7 +329,7 @@ namespace App.WinForms.Internal
 		private void LayoutScrollBars(bool causedByColumns, bool causedByRows)
 		{
 			bool hasContent = columnCollection.Count > 0 && HasAnySlottedColumn();
-			bool hasRows = HasHiddenRows();
+			bool hasRows = HasShownRows();
 			Rectangle groupheader = Rectangle.Empty;
 			Rectangle header = Rectangle.Empty;
 			Rectangle availablespace = ClientArea;
@@ -338,7 +338,7 @@ namespace App.WinForms.Internal
 
 			// Both headers are cut from the top, each clamped to the height that remains, so a
 			// short control never produces a negative height here.
-			if (hasContent && (GroupHeaderHeight > 0 || FooterHeight > 0))
+			if (hasContent && (GroupHeaderHeight > 0 || HeaderRowHeight > 0))
 			{
 				if (GroupHeaderHeight > 0 && availablespace.Height > 0)
 				{
@@ -347,11 +347,11 @@ namespace App.WinForms.Internal
 					availablespace.Y = checked(availablespace.Y + groupheader.Height);
 					availablespace.Height = checked(availablespace.Height - groupheader.Height);
 				}
-				if (FooterHeight > 0 && availablespace.Height > 0)
+				if (HeaderRowHeight > 0 && availablespace.Height > 0)
 				{
 					header = availablespace;
-					// The header height is FooterHeight per header row, for example 20 * 3 = 60.
-					header.Height = Math.Min(checked(FooterHeight * ColumnSetRows), availablespace.Height);
+					// The header height is HeaderRowHeight per header row, for example 20 * 3 = 60.
+					header.Height = Math.Min(checked(HeaderRowHeight * ColumnSetRows), availablespace.Height);
 					availablespace.Y = checked(availablespace.Y + header.Height);
 					availablespace.Height = checked(availablespace.Height - header.Height);
 				}

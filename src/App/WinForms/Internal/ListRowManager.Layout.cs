@@ -253,7 +253,7 @@ namespace App.WinForms.Internal
             ContentWidth = -1;
             DefaultRowHeight = 0;
             GroupHeaderHeight = 0;
-            FooterHeight = 0;
+            HeaderRowHeight = 0;
             RowHeight = 0;
             lastScrollableColumn = -1;
             lastTopRow = -1;
@@ -338,7 +338,7 @@ namespace App.WinForms.Internal
             if (fitHeight)
             {
                 height = GroupHeaderHeight;
-                checked { height += FooterHeight * ColumnSetRows; }
+                checked { height += HeaderRowHeight * ColumnSetRows; }
                 checked { height += RowHeight * ColumnSetRows * visibleRows; }
                 height = Math.Max(height, checked(DefaultRowHeight + 4));
                 checked { height += border * 2; }
@@ -518,7 +518,7 @@ namespace App.WinForms.Internal
                 // Ceiling division keeps a partial row. Example: height 100, row band 30 gives 4
                 // rows.
                 rows = checked((height - 1) / (RowHeight * ColumnSetRows) + 1);
-                if (HasNoRows())
+                if (HasHiddenRows())
                 {
                     return FindNthVisibleRow(startRow, rows);
                 }
@@ -616,7 +616,7 @@ namespace App.WinForms.Internal
                 // Floor division with a minimum of 1, so that a tall row still gives one row per
                 // page.
                 rows = Math.Max(height / checked(RowHeight * ColumnSetRows), 1);
-                if (HasNoRows())
+                if (HasHiddenRows())
                 {
                     return FindNthVisibleRowBackward(checked(rowCount - 1), rows);
                 }
@@ -1134,7 +1134,7 @@ namespace App.WinForms.Internal
                             return column;
                         }
                         offset = checked(point.Y - ColumnHeaderBounds.Y);
-                        rowHeight = FooterHeight;
+                        rowHeight = HeaderRowHeight;
                         for (index = column; index < columnCollection.count; index++)
                         {
                             // Only the start column and the columns stacked under it are walked.

@@ -472,7 +472,7 @@ namespace App.WinForms.Internal {
 			return -11;
 		}
 
-		private bool HasNoRows() {
+		private bool HasHiddenRows() {
 			if (ActiveFilters.Count() == 0) {
 				if (rowHeights == null) {
 					return RowHeight == 0;
@@ -486,10 +486,10 @@ namespace App.WinForms.Internal {
 			if (rowHeights != null) {
 				return true;
 			}
-			return HasNoRows();
+			return HasHiddenRows();
 		}
 
-		private bool HasHiddenRows() {
+		private bool HasShownRows() {
 			if (rowCount == 0) {
 				return false;
 			}
@@ -927,7 +927,7 @@ namespace App.WinForms.Internal {
 				DefaultRowHeight = FontMeasure.LineSpacing(owner.Font, graphics);
 				if (this.GetColumnHeaders()) {
 					GroupHeaderHeight = this.GetGroupHeaderHeight();
-					FooterHeight = this.GetHeaderHeight();
+					HeaderRowHeight = this.GetHeaderHeight();
 					Font font;
 					int lineHeight;
 					if (GroupHeaderHeight < 0) {
@@ -942,7 +942,7 @@ namespace App.WinForms.Internal {
 						// with no border added.
 						GroupHeaderHeight = checked((0 - GroupHeaderHeight) * lineHeight + 4);
 					}
-					if (FooterHeight < 0) {
+					if (HeaderRowHeight < 0) {
 						font = this.ItemFont;
 						if (font == null) {
 							lineHeight = DefaultRowHeight;
@@ -950,7 +950,7 @@ namespace App.WinForms.Internal {
 						else {
 							lineHeight = FontMeasure.LineSpacing(font, graphics);
 						}
-						FooterHeight = checked((0 - FooterHeight) * lineHeight + 4);
+						HeaderRowHeight = checked((0 - HeaderRowHeight) * lineHeight + 4);
 					}
 				}
 			}

@@ -35,7 +35,7 @@ namespace App.WinForms.Internal
 		protected Rectangle ListBounds;
 		private int DefaultRowHeight;
 		private int GroupHeaderHeight;
-		private int FooterHeight;
+		private int HeaderRowHeight;
 		private int RowHeight;
 		protected Rectangle GroupHeaderBounds;
 		protected Rectangle ColumnHeaderBounds;
@@ -248,8 +248,8 @@ namespace App.WinForms.Internal
 			set
 			{
 				// Re-layout only when the color actually changed and the current state can show
-				// it: more than one selected row, at least one column, and hidden rows.
-				if (Properties.SetColor(ComponentKey.HighlightColor, value, Color.Empty) && this.ColumnSetRows > 1 && columnCollection.count > 0 && this.HasHiddenRows())
+				// it: more than one row per column set, at least one column, and shown rows.
+				if (Properties.SetColor(ComponentKey.HighlightColor, value, Color.Empty) && this.ColumnSetRows > 1 && columnCollection.count > 0 && this.HasShownRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -261,7 +261,7 @@ namespace App.WinForms.Internal
 			get { return (LineStyle)this.Properties.GetInt(ComponentKey.HeaderLineStyle, 2); }
 			set
 			{
-				if (Properties.SetEnum(ComponentKey.HeaderLineStyle, value, 2) && this.ColumnSetRows > 1 && columnCollection.count > 0 && this.HasHiddenRows())
+				if (Properties.SetEnum(ComponentKey.HeaderLineStyle, value, 2) && this.ColumnSetRows > 1 && columnCollection.count > 0 && this.HasShownRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -329,7 +329,7 @@ namespace App.WinForms.Internal
 			get { return Properties.GetColor(ComponentKey.SelectionBackColor, Color.Empty); }
 			set
 			{
-				if (Properties.SetColor(ComponentKey.SelectionBackColor, value, Color.Empty) && columnCollection.count > 0 && this.HasHiddenRows())
+				if (Properties.SetColor(ComponentKey.SelectionBackColor, value, Color.Empty) && columnCollection.count > 0 && this.HasShownRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -341,7 +341,7 @@ namespace App.WinForms.Internal
 			get { return (LineStyle)this.Properties.GetInt(ComponentKey.CellLineStyle, 2); }
 			set
 			{
-				if (Properties.SetEnum(ComponentKey.CellLineStyle, value, 2) && columnCollection.count > 0 && this.HasHiddenRows())
+				if (Properties.SetEnum(ComponentKey.CellLineStyle, value, 2) && columnCollection.count > 0 && this.HasShownRows())
 					((ThemedControlBase)this.owner).UpdateMetrics();
 			}
 		}
@@ -1069,7 +1069,7 @@ namespace App.WinForms.Internal
 				{
 					DisplayStyle.SetEventHandler(this.SelectedRowStyle, value, new EventHandler(this.HandleStyleChanged));
 					SelectedRowStyle = value;
-					if ((this.ItemBounds.Width > 0) && this.HasHiddenRows())
+					if ((this.ItemBounds.Width > 0) && this.HasShownRows())
 						((ThemedControlBase)this.owner).InvalidateRegion(this.ItemBounds);
 				}
 			}
