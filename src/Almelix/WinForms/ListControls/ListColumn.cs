@@ -125,8 +125,8 @@ namespace Almelix.WinForms.ListControls
 				DisplayStyle.SetEventHandler(SelectedRowStyle, null, e1);
 				ListChangedEventHandler e2 = new ListChangedEventHandler(HandleListenedToObjectChanged);
 				// Passing null as the new list only removes the handler from the old one.
-				Data.TranslationList.TransferListChanged((Data.TranslationList)ImageTranslationList, (Data.TranslationList)null, e2);
-				Data.TranslationList.TransferListChanged((Data.TranslationList)stringTranslationList, (Data.TranslationList)null, e2);
+				Data.TranslationList.TransferListChanged(ImageTranslationList, null, e2);
+				Data.TranslationList.TransferListChanged(stringTranslationList, null, e2);
 
 				ResizeEdgeHandler e3 = new ResizeEdgeHandler(HandleListenedToObjectChanged);
 				ListGroupHeaderSettings.RelinkChangedHandler(GroupHeaderSettings, null, e3);
@@ -293,8 +293,8 @@ namespace Almelix.WinForms.ListControls
 				DisplayStyle.SetEventHandler(null, ItemPressedStyle, e1);
 				DisplayStyle.SetEventHandler(null, SelectedRowStyle, e1);
 				ListChangedEventHandler e2 = new ListChangedEventHandler(HandleListenedToObjectChanged);
-				Data.TranslationList.TransferListChanged((Data.TranslationList)null, (Data.TranslationList)ImageTranslationList, e2);
-				Data.TranslationList.TransferListChanged((Data.TranslationList)null, (Data.TranslationList)stringTranslationList, e2);
+				Data.TranslationList.TransferListChanged(null, ImageTranslationList, e2);
+				Data.TranslationList.TransferListChanged(null, stringTranslationList, e2);
 
 				ResizeEdgeHandler e3 = new ResizeEdgeHandler(HandleListenedToObjectChanged);
 				ListGroupHeaderSettings.RelinkChangedHandler(null, GroupHeaderSettings, e3);
