@@ -1939,11 +1939,11 @@ namespace Almelix.WinForms.ListControls
 		}
 
 		/// <summary>
-		/// Builds a row cursor for sorting or hit testing. With uiText, it compares formatted or
+		/// Builds a row cursor for one sort key. With uiText, it compares formatted or
 		/// translated strings ordinally or by culture, following the column's compare options.
 		/// Unformatted string-backed columns reuse the native cursor.
 		/// </summary>
-		internal IRowBuffer CreateRowBuffer(bool uiText, HitTestFlags options) {
+		internal IRowBuffer CreateRowBuffer(bool uiText, CursorOptions options) {
 			if (uiText) {
 				ColumnFilterView source = GetDataSourceWithPotentialStringFormat(true);
 				if ((object)source == (object)dataSource) {
@@ -1953,7 +1953,7 @@ namespace Almelix.WinForms.ListControls
 				}
 				IDumpWriter stringSource;
 				if (uiText || !dataSource.IsStringBacked() || dataSource.HasCursor(options)) {
-					if ((options & HitTestFlags.Value16) == 0)
+					if ((options & CursorOptions.PreloadValues) == 0)
 						stringSource = new FormattedNullTextSource(source, dataSource.GetRowCount(), nullText);
 					else
 						stringSource = new FormattedValueSource(source, dataSource.GetRowCount(), nullText);
@@ -2005,16 +2005,16 @@ namespace Almelix.WinForms.ListControls
 			bool converted = false;
 			value = ArgumentGuard.ChangeType(value, dataSource, false, ref converted);
 			if (converted || ArgumentGuard.IsInstanceOf(value, dataSource)) {
-				HitTestFlags cursorFlags = HitTestFlags.Value1;
-				// Equality methods are rewritten to their compare forms, with an extra cursor
-				// flag.
+				CursorOptions cursorFlags = CursorOptions.ValueSearch;
+				// Equality methods are rewritten to their compare forms and add EqualityOnly, so
+				// GetCursorForValue can answer with an equality comparer.
 				switch (compareMethod) {
 				case CompareMethod.EqualTo: {
-					cursorFlags |= HitTestFlags.Value2;
+					cursorFlags |= CursorOptions.EqualityOnly;
 					compareMethod = CompareMethod.CompareEqual;
 					break;}
 				case CompareMethod.NotEqualTo: {
-					cursorFlags |= HitTestFlags.Value2;
+					cursorFlags |= CursorOptions.EqualityOnly;
 					compareMethod = CompareMethod.CompareNotEqual;
 					break;}
 				}

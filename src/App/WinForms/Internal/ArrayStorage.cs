@@ -163,7 +163,7 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override IRowBuffer GetCursorForValue(HitTestFlags hitFlags, object value)
+		internal override IRowBuffer GetCursorForValue(CursorOptions hitFlags, object value)
 		{
 			// Columns with any of these flag bits are searched through a comparer over the raw
 			// array instead of the base cursor.
@@ -176,7 +176,7 @@ namespace App.WinForms.Internal
 			return base.GetCursorForValue(hitFlags, value);
 		}
 
-		internal override IRowBuffer CreateCursor(HitTestFlags hitFlags)
+		internal override IRowBuffer CreateCursor(CursorOptions hitFlags)
 		{
 			if ((this.flags & 8702) != 0)
 			{
@@ -256,7 +256,7 @@ namespace App.WinForms.Internal
 			}
 		}
 
-		internal override bool HasCursor(HitTestFlags hitFlags)
+		internal override bool HasCursor(CursorOptions hitFlags)
 		{
 			return false;
 		}

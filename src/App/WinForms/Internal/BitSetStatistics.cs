@@ -48,7 +48,7 @@ namespace App.WinForms.Internal
 			// afterwards.
 			if (offsets == null)
 			{
-				IRowBuffer buffer = column.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+				IRowBuffer buffer = column.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
 				map = RowSearch.CreateSortedMap(rowCount, buffer);
 				buffer.Reset();
 			}
@@ -155,7 +155,7 @@ namespace App.WinForms.Internal
 			{
 				return null;
 			}
-			IRowBuffer buffer = column.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+			IRowBuffer buffer = column.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
 			IOffsetProvider map;
 			int position;
 			int row;
@@ -263,7 +263,7 @@ namespace App.WinForms.Internal
 			IOffsetProvider map;
 			if (offsets == null)
 			{
-				IRowBuffer buffer = column.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+				IRowBuffer buffer = column.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
 				map = RowSearch.CreateSortedMap(rowCount, buffer);
 				buffer.Reset();
 			}
@@ -328,7 +328,7 @@ namespace App.WinForms.Internal
 			int firstPosition = 0;
 			if (offsets == null)
 			{
-				IRowBuffer buffer = column.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+				IRowBuffer buffer = column.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
 				map = RowSearch.CreateSortedMap(rowCount, buffer);
 				buffer.Reset();
 			}
@@ -414,7 +414,7 @@ namespace App.WinForms.Internal
 			{
 				return 1;
 			}
-			IRowBuffer buffer = column.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+			IRowBuffer buffer = column.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
 			IOffsetProvider map;
 			int position;
 			int row;

@@ -66,7 +66,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    /// True when text cursors over the column should read through a cached text source. Columns
    /// that hold their values in memory answer false.
    /// </summary>
-   internal virtual bool HasCursor(HitTestFlags options)
+   internal virtual bool HasCursor(CursorOptions options)
    {
       return true;
    }
@@ -258,12 +258,12 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    }
 
    /// <summary>
-   /// Returns a cursor positioned on one search value. Value8 skips the null, blank and equality
-   /// shortcuts and always compares by the column's own cursor.
+   /// Returns a cursor positioned on one search value. ForceColumnCursor skips the null, blank
+   /// and equality shortcuts and always compares by the column's own cursor.
    /// </summary>
-   internal virtual IRowBuffer GetCursorForValue(HitTestFlags options, object value)
+   internal virtual IRowBuffer GetCursorForValue(CursorOptions options, object value)
    {
-      if ((options & HitTestFlags.Value8) == 0)
+      if ((options & CursorOptions.ForceColumnCursor) == 0)
       {
          if (value == null)
          {
@@ -274,13 +274,13 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
          {
             return new BlankCellComparer(this);
          }
-         if ((options & HitTestFlags.Value2) != 0)
+         if ((options & CursorOptions.EqualityOnly) != 0)
          {
             return new ValueEqualityComparer(this, value);
          }
       }
-      // Value4 is removed so a DateTime search value is compared as a DateTime, not as ticks.
-      IRowBuffer cursor = this.CreateCursor(options & ~HitTestFlags.Value4);
+      // DateTimeAsTicks is removed so a DateTime search value is compared as a DateTime.
+      IRowBuffer cursor = this.CreateCursor(options & ~CursorOptions.DateTimeAsTicks);
       cursor.SetSearchValue(value);
       return cursor;
    }
@@ -289,7 +289,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    /// Builds a comparison cursor over the column. Typed columns that are mapped get a snapshot
    /// array, so later edits are not seen by this cursor.
    /// </summary>
-   internal virtual IRowBuffer CreateCursor(HitTestFlags options)
+   internal virtual IRowBuffer CreateCursor(CursorOptions options)
    {
       if (((this.flags & 25086) != 0 && this.IsMapped(options)))
       {
@@ -299,9 +299,9 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
          // row for DBNull.
          if ((this.flags & 1) == 0)
          {
-            // With Value4 set, DateTime columns compare by ticks in a long array instead of
-            // DateTime values.
-            if (((this.flags & 8) == 0 || (options & HitTestFlags.Value4) == 0))
+            // With DateTimeAsTicks set, DateTime columns compare by ticks in a long array
+            // instead of DateTime values.
+            if (((this.flags & 8) == 0 || (options & CursorOptions.DateTimeAsTicks) == 0))
             {
                values = ArgumentGuard.CreateArray(this.elementType, this.length, false);
                this.CopyValuesIn(0, values, this.elementType, 0, this.length, Defaults.IdentityLayout, false);
@@ -323,7 +323,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
          // Stays null unless a DBNull is met, so a column without nulls skips the NullableIndex
          // wrapper.
          BitSet nulls = null;
-         if (((this.flags & 8) == 0 || (options & HitTestFlags.Value4) == 0))
+         if (((this.flags & 8) == 0 || (options & CursorOptions.DateTimeAsTicks) == 0))
          {
             values = ArgumentGuard.CreateArray(this.elementType, this.length, false);
             IIndexedCollection items = ArgumentGuard.Wrap(values, this.elementType);
@@ -411,16 +411,16 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    }
 
    /// <summary>
-   /// Unmapped options read the column directly. Value16 picks an offset source over an indexed
-   /// one.
+   /// Unmapped options read the column directly. PreloadValues picks the preloaded
+   /// OffsetRowSource over the lazily filled IndexedRowSource.
    /// </summary>
-   private IRowSource GetRowSource(HitTestFlags options)
+   private IRowSource GetRowSource(CursorOptions options)
    {
       if (!this.IsMapped(options))
       {
          return this;
       }
-      if ((options & HitTestFlags.Value16) == 0)
+      if ((options & CursorOptions.PreloadValues) == 0)
       {
          return new IndexedRowSource(this, this.length);
       }
@@ -430,14 +430,14 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    /// <summary>
    /// Picks the text source the same way as GetRowSource, then a comparer matching compareOptions.
    /// </summary>
-   private IRowBuffer CreateStringCursor(HitTestFlags options)
+   private IRowBuffer CreateStringCursor(CursorOptions options)
    {
       IDumpWriter source;
       if (!this.IsMapped(options))
       {
          source = new NullTextValueSource(this);
       }
-      else if ((options & HitTestFlags.Value16) == 0)
+      else if ((options & CursorOptions.PreloadValues) == 0)
       {
          source = new FormattedNullTextSource(this, this.length, null);
       }
@@ -452,7 +452,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       return new CultureStringCellComparer(source, this.compareOptions, this.culture);
    }
 
-   private IRowBuffer CreateNullableStringCursor(HitTestFlags options)
+   private IRowBuffer CreateNullableStringCursor(CursorOptions options)
    {
       IRowSource source = this.GetRowSource(options);
       if (this.compareOptions == CompareOptions.Ordinal)
@@ -542,11 +542,11 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    }
 
    /// <summary>
-   /// Mapping requires Value16 and a sortable column. An unsortable column is always read in place.
+   /// Mapping needs PreloadValues and a sortable column; an unsortable one is read in place.
    /// </summary>
-   internal virtual bool IsMapped(HitTestFlags options)
+   internal virtual bool IsMapped(CursorOptions options)
    {
-      return ((options & HitTestFlags.Value16) != 0 && (this.flags & 2048) == 0);
+      return ((options & CursorOptions.PreloadValues) != 0 && (this.flags & 2048) == 0);
    }
 
    /// <summary>
@@ -1021,12 +1021,12 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       IOffsetProvider order;
       if (this.sortedIndex == null)
       {
-         cursor = this.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+         cursor = this.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
          order = RowSearch.CreateSortedMap(this.length, cursor);
       }
       else
       {
-         cursor = this.CreateCursor(HitTestFlags.Value4);
+         cursor = this.CreateCursor(CursorOptions.DateTimeAsTicks);
          order = this.sortedIndex;
       }
       // Starts with at most 8 slots and never more than length.
@@ -1101,7 +1101,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       }
       else if (this.sortedIndex == null)
       {
-         cursor = this.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+         cursor = this.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
          order = RowSearch.CreateSortedMap(this.length, cursor);
       }
       else
@@ -1110,7 +1110,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
          // comparison alone finds duplicates.
          if ((this.flags & 16384) == 0)
          {
-            cursor = this.CreateCursor(HitTestFlags.Value4);
+            cursor = this.CreateCursor(CursorOptions.DateTimeAsTicks);
          }
          order = this.sortedIndex;
       }
@@ -1266,7 +1266,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
          // column is marked indexed.
          if (indexed && this.length >= 2)
          {
-            IRowBuffer cursor = this.CreateCursor(HitTestFlags.Value4 | HitTestFlags.Value16);
+            IRowBuffer cursor = this.CreateCursor(CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues);
             this.sortedIndex = RowSearch.CreateSortedMap(this.length, cursor);
             cursor.Reset();
          }
@@ -1278,12 +1278,12 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
    }
 
    /// <summary>
-   /// Value1 is passed without Value8, so null, DBNull and equality searches take the shortcut
-   /// cursors.
+   /// ValueSearch is passed without ForceColumnCursor, so null and DBNull search values take the
+   /// shortcut cursors; without EqualityOnly, other values get the ordered column cursor.
    /// </summary>
    internal virtual int FindValue(object value, int start, int count, ISpanLayout layout, bool last)
    {
-      IRowBuffer cursor = this.GetCursorForValue(HitTestFlags.Value1, value);
+      IRowBuffer cursor = this.GetCursorForValue(CursorOptions.ValueSearch, value);
       return RowSearch.FindSortedBoundary(this.length, start, count, layout, this.sortedIndex, cursor, last);
    }
 

@@ -110,7 +110,7 @@ namespace App.WinForms.Internal
 			this.Column = column;
 			this.Values = values;
 			this.SameType = sameType;
-			this.Cursor = column.CreateCursor (HitTestFlags.None);
+			this.Cursor = column.CreateCursor (CursorOptions.None);
 			}
 
 

@@ -328,14 +328,14 @@ namespace App.WinForms.Internal
 			values = Values as string[];
 		}
 
-		internal override IRowBuffer GetCursorForValue(HitTestFlags options, object value) {
-			// Without Value8, a null value gets a CellComparerBase and Value2 gets an equality
-			// comparer. Every other case gets a comparer over the array, seeded with the value.
-			if ((options & HitTestFlags.Value8) == 0) {
+		internal override IRowBuffer GetCursorForValue(CursorOptions options, object value) {
+			// Without ForceColumnCursor, a null value gets a CellComparerBase and EqualityOnly an
+			// equality comparer. Other cases get a comparer over the array, seeded with the value.
+			if ((options & CursorOptions.ForceColumnCursor) == 0) {
 				if (value == null) {
 					return new CellComparerBase(this);
 				}
-				else if ((options & HitTestFlags.Value2) != 0) {
+				else if ((options & CursorOptions.EqualityOnly) != 0) {
 					return new ValueEqualityComparer(this, value);
 				}
 			}
@@ -344,7 +344,7 @@ namespace App.WinForms.Internal
 			return buffer;
 		}
 	
-		internal override IRowBuffer CreateCursor(HitTestFlags options) {
+		internal override IRowBuffer CreateCursor(CursorOptions options) {
 			return base.CreateComparer(values, null);
 		}
 	
@@ -492,7 +492,7 @@ namespace App.WinForms.Internal
 			return ((ColumnBase)valueStorage).GetValue(index);
 		}
 	
-		internal override IRowBuffer GetCursorForValue(HitTestFlags options, object value) {
+		internal override IRowBuffer GetCursorForValue(CursorOptions options, object value) {
 			IRowBuffer cursor = valueStorage.GetCursorForValue(options, value);
 			// The cursor is wrapped only when at least one row is null, so columns with no nulls
 			// search storage directly.
@@ -500,7 +500,7 @@ namespace App.WinForms.Internal
 			return cursor;
 		}
 	
-		internal override IRowBuffer CreateCursor(HitTestFlags options) {
+		internal override IRowBuffer CreateCursor(CursorOptions options) {
 			IRowBuffer cursor = ((ColumnBase)valueStorage).CreateCursor(options);
 			if (nullMask.Count() > 0) cursor = new NullMaskCursor(cursor, nullMask);
 			return cursor;
@@ -561,7 +561,7 @@ namespace App.WinForms.Internal
 			nullMask.RemoveIndices(totalLength, indices, count);
 		}
 
-		internal override bool HasCursor(HitTestFlags options) {
+		internal override bool HasCursor(CursorOptions options) {
 			return false;
 		}
 	

@@ -280,7 +280,7 @@ namespace App.WinForms.Internal {
 					return -1;
 				}
 
-				buffer = column.GetCursorForValue(HitTestFlags.Value1, values[i]);
+				buffer = column.GetCursorForValue(CursorOptions.ValueSearch, values[i]);
 
 				if (count > 1) {
 					buffers[i] = buffer;
@@ -709,9 +709,9 @@ namespace App.WinForms.Internal {
 			for (int i = 0; i < count; i++) {
 				ListColumn column = columnCollection.items[indexInfos[i].colIndex];
 				if (indexInfos[i].Type == 0) {
-					// Only the first key gets flag 20; later keys get 4, the same as in
-					// SortByColumns.
-					buffer = column.CreateRowBuffer(indexInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
+					// The first key preloads its values; every key compares dates as ticks, the same
+					// as in SortByColumns.
+					buffer = column.CreateRowBuffer(indexInfos[i].SortUIText, i == 0 ? CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues : CursorOptions.DateTimeAsTicks);
 				}
 				else {
 					buffer = new ItemCallbackCursor(column.GetColumnData(), indexInfos[i].CompareItemsCallback);
@@ -754,8 +754,8 @@ namespace App.WinForms.Internal {
 				for (int i = 0; i < count; i++) {
 					ListColumn column = columns.items[sortInfos[i].colIndex];
 					if (sortInfos[i].Type == 0) {
-						// Only the first key gets flag 20; later keys get 4.
-						buffer = column.CreateRowBuffer(sortInfos[i].SortUIText, (HitTestFlags)(i == 0 ? 20 : 4));
+						// First key: PreloadValues and DateTimeAsTicks; later keys: DateTimeAsTicks.
+						buffer = column.CreateRowBuffer(sortInfos[i].SortUIText, i == 0 ? CursorOptions.DateTimeAsTicks | CursorOptions.PreloadValues : CursorOptions.DateTimeAsTicks);
 					}
 					else {
 						buffer = new ItemCallbackCursor(column.GetColumnData(), sortInfos[i].CompareItemsCallback);
