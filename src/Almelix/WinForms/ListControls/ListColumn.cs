@@ -2127,9 +2127,9 @@ namespace Almelix.WinForms.ListControls
 				string currentTextFormat = textFormat;
 				if (ArgumentGuard.IsSpecified(currentTextFormat)) {
 					bool standardFormatStringHasBeenFound = false;
-					// A format of exactly "{0:X}" on a column with repeats is reduced to the
+					// A format of exactly "{0:X}" on a DateTime column is reduced to the
 					// single specifier X for the date formatter. For example, "{0:d}" becomes "d".
-					if (dataSource.HasRepeats() && currentTextFormat.Length == 5 && currentTextFormat[0] == '{' && currentTextFormat[1] == '0' && currentTextFormat[2] == ':' && currentTextFormat[4] == '}') {
+					if (dataSource.IsDateTime() && currentTextFormat.Length == 5 && currentTextFormat[0] == '{' && currentTextFormat[1] == '0' && currentTextFormat[2] == ':' && currentTextFormat[4] == '}') {
 						currentTextFormat = currentTextFormat.Substring(3, 1);
 						standardFormatStringHasBeenFound = true;
 					}

@@ -516,7 +516,7 @@ internal abstract partial class ColumnBase : IAggregateSource, IRowSource, Colum
       return null;
    }
 
-   internal bool HasRepeats()
+   internal bool IsDateTime()
    {
       return (this.flags & 8) != 0;
    }
