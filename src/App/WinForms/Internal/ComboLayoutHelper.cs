@@ -63,12 +63,12 @@ namespace App.WinForms.Internal {
 
         internal string CueText {
             get {
-                return this.EditState.Text;
+                return this.EditState.CueText;
             }
             set {
                 IEditState state = this.EditState;
-                if (!string.Equals(state.Text, value)) {
-                    state.Text = value;
+                if (!string.Equals(state.CueText, value)) {
+                    state.CueText = value;
                     // In DropDownList the placeholder is painted by PaintCombo, so the area is
                     // repainted only while the placeholder is showing.
                     if (dropDownStyle == ComboBoxStyle.DropDownList && editContentBounds.Width > 0 && this.IsCueTextVisible()) {
@@ -154,12 +154,12 @@ namespace App.WinForms.Internal {
 
         internal string Text {
             get {
-                return this.EditState.CueText;
+                return this.EditState.ValueText;
             }
             set {
                 IEditState state = this.EditState;
-                if (!string.Equals(state.CueText, value)) {
-                    state.CueText = value;
+                if (!string.Equals(state.ValueText, value)) {
+                    state.ValueText = value;
                     owner.HandleTextChanged(EventArgs.Empty);
                     this.SyncSelectionFromText(ListUserAction.None, '\0', Keys.None);
                     owner.InvalidateRegionDirect(editTextBounds);
@@ -1066,12 +1066,12 @@ namespace App.WinForms.Internal {
                         else {
                             state = ElementState.Normal;
                         }
-                        // While the placeholder shows, the placeholder (IEditState.Text) is drawn
-                        // in the cue colour. Otherwise the value text (IEditState.CueText) is
+                        // While the placeholder shows, the placeholder (IEditState.CueText) is drawn
+                        // in the cue colour. Otherwise the value text (IEditState.ValueText) is
                         // drawn.
                         if (cueVisible) {
                             textColor = editState.CueTextColor;
-                            text = editState.Text;
+                            text = editState.CueText;
                         }
                         else {
                             if (highlighted) {
@@ -1081,7 +1081,7 @@ namespace App.WinForms.Internal {
                             else {
                                 textColor = editState.ForeColor;
                             }
-                            text = editState.CueText;
+                            text = editState.ValueText;
                         }
                     }
                     TextStyle textStyle = new TextStyle(paintManager.Font, textColor, TextFormatSpec.WordBreakTextFormat, TextRenderMethod.Default);
@@ -1176,7 +1176,7 @@ namespace App.WinForms.Internal {
         /// unfocused and ArgumentGuard.HasText(value text) is false.
         /// </summary>
         private bool IsCueTextVisible() {
-            if (dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignMode() || ArgumentGuard.HasText(this.EditState.CueText) || owner.Focused) {
+            if (dropDownStyle != ComboBoxStyle.DropDownList || owner.IsDesignMode() || ArgumentGuard.HasText(this.EditState.ValueText) || owner.Focused) {
                 return false;
             }
             return true;
@@ -1201,7 +1201,7 @@ namespace App.WinForms.Internal {
             // Closes without a repaint. The value text and the native edit state are cleared
             // before the base resets the rest.
             this.CloseDropDown(true, false);
-            this.EditState.CueText = null;
+            this.EditState.ValueText = null;
             if (editBox != null) {
                 editBox.ClearNativeState();
             }
@@ -2260,7 +2260,7 @@ namespace App.WinForms.Internal {
         }
 
         private bool DeleteText(bool backspace, ListUserAction action, char keyChar, Keys keys) {
-            string text = editBox.CueText2;
+            string text = editBox.ValueText;
             if (text == null) {
                 return true;
             }
@@ -2361,7 +2361,7 @@ namespace App.WinForms.Internal {
                 return true;
             }
             int length = 0;
-            string text = editBox.CueText2;
+            string text = editBox.ValueText;
             string newText;
             int selectionStart = editBox.SelectionStart;
             if (text != null) {
@@ -2475,7 +2475,7 @@ namespace App.WinForms.Internal {
                 return;
             }
             ListUserAction action = ListUserAction.AutoFindKeyPress;
-            string prefix = editBox.CueText2;
+            string prefix = editBox.ValueText;
             string foundText = null;
             int selectionStart;
             // The prefix is the text before the caret. Anything selected after it, such as an
@@ -2558,8 +2558,8 @@ namespace App.WinForms.Internal {
             IEditState editState = this.EditState;
             // Only a real change updates the state, repaints the DropDownList text area and raises
             // the text change.
-            if (!string.Equals(text, editState.CueText)) {
-                editState.CueText = text;
+            if (!string.Equals(text, editState.ValueText)) {
+                editState.ValueText = text;
                 if (editBox != null) {
                     editBox.ClearNativeState();
                 }
@@ -2698,11 +2698,11 @@ namespace App.WinForms.Internal {
         /// created.
         /// </summary>
         private sealed class EditStateSnapshot : IEditState {
-            private string text;
+            private string cueText;
             private Color cueTextColor;
             private ContextMenu contextMenu;
             private ContextMenuStrip contextMenuStrip;
-            private string cueText;
+            private string valueText;
             private Color foreColor;
 
             internal EditStateSnapshot(Color cueTextColor, Color foreColor) {
@@ -2714,12 +2714,12 @@ namespace App.WinForms.Internal {
                 this.CopyFrom(source);
             }
 
-            public string Text {
+            public string CueText {
                 get {
-                    return text;
+                    return cueText;
                 }
                 set {
-                    text = value;
+                    cueText = value;
                 }
             }
 
@@ -2750,9 +2750,9 @@ namespace App.WinForms.Internal {
                 }
             }
 
-            public string CueText {
+            public string ValueText {
                 get {
-                    return cueText;
+                    return valueText;
                 }
                 set {
                     // Empty strings are stored as null, so "" and null compare equal everywhere
@@ -2760,7 +2760,7 @@ namespace App.WinForms.Internal {
                     if (value != null && value.Length == 0) {
                         value = null;
                     }
-                    cueText = value;
+                    valueText = value;
                 }
             }
 
@@ -2774,11 +2774,11 @@ namespace App.WinForms.Internal {
             }
 
             public void CopyFrom(IEditState source) {
-                text = source.Text;
+                cueText = source.CueText;
                 cueTextColor = source.CueTextColor;
                 contextMenu = source.ContextMenu;
                 contextMenuStrip = source.ContextMenuStrip;
-                cueText = source.CueText;
+                valueText = source.ValueText;
                 foreColor = source.ForeColor;
             }
         }
@@ -2845,11 +2845,11 @@ namespace App.WinForms.Internal {
             }
 
             /// <summary>
-            /// In the edit box the mapping is crossed. IEditState.Text is the placeholder, stored
-            /// in the field cueText. IEditState.CueText is the value text, stored in the field
-            /// text. PaintCombo and CopyFrom follow the same convention.
+            /// IEditState.CueText is the placeholder, stored in the field cueText.
+            /// IEditState.ValueText is the value text, stored in the field text behind ValueText.
+            /// PaintCombo and CopyFrom use the same names.
             /// </summary>
-            string IEditState.Text {
+            string IEditState.CueText {
                 get {
                     return this.CueText;
                 }
@@ -2890,7 +2890,7 @@ namespace App.WinForms.Internal {
                 }
             }
 
-            public string CueText2 {
+            public string ValueText {
                 get {
                     return text;
                 }
@@ -2906,12 +2906,12 @@ namespace App.WinForms.Internal {
                 }
             }
 
-            string IEditState.CueText {
+            string IEditState.ValueText {
                 get {
-                    return this.CueText2;
+                    return this.ValueText;
                 }
                 set {
-                    this.CueText2 = value;
+                    this.ValueText = value;
                 }
             }
 
@@ -3070,11 +3070,11 @@ namespace App.WinForms.Internal {
             }
 
             public void CopyFrom(IEditState source) {
-                cueText = source.Text;
+                cueText = source.CueText;
                 cueTextColor = source.CueTextColor;
                 this.ContextMenu = source.ContextMenu;
                 this.ContextMenuStrip = source.ContextMenuStrip;
-                text = source.CueText;
+                text = source.ValueText;
                 foreColor = source.ForeColor;
                 this.RefreshDisplay();
             }
@@ -3220,7 +3220,7 @@ namespace App.WinForms.Internal {
         }
 
         internal interface IEditState {
-            string Text { get; set; }
+            string CueText { get; set; }
 
             Color CueTextColor { get; set; }
 
@@ -3228,7 +3228,7 @@ namespace App.WinForms.Internal {
 
             ContextMenuStrip ContextMenuStrip { get; set; }
 
-            string CueText { get; set; }
+            string ValueText { get; set; }
 
             Color ForeColor { get; set; }
         }
