@@ -735,48 +735,14 @@ namespace App.WinForms.Internal
 
 				// The first tick comes after the initial delay. After that the interval drops to
 				// 50 ms, and the timer stops once the scroll reaches its limit.
+				// In right-to-left layout the horizontal arrows are reversed, as on the first press.
 				case ListElement.ScrollArrow1:
-					if (scrollBar == this.HorizontalScrollBar && this.IsRightToLeft())
-					{
-						this.ScrollByEvent(scrollBar, ScrollEventType.SmallIncrement, 1);
-
-						// Delay slightly (about 1/2 a second) and then begin to scroll faster.
-						if (scrollBar.GetPosition() < scrollBar.MaxPosition)
-							this.RefreshTimer.Interval = 50;
-						else
-							this.RefreshTimer.Enabled = false;
-
-						return;
-					}
-
-					this.ScrollByEvent(scrollBar, ScrollEventType.SmallDecrement, 1);
-
-					// Delay slightly (about 1/2 a second) and then begin to scroll faster.
-					if (scrollBar.GetPosition() > 0)
-						this.RefreshTimer.Interval = 50;
-					else
-						this.RefreshTimer.Enabled = false;
-
-					return;
-
 				case ListElement.ScrollArrow2:
-					if (scrollBar == this.HorizontalScrollBar && this.IsRightToLeft())
-					{
-						this.ScrollByEvent(scrollBar, ScrollEventType.SmallDecrement, 1);
-
-						// Delay slightly (about 1/2 a second) and then begin to scroll faster.
-						if (scrollBar.GetPosition() > 0)
-							this.RefreshTimer.Interval = 50;
-						else
-							this.RefreshTimer.Enabled = false;
-
-						return;
-					}
-
-					this.ScrollByEvent(scrollBar, ScrollEventType.SmallIncrement, 1);
+					bool forward = (this.CurrentHitTest.Element == ListElement.ScrollArrow2) != (scrollBar == this.HorizontalScrollBar && this.IsRightToLeft());
+					this.ScrollByEvent(scrollBar, forward ? ScrollEventType.SmallIncrement : ScrollEventType.SmallDecrement, 1);
 
 					// Delay slightly (about 1/2 a second) and then begin to scroll faster.
-					if (scrollBar.GetPosition() < scrollBar.MaxPosition)
+					if (forward ? scrollBar.GetPosition() < scrollBar.MaxPosition : scrollBar.GetPosition() > 0)
 						this.RefreshTimer.Interval = 50;
 					else
 						this.RefreshTimer.Enabled = false;
