@@ -266,14 +266,16 @@ namespace Almelix.WinForms.Tests
 			Assert.Equal(0, texts.IndexOf("a"));
 			Assert.Throws<ArgumentOutOfRangeException>(() => texts.Add("B", "Again"));
 			Assert.Throws<ArgumentOutOfRangeException>(() => texts.Remove("c"));
+			Assert.Equal(0, texts.Clone().IndexOf("a"));
 
 			StringTranslationList copy = RoundTrip(texts);
 			Assert.Equal(new[] { "A", "b" }, new[] { copy.GetKey(0), copy.GetKey(1) });
 			Assert.Equal("Beta", copy["b"]);
 			Assert.Empty(RoundTrip(new StringTranslationList()));
 
-			ImageTranslationList images = new ImageTranslationList();
+			ImageTranslationList images = new ImageTranslationList(CompareOptions.IgnoreCase);
 			images.Add("red", new Bitmap(3, 2));
+			Assert.Equal(0, images.Clone().IndexOf("RED"));
 			Assert.Equal(new Size(3, 2), RoundTrip(images)["red"].Size);
 		}
 

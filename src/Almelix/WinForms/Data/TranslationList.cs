@@ -20,9 +20,9 @@ namespace Almelix.WinForms.Data
         internal int itemCount;
         internal TranslationListItem[] items;
         [NonSerialized]
-        private readonly CompareInfo compareInfo;
+        internal readonly CompareInfo compareInfo;
         [NonSerialized]
-        private readonly CompareOptions compareOptions;
+        internal readonly CompareOptions compareOptions;
         [NonSerialized]
         private ListChangedEventHandler listChanged;
 

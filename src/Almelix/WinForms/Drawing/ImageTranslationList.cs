@@ -81,9 +81,9 @@ namespace Almelix.WinForms.Drawing {
 		/// </summary>
 		/// <returns>A new <b>ImageTranslationList</b>.</returns>
 		public ImageTranslationList Clone() {
-			// The clone uses the default constructor, so the compare options and culture of the
-			// source list are not carried over.
-			var collection = new ImageTranslationList();
+			// The clone compares its keys with the compare options and culture of this list.
+			var collection = new ImageTranslationList(this.compareOptions,
+				this.compareInfo == null ? null : CultureInfo.GetCultureInfo(this.compareInfo.Name));
 			var last = this.itemCount - 1;
 			for (var i = 0; i <= last; i++) {
 				// Each image is cloned, so the copy owns separate Image objects, and disposing one

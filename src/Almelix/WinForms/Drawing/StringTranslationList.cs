@@ -62,9 +62,10 @@ namespace Almelix.WinForms.Drawing {
 		/// </summary>
 		/// <returns>A new <b>StringTranslationList</b>.</returns>
 		public StringTranslationList Clone() {
-			// The clone gets default compare options; the strings themselves are shared, because
-			// strings are immutable.
-			var collection = new StringTranslationList();
+			// The clone compares its keys as this list does; the strings themselves are shared,
+			// because strings are immutable.
+			var collection = new StringTranslationList(this.compareOptions,
+				this.compareInfo == null ? null : CultureInfo.GetCultureInfo(this.compareInfo.Name));
 			var last = this.itemCount - 1;
 			for (var i = 0; i <= last; i++) {
 				collection.Add(this.GetKey(i), this[i]);
