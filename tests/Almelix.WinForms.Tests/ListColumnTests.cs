@@ -1,4 +1,5 @@
 using System.Drawing;
+using App.WinForms.Internal;
 using Almelix.WinForms.Common;
 using Almelix.WinForms.ListControls;
 using Xunit;
@@ -51,6 +52,13 @@ namespace Almelix.WinForms.Tests
 				Assert.Equal(1, row);
 				Assert.Equal(new[] { 20, 35, 20 }, new[] { list.GetRowManager().GetRowHeight(0), list.GetRowManager().GetRowHeight(1), list.GetRowManager().GetRowHeight(2) });
 			}
+
+			// The store that holds the settings keeps a key when another, 64 apart, is removed.
+			PropertyStore store = new PropertyStore();
+			store.SetInt(ComponentKey.ActionButton, 1, 0);
+			store.SetObject(PropertyKey.ListColumnAlternateRowStyle, "kept");
+			store.Remove(ComponentKey.ActionButton);
+			Assert.Equal("kept", store.GetObject(PropertyKey.ListColumnAlternateRowStyle));
 		}
 
 		[Fact]

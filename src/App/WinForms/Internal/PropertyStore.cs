@@ -72,8 +72,8 @@ namespace App.WinForms.Internal
     }
 
     /// <summary>
-    /// When the last handler is removed, the entry and its mask bit are dropped, so GetHandler
-    /// returns null again.
+    /// When the last handler is removed, the entry and its unshared mask bit are dropped, so
+    /// GetHandler returns null again.
     /// </summary>
     internal void RemoveHandler(HandlerKey key, Delegate value)
     {
@@ -86,7 +86,7 @@ namespace App.WinForms.Internal
 
         if (value == null)
         {
-          keyMask &= ~(1ul << keyValue);
+          ClearKeyBit(keyValue);
           RemoveEntry(index);
         }
         else
@@ -362,6 +362,21 @@ namespace App.WinForms.Internal
     }
 
     /// <summary>
+    /// Clears the mask bit of a key that is being removed, unless another stored key, one that
+    /// differs from it by a multiple of 64, shares the bit.
+    /// </summary>
+    private void ClearKeyBit(int key)
+    {
+      for (int i = 0; i < Count; i++)
+      {
+        if (entries[i].Key != key && ((entries[i].Key - key) & 63) == 0)
+          return;
+      }
+
+      keyMask &= ~((ulong)1 << key);
+    }
+
+    /// <summary>
     /// Shrinks the array to the exact size when more than four slots would be spare. For example,
     /// length 10 with Count 5 becomes length 5. Otherwise the freed slot is cleared so it holds no
     /// reference.
@@ -445,7 +460,7 @@ namespace App.WinForms.Internal
 
       if (index != -1)
       {
-        keyMask &= ~((ulong)1 << key);
+        ClearKeyBit(key);
         RemoveEntry(index);
       }
     }
@@ -456,7 +471,7 @@ namespace App.WinForms.Internal
 
       if (index != -1)
       {
-        keyMask &= ~((ulong)1 << key);
+        ClearKeyBit(key);
         RemoveEntry(index);
 
         return true;
@@ -478,7 +493,7 @@ namespace App.WinForms.Internal
         if (index == -1)
           return false;
 
-        keyMask &= ~((ulong)1 << key);
+        ClearKeyBit(key);
         RemoveEntry(index);
       }
       else
@@ -520,7 +535,7 @@ namespace App.WinForms.Internal
         if (index == -1)
           return false;
 
-        keyMask &= ~((ulong)1 << key);
+        ClearKeyBit(key);
         RemoveEntry(index);
       }
       else
